@@ -1,0 +1,9 @@
+/// <summary>
+/// Explicit values keep integer casts stable if members are reordered.
+/// </summary>
+enum Layers
+{
+    Back = 0,
+    Middle = 1,
+    Front = 2
+}

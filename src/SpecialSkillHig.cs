@@ -1,0 +1,12 @@
+public class SpecialSkillHig : SpecialSkill {
+		
+	public override void Init (PieceBaseBehaviour p)
+	{
+		p.PGraphic.PlayAnimation(PieceGraphicBehaviour.PieceAnimation.Normal);
+		p.PGraphic.PlaySpriteAnim(PieceConstants.AnimationSkillHig);
+		// The skill shake animation plays on the graphic root on top of the sprite loop.
+		p.PGraphic.EnableSkillEffectAnimation(true);
+		
+		p.IsMatchable = false;
+	}		
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Holds no fields, so an instance carries no map state.
+/// </summary>
+public class UserMapLevel
+{
+
+
+    public UserMapLevel()
+	{
+    }
+
+
+
+
+}
