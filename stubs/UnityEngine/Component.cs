@@ -1,0 +1,106 @@
+// Stand-in for UnityEngine.Component and Behaviour: parts attached to a GameObject.
+using System;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject gameObjectRef;
+		internal bool awoken;
+		internal bool started;
+
+		public GameObject gameObject
+		{
+			get { return gameObjectRef; }
+		}
+
+		public Transform transform
+		{
+			get { return gameObjectRef.transform; }
+		}
+
+		public override string name
+		{
+			get { return gameObjectRef != null ? gameObjectRef.name : base.name; }
+			set { if (gameObjectRef != null) gameObjectRef.name = value; else base.name = value; }
+		}
+
+		public Component GetComponent(Type type)
+		{
+			return gameObject.GetComponent(type);
+		}
+
+		public T GetComponent<T>() where T : Component
+		{
+			return gameObject.GetComponent<T>();
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			return gameObject.GetComponents(type);
+		}
+
+		public T[] GetComponents<T>() where T : Component
+		{
+			return gameObject.GetComponents<T>();
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			return gameObject.GetComponentInChildren(type);
+		}
+
+		public T GetComponentInChildren<T>() where T : Component
+		{
+			return gameObject.GetComponentInChildren<T>();
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		{
+			return gameObject.GetComponentsInChildren(type, includeInactive);
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
+		{
+			return gameObject.GetComponentsInChildren<T>(includeInactive);
+		}
+
+		public void SendMessage(string methodName)
+		{
+			gameObject.SendMessage(methodName);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			gameObject.SendMessage(methodName, options);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			gameObject.SendMessage(methodName, value, options);
+		}
+	}
+
+	public class Behaviour : Component
+	{
+		bool isEnabled = true;
+
+		internal void SetEnabledQuietly(bool value)
+		{
+			isEnabled = value;
+		}
+
+		public bool enabled
+		{
+			get { return isEnabled; }
+			set
+			{
+				if (isEnabled == value)
+					return;
+				isEnabled = value;
+				if (gameObjectRef != null && gameObjectRef.activeInHierarchy && awoken)
+					Engine.Lifecycle(this, value ? "OnEnable" : "OnDisable");
+			}
+		}
+	}
+}

@@ -1,0 +1,181 @@
+// Stand-in for UnityEngine.GameObject: a node of the object tree holding components, active or not.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal List<Component> components = new List<Component>();
+		internal bool active = true;
+		internal bool dontDestroyOnLoad;
+		internal bool isAsset;
+		int objectLayer;
+
+		public GameObject() : this("New Game Object")
+		{
+		}
+
+		public GameObject(string name)
+		{
+			this.name = name;
+			Transform t = new Transform();
+			t.gameObjectRef = this;
+			components.Add(t);
+			Engine.objects.Add(this);
+		}
+
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (Type type in components)
+				AddComponent(type);
+		}
+
+		public Transform transform
+		{
+			get { return (Transform)components[0]; }
+		}
+
+		public GameObject gameObject
+		{
+			get { return this; }
+		}
+
+		public int layer
+		{
+			get { return objectLayer; }
+			set { objectLayer = value; }
+		}
+
+		public bool activeSelf
+		{
+			get { return active; }
+		}
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				for (Transform t = transform; t != null; t = t.parentRef)
+					if (!t.gameObjectRef.active)
+						return false;
+				return !isAsset;
+			}
+		}
+
+		public void SetActive(bool value)
+		{
+			if (active == value)
+				return;
+			List<GameObject> tree = transform.Tree();
+			List<bool> before = tree.ConvertAll(g => g.activeInHierarchy);
+			active = value;
+			for (int i = 0; i < tree.Count; i++)
+				if (before[i] != tree[i].activeInHierarchy)
+					Engine.ActiveChanged(tree[i], !before[i]);
+		}
+
+		public Component AddComponent(Type componentType)
+		{
+			return Engine.AddComponent(this, componentType, true);
+		}
+
+		public T AddComponent<T>() where T : Component
+		{
+			return (T)AddComponent(typeof(T));
+		}
+
+		public Component AddComponent(string className)
+		{
+			return AddComponent(Engine.FindType(className));
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in components)
+				if (type.IsInstanceOfType(c) && !c.destroyed)
+					return c;
+			return null;
+		}
+
+		public T GetComponent<T>() where T : Component
+		{
+			return (T)GetComponent(typeof(T));
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			return components.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
+		}
+
+		public T[] GetComponents<T>() where T : Component
+		{
+			return Array.ConvertAll(GetComponents(typeof(T)), c => (T)c);
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			foreach (GameObject go in transform.Tree())
+				if (go.activeInHierarchy || go == this)
+				{
+					Component c = go.GetComponent(type);
+					if (c != null)
+						return c;
+				}
+			return null;
+		}
+
+		public T GetComponentInChildren<T>() where T : Component
+		{
+			return (T)GetComponentInChildren(typeof(T));
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		{
+			List<Component> found = new List<Component>();
+			foreach (GameObject go in transform.Tree())
+				if (includeInactive || go.activeInHierarchy)
+					found.AddRange(go.GetComponents(type));
+			return found.ToArray();
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
+		{
+			return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)c);
+		}
+
+		public void SendMessage(string methodName)
+		{
+			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			SendMessage(methodName, null, options);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			bool received = false;
+			foreach (Component c in components.ToArray())
+			{
+				if (!(c is MonoBehaviour) || c.destroyed)
+					continue;
+				MethodInfo m = Engine.FindMethod(c.GetType(), methodName, value);
+				if (m == null)
+					continue;
+				received = true;
+				Engine.Call(c, m, m.GetParameters().Length == 0 ? null : new object[] { value });
+			}
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+	}
+
+	public enum SendMessageOptions
+	{
+		RequireReceiver = 0,
+		DontRequireReceiver = 1
+	}
+}

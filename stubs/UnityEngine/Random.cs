@@ -1,0 +1,28 @@
+// Stand-in for UnityEngine.Random.
+namespace UnityEngine
+{
+	public static class Random
+	{
+		static System.Random generator = new System.Random();
+
+		public static int seed
+		{
+			set { generator = new System.Random(value); }
+		}
+
+		public static float value
+		{
+			get { return (float)generator.NextDouble(); }
+		}
+
+		public static int Range(int min, int max)
+		{
+			return max <= min ? min : generator.Next(min, max);
+		}
+
+		public static float Range(float min, float max)
+		{
+			return min + (float)generator.NextDouble() * (max - min);
+		}
+	}
+}
