@@ -413,7 +413,7 @@ namespace UnityEngine
 				bool standIn = allOfStandIns && t.Assembly == typeof(Engine).Assembly;
 				foreach (FieldInfo f in t.GetFields(Declared))
 				{
-					if (f.IsStatic || f.IsLiteral || f.IsInitOnly || f.IsNotSerialized)
+					if (f.IsStatic || f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false))
 						continue;
 					if (standIn || f.IsPublic || f.IsDefined(typeof(SerializeField), false))
 						yield return f;

@@ -97,7 +97,7 @@ namespace UnityEngine
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 				return Activator.CreateInstance(type);
-			if (typeof(Object).IsAssignableFrom(type) || (type.IsClass && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type)))
+			if (typeof(Object).IsAssignableFrom(type) || (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type)))
 				return Blank(type, name);
 			return null;
 		}

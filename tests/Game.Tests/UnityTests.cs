@@ -1,0 +1,36 @@
+namespace Game.Tests
+{
+	using System.Reflection;
+	using UnityEngine;
+	using Xunit;
+
+	// The game's scripts run on the engine stand-in: objects made, moved and destroyed over frames.
+	public class UnityTests
+	{
+		static void Set(object target, string field, object value)
+		{
+			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+		}
+
+		[Fact]
+		public void FuryRaysScrollUpAndWrapToTheBottom()
+		{
+			Host.Reset();
+			UIFuryBackground fury = Host.Create<UIFuryBackground>();
+			Set(fury, "_furyRaysClonesTotal", 3);
+			Host.Step();
+			Transform container = fury.transform.Find("_furyContainer");
+			Assert.Equal(3, container.childCount);
+			Transform top = container.GetChild(2);
+			Assert.Equal(1100f, top.localPosition.y, 2);
+
+			fury.Show(true);
+			Host.Step();
+			Assert.Equal(1100f + 2000f / 30f, top.localPosition.y, 2);
+			Host.RunUntil(() => top.localPosition.y < 0f, 1f);
+			Assert.Equal(-1100f, top.localPosition.y, 2);
+			Assert.Equal(17 * 2000f / 30f, container.GetChild(0).localPosition.y + 1100f, 1);
+		}
+	}
+
+}
