@@ -25,6 +25,36 @@ namespace UnityEngine
 			set { if (gameObjectRef != null) gameObjectRef.name = value; else base.name = value; }
 		}
 
+		public Animation animation
+		{
+			get { return gameObject.animation; }
+		}
+
+		public Renderer renderer
+		{
+			get { return gameObject.renderer; }
+		}
+
+		public Collider collider
+		{
+			get { return gameObject.collider; }
+		}
+
+		public Camera camera
+		{
+			get { return gameObject.camera; }
+		}
+
+		public Rigidbody rigidbody
+		{
+			get { return gameObject.rigidbody; }
+		}
+
+		public GUIText guiText
+		{
+			get { return gameObject.guiText; }
+		}
+
 		public Component GetComponent(Type type)
 		{
 			return gameObject.GetComponent(type);

@@ -298,6 +298,7 @@ namespace UnityEngine
 				pendingDestroys.Remove(d);
 				DestroyNow(d.Key);
 			}
+			Input.EndFrame();
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -470,6 +471,9 @@ namespace UnityEngine
 			Time.unscaledTime = 0f;
 			Time.timeScale = 1f;
 			Time.clock.Restart();
+			Input.Reset();
+			Application.Reset();
+			Resources.loaded.Clear();
 		}
 	}
 }

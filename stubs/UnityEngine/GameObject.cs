@@ -42,6 +42,36 @@ namespace UnityEngine
 			get { return this; }
 		}
 
+		public Animation animation
+		{
+			get { return GetComponent<Animation>(); }
+		}
+
+		public Renderer renderer
+		{
+			get { return GetComponent<Renderer>(); }
+		}
+
+		public Collider collider
+		{
+			get { return GetComponent<Collider>(); }
+		}
+
+		public Camera camera
+		{
+			get { return GetComponent<Camera>(); }
+		}
+
+		public Rigidbody rigidbody
+		{
+			get { return GetComponent<Rigidbody>(); }
+		}
+
+		public GUIText guiText
+		{
+			get { return GetComponent<GUIText>(); }
+		}
+
 		public int layer
 		{
 			get { return objectLayer; }
@@ -57,10 +87,11 @@ namespace UnityEngine
 		{
 			get
 			{
-				for (Transform t = transform; t != null; t = t.parentRef)
+				Transform t = transform;
+				for (; t.parentRef != null; t = t.parentRef)
 					if (!t.gameObjectRef.active)
 						return false;
-				return !isAsset;
+				return t.gameObjectRef.active && !t.gameObjectRef.isAsset;
 			}
 		}
 

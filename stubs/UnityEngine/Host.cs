@@ -32,6 +32,26 @@ namespace UnityEngine
 			return cond();
 		}
 
+		// The device's input as the host sets it: touches this frame, the mouse, held keys.
+		public static void SetTouches(params Touch[] touches)
+		{
+			Input.touches = touches;
+		}
+
+		public static void SetMouse(Vector3 position, bool buttonHeld)
+		{
+			Input.mouse = position;
+			Input.buttons[0] = buttonHeld;
+		}
+
+		public static void SetKey(KeyCode key, bool held)
+		{
+			if (held)
+				Input.keys.Add(key);
+			else
+				Input.keys.Remove(key);
+		}
+
 		public static T Create<T>() where T : Component
 		{
 			return (T)Create(typeof(T));
@@ -40,7 +60,13 @@ namespace UnityEngine
 		// A GameObject holding the component as a scene would: each serialized reference filled with a blank placeholder of its type.
 		public static Component Create(Type t, string name = null)
 		{
-			return Create(t, name ?? t.Name, null, new List<Type>());
+			return Create(t, name ?? t.Name, null, new List<Type>(), false);
+		}
+
+		// A prefab-like asset: made the same way, kept out of the scene (not woken, not found) until instantiated.
+		internal static Component CreateAsset(Type t, string name)
+		{
+			return Create(t, name, null, new List<Type>(), true);
 		}
 
 		public static void RegisterLevel(string levelName, Type rootComponent)
@@ -48,9 +74,10 @@ namespace UnityEngine
 			Engine.levels[levelName] = rootComponent;
 		}
 
-		static Component Create(Type t, string name, Transform parent, List<Type> path)
+		static Component Create(Type t, string name, Transform parent, List<Type> path, bool asset)
 		{
 			GameObject go = new GameObject(name);
+			go.isAsset = asset;
 			if (parent != null)
 				go.transform.SetParent(parent, false);
 			Component c = t == typeof(Transform) ? go.transform : Engine.AddComponent(go, t, false);
@@ -93,7 +120,7 @@ namespace UnityEngine
 			{
 				if (path.Contains(type))
 					return null;
-				return Create(type, name, parent, path);
+				return Create(type, name, parent, path, false);
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 				return Activator.CreateInstance(type);

@@ -1,0 +1,101 @@
+// Stand-in for UnityEngine.Application and AsyncOperation: a level load creates the root the host registered for that name.
+using System;
+
+namespace UnityEngine
+{
+	public class AsyncOperation : YieldInstruction, IWaitable
+	{
+		internal bool done;
+
+		public bool isDone
+		{
+			get { return done; }
+		}
+
+		public float progress
+		{
+			get { return done ? 1f : 0f; }
+		}
+
+		bool IWaitable.Ready
+		{
+			get { return done; }
+		}
+	}
+
+	public static class Application
+	{
+		static string levelName = "";
+
+		public static string persistentDataPath = "";
+		public static string streamingAssetsPath = "";
+		public static int targetFrameRate = -1;
+		public static bool isPlaying = true;
+		public static string openedURL;
+		public static bool quitRequested;
+
+		public static string loadedLevelName
+		{
+			get { return levelName; }
+		}
+
+		public static void LoadLevel(string name)
+		{
+			Load(name, false);
+		}
+
+		public static void LoadLevelAdditive(string name)
+		{
+			Load(name, true);
+		}
+
+		public static AsyncOperation LoadLevelAsync(string name)
+		{
+			return Load(name, false);
+		}
+
+		public static AsyncOperation LoadLevelAdditiveAsync(string name)
+		{
+			return Load(name, true);
+		}
+
+		// The load completes at the end of the frame: the old level's objects go (unless kept), the registered root comes.
+		static AsyncOperation Load(string name, bool additive)
+		{
+			AsyncOperation op = new AsyncOperation();
+			Engine.endOfFrame.Add(delegate
+			{
+				if (!additive)
+				{
+					foreach (GameObject go in Engine.objects.ToArray())
+						if (go.transform.parentRef == null && !go.dontDestroyOnLoad && !go.isAsset)
+							Engine.DestroyNow(go);
+				}
+				levelName = name;
+				Type root;
+				if (Engine.levels.TryGetValue(name, out root))
+					Host.Create(root);
+				op.done = true;
+			});
+			return op;
+		}
+
+		public static void OpenURL(string url)
+		{
+			openedURL = url;
+			Debug.Log("OpenURL " + url);
+		}
+
+		public static void Quit()
+		{
+			quitRequested = true;
+		}
+
+		internal static void Reset()
+		{
+			levelName = "";
+			openedURL = null;
+			quitRequested = false;
+		}
+	}
+}
