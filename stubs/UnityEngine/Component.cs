@@ -65,6 +65,11 @@ namespace UnityEngine
 			return gameObject.GetComponent<T>();
 		}
 
+		public Component GetComponent(string type)
+		{
+			return gameObject.GetComponent(type);
+		}
+
 		public Component[] GetComponents(Type type)
 		{
 			return gameObject.GetComponents(type);

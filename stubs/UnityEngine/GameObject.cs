@@ -135,6 +135,11 @@ namespace UnityEngine
 			return (T)GetComponent(typeof(T));
 		}
 
+		public Component GetComponent(string type)
+		{
+			return components.Find(c => c.GetType().Name == type && !c.destroyed);
+		}
+
 		public Component[] GetComponents(Type type)
 		{
 			return components.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
