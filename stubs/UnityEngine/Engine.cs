@@ -229,7 +229,8 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.deltaTime = Host.FixedStep * Time.timeScale;
-			Time.time += Time.deltaTime;
+			Time.exactTime += Time.deltaTime;
+			Time.time = (float)Time.exactTime;
 			Time.unscaledTime += Host.FixedStep;
 
 			List<MonoBehaviour> live = Behaviours();
@@ -466,6 +467,7 @@ namespace UnityEngine
 			levels.Clear();
 			endOfFrame.Clear();
 			Time.time = 0f;
+			Time.exactTime = 0;
 			Time.deltaTime = 0f;
 			Time.frameCount = 0;
 			Time.unscaledTime = 0f;

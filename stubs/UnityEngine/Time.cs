@@ -7,6 +7,7 @@ namespace UnityEngine
 	{
 		internal static Stopwatch clock = Stopwatch.StartNew();
 		internal static float unscaledTime;
+		internal static double exactTime;
 
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
