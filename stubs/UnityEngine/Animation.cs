@@ -124,6 +124,16 @@ namespace UnityEngine
 			Play(animation);
 		}
 
+		public void Stop(string name)
+		{
+			AnimationState state;
+			if (states.TryGetValue(name, out state))
+			{
+				state.playing = false;
+				state.time = 0f;
+			}
+		}
+
 		public void Stop()
 		{
 			foreach (AnimationState state in states.Values)

@@ -23,6 +23,14 @@ namespace UnityEngine
 		}
 	}
 
+	public enum SystemLanguage
+	{
+		English = 10,
+		Japanese = 22,
+		Spanish = 34,
+		Unknown = 42
+	}
+
 	public static class Application
 	{
 		static string levelName = "";
@@ -31,6 +39,7 @@ namespace UnityEngine
 		public static string streamingAssetsPath = "";
 		public static int targetFrameRate = -1;
 		public static bool isPlaying = true;
+		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static string openedURL;
 		public static bool quitRequested;
 

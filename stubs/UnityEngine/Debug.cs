@@ -51,5 +51,9 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
 		{
 		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest)
+		{
+		}
 	}
 }
