@@ -31,6 +31,32 @@ namespace Game.Tests
 			Assert.Equal(-1100f, top.localPosition.y, 2);
 			Assert.Equal(17 * 2000f / 30f, container.GetChild(0).localPosition.y + 1100f, 1);
 		}
-	}
 
+		[Fact]
+		public void ReleasingSKeyShakesForDecayingFrames()
+		{
+			Host.Reset();
+			Shake shake = Host.Create<Shake>();
+			Set(shake, "_initialIntensity", 0.5f);
+			shake._decay = 0.05f;
+			shake.transform.position = new Vector3(3f, 4f, 0f);
+			Host.Step();
+			Host.SetKey(KeyCode.S, true);
+			Host.Step();
+			Host.SetKey(KeyCode.S, false);
+			Host.Step();
+			Assert.Equal(new Vector3(3f, 4f, 0f), shake.transform.position);
+
+			int moved = 0;
+			for (int i = 0; i < 12; i++)
+			{
+				Vector3 before = shake.transform.position;
+				Host.Step();
+				if (shake.transform.position != before)
+					moved++;
+				Assert.InRange(shake.transform.position.x, 2.5f, 3.5f);
+			}
+			Assert.InRange(moved, 9, 10);
+		}
+	}
 }
