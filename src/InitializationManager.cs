@@ -8,7 +8,6 @@ using Random = System.Random;
 
 using UnityEngine;
 
-using Reporting;
 
 /// <summary>
 /// Drives startup once per app launch: unpacks local databases, loads settings, boots subsystems,
@@ -337,7 +336,7 @@ public class InitializationManager : Singleton<InitializationManager> {
 
 		// Reporting
 	
-		Singleton<Reporting.Reporting>.Instantiate();
+		Singleton<Reporting>.Instantiate();
 
 		// Model
 	
