@@ -73,6 +73,10 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 	/// </summary>
 	public void UnlockLoadedBundles()
 	{
+		foreach (AssetBundle bundle in _loaded.Values)
+		{
+			bundle.Unload(false);
+		}
 		_loaded.Clear();
 	}
 }
