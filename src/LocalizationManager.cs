@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The game's texts by key, from the localization table (key, en, es, jp) in the device's
-/// language; English for any other language. A key with no text comes back as the key itself.
+/// language; English for any other language or where the row has no text in it. A key with no
+/// text comes back as the key itself.
 /// </summary>
 public class LocalizationManager : Singleton<LocalizationManager>
 {
@@ -17,7 +18,7 @@ public class LocalizationManager : Singleton<LocalizationManager>
 		{
 			foreach (LocalizationItemDataModel item in items.Values)
 			{
-				_strings[item.id] = TextFor(item, Application.systemLanguage);
+				_strings[item.id] = TextFor(item, Application.systemLanguage) ?? item.englishString;
 			}
 			done = true;
 		});

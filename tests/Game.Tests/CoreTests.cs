@@ -56,6 +56,21 @@ public class CoreTests
 		Assert.Single(Object.FindObjectsOfType(typeof(ReadyScene)));
 	}
 
+	[Fact]
+	public void LocalizationManagerGivesTheTableTextOfAKey()
+	{
+		Host.Reset();
+		bool connected = false;
+		string path = System.IO.Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets", "dataModel.db");
+		Singleton<DataModelQueue>.instance.Enqueue(DataModelQueue.Request.Connect(path, response => connected = response.error == null));
+		Assert.True(Host.RunUntil(() => connected, 10f));
+
+		LocalizationManager localization = Singleton<LocalizationManager>.instance;
+		localization.StartCoroutine(localization.Init());
+		Assert.True(Host.RunUntil(() => localization.Get("ui_ok") == "OK", 10f));
+		Assert.Equal("no_such_key", localization.Get("no_such_key"));
+	}
+
 	// The loading animation that lets the old scene go out is art this build lacks: the test says
 	// it has played.
 	static void Go(System.Action navigate)
