@@ -1,0 +1,7 @@
+/// <summary>
+/// A row of the data model, keyed by its id.
+/// </summary>
+public class BaseDataModel
+{
+	public string id;
+}

@@ -1,0 +1,5 @@
+public class BoostItemDataModel : BaseLocalizationDataModel
+{
+	public bool isTradable;
+	public int price;
+}

@@ -1,0 +1,6 @@
+public class CharacterGrowthCurveDataModel : BaseDataModel
+{
+	public string curve;
+	public int level;
+	public string val;
+}

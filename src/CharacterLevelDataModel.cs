@@ -1,0 +1,6 @@
+public class CharacterLevelDataModel : BaseDataModel
+{
+	public string curve;
+	public int level;
+	public int exp;
+}

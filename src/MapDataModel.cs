@@ -1,0 +1,5 @@
+public class MapDataModel : BaseLocalizationDataModel
+{
+	public int bundleId;
+	public int eventId;
+}

@@ -1,0 +1,5 @@
+public class PuzzleChainDataModel : BaseDataModel
+{
+	public int chain;
+	public float multiplier;
+}

@@ -1,0 +1,5 @@
+public class PuzzleComboDataModel : BaseDataModel
+{
+	public int combo;
+	public float multiplier;
+}

@@ -1,0 +1,6 @@
+public class PvpItemDataModel : BaseLocalizationDataModel
+{
+	public bool isTradable;
+	public bool isEnabled;
+	public int price;
+}
