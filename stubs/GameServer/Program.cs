@@ -1,0 +1,688 @@
+// Stands in for the game server: the OAuth login, user thumbnails and the requests SessionManager makes,
+// answered from state held in memory. Settings (command line --Name=value or environment): OAuthKey,
+// OAuthSecret, EncryptionKey (when set every reply travels as "enc_body"), DataModelVersion,
+// DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns).
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.WebUtilities;
+
+WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
+if (builder.Configuration["urls"] == null)
+{
+	builder.WebHost.UseUrls("http://127.0.0.1:5080");
+}
+WebApplication app = builder.Build();
+IConfiguration config = app.Configuration;
+World world = new World(config);
+
+app.MapGet("/user/{id}/thumb", (string id) => Results.File(World.BlankPng, "image/png"));
+app.MapMethods("/{**path}", new[] { "GET", "POST", "PUT", "DELETE" }, async (HttpContext ctx, string path) =>
+{
+	string body = await new StreamReader(ctx.Request.Body).ReadToEndAsync();
+	Call call = new Call(ctx, "/" + path, body);
+	JsonObject reply;
+	lock (world)
+	{
+		reply = world.Answer(call);
+	}
+	if (reply == null)
+	{
+		return Results.NotFound();
+	}
+	reply["server_ts"] = World.Now();
+	string text = reply.ToJsonString();
+	if (!string.IsNullOrEmpty(config["EncryptionKey"]))
+	{
+		text = new JsonObject { ["enc_body"] = World.Encrypt(text, config["EncryptionKey"]) }.ToJsonString();
+	}
+	return Results.Text(text, "application/json");
+});
+app.Run();
+
+class Call
+{
+	public HttpContext ctx;
+	public string path;
+	public string body;
+	public Dictionary<string, string> form = new Dictionary<string, string>();
+
+	public Call(HttpContext ctx, string path, string body)
+	{
+		this.ctx = ctx;
+		this.path = path;
+		this.body = body;
+		foreach (var kv in QueryHelpers.ParseQuery(ctx.Request.QueryString.Value))
+		{
+			form[kv.Key] = kv.Value.ToString();
+		}
+		if (!body.TrimStart().StartsWith("{"))
+		{
+			foreach (var kv in QueryHelpers.ParseQuery(body))
+			{
+				form[kv.Key] = kv.Value.ToString();
+			}
+		}
+	}
+
+	public string this[string key] { get { return form.TryGetValue(key, out string v) ? v : null; } }
+	public int Int(string key, int fallback) { return int.TryParse(this[key], out int v) ? v : fallback; }
+	public string[] List(string key) { return string.IsNullOrEmpty(this[key]) ? new string[0] : this[key].Split(','); }
+}
+
+class UserCharacter
+{
+	public string id, characterId, userId;
+	public int power = 1, level = 1, value = 100;
+	public long createdAt, updatedAt;
+	public bool isNew = true;
+}
+
+class Gift
+{
+	public string id, giftId, fromUserId, fromUserName, description, achievementKey;
+	public int count;
+}
+
+class Notice
+{
+	public string id, title, description, body;
+	public long start, end;
+	public int frecuency, order;
+}
+
+class User
+{
+	public string id, nickname, channelId;
+	public int mobageId, food = 1000, coffee = 5, energy = 5, level = 1, xp, labSpace = 20;
+	public long energyRecoveryAt;
+	public bool tutorialDone, startedGame, online;
+	public List<UserCharacter> inventory = new List<UserCharacter>();
+	public List<string> team = new List<string>();
+	public List<string> characterHistory = new List<string>();
+	public Dictionary<string, Dictionary<string, int>> mapHistory = new Dictionary<string, Dictionary<string, int>>();
+	public string mapId, levelId;
+	public HashSet<string> friends = new HashSet<string>();
+	public List<string> friendRequests = new List<string>();
+	public List<Gift> gifts = new List<Gift>();
+	public Dictionary<string, long> giftSentAt = new Dictionary<string, long>();
+	public Dictionary<string, string> stats = new Dictionary<string, string>();
+	public HashSet<string> narratives = new HashSet<string>();
+	public Dictionary<string, int> items = new Dictionary<string, int>();
+	public List<string> challengers = new List<string>();
+	public int Score() { return mapHistory.Values.Sum(m => m.Values.Sum()); }
+}
+
+class Match
+{
+	public string id, mapId, levelId;
+	public List<string> players = new List<string>();
+	public Dictionary<string, int> scores = new Dictionary<string, int>();
+}
+
+class World
+{
+	public static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNgYGBgAAAABQABh6FO1AAAAABJRU5ErkJggg==");
+	const long CoffeeTimeout = 24L * 3600 * 1000;
+	const long RankingPeriod = 7L * 24 * 3600 * 1000;
+
+	IConfiguration config;
+	Dictionary<string, string> sessionTokens = new Dictionary<string, string>();
+	Dictionary<string, string> sessionUsers = new Dictionary<string, string>();
+	Dictionary<string, User> users = new Dictionary<string, User>();
+	Dictionary<string, string> usersByVerifier = new Dictionary<string, string>();
+	List<Notice> notices = new List<Notice>();
+	Dictionary<string, Match> matches = new Dictionary<string, Match>();
+	long rankingExpireAt = Now() + RankingPeriod;
+	int nextId = 1;
+
+	public World(IConfiguration config)
+	{
+		this.config = config;
+		foreach (IConfigurationSection n in config.GetSection("Notices").GetChildren())
+		{
+			notices.Add(new Notice { id = NewId(), title = n["title"], description = n["description"], body = n["body"], start = Now(), end = Now() + RankingPeriod, frecuency = -1, order = notices.Count });
+		}
+	}
+
+	public static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+	string NewId() { return (nextId++).ToString("x24"); }
+
+	public static string Encrypt(string text, string key)
+	{
+		using (Aes aes = Aes.Create())
+		{
+			aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(key));
+			byte[] iv = RandomNumberGenerator.GetBytes(16);
+			byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(text), iv);
+			return Convert.ToBase64String(iv.Concat(cipher).ToArray());
+		}
+	}
+
+	static JsonObject Fail(string code, string message)
+	{
+		return new JsonObject { ["success"] = false, ["reason"] = new JsonObject { ["code"] = code, ["message"] = message } };
+	}
+
+	JsonObject Ok(JsonNode result, User user = null)
+	{
+		JsonObject reply = new JsonObject { ["success"] = true, ["result"] = result ?? new JsonObject() };
+		if (user != null)
+		{
+			reply["user"] = UserJson(user);
+		}
+		return reply;
+	}
+
+	JsonObject WithSession(JsonObject reply, Call call, string sid)
+	{
+		call.ctx.Response.Headers["Set-Cookie"] = "sid=" + sid + "; Path=/";
+		reply["current_version"] = int.Parse(config["DataModelVersion"] ?? "0");
+		reply["current_hash"] = config["DataModelHash"] ?? "";
+		if (!string.IsNullOrEmpty(config["DataModelUrl"]))
+		{
+			reply["current_url"] = config["DataModelUrl"];
+		}
+		if (Now() > rankingExpireAt)
+		{
+			rankingExpireAt = Now() + RankingPeriod;
+		}
+		reply["ranking_expire_at"] = rankingExpireAt;
+		return reply;
+	}
+
+	JsonObject UserJson(User u)
+	{
+		JsonArray inventory = new JsonArray();
+		foreach (UserCharacter c in u.inventory)
+		{
+			inventory.Add(new JsonObject { ["_id"] = c.id, ["power"] = c.power, ["level"] = c.level, ["created_at"] = c.createdAt, ["updated_at"] = c.updatedAt, ["is_new"] = c.isNew, ["current_value"] = c.value, ["user_id"] = c.userId, ["character_id"] = c.characterId });
+		}
+		JsonArray history = new JsonArray();
+		foreach (var map in u.mapHistory)
+		{
+			JsonArray levels = new JsonArray();
+			foreach (var level in map.Value)
+			{
+				levels.Add(new JsonObject { ["id"] = level.Key, ["score"] = level.Value });
+			}
+			history.Add(new JsonObject { ["id"] = map.Key, ["levels"] = levels });
+		}
+		JsonObject json = new JsonObject
+		{
+			["_id"] = u.id, ["nickname"] = u.nickname, ["mobage_id"] = u.mobageId, ["is_tutorial_done"] = u.tutorialDone,
+			["has_started_game"] = u.startedGame, ["in_game_resource"] = u.food, ["total_coffee"] = u.coffee,
+			["current_energy_units"] = u.energy, ["energy_recovery_at"] = u.energyRecoveryAt, ["player_level"] = u.level,
+			["channel_id"] = u.channelId, ["inventory_lab_space"] = u.labSpace, ["stats"] = new JsonObject { ["xp"] = u.xp },
+			["character_inventory"] = inventory, ["character_team"] = new JsonArray(u.team.Select(t => (JsonNode)t).ToArray()),
+			["character_history"] = new JsonArray(u.characterHistory.Select(t => (JsonNode)t).ToArray()), ["map_level_history"] = history
+		};
+		if (u.mapId != null)
+		{
+			json["map_level_state"] = new JsonObject { ["map_id"] = u.mapId, ["level_id"] = u.levelId };
+		}
+		return json;
+	}
+
+	User NewUser(string verifier)
+	{
+		User u = new User { id = NewId(), mobageId = 10000 + users.Count, channelId = "user_" + nextId, energyRecoveryAt = Now() };
+		u.nickname = "Player" + u.mobageId;
+		foreach (string characterId in (config["StartCharacters"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+		{
+			UserCharacter c = new UserCharacter { id = NewId(), characterId = characterId, userId = u.id, createdAt = Now(), updatedAt = Now() };
+			u.inventory.Add(c);
+			u.team.Add(c.id);
+			u.characterHistory.Add(characterId);
+		}
+		users[u.id] = u;
+		usersByVerifier[verifier] = u.id;
+		return u;
+	}
+
+	bool CheckOAuth(Call call)
+	{
+		string header = call.ctx.Request.Headers["Authorization"].ToString();
+		if (!header.StartsWith("OAuth "))
+		{
+			return false;
+		}
+		SortedDictionary<string, string> p = new SortedDictionary<string, string>(StringComparer.Ordinal);
+		foreach (string part in header.Substring(6).Split(','))
+		{
+			string[] kv = part.Trim().Split('=', 2);
+			p[Uri.UnescapeDataString(kv[0])] = Uri.UnescapeDataString(kv[1].Trim('"'));
+		}
+		if (!p.TryGetValue("oauth_signature", out string signature) || p["oauth_consumer_key"] != config["OAuthKey"])
+		{
+			return false;
+		}
+		p.Remove("oauth_signature");
+		foreach (var kv in QueryHelpers.ParseQuery(call.ctx.Request.QueryString.Value))
+		{
+			p[kv.Key] = kv.Value.ToString();
+		}
+		string url = call.ctx.Request.Scheme + "://" + call.ctx.Request.Host.Value.ToLowerInvariant() + call.ctx.Request.Path;
+		string parameters = string.Join("&", p.Select(kv => Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value)));
+		string baseString = call.ctx.Request.Method + "&" + Uri.EscapeDataString(url) + "&" + Uri.EscapeDataString(parameters);
+		string key = Uri.EscapeDataString(config["OAuthSecret"] ?? "") + "&";
+		using (HMACSHA1 hmac = new HMACSHA1(Encoding.ASCII.GetBytes(key)))
+		{
+			return Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(baseString))) == signature;
+		}
+	}
+
+	public JsonObject Answer(Call call)
+	{
+		string sid = call.ctx.Request.Cookies["sid"];
+		if (call.path == "/OAuth/request_temp_token")
+		{
+			if (!CheckOAuth(call))
+			{
+				return Fail("InvalidSession", "OAuth signature does not match");
+			}
+			sid = Guid.NewGuid().ToString("N");
+			string token = Guid.NewGuid().ToString("N");
+			sessionTokens[sid] = token;
+			return WithSession(new JsonObject { ["success"] = true, ["oauth_token"] = token }, call, sid);
+		}
+		if (call.path == "/OAuth/req_token")
+		{
+			if (sid == null || !sessionTokens.ContainsKey(sid))
+			{
+				return Fail("SessionExpired", "No request token for this session");
+			}
+			string verifier = call["oauth_verifier"];
+			if (string.IsNullOrEmpty(verifier))
+			{
+				return Fail("InvalidSession", "Missing oauth_verifier");
+			}
+			User u = usersByVerifier.TryGetValue(verifier, out string known) ? users[known] : NewUser(verifier);
+			u.online = true;
+			sessionUsers[sid] = u.id;
+			return WithSession(Ok(new JsonObject(), u), call, sid);
+		}
+		if (sid == null || !sessionUsers.ContainsKey(sid))
+		{
+			return Fail("SessionExpired", "Not logged in");
+		}
+		return Request(users[sessionUsers[sid]], call);
+	}
+
+	User Other(string id)
+	{
+		return id != null && users.TryGetValue(id, out User u) ? u : null;
+	}
+
+	static IEnumerable<T> Page<T>(List<T> all, Call call, JsonObject result)
+	{
+		int limit = call.Int("limit", 0);
+		int page = Math.Max(call.Int("page", 1), 1);
+		int pageCount = limit > 0 ? Math.Max((all.Count + limit - 1) / limit, 1) : 1;
+		result["page"] = page;
+		result["limit"] = limit;
+		result["pageCount"] = pageCount;
+		result["isLastPage"] = page >= pageCount;
+		return limit > 0 ? all.Skip((page - 1) * limit).Take(limit) : all;
+	}
+
+	JsonObject FriendJson(User me, User f, int rank)
+	{
+		long sent = me.giftSentAt.TryGetValue(f.id, out long at) ? at + CoffeeTimeout : 0;
+		return new JsonObject
+		{
+			["id"] = f.id, ["nickname"] = f.nickname, ["rank"] = rank, ["score"] = f.Score(),
+			["pendingFriend"] = f.friendRequests.Contains(me.id), ["status"] = f.online ? 1 : 0,
+			["coffeeTimeout"] = sent, ["lastWeekWinner"] = false
+		};
+	}
+
+	JsonObject FriendList(User me, List<User> list, Call call, string filter)
+	{
+		JsonObject result = new JsonObject { ["filter"] = filter };
+		JsonObject friends = new JsonObject();
+		foreach (User f in Page(list, call, result))
+		{
+			friends[f.id] = FriendJson(me, f, list.IndexOf(f) + 1);
+		}
+		result["friends"] = friends;
+		return Ok(result);
+	}
+
+	List<User> Ranked(User me, bool withMe)
+	{
+		return users.Values.Where(u => me.friends.Contains(u.id) || (withMe && u == me)).OrderByDescending(u => u.Score()).ToList();
+	}
+
+	JsonObject Request(User me, Call call)
+	{
+		string[] parts = call.path.Trim('/').Split('/');
+		switch (call.path)
+		{
+			case "/friends":
+				return FriendList(me, Ranked(me, false), call, call["filter"] ?? "");
+			case "/friends/search":
+			{
+				string text = (call["text"] ?? "").ToLowerInvariant();
+				List<User> found = users.Values.Where(u => u != me && u.nickname.ToLowerInvariant().Contains(text)).OrderBy(u => u.nickname).ToList();
+				return FriendList(me, found, call, text);
+			}
+			case "/friends/request":
+			{
+				User f = Other(call["friendId"]);
+				if (f == null || f == me)
+				{
+					return Fail("API", "No such user");
+				}
+				if (!f.friendRequests.Contains(me.id) && !f.friends.Contains(me.id))
+				{
+					f.friendRequests.Add(me.id);
+				}
+				return Ok(null);
+			}
+			case "/friends/accept":
+			case "/friends/decline":
+			{
+				List<string> ids = call["id"] == null ? new List<string>(me.friendRequests) : new List<string> { call["id"] };
+				foreach (string id in ids)
+				{
+					if (!me.friendRequests.Remove(id))
+					{
+						return Fail("API", "No friend request from " + id);
+					}
+					if (call.path == "/friends/accept" && Other(id) != null)
+					{
+						me.friends.Add(id);
+						Other(id).friends.Add(me.id);
+					}
+				}
+				return Ok(null);
+			}
+			case "/messages":
+			{
+				JsonObject result = new JsonObject();
+				JsonObject requests = new JsonObject();
+				foreach (string id in Page(me.friendRequests, call, result))
+				{
+					requests[id] = new JsonObject { ["id"] = id, ["nickname"] = Other(id)?.nickname };
+				}
+				result["friendRequests"] = requests;
+				return Ok(result);
+			}
+			case "/gifts/send":
+			{
+				User f = Other(call["friendId"]);
+				if (f == null || !me.friends.Contains(f.id))
+				{
+					return Fail("API", "Not a friend");
+				}
+				if (me.giftSentAt.TryGetValue(f.id, out long at) && at + CoffeeTimeout > Now())
+				{
+					return Fail("API", "Gift already sent");
+				}
+				me.giftSentAt[f.id] = Now();
+				f.gifts.Add(new Gift { id = NewId(), giftId = call["giftId"], fromUserId = me.id, fromUserName = me.nickname, description = "", achievementKey = "", count = 1 });
+				return Ok(null);
+			}
+			case "/gifts":
+			case "/gifts/claim":
+			{
+				JsonObject gifts = new JsonObject();
+				foreach (Gift g in me.gifts)
+				{
+					gifts[g.id] = new JsonObject { ["id"] = g.giftId, ["_id"] = g.id, ["fromUserId"] = g.fromUserId, ["fromUserName"] = g.fromUserName, ["description"] = g.description, ["achievementKey"] = g.achievementKey, ["count"] = g.count };
+				}
+				if (call.path == "/gifts")
+				{
+					return Ok(new JsonObject { ["gifts"] = gifts });
+				}
+				foreach (Gift g in me.gifts)
+				{
+					me.items[g.giftId] = (me.items.TryGetValue(g.giftId, out int n) ? n : 0) + g.count;
+				}
+				me.gifts.Clear();
+				return Ok(new JsonObject { ["gifts"] = gifts }, me);
+			}
+			case "/stats/get":
+			{
+				string type = call["type"];
+				string value = type == "TOTAL_FRIENDS" ? me.friends.Count.ToString() : (me.stats.TryGetValue(type ?? "", out string v) ? v : "0");
+				return Ok(new JsonObject { ["type"] = type, ["value"] = value });
+			}
+			case "/stats/set":
+				me.stats[call["type"]] = call["value"];
+				return Ok(null);
+			case "/achievements":
+			{
+				JsonArray list = new JsonArray();
+				foreach (IConfigurationSection a in config.GetSection("Achievements").GetChildren())
+				{
+					int progress = int.TryParse(me.stats.TryGetValue(a["stat"] ?? "", out string v) ? v : "0", out int p) ? p : 0;
+					int outOf = int.Parse(a["outOf"] ?? "1");
+					list.Add(new JsonObject { ["key"] = a.Key, ["gameStatKey"] = a["stat"], ["complete"] = progress >= outOf, ["progress"] = Math.Min(progress, outOf), ["outOf"] = outOf });
+				}
+				return Ok(new JsonObject { ["achievementsStats"] = list });
+			}
+			case "/badges/clear":
+				foreach (UserCharacter c in me.inventory)
+				{
+					c.isNew = false;
+				}
+				return Ok(null);
+			case "/team":
+			{
+				string[] ids = call.List("characterIds");
+				string[] owners = call.List("ownerIds");
+				for (int i = 0; i < ids.Length; i++)
+				{
+					string owner = i < owners.Length && owners[i] != "" ? owners[i] : me.id;
+					if (owner == me.id && !me.inventory.Any(c => c.id == ids[i]))
+					{
+						return Fail("API", "Character not in inventory: " + ids[i]);
+					}
+				}
+				me.team = ids.ToList();
+				me.stats["TEAM_CHANGES"] = ((me.stats.TryGetValue("TEAM_CHANGES", out string n) ? int.Parse(n) : 0) + 1).ToString();
+				return Ok(null, me);
+			}
+			case "/characters/sell":
+			{
+				UserCharacter c = me.inventory.FirstOrDefault(x => x.id == call["instanceId"]);
+				if (c == null)
+				{
+					return Fail("API", "Character not in inventory");
+				}
+				me.inventory.Remove(c);
+				me.team.Remove(c.id);
+				me.food += c.value;
+				string docId = NewId();
+				JsonObject result = new JsonObject
+				{
+					["_id"] = docId, ["Type"] = 2, ["Model"] = 2,
+					["Update"] = new JsonObject { [me.id] = new JsonObject { ["docID"] = me.id, ["Foodresouces"] = me.food, ["Moneyresouces"] = 0, ["characterId"] = c.characterId, ["characterInventory"] = c.id, ["Items"] = new JsonObject() } },
+					["Remove"] = new JsonObject { [c.id] = new JsonObject { ["docID"] = c.id, ["instanceId"] = c.id, ["quantity"] = 1 } },
+					["Create"] = new JsonObject()
+				};
+				return Ok(result, me);
+			}
+			case "/characters/evolve":
+			{
+				UserCharacter c = me.inventory.FirstOrDefault(x => x.id == call["userCharacterId"]);
+				if (c == null)
+				{
+					return Fail("API", "Character not in inventory");
+				}
+				c.level++;
+				c.power++;
+				c.updatedAt = Now();
+				return Ok(null, me);
+			}
+			case "/boosters/buy":
+			{
+				string[] ids = call.List("ids");
+				int price = int.Parse(config["BoosterPrice"] ?? "0") * ids.Length;
+				if (me.food < price)
+				{
+					return Fail("API", "Not enough food");
+				}
+				me.food -= price;
+				foreach (string id in ids)
+				{
+					me.items[id] = (me.items.TryGetValue(id, out int n) ? n : 0) + 1;
+				}
+				return Ok(null, me);
+			}
+			case "/boss/stamina":
+			case "/pvp/start":
+			{
+				if (me.energy + me.coffee <= 0)
+				{
+					return Fail("API", "Not enough stamina");
+				}
+				if (me.energy > 0) { me.energy--; } else { me.coffee--; }
+				if (call.path == "/boss/stamina")
+				{
+					return Ok(null, me);
+				}
+				Match m = new Match { id = NewId(), mapId = call["mapId"], levelId = call["levelId"] };
+				m.players.Add(me.id);
+				matches[m.id] = m;
+				return Ok(UseItems(me), me);
+			}
+			case "/h2h/request":
+			{
+				User f = Other(call["friendId"]);
+				if (f == null || !me.friends.Contains(f.id))
+				{
+					return Fail("API", "Not a friend");
+				}
+				if (!f.challengers.Contains(me.id))
+				{
+					f.challengers.Add(me.id);
+				}
+				return Ok(null);
+			}
+			case "/h2h/accept":
+			case "/h2h/reject":
+			{
+				string challenger = call["challengerId"];
+				if (!me.challengers.Remove(challenger))
+				{
+					return Fail("API", "No challenge from " + challenger);
+				}
+				if (call.path == "/h2h/reject")
+				{
+					return Ok(null);
+				}
+				Match m = new Match { id = NewId() };
+				m.players.Add(challenger);
+				m.players.Add(me.id);
+				matches[m.id] = m;
+				return Ok(new JsonObject { ["matchReferenceId"] = m.id });
+			}
+			case "/h2h/start":
+			{
+				if (!matches.TryGetValue(call["matchReferenceId"] ?? "", out Match m) || !m.players.Contains(me.id))
+				{
+					return Fail("API", "No such match");
+				}
+				return Ok(UseItems(me), me);
+			}
+			case "/pvp/result":
+			{
+				JsonNode info = JsonNode.Parse(call.body);
+				JsonNode p = info["p"];
+				if (matches.TryGetValue((string)p["match_id"] ?? "", out Match m))
+				{
+					m.scores[me.id] = (m.scores.TryGetValue(me.id, out int s) ? s : 0) + (int)p["score"];
+				}
+				me.food += (int)p["food"];
+				return Ok(null, me);
+			}
+			case "/boss/score":
+			{
+				string mapId = call["mapId"], levelId = call["levelId"];
+				int score = call.Int("score", 0) + call.Int("bossBonus", 0);
+				if (!me.mapHistory.ContainsKey(mapId))
+				{
+					me.mapHistory[mapId] = new Dictionary<string, int>();
+				}
+				bool firstTime = !me.mapHistory[mapId].ContainsKey(levelId);
+				me.mapHistory[mapId][levelId] = Math.Max(score, firstTime ? 0 : me.mapHistory[mapId][levelId]);
+				me.food += call.Int("food", 0);
+				me.xp += score;
+				me.mapId = mapId;
+				me.levelId = levelId;
+				me.startedGame = true;
+				JsonObject result = new JsonObject
+				{
+					["isFirstTime"] = firstTime, ["characterId"] = null, ["userCharacterId"] = null,
+					["currentLevelMapId"] = mapId, ["currentLevelId"] = levelId, ["nextLevelMapId"] = mapId,
+					["nextLevelId"] = int.TryParse(levelId, out int l) ? (l + 1).ToString() : levelId, ["LevelUpRewards"] = new JsonArray()
+				};
+				return Ok(result, me);
+			}
+			case "/ranking":
+			{
+				List<User> ranked = Ranked(me, true).Where(u => u.mapHistory.Values.Any(m => m.ContainsKey(call["levelId"] ?? ""))).ToList();
+				return FriendList(me, ranked, call, call["levelId"]);
+			}
+			case "/ranking/rewards":
+			{
+				JsonObject ranking = new JsonObject();
+				return Ok(new JsonObject { ["giftId"] = null, ["RankingFriends"] = ranking });
+			}
+			case "/map/friends":
+			{
+				JsonObject levels = new JsonObject();
+				foreach (User f in Ranked(me, false))
+				{
+					if (f.mapHistory.TryGetValue(call["mapId"] ?? "", out Dictionary<string, int> history) && f.levelId != null && history.ContainsKey(f.levelId))
+					{
+						if (!levels.ContainsKey(f.levelId))
+						{
+							levels[f.levelId] = new JsonObject { ["LevelID"] = f.levelId, ["levelFriends"] = new JsonArray(), ["idsList"] = new JsonArray() };
+						}
+						((JsonArray)levels[f.levelId]["levelFriends"]).Add(new JsonObject { ["friendId"] = f.id, ["nickname"] = f.nickname, ["score"] = history[f.levelId], ["rank"] = 0, ["status"] = f.online ? 1 : 0 });
+						((JsonArray)levels[f.levelId]["idsList"]).Add(f.id);
+					}
+				}
+				return Ok(new JsonObject { ["MapFriends"] = levels });
+			}
+			case "/notices":
+			{
+				JsonObject result = new JsonObject();
+				JsonArray list = new JsonArray();
+				foreach (Notice n in Page(notices.Where(x => x.start <= Now() && x.end > Now()).ToList(), call, result))
+				{
+					list.Add(new JsonObject { ["id"] = n.id, ["title"] = n.title, ["description"] = n.description, ["body"] = n.body, ["start"] = n.start, ["end"] = n.end, ["action"] = 0, ["frecuency"] = n.frecuency, ["order"] = n.order, ["showCountdown"] = false });
+				}
+				result["notices"] = list;
+				return Ok(result);
+			}
+			case "/narratives":
+				if (call["id"] != null)
+				{
+					me.narratives.Add(call["id"]);
+				}
+				return Ok(new JsonObject { ["narratives"] = new JsonArray(me.narratives.Select(n => (JsonNode)n).ToArray()) });
+			case "/tutorial/certifiable":
+			case "/tutorial/done":
+				me.tutorialDone = true;
+				me.stats["COMPLETED_TUTORIAL"] = "1";
+				return Ok(null, me);
+		}
+		return null;
+	}
+
+	JsonObject UseItems(User me)
+	{
+		JsonObject quantities = new JsonObject();
+		foreach (string id in me.items.Keys.ToList())
+		{
+			me.items[id] = Math.Max(me.items[id] - 1, 0);
+			quantities[id] = me.items[id];
+		}
+		return new JsonObject { ["itemQuantity"] = quantities };
+	}
+}
