@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ServerUtilities;
+using static ServerUtilities;
 using Holoville.HOTween;
 using P31RestKit;
 

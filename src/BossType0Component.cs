@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using CorrugatedInternal;
-using ServerUtilities;
+using static ServerUtilities;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,4 @@
-using ServerUtilities;
+using static ServerUtilities;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using ServerUtilities;
+using static ServerUtilities;
 using UnityEngine;
 
 

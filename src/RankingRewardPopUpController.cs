@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 using SimpleJSON;
 
-using ServerUtilities;
+using static ServerUtilities;
 
 /// <summary>
 /// Shows ranked friends with scores and avatars, and a food reward when a gift id is given.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System;
 using Holoville.HOTween;
 using MobageTools;
-using ServerUtilities;
+using static ServerUtilities;
 using UnityEngine;
 
 /// <summary>

@@ -3,7 +3,8 @@ using Ixdalor;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ServerUtilities;
+using static ServerUtilities;
+using Error = Ixdalor.Error;
 
 public class UserProfileManager : Singleton<UserProfileManager> {
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using ServerUtilities;
+using static ServerUtilities;
 
 /// <summary>
 /// Holds a level id string set from outside.

@@ -1,7 +1,8 @@
 // Stands in for the game server: the OAuth login, user thumbnails and the requests SessionManager makes,
 // answered from state held in memory. Settings (command line --Name=value or environment): OAuthKey,
-// OAuthSecret, EncryptionKey (when set every reply travels as "enc_body"), DataModelVersion,
-// DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns).
+// OAuthSecret, EncryptionKey (every reply travels as "enc_body"; an empty value sends plain JSON),
+// DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns),
+// BoosterPrice; the defaults are the game's development settings.
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -10,10 +11,13 @@ using Microsoft.AspNetCore.WebUtilities;
 WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
 if (builder.Configuration["urls"] == null)
 {
-	builder.WebHost.UseUrls("http://127.0.0.1:5080");
+	builder.WebHost.UseUrls("http://127.0.0.1:8080");
 }
 WebApplication app = builder.Build();
 IConfiguration config = app.Configuration;
+config["OAuthKey"] ??= "development-app-key";
+config["OAuthSecret"] ??= "development-app-secret";
+config["EncryptionKey"] ??= "development-app-encryption";
 World world = new World(config);
 
 app.MapGet("/user/{id}/thumb", (string id) => Results.File(World.BlankPng, "image/png"));
@@ -130,7 +134,7 @@ class World
 	Dictionary<string, string> sessionTokens = new Dictionary<string, string>();
 	Dictionary<string, string> sessionUsers = new Dictionary<string, string>();
 	Dictionary<string, User> users = new Dictionary<string, User>();
-	Dictionary<string, string> usersByVerifier = new Dictionary<string, string>();
+	Dictionary<string, string> usersByLogin = new Dictionary<string, string>();
 	List<Notice> notices = new List<Notice>();
 	Dictionary<string, Match> matches = new Dictionary<string, Match>();
 	long rankingExpireAt = Now() + RankingPeriod;
@@ -224,7 +228,7 @@ class World
 		return json;
 	}
 
-	User NewUser(string verifier)
+	User NewUser(string login)
 	{
 		User u = new User { id = NewId(), mobageId = 10000 + users.Count, channelId = "user_" + nextId, energyRecoveryAt = Now() };
 		u.nickname = "Player" + u.mobageId;
@@ -236,7 +240,7 @@ class World
 			u.characterHistory.Add(characterId);
 		}
 		users[u.id] = u;
-		usersByVerifier[verifier] = u.id;
+		usersByLogin[login] = u.id;
 		return u;
 	}
 
@@ -297,7 +301,9 @@ class World
 			{
 				return Fail("InvalidSession", "Missing oauth_verifier");
 			}
-			User u = usersByVerifier.TryGetValue(verifier, out string known) ? users[known] : NewUser(verifier);
+			string device = call.ctx.Request.Headers["ngserver-device-id"].ToString();
+			string login = device != "" ? device : verifier;
+			User u = usersByLogin.TryGetValue(login, out string known) ? users[known] : NewUser(login);
 			u.online = true;
 			sessionUsers[sid] = u.id;
 			return WithSession(Ok(new JsonObject(), u), call, sid);
@@ -332,7 +338,7 @@ class World
 		return new JsonObject
 		{
 			["id"] = f.id, ["nickname"] = f.nickname, ["rank"] = rank, ["score"] = f.Score(),
-			["pendingFriend"] = f.friendRequests.Contains(me.id), ["status"] = f.online ? 1 : 0,
+			["pendingFriend"] = f.friendRequests.Contains(me.id), ["status"] = f.online ? "ONLINE" : "OFFLINE",
 			["coffeeTimeout"] = sent, ["lastWeekWinner"] = false
 		};
 	}
@@ -498,7 +504,7 @@ class World
 				string docId = NewId();
 				JsonObject result = new JsonObject
 				{
-					["_id"] = docId, ["Type"] = 2, ["Model"] = 2,
+					["_id"] = docId, ["Type"] = "remove", ["Model"] = "UserCharacter",
 					["Update"] = new JsonObject { [me.id] = new JsonObject { ["docID"] = me.id, ["Foodresouces"] = me.food, ["Moneyresouces"] = 0, ["characterId"] = c.characterId, ["characterInventory"] = c.id, ["Items"] = new JsonObject() } },
 					["Remove"] = new JsonObject { [c.id] = new JsonObject { ["docID"] = c.id, ["instanceId"] = c.id, ["quantity"] = 1 } },
 					["Create"] = new JsonObject()
@@ -643,7 +649,7 @@ class World
 						{
 							levels[f.levelId] = new JsonObject { ["LevelID"] = f.levelId, ["levelFriends"] = new JsonArray(), ["idsList"] = new JsonArray() };
 						}
-						((JsonArray)levels[f.levelId]["levelFriends"]).Add(new JsonObject { ["friendId"] = f.id, ["nickname"] = f.nickname, ["score"] = history[f.levelId], ["rank"] = 0, ["status"] = f.online ? 1 : 0 });
+						((JsonArray)levels[f.levelId]["levelFriends"]).Add(new JsonObject { ["friendId"] = f.id, ["nickname"] = f.nickname, ["score"] = history[f.levelId], ["rank"] = 0, ["status"] = f.online ? "ONLINE" : "OFFLINE" });
 						((JsonArray)levels[f.levelId]["idsList"]).Add(f.id);
 					}
 				}
@@ -655,7 +661,7 @@ class World
 				JsonArray list = new JsonArray();
 				foreach (Notice n in Page(notices.Where(x => x.start <= Now() && x.end > Now()).ToList(), call, result))
 				{
-					list.Add(new JsonObject { ["id"] = n.id, ["title"] = n.title, ["description"] = n.description, ["body"] = n.body, ["start"] = n.start, ["end"] = n.end, ["action"] = 0, ["frecuency"] = n.frecuency, ["order"] = n.order, ["showCountdown"] = false });
+					list.Add(new JsonObject { ["id"] = n.id, ["title"] = n.title, ["description"] = n.description, ["body"] = n.body, ["start"] = n.start, ["end"] = n.end, ["action"] = "None", ["frecuency"] = n.frecuency, ["order"] = n.order, ["showCountdown"] = false });
 				}
 				result["notices"] = list;
 				return Ok(result);
