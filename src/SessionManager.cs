@@ -198,10 +198,16 @@ public class SessionManager : Singleton<SessionManager>
 
 	/// <summary>
 	/// Sends a request with the session and parses its reply into T: the "result" fields, or
-	/// error. A lost session logs in again; a newer data model is fetched.
+	/// error. A lost session logs in again; a newer data model is fetched. Requests made before
+	/// the login (the tutorial runs offline) wait for it.
 	/// </summary>
 	private NetworkQueue.Request Send<T>(string path, string verb, string body, Action<T> cb) where T : BaseResponse, new()
 	{
+		if (_session == null)
+		{
+			ExecuteOnStateConnected(() => Send(path, verb, body, cb));
+			return null;
+		}
 		NetworkQueue.Request req = new NetworkQueue.Request(AppConfig.Server, path, verb);
 		req.VerifyServerCert(AppConfig.publicKey);
 		req.body = body;
