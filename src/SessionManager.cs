@@ -362,6 +362,11 @@ public class SessionManager : Singleton<SessionManager>
 		Send("/characters/sell", "POST", Form("instanceId", instanceId), cb);
 	}
 
+	public void PurchaseItem(string itemId, int shopId, int currency, int price, Action<PurchaseResponse> cb)
+	{
+		Send("/shop/purchase", "POST", Form("itemId", itemId, "shopId", shopId, "currency", currency, "price", price), cb);
+	}
+
 	public void Evolve(string userCharacterId, Action<BaseResponse> cb)
 	{
 		Send("/characters/evolve", "POST", Form("userCharacterId", userCharacterId), cb);

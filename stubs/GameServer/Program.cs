@@ -2,6 +2,7 @@
 // answered from state held in memory. Settings (command line --Name=value or environment): OAuthKey,
 // OAuthSecret, EncryptionKey (every reply travels as "enc_body"; an empty value sends plain JSON),
 // DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns),
+// GachaCharacters (the ids a gacha draws from, else StartCharacters),
 // BoosterPrice; the defaults are the game's development settings.
 using System.Security.Cryptography;
 using System.Text;
@@ -509,6 +510,51 @@ class World
 					["Remove"] = new JsonObject { [c.id] = new JsonObject { ["docID"] = c.id, ["instanceId"] = c.id, ["quantity"] = 1 } },
 					["Create"] = new JsonObject()
 				};
+				return Ok(result, me);
+			}
+			case "/shop/purchase":
+			{
+				string itemId = call["itemId"];
+				int price = call.Int("price", 0);
+				// Currency 4 is the game's food; crystals were already debited by the platform's billing.
+				if (call["currency"] == "4")
+				{
+					if (me.food < price)
+					{
+						return Fail("API", "Not enough food");
+					}
+					me.food -= price;
+				}
+				JsonObject result = new JsonObject { ["_id"] = NewId(), ["Create"] = new JsonObject(), ["Update"] = new JsonObject(), ["Remove"] = new JsonObject() };
+				if (itemId == "gacha" || itemId == "character")
+				{
+					string[] pool = (config["GachaCharacters"] ?? config["StartCharacters"] ?? "1").Split(',', StringSplitOptions.RemoveEmptyEntries);
+					UserCharacter c = new UserCharacter { id = NewId(), characterId = pool[Random.Shared.Next(pool.Length)], userId = me.id, createdAt = Now(), updatedAt = Now() };
+					me.inventory.Add(c);
+					if (!me.characterHistory.Contains(c.characterId))
+					{
+						me.characterHistory.Add(c.characterId);
+					}
+					result["Type"] = "create";
+					result["Model"] = "UserCharacter";
+					result["Create"][c.id] = new JsonObject { ["docID"] = c.id, ["userId"] = me.id, ["instanceId"] = c.id, ["characterId"] = c.characterId, ["level"] = c.level, ["power"] = c.power, ["price"] = c.value, ["createdAt"] = c.createdAt, ["updatedAt"] = c.updatedAt };
+					return Ok(result, me);
+				}
+				if (itemId == "food")
+				{
+					me.food += price;
+				}
+				else if (itemId == "stamina")
+				{
+					me.coffee += price;
+				}
+				else if (itemId != "crystal")
+				{
+					me.items[call["shopId"]] = (me.items.TryGetValue(call["shopId"] ?? "", out int n) ? n : 0) + 1;
+				}
+				result["Type"] = "update";
+				result["Model"] = "User";
+				result["Update"][me.id] = new JsonObject { ["docID"] = me.id, ["Foodresouces"] = me.food, ["Moneyresouces"] = 0, ["Items"] = new JsonObject() };
 				return Ok(result, me);
 			}
 			case "/characters/evolve":
