@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ServerUtilities;
 using Holoville.HOTween;
-using P31RestKit;
 
 /// <summary>
 /// If we need to use any coroutine in any destroy method, we will need to set object active in false before that, instead of destroying it.

@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
-using TouchScript.Gestures;
-using TouchScript.Hit;
-using TouchScript.Layers;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ServerUtilities;
-using JsonFx.Json;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using TouchScript;
-using TouchScript.Gestures;
 using UnityEngine;
 
 /// <summary>

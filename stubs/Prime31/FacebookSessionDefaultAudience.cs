@@ -1,0 +1,5 @@
+// Stand-in for Prime31's Facebook plugin: the audience of a publish-permission request.
+public enum FacebookSessionDefaultAudience
+{
+	Everyone
+}
