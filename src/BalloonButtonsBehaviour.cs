@@ -24,6 +24,15 @@ public class BalloonButtonsBehaviour : MonoBehaviour
         Show, Hide
     }
 
+    /// <summary>
+    /// Indexes of Tkd2Button, in the order of TeamCreatureBehaviour's BallonButtonStats, BallonButtonFeed
+    /// and BallonButtonLevelUp messages.
+    /// </summary>
+    public static class ButtonPosition
+    {
+        public const int Feed = 1;
+    }
+
     [SerializeField] private Camera _viewCamera;
 
     [SerializeField] private AudioClip _buttonDownSound;

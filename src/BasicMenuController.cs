@@ -765,9 +765,7 @@ public class BasicMenuController : MonoBehaviour
 			ShowHidePopUp();
 		}
 		InPopUpcallback();
-		// The coffee shop is opened with no close callback, so nothing here turns touch back on
-		// after it.
-		PopupManager.ShowPopup(PopupDataModel.CoffeShop(), SceneTransitionManager.Scene.CoffeShopPopUpScene);
+		PopupManager.ShowPopup(PopupDataModel.CoffeShop(null, OutPopUpCallback), SceneTransitionManager.Scene.CoffeShopPopUpScene);
 		Reporting.instance.TrackScreenTransition("coffee_shop");
 	}
 	
@@ -942,7 +940,7 @@ public class BasicMenuController : MonoBehaviour
 	void GoToGift()
 	{
 		InPopUpcallback();
-		PopupManager.ShowPopup(PopupDataModel.Gift(OutPopUpCallback), SceneTransitionManager.Scene.GiftPopUpScene);
+		PopupManager.ShowPopup(PopupDataModel.Gift(OutPopUpCallback, null), SceneTransitionManager.Scene.GiftPopUpScene);
 	}
 
 	/// <summary>

@@ -505,9 +505,9 @@ public class BattleController : SceneController
         // Stops every HOTween tween, not only this scene's, before the scene is left.
         HOTween.Kill();
 
-        // Any battle result other than Pending ends the match and shows the results popup. Pending
+        // Any battle result other than NextRound ends the match and shows the results popup. NextRound
         // sends the game back to the puzzle for the next round.
-        if (_matchRoundResult.battleResult != MatchManager.BattleResult.Pending)
+        if (_matchRoundResult.battleResult != MatchManager.BattleResult.NextRound)
         {
             MatchManager.instance.EndMatch();
 

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using PuzzleControllerRelated;
 using ArabicSupport;
 using System.Linq;
-using FreqState;
 
 /// <summary>
 /// Flood boss: water rises over the board, matches that contain sponge pieces drain it, and the

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using System.Collections;
-using DataModel;
 
 /// <summary>
 /// Collection scene: builds shelf rows of unlocked creatures for the normal and special filters and

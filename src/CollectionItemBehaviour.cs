@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DataModel;
 
 /// <summary>
 /// One shelf row: up to 4 creature slots centred on the shelf, a progress bar, a reward marker and

@@ -154,7 +154,7 @@ public class FeedPopupController : PopupController
 	{
 		if(TutorialState.IsDone && BasicMenuController.Instantiated)
 		{
-			yield return StartCoroutine(BasicMenuController.instance.UseResource(_feedButton.viewCamera.WorldToScreenPoint(_feedButton.IconButton().gameObject.transform.position), ShopDataModel.ShopItemType.Food, _localModel.userCharacter.cost));
+			yield return StartCoroutine(BasicMenuController.instance.UseResource(_feedButton.viewCamera.WorldToScreenPoint(_feedButton.IconButton(1).gameObject.transform.position), ShopDataModel.ShopItemType.Food, _localModel.userCharacter.cost));
 		} else {
 			TutorialState.FinishStep = true;
 		}

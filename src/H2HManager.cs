@@ -1,5 +1,4 @@
 using System.Collections;
-using HeadToHeadChallenge;
 using UnityEngine;
 
 /// <summary>
@@ -28,9 +27,9 @@ public class H2HManager : Singleton<H2HManager>
         if (!_isH2HInProgress)
         {
             StartCoroutine(DisplayHeadToHeadNotification());
-        } else if (Singleton<MatchManager>.instance.h2hState == MatchManager.H2HState.Starting)
+        } else if (Singleton<MatchManager>.instance.h2hState == MatchManager.H2HState.ReadyToMatch)
         {
-            // Once the match is Starting, the pending popup is finished with, so the flag is
+            // Once the match is ReadyToMatch, the pending popup is finished with, so the flag is
             // cleared here instead of through a dismiss.
             _isH2HInProgress = false;
         }

@@ -5,5 +5,7 @@ enum Layers
 {
     Back = 0,
     Middle = 1,
-    Front = 2
+    Front = 2,
+    UI = 28,
+    UIPopUp = 16
 }

@@ -72,7 +72,7 @@ public class MapController : SceneController
 
 	public override void OnBackButton ()
 	{
-		if(basicMenu.SliderState == BasicMenuController.BasicMenuState.UP)
+		if(basicMenu.SliderState == BasicMenuController.PopUpState.Up)
 		{
 			basicMenu.ShowHidePopUp();
 		}

@@ -106,7 +106,7 @@ public class NarrativePopUpController : PopupController
         // Only Digit gets a character. Other types leave _characterController unset.
         switch (_localModel.narrativeData.character)
 	    {
-	    case NarrativeDataModel.CharacterType.Digit:
+	    case NarrativeDataModel.CharacterType.DIGIT:
 	        ConfigureCharacter(_digitCharacterPrefab, characterParent, rotation);
 	        break;
 	    default:

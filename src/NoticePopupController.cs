@@ -68,7 +68,7 @@ public class NoticePopupController : PopupController
 		}
 
 		// The button is only ever hidden here. Otherwise it keeps its prefab state.
-		if(_localModel.notice.action == NoticeManager.Actions.NoAction)
+		if(_localModel.notice.action == NoticeManager.Actions.None)
 		{
 			_goButton.gameObject.SetActive(false);
 		}

@@ -381,7 +381,7 @@ public class PopupDataModel
 		return popupModel;
 	}
 
-	public static PopupDataModel SelectBoost(Action goCallback, Action dismissCallback)
+	public static PopupDataModel SelectBoost(Action goCallback = null, Action dismissCallback = null)
 	{
 		PopupDataModel popupModel = new SelectBoostPopupController.Model{ 
 			goCallback = goCallback, 
@@ -390,7 +390,7 @@ public class PopupDataModel
 		return popupModel;
 	}
 
-	public static PopupDataModel SearchingOpponent(Action callback)
+	public static PopupDataModel SearchingOpponent(Action callback = null)
 	{
 		SearchingOpponentPopupController.Model searchingOpponentEditorModel = new SearchingOpponentPopupController.Model();
 		searchingOpponentEditorModel.callback = callback;
@@ -398,13 +398,13 @@ public class PopupDataModel
 		return searchingOpponentEditorModel;
 	}
 
-	public static PopupDataModel Settings(Action dismissCB)
+	public static PopupDataModel Settings(Action dismissCB = null)
 	{
 		PopupDataModel popupModel = new SettingsPopUpController.Model{ dismissCB = dismissCB };
 		return popupModel;
 	}
 
-	public static PopupDataModel Shop(Action dismissCB)
+	public static PopupDataModel Shop(Action dismissCB = null)
 	{
 		PopupDataModel popupModel = new ShopPopUpController.Model{ dismissCB = dismissCB };
 		return popupModel;
@@ -506,7 +506,7 @@ public class PopupDataModel
 	/// <summary>
 	/// Back-button use follows allowBack; every other flag keeps its default.
 	/// </summary>
-	public static PopupDataModel GachaResult(bool allowBack, string characterId, string instanceId, GachaResultPopUpController.SetByScene scene, Action onDismiss, Action recycle, Action keep, bool isPlayFadeOut = true)
+	public static PopupDataModel GachaResult(bool allowBack, string characterId, string instanceId, GachaResultPopUpController.SetByScene scene, Action onDismiss = null, Action recycle = null, Action keep = null, bool isPlayFadeOut = true)
 	{
 		return new GachaResultPopUpController.Model
 		{
@@ -560,7 +560,7 @@ public class PopupDataModel
 		return model;
 	}
 
-	public static PopupDataModel Achievement(Action dismissCB)
+	public static PopupDataModel Achievement(Action dismissCB = null)
 	{
 		PopupDataModel model = new AchievementPopUpController.Model{ dismissCB = dismissCB };
 		return model;
@@ -632,7 +632,7 @@ public class PopupDataModel
 	/// Builds the popup and shows it at once. Crystal opens the BuyASC scene and is not passed on.
 	/// Every other currency type goes to BuyResources together with its type.
 	/// </summary>
-	public static void ShowCurrencyPopup(ShopDataModel.ShopItemType currencyType, Action callback, Action dismissCallback)
+	public static void ShowCurrencyPopup(ShopDataModel.ShopItemType currencyType, Action callback = null, Action dismissCallback = null)
 	{
 		if (currencyType == ShopDataModel.ShopItemType.Crystal)
 		{

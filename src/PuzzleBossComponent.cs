@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Holoville.HOTween;
-using UI;
 using UnityEngine;
 
 public class PuzzleBossComponent : PuzzleGameComponent

@@ -948,7 +948,7 @@ public class PuzzleManager : MonoBehaviour
 				for(int j = 0; j < matches[i].TotalPieces; j++) {
 					if(matches[i].Subset[j] != null) {
 						if(matches[i].Subset[j].State == PieceBaseBehaviour.PieceState.DoingAction) {
-							Feedback.ShowExplosion(matches[i].Subset[j].transform.localPosition, (IsFuryMode)? ExplosionFx.Fx.CenterReverse:ExplosionFx.Fx.Normal);
+							Feedback.ShowExplosion(matches[i].Subset[j].transform.localPosition, (IsFuryMode)? ExplosionFx.Fx.Fury:ExplosionFx.Fx.Normal);
 							Feedback.ShowSingleScore(matches[i].Subset[j]);
 							
 							matches[i].Subset[j].State = PieceBaseBehaviour.PieceState.WaitingToBeRemoved;

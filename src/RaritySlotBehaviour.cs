@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DataModel;
 
 /// <summary>
 /// One creature box in a row: shows an owned creature in the open, or an unowned one inside a

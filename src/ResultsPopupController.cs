@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using RensaDex.Popup;
 
 /// <summary>
 /// Result pop-up shown after a match: picks the header and name tag for the outcome, fills best

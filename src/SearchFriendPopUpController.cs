@@ -579,7 +579,7 @@ public class SearchFriendPopUpController : PopupController
 		// loading popup shows.
 		yield return StartCoroutine(InitFacebookUI());
 
-		SocialManagerAndroid.instance.RequestFacebook(_textStrings["ui_friends_request_body"], _textStrings["ui_friends_request_title"], null,
+		Singleton<SocialManagerAndroid>.instance.RequestFacebook(_textStrings["ui_friends_request_body"], _textStrings["ui_friends_request_title"], null,
 			socialDataModel =>
 			{
 				LoadingPopupManager.ClearLoadingPopup(loadingId);

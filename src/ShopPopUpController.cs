@@ -228,7 +228,7 @@ public class ShopPopUpController : PopupController
         }
         else
         {
-            PopupManager.ShowPopup(PopupDataModel.GachaAnimation(characterID,() => PopupManager.ShowPopup(PopupDataModel.GachaResult(true, characterID, instanceID, GachaResultPopUpController.SetByScene.Shop,null, OpenShopPopUpScene), SceneTransitionManager.Scene.GachaResultPopUpScene, true, true)), SceneTransitionManager.Scene.GachaAnimationScene, false, false);
+            PopupManager.ShowPopup(PopupDataModel.GachaAnimation(characterID, delegate {}, () => PopupManager.ShowPopup(PopupDataModel.GachaResult(true, characterID, instanceID, GachaResultPopUpController.SetByScene.Shop,null, OpenShopPopUpScene), SceneTransitionManager.Scene.GachaResultPopUpScene, true, true)), SceneTransitionManager.Scene.GachaAnimationScene, false, false);
         }
 
         // This popup closes only after the next popup has been requested.

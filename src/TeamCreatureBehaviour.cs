@@ -352,7 +352,7 @@ public class TeamCreatureBehaviour : SwappingCreatureBehaviour
 		// both callbacks.
 		if (_characterInstance.level+1 > charDm.maxLevel)
 		{
-			PopupManager.ShowPopup(PopupDataModel.One(GetText("ui_title_max_level"), GetText("ui_body_max_level"), GetText("ui_ok")));
+			PopupManager.ShowPopup(PopupDataModel.One(GetText("ui_title_max_level"), GetText("ui_body_max_level"), GetText("ui_ok"), null));
 			
 			yield break;
 		}
@@ -369,7 +369,7 @@ public class TeamCreatureBehaviour : SwappingCreatureBehaviour
 		}
 		
 		PopupManager.ShowPopup(
-			PopupDataModel.Feed(_characterInstance, FeedCallback), 
+			PopupDataModel.Feed(_characterInstance, FeedCallback, null), 
 			SceneTransitionManager.Scene.FeedPopupScene);	
 	}
 	
@@ -381,7 +381,7 @@ public class TeamCreatureBehaviour : SwappingCreatureBehaviour
 	{
 		AudioManager.instance.PlaySfx(GetSound("AudioLaugh"));
 		
-		if (_balloonButton.ButtonState ==  BalloonButtonsBehaviour.State.Expanded)
+		if (_balloonButton.ButtonState ==  BalloonButtonsBehaviour.State.Show)
 		{
 			if (_characterInstance.HasTheMaxLevel())
 			{
@@ -412,7 +412,7 @@ public class TeamCreatureBehaviour : SwappingCreatureBehaviour
 
 	private void DisableBallonButton()
 	{
-		if (_balloonButton.ButtonState == BalloonButtonsBehaviour.State.Expanded)
+		if (_balloonButton.ButtonState == BalloonButtonsBehaviour.State.Show)
 		{
 			_balloonButton.Hide();
 		}

@@ -376,7 +376,7 @@ public class TutorialState
 					ptc.TutorialStep(8);
 				});
 				// The swap popup opens alongside the puzzle tutorial step.
-				PopupManager.ShowPopup(PopupDataModel.Swap(), SceneTransitionManager.Scene.SwapPopupScene);
+				PopupManager.ShowPopup(PopupDataModel.Swap(null, null, null), SceneTransitionManager.Scene.SwapPopupScene);
 			}
 		},
 		{ Step.FirstPuzzleThingiesPopUp2, delegate() {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using InEditor;
 
 /// <summary>
 /// A tk2d button that fires only on a single touch that starts and ends over it, moves at most

@@ -590,8 +590,8 @@ public class UserProfileManager : Singleton<UserProfileManager> {
                 }
             }
             MapHistory userMap = new MapHistory(
-                mapId: (string)cacheEntryJson["id"],
-                history: gameLevelHistoryList);
+                (string)cacheEntryJson["id"],
+                gameLevelHistoryList);
             // A duplicate map id throws here and aborts the whole profile parse.
             userMapHistory.Add((string)cacheEntryJson["id"], userMap);
             // Any map flagged as not supported marks the game as completed.
@@ -765,9 +765,9 @@ public class UserProfileManager : Singleton<UserProfileManager> {
                 _userProfile.mapHistory[mapId].gameLevelHistory[levelId].score = score;
             } else {
                 GameLevelHistory gameLevelHistory = new GameLevelHistory(
-                    id: levelId, 
-                    score: score, 
-                    gameLevelDM: false);
+                    levelId, 
+                    score, 
+                    false);
                 _userProfile.mapHistory[mapId].gameLevelHistory.Add(levelId, gameLevelHistory);
             }
         } else {
@@ -776,8 +776,8 @@ public class UserProfileManager : Singleton<UserProfileManager> {
             gameLevelHistoryList.Add(gameLevelHistory);
 
             MapHistory mapHistory = new MapHistory(
-                    mapId: mapId,
-                    history: gameLevelHistoryList);
+                    mapId,
+                    gameLevelHistoryList);
             _userProfile.mapHistory.Add(mapId, mapHistory);
         }
         _userProfile.mapLevelState.mapId = mapId;
@@ -978,7 +978,7 @@ public class UserProfileManager : Singleton<UserProfileManager> {
         List<GameLevelHistory> gameLevelHistoryList = new List<GameLevelHistory>();
         GameLevelHistory gameLevelHistory = new GameLevelHistory("10101", 0, false);
         // Past checkpoint 1, the first tutorial level counts as scored 3.
-        gameLevelHistory.score = TutorialState.CheckPoint > 1 ? 3 : 0;
+        gameLevelHistory.score = TutorialState.CheckPoint > TutorialState.StepCheckPoint.FistViewMap ? 3 : 0;
         gameLevelHistoryList.Add(gameLevelHistory);
         MapHistory userMap = new MapHistory("1", gameLevelHistoryList);
         userMapHistory.Add("1", userMap);
