@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of the UI root components.
+/// </summary>
+public class UIBaseBroadcaster : MonoBehaviour
+{
+}
