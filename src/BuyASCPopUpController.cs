@@ -1,0 +1,13 @@
+/// <summary>
+/// The resource popup selling crystals.
+/// </summary>
+public class BuyASCPopUpController : BuyResourcesPopUpController
+{
+	public new class Model : BuyResourcesPopUpController.Model
+	{
+		public Model()
+		{
+			shopType = ShopDataModel.ShopItemType.Crystal;
+		}
+	}
+}
