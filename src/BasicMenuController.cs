@@ -2,9 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ServerUtilities;
+using static ServerUtilities;
 using Holoville.HOTween;
-using P31RestKit;
 
 /// <summary>
 /// If we need to use any coroutine in any destroy method, we will need to set object active in false before that, instead of destroying it.
@@ -765,9 +764,7 @@ public class BasicMenuController : MonoBehaviour
 			ShowHidePopUp();
 		}
 		InPopUpcallback();
-		// The coffee shop is opened with no close callback, so nothing here turns touch back on
-		// after it.
-		PopupManager.ShowPopup(PopupDataModel.CoffeShop(), SceneTransitionManager.Scene.CoffeShopPopUpScene);
+		PopupManager.ShowPopup(PopupDataModel.CoffeShop(null, OutPopUpCallback), SceneTransitionManager.Scene.CoffeShopPopUpScene);
 		Reporting.instance.TrackScreenTransition("coffee_shop");
 	}
 	
@@ -942,7 +939,7 @@ public class BasicMenuController : MonoBehaviour
 	void GoToGift()
 	{
 		InPopUpcallback();
-		PopupManager.ShowPopup(PopupDataModel.Gift(OutPopUpCallback), SceneTransitionManager.Scene.GiftPopUpScene);
+		PopupManager.ShowPopup(PopupDataModel.Gift(OutPopUpCallback, null), SceneTransitionManager.Scene.GiftPopUpScene);
 	}
 
 	/// <summary>

@@ -3,9 +3,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using SimpleJSON;
 
-using ServerUtilities;
+using static ServerUtilities;
 
 /// <summary>
 /// Shows ranked friends with scores and avatars, and a food reward when a gift id is given.

@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ServerUtilities;
-using JsonFx.Json;
+using static ServerUtilities;
 using UnityEngine;
 
 /// <summary>
