@@ -58,5 +58,16 @@ namespace Game.Tests
 			}
 			Assert.InRange(moved, 9, 10);
 		}
+
+		[Fact]
+		public void InputBlockIsReleasedOneFrameAfterStop()
+		{
+			Host.Reset();
+			UIBlocker.StartBlockingInput();
+			UIBlocker.StopBlockingInput();
+			Assert.True(UIBlocker.IsBlockingInput());
+			Host.Step();
+			Assert.False(UIBlocker.IsBlockingInput());
+		}
 	}
 }
