@@ -40,9 +40,14 @@ namespace UnityEngine
 			get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
 		}
 
+		public float aspect
+		{
+			get { return pixelRect.width / pixelRect.height; }
+		}
+
 		float HalfWidth
 		{
-			get { return orthographicSize * pixelRect.width / pixelRect.height; }
+			get { return orthographicSize * aspect; }
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position)

@@ -74,6 +74,12 @@ namespace UnityEngine
 			set { SetTexture("_MainTex", value); }
 		}
 
+		// The properties a material holds here: its colour, its main texture and the textures set on it.
+		public bool HasProperty(string propertyName)
+		{
+			return propertyName == "_Color" || propertyName == "_MainTex" || textures.ContainsKey(propertyName);
+		}
+
 		public void SetTexture(string propertyName, Texture texture)
 		{
 			textures[propertyName] = texture;

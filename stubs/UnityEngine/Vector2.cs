@@ -36,6 +36,11 @@ namespace UnityEngine
 			}
 		}
 
+		public void Normalize()
+		{
+			this = normalized;
+		}
+
 		public static float Distance(Vector2 a, Vector2 b)
 		{
 			return (a - b).magnitude;
@@ -90,6 +95,10 @@ namespace UnityEngine
 			this.y = y;
 			this.z = z;
 			this.w = w;
+		}
+
+		public Vector4(float x, float y, float z) : this(x, y, z, 0f)
+		{
 		}
 
 		public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
