@@ -124,9 +124,15 @@ namespace UnityEngine
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 				return Activator.CreateInstance(type);
-			if (typeof(Object).IsAssignableFrom(type) || (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type)))
+			if (typeof(Object).IsAssignableFrom(type) || Serializable(type))
 				return Blank(type, name);
 			return null;
+		}
+
+		// A [Serializable] class of the game's own (the engine fills those; not System types, generics or delegates).
+		static bool Serializable(Type type)
+		{
+			return type.IsClass && !type.IsGenericType && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly && type.Namespace != "System" && !(type.Namespace ?? "").StartsWith("System.");
 		}
 
 		// A blank asset of the type (texture, clip, material...), named for its use.

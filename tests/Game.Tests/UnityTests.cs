@@ -69,5 +69,20 @@ namespace Game.Tests
 			Host.Step();
 			Assert.False(UIBlocker.IsBlockingInput());
 		}
+
+		[Fact]
+		public void TallScreenGetsBarsTopAndBottomOverABlackBoxingCamera()
+		{
+			Host.Reset();
+			Screen.width = 1080;
+			Screen.height = 1920;
+			Camera cam = Host.Create<AspectRatioEnforcer>().GetComponent<Camera>();
+			Host.Step();
+			Screen.width = 640;
+			Screen.height = 960;
+			Assert.Equal(0.84375f, cam.rect.height, 4);
+			Assert.Equal(0.078125f, cam.rect.y, 4);
+			Assert.Contains(Object.FindObjectsOfType(typeof(Camera)), c => ((Camera)c).depth == -100f && ((Camera)c).cullingMask == 0);
+		}
 	}
 }
