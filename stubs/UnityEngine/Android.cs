@@ -3,20 +3,13 @@ namespace UnityEngine
 {
 	public class AndroidJavaObject
 	{
-		public string className;
-
 		public AndroidJavaObject(string className, params object[] args)
 		{
-			this.className = className;
 		}
 
 		public T Call<T>(string methodName, params object[] args)
 		{
 			return default(T);
-		}
-
-		public void Call(string methodName, params object[] args)
-		{
 		}
 
 		public T Get<T>(string fieldName)

@@ -86,11 +86,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool IsPlaying(string name)
-		{
-			return states.ContainsKey(name) && Playing(states[name]);
-		}
-
 		// A clip that does not loop stops, rewound, once its time leaves 0..length.
 		bool Playing(AnimationState state)
 		{

@@ -53,16 +53,6 @@ namespace UnityEngine
 			Load(name, false);
 		}
 
-		public static void LoadLevelAdditive(string name)
-		{
-			Load(name, true);
-		}
-
-		public static AsyncOperation LoadLevelAsync(string name)
-		{
-			return Load(name, false);
-		}
-
 		public static AsyncOperation LoadLevelAdditiveAsync(string name)
 		{
 			return Load(name, true);

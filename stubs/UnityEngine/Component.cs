@@ -70,49 +70,14 @@ namespace UnityEngine
 			return gameObject.GetComponent(type);
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			return gameObject.GetComponents(type);
-		}
-
-		public T[] GetComponents<T>() where T : Component
-		{
-			return gameObject.GetComponents<T>();
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return gameObject.GetComponentInChildren(type);
-		}
-
 		public T GetComponentInChildren<T>() where T : Component
 		{
 			return gameObject.GetComponentInChildren<T>();
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return gameObject.GetComponentsInChildren(type, includeInactive);
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
 		{
 			return gameObject.GetComponentsInChildren<T>(includeInactive);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			gameObject.SendMessage(methodName, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			gameObject.SendMessage(methodName, value, options);
 		}
 	}
 

@@ -31,8 +31,4 @@ namespace UnityEngine
 	public sealed class WaitForFixedUpdate : YieldInstruction
 	{
 	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
 }

@@ -10,19 +10,9 @@ namespace UnityEngine
 			Console.WriteLine(message);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Console.WriteLine("Warning: " + message);
-		}
-
-		public static void LogWarning(object message, Object context)
-		{
-			LogWarning(message);
 		}
 
 		public static void LogError(object message)
@@ -30,26 +20,9 @@ namespace UnityEngine
 			Console.WriteLine("Error: " + message);
 		}
 
-		public static void LogError(object message, Object context)
-		{
-			LogError(message);
-		}
-
 		public static void LogException(Exception exception)
 		{
 			Console.WriteLine("Exception: " + exception);
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-		{
 		}
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest)

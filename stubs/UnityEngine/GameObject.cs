@@ -26,12 +26,6 @@ namespace UnityEngine
 			Engine.objects.Add(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type type in components)
-				AddComponent(type);
-		}
-
 		public Transform transform
 		{
 			get { return (Transform)components[0]; }
@@ -140,17 +134,12 @@ namespace UnityEngine
 			return components.Find(c => c.GetType().Name == type && !c.destroyed);
 		}
 
-		public Component[] GetComponents(Type type)
+		internal Component[] GetComponents(Type type)
 		{
 			return components.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
 		}
 
-		public T[] GetComponents<T>() where T : Component
-		{
-			return Array.ConvertAll(GetComponents(typeof(T)), c => (T)c);
-		}
-
-		public Component GetComponentInChildren(Type type)
+		internal Component GetComponentInChildren(Type type)
 		{
 			foreach (GameObject go in transform.Tree())
 				if (go.activeInHierarchy || go == this)
@@ -167,7 +156,7 @@ namespace UnityEngine
 			return (T)GetComponentInChildren(typeof(T));
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		internal Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> found = new List<Component>();
 			foreach (GameObject go in transform.Tree())

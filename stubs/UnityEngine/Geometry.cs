@@ -23,11 +23,6 @@ namespace UnityEngine
 		public float xMax { get { return x + width; } }
 		public float yMax { get { return y + height; } }
 
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
 		public override string ToString()
 		{
 			return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
@@ -56,11 +51,6 @@ namespace UnityEngine
 			get { return rayDirection; }
 			set { rayDirection = value.normalized; }
 		}
-
-		public Vector3 GetPoint(float distance)
-		{
-			return rayOrigin + rayDirection * distance;
-		}
 	}
 
 	public struct Plane
@@ -83,19 +73,6 @@ namespace UnityEngine
 		public float GetDistanceToPoint(Vector3 point)
 		{
 			return Vector3.Dot(normal, point) + distance;
-		}
-
-		public bool Raycast(Ray ray, out float enter)
-		{
-			float d = Vector3.Dot(ray.direction, normal);
-			float n = -Vector3.Dot(ray.origin, normal) - distance;
-			if (Math.Abs(d) < 1e-6f)
-			{
-				enter = 0f;
-				return false;
-			}
-			enter = n / d;
-			return enter > 0f;
 		}
 	}
 
@@ -136,12 +113,6 @@ namespace UnityEngine
 		public Vector3 max
 		{
 			get { return boundsCenter + boundsExtents; }
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 a = min, b = max;
-			return point.x >= a.x && point.x <= b.x && point.y >= a.y && point.y <= b.y && point.z >= a.z && point.z <= b.z;
 		}
 
 		public void Encapsulate(Vector3 point)

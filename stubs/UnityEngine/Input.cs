@@ -18,16 +18,12 @@ namespace UnityEngine
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 	}
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
 		Return = 13,
 		Escape = 27,
-		Space = 32,
 		A = 97,
 		P = 112,
 		S = 115

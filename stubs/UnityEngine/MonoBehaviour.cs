@@ -36,19 +36,6 @@ namespace UnityEngine
 					c.done = true;
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in Engine.coroutines)
-				if (c.owner == this && c.routine == routine)
-					c.done = true;
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				routine.done = true;
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in Engine.coroutines)
@@ -59,26 +46,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			Engine.invokes.Add(new Engine.Invocation { owner = this, methodName = methodName, due = Time.time + time, rate = -1f });
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Engine.invokes.Add(new Engine.Invocation { owner = this, methodName = methodName, due = Time.time + time, rate = repeatRate });
-		}
-
-		public void CancelInvoke()
-		{
-			Engine.invokes.RemoveAll(i => i.owner == this);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Engine.invokes.RemoveAll(i => i.owner == this && i.methodName == methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Engine.invokes.Exists(i => i.owner == this && i.methodName == methodName);
 		}
 
 		public static void print(object message)

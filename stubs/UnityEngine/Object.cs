@@ -95,11 +95,6 @@ namespace UnityEngine
 			Engine.pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			Engine.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;

@@ -7,12 +7,6 @@ namespace UnityEngine
 	{
 		public Collider collider;
 		public float distance;
-		public Vector3 point;
-
-		public Transform transform
-		{
-			get { return collider != null ? collider.transform : null; }
-		}
 	}
 
 	public class Collider : Component
@@ -38,7 +32,6 @@ namespace UnityEngine
 				return false;
 			hitInfo.collider = this;
 			hitInfo.distance = d;
-			hitInfo.point = ray.GetPoint(d);
 			return true;
 		}
 	}
@@ -72,8 +65,6 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public bool isKinematic;
-		public bool useGravity = true;
 		public Vector3 velocity;
 	}
 
@@ -147,11 +138,6 @@ namespace UnityEngine
 				return -1;
 			names.Add(layerName);
 			return names.Count - 1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < names.Count ? names[layer] : "";
 		}
 	}
 }

@@ -5,16 +5,6 @@ namespace UnityEngine
 	{
 		static System.Random generator = new System.Random();
 
-		public static int seed
-		{
-			set { generator = new System.Random(value); }
-		}
-
-		public static float value
-		{
-			get { return (float)generator.NextDouble(); }
-		}
-
 		public static int Range(int min, int max)
 		{
 			return max <= min ? min : generator.Next(min, max);

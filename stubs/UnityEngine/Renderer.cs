@@ -68,12 +68,6 @@ namespace UnityEngine
 			scales = new Dictionary<string, Vector2>(source.scales);
 		}
 
-		public Texture mainTexture
-		{
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
 		// The properties a material holds here: its colour, its main texture and the textures set on it.
 		public bool HasProperty(string propertyName)
 		{
@@ -83,12 +77,6 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture texture)
 		{
 			textures[propertyName] = texture;
-		}
-
-		public Texture GetTexture(string propertyName)
-		{
-			Texture t;
-			return textures.TryGetValue(propertyName, out t) ? t : null;
 		}
 
 		public void SetTextureOffset(string propertyName, Vector2 offset)

@@ -23,16 +23,6 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static T Load<T>(string path) where T : Object
-		{
-			return (T)Load(path, typeof(T));
-		}
-
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			return new Object[0];
-		}
-
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
 			List<Object> found = new List<Object>();
@@ -73,11 +63,6 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		Dictionary<string, Object> assets = new Dictionary<string, Object>();
-
-		public Object mainAsset
-		{
-			get { return Load("main", typeof(GameObject)); }
-		}
 
 		public Object Load(string name)
 		{

@@ -52,12 +52,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return localRot.eulerAngles; }
-			set { localRot = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return parentRef == null ? localScl : Vector3.Scale(parentRef.lossyScale, localScl); }
@@ -68,12 +62,12 @@ namespace UnityEngine
 			get { return rotation * Vector3.up; }
 		}
 
-		public Vector3 right
+		internal Vector3 right
 		{
 			get { return rotation * Vector3.right; }
 		}
 
-		public Vector3 forward
+		internal Vector3 forward
 		{
 			get { return rotation * Vector3.forward; }
 		}
@@ -84,7 +78,7 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform newParent, bool worldPositionStays = true)
+		internal void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			Vector3 pos = position;
 			Quaternion rot = rotation;
@@ -108,7 +102,7 @@ namespace UnityEngine
 					Engine.ActiveChanged(tree[i], !before[i]);
 		}
 
-		public Transform root
+		internal Transform root
 		{
 			get { return parentRef == null ? this : parentRef.root; }
 		}
@@ -140,14 +134,6 @@ namespace UnityEngine
 			return children.ToArray().GetEnumerator();
 		}
 
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.parentRef)
-				if (t == parent)
-					return true;
-			return false;
-		}
-
 		public Vector3 TransformPoint(Vector3 point)
 		{
 			Vector3 p = localPos + localRot * Vector3.Scale(localScl, point);
@@ -159,11 +145,6 @@ namespace UnityEngine
 			Vector3 p = (parentRef == null ? point : parentRef.InverseTransformPoint(point)) - localPos;
 			p = Quaternion.Inverse(localRot) * p;
 			return new Vector3(localScl.x == 0 ? 0 : p.x / localScl.x, localScl.y == 0 ? 0 : p.y / localScl.y, localScl.z == 0 ? 0 : p.z / localScl.z);
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			position += rotation * translation;
 		}
 
 		public void Rotate(Vector3 eulerAngles)
