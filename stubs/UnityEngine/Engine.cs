@@ -83,9 +83,9 @@ namespace UnityEngine
 					StartCoroutine((MonoBehaviour)target, routine, m.Name);
 				return result;
 			}
-			catch (TargetInvocationException e)
+			catch (Exception e)
 			{
-				Debug.LogException(e.InnerException);
+				Debug.LogException(e is TargetInvocationException ? e.InnerException : e);
 				return null;
 			}
 		}

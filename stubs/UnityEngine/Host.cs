@@ -23,11 +23,11 @@ namespace UnityEngine
 			Engine.Frame();
 		}
 
-		// Steps frames until the condition holds or maxSeconds of game time pass; returns the condition.
+		// Steps frames until the condition holds or maxSeconds of frames pass (whatever Time.timeScale is); returns the condition.
 		public static bool RunUntil(Func<bool> cond, float maxSeconds)
 		{
-			float end = Time.time + maxSeconds;
-			while (!cond() && Time.time < end)
+			float end = Time.unscaledTime + maxSeconds;
+			while (!cond() && Time.unscaledTime < end)
 				Step();
 			return cond();
 		}
