@@ -84,5 +84,20 @@ namespace Game.Tests
 			Assert.Equal(0.078125f, cam.rect.y, 4);
 			Assert.Contains(Object.FindObjectsOfType(typeof(Camera)), c => ((Camera)c).depth == -100f && ((Camera)c).cullingMask == 0);
 		}
+
+		[Fact]
+		public void UnbundleCopiesAFileUrlAndReportsAMissingOne()
+		{
+			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(dir);
+			string from = System.IO.Path.Combine(dir, "a.db"), to = System.IO.Path.Combine(dir, "b.db");
+			System.IO.File.WriteAllBytes(from, new byte[] { 1, 2, 3 });
+
+			Assert.Null(UnbundleUtility.UnbundleBlocking("file://" + from, to));
+			Assert.Equal(new byte[] { 1, 2, 3 }, System.IO.File.ReadAllBytes(to));
+			Assert.NotNull(UnbundleUtility.UnbundleBlocking("file://" + from + ".missing", to + "2"));
+			Assert.False(System.IO.File.Exists(to + "2"));
+			System.IO.Directory.Delete(dir, true);
+		}
 	}
 }
