@@ -86,11 +86,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool IsPlaying(string name)
-		{
-			return states.ContainsKey(name) && Playing(states[name]);
-		}
-
 		// A clip that does not loop stops, rewound, once its time leaves 0..length.
 		bool Playing(AnimationState state)
 		{
@@ -122,6 +117,16 @@ namespace UnityEngine
 		public void CrossFade(string animation)
 		{
 			Play(animation);
+		}
+
+		public void Stop(string name)
+		{
+			AnimationState state;
+			if (states.TryGetValue(name, out state))
+			{
+				state.playing = false;
+				state.time = 0f;
+			}
 		}
 
 		public void Stop()

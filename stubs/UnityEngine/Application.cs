@@ -23,6 +23,14 @@ namespace UnityEngine
 		}
 	}
 
+	public enum SystemLanguage
+	{
+		English = 10,
+		Japanese = 22,
+		Spanish = 34,
+		Unknown = 42
+	}
+
 	public static class Application
 	{
 		static string levelName = "";
@@ -31,6 +39,7 @@ namespace UnityEngine
 		public static string streamingAssetsPath = "";
 		public static int targetFrameRate = -1;
 		public static bool isPlaying = true;
+		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static string openedURL;
 		public static bool quitRequested;
 
@@ -42,16 +51,6 @@ namespace UnityEngine
 		public static void LoadLevel(string name)
 		{
 			Load(name, false);
-		}
-
-		public static void LoadLevelAdditive(string name)
-		{
-			Load(name, true);
-		}
-
-		public static AsyncOperation LoadLevelAsync(string name)
-		{
-			return Load(name, false);
 		}
 
 		public static AsyncOperation LoadLevelAdditiveAsync(string name)
