@@ -19,4 +19,23 @@ public class TweenTests
 		Host.RunUntil(() => false, 0.7f);
 		Xunit.Assert.InRange(arrow.transform.position.x, 6f, 7.5f);
 	}
+
+	[Fact]
+	public void BigStarShrinksOntoTheStarThenRevealsIt()
+	{
+		Host.Reset();
+		BigstarAnim bigStar = Host.Create<BigstarAnim>();
+		bigStar.gameObject.AddComponent<MeshRenderer>();
+		GameObject star = new GameObject("Star");
+		star.AddComponent<Animation>();
+		star.SetActive(false);
+		bigStar.StartCoroutine(bigStar.AnimationCoroutine(star));
+		Host.Step();
+		Xunit.Assert.True(bigStar.transform.localScale.x > 1f);
+
+		// The star shows once the 0.15 s shrink has ended at scale 1 (one loop: no way back).
+		Xunit.Assert.True(Host.RunUntil(() => star.activeSelf, 0.3f));
+		Xunit.Assert.Equal(1f, bigStar.transform.localScale.x, 3);
+		Xunit.Assert.False(bigStar.renderer.enabled);
+	}
 }
