@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using static ServerUtilities;
-using JsonFx.Json;
 using UnityEngine;
 
 /// <summary>
