@@ -635,7 +635,7 @@ public class MatchManager : Singleton<MatchManager>
         Singleton<H2HManager>.instance.IsH2HInProgress = true;
         Singleton<SessionManager>.instance.SentH2HAccept(CurrentChallengerID, (resp) => {
             if(resp.error != null) {
-                Singleton<H2HManager>.instance.ShowH2HRejectedPopUpNotification(Singleton<H2HManager>.instance.ShowH2HToChallengeOpponent);
+                Singleton<H2HManager>.instance.ShowH2HRejectedPopUpNotification(() => Singleton<H2HManager>.instance.ShowH2HToChallengeOpponent());
                 return;
             }
             PopupManager.CloseButtonActualPopUp();
