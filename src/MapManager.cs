@@ -70,7 +70,9 @@ public class MapManager : MonoBehaviour
 		}
 		Vector3 target = transform.position + (Vector3)(ViewCenter() - (Vector2)level.transform.position);
 		_isMapMoving = true;
-		HOTween.To(transform, MOVEMENT_TIME, new TweenParms().Prop("position", target).Ease(EaseType.EaseInOutSine).OnComplete(() => _isMapMoving = false));
+		Sequence movement = new Sequence(new SequenceParms().OnComplete(() => _isMapMoving = false));
+		movement.Append(HOTween.To(transform, MOVEMENT_TIME, new TweenParms().Prop("position", target).Ease(EaseType.EaseInOutSine)));
+		movement.Play();
 	}
 
 	public void SetMapPosition(Vector2 deltaTranslation)
