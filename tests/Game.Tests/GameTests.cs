@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The puzzle, PVP, battle and boss screens through the game's own code.
+public class GameTests
+{
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	// A prefab as the editor holds it: made like a scene object, kept inactive until copied.
+	static GameObject Prefab<T>() where T : Component
+	{
+		GameObject prefab = Host.Create<T>().gameObject;
+		prefab.SetActive(false);
+		return prefab;
+	}
+
+	static void Tables()
+	{
+		CacheManager.constantsDM = new ConstantsDataModel { puzzleChainDuration = 2f, puzzleHintDelay = 5f, puzzleFuryModeDuration = 5f, puzzleMatchedPieceToFood = 0.5f };
+		for (int i = 1; i <= 20; i++)
+		{
+			CacheManager.puzzleComboDM[i.ToString()] = new PuzzleComboDataModel { id = i.ToString(), combo = i, multiplier = 1f };
+			CacheManager.puzzleChainDM[i.ToString()] = new PuzzleChainDataModel { id = i.ToString(), chain = i, multiplier = 1f };
+		}
+	}
+
+	// The piece prefab: the piece, its graphic with its animation, and the animated sprite.
+	static GameObject PiecePrefab()
+	{
+		GameObject piece = new GameObject("Piece");
+		piece.SetActive(false);
+		GameObject graphic = new GameObject("Graphic");
+		graphic.transform.parent = piece.transform;
+		graphic.AddComponent<Animation>();
+		GameObject sprite = new GameObject("Sprite");
+		sprite.transform.parent = graphic.transform;
+		sprite.AddComponent<tk2dSpriteAnimator>();
+		GameObject animation = new GameObject("Animation");
+		animation.transform.parent = graphic.transform;
+		animation.AddComponent<Animation>();
+		PieceGraphicBehaviour pieceGraphic = graphic.AddComponent<PieceGraphicBehaviour>();
+		Set(pieceGraphic, "_spriteAnimationGO", sprite);
+		Set(pieceGraphic, "_animationGO", animation);
+		Set(piece.AddComponent<PieceBaseBehaviour>(), "_pGraphic", pieceGraphic);
+		piece.AddComponent<PieceMovementBehaviour>();
+		return piece;
+	}
+
+	// A 7 x 7 board of real pieces, as the puzzle scene holds it.
+	static PuzzleManager Board()
+	{
+		GameObject board = new GameObject("Puzzle");
+		board.SetActive(false);
+		PuzzleManager pm = board.AddComponent<PuzzleManager>();
+		Set(pm, "_piecePrefab", PiecePrefab());
+		PuzzleFeedback feedback = board.GetComponent<PuzzleFeedback>();
+		Set(feedback, "_explosionFxPrefab", Prefab<ExplosionFx>());
+		Set(feedback, "_singleScoreFxPrefab", Prefab<SingleScoreFx>());
+		Set(feedback, "_scoreFxPrefab", Prefab<ScoreFx>());
+		GameObject food = Prefab<FoodFx>();
+		food.AddComponent<tk2dSprite>();
+		Set(feedback, "_foodFxPrefab", food);
+		board.SetActive(true);
+		return pm;
+	}
+
+	[Fact]
+	public void PuzzleRoundFindsRemovesAndRefillsAMatchAndScoresIt()
+	{
+		Host.Reset();
+		Tables();
+		PuzzleManager pm = Board();
+		// No three alike in a line, except once the pieces at (2,0) and (2,1) swap: row 0 then
+		// starts with three of the first type.
+		pm.SetupPuzzle();
+		pm.StartPuzzle(1);
+		List<PieceBaseBehaviour.PieceType> types = pm.DefaultPieceTypes;
+		for (int i = 0; i < pm.TotalCol; i++)
+			for (int j = 0; j < pm.TotalRow; j++)
+				pm.PiecesMatrix[i, j].Type = types[(i + 2 * j) % 5];
+		pm.PiecesMatrix[1, 0].Type = types[0];
+		pm.PiecesMatrix[2, 1].Type = types[0];
+		PieceBaseBehaviour[] matched = { pm.PiecesMatrix[0, 0], pm.PiecesMatrix[1, 0], pm.PiecesMatrix[2, 1] };
+
+		Host.RunUntil(() => pm.NothingHappens(), 5f);
+		Xunit.Assert.Equal(0, pm.Score);
+
+		pm.SelectPiece(pm.PiecesMatrix[2, 1]);
+		pm.SelectPiece(pm.PiecesMatrix[2, 0]);
+		Xunit.Assert.True(Host.RunUntil(() => pm.Score > 0 && pm.NothingHappens(), 10f));
+
+		Xunit.Assert.True(pm.PiecesCounter[(int)types[0]] >= 3);
+		for (int i = 0; i < 3; i++)
+			Xunit.Assert.DoesNotContain(pm.PiecesMatrix[i, 0], matched);
+		for (int i = 0; i < pm.TotalCol; i++)
+			for (int j = 0; j < pm.TotalRow; j++)
+				Xunit.Assert.NotNull(pm.PiecesMatrix[i, j]);
+	}
+}
