@@ -62,7 +62,7 @@ namespace UnityEngine
 		static AsyncOperation Load(string name, bool additive)
 		{
 			AsyncOperation op = new AsyncOperation();
-			Engine.endOfFrame.Add(delegate
+			Action load = delegate
 			{
 				if (!additive)
 				{
@@ -75,7 +75,12 @@ namespace UnityEngine
 				if (Engine.levels.TryGetValue(name, out root))
 					Host.Create(root);
 				op.done = true;
-			});
+			};
+			// Before the first frame it is the engine's first scene, there when the scripts start.
+			if (Time.frameCount == 0)
+				load();
+			else
+				Engine.endOfFrame.Add(load);
 			return op;
 		}
 

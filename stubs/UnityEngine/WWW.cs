@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW: file:// paths read the file, http(s) URLs make a real request in the background.
+// Stand-in for UnityEngine.WWW: file:// URLs and local paths read the file, http(s) URLs make a real request in the background.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -19,11 +19,12 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			this.url = url;
-			if (url.StartsWith("file://"))
+			// A file:// URL, or a bare path as streamingAssetsPath gives here (on the device it is a jar:/file URL), is a local file.
+			if (url.StartsWith("file://") || Path.IsPathRooted(url))
 			{
 				try
 				{
-					data = File.ReadAllBytes(new Uri(url).LocalPath);
+					data = File.ReadAllBytes(url.StartsWith("file://") ? new Uri(url).LocalPath : url);
 				}
 				catch (Exception e)
 				{
