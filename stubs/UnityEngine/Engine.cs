@@ -287,6 +287,8 @@ namespace UnityEngine
 				if (Live(b))
 					Lifecycle(b, "LateUpdate");
 
+			UpdateVisibility();
+
 			foreach (Action a in endOfFrame.ToArray())
 			{
 				endOfFrame.Remove(a);
@@ -300,6 +302,33 @@ namespace UnityEngine
 				DestroyNow(d.Key);
 			}
 			Input.EndFrame();
+		}
+
+		// What rendering would tell: a renderer coming into or leaving every enabled camera's view sends OnBecameVisible/OnBecameInvisible.
+		static void UpdateVisibility()
+		{
+			List<Camera> cameras = new List<Camera>();
+			List<Plane[]> views = new List<Plane[]>();
+			foreach (Object o in Object.FindObjectsOfType(typeof(Camera)))
+				if (((Camera)o).enabled)
+				{
+					cameras.Add((Camera)o);
+					views.Add(GeometryUtility.CalculateFrustumPlanes((Camera)o));
+				}
+			foreach (Object o in Object.FindObjectsOfType(typeof(Renderer)))
+			{
+				Renderer r = (Renderer)o;
+				bool seen = false;
+				if (r.enabled)
+					for (int i = 0; i < cameras.Count; i++)
+						if ((cameras[i].cullingMask & (1 << r.gameObject.layer)) != 0 && GeometryUtility.TestPlanesAABB(views[i], r.bounds))
+							seen = true;
+				if (seen != r.visible)
+				{
+					r.visible = seen;
+					r.gameObject.SendMessage(seen ? "OnBecameVisible" : "OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver);
+				}
+			}
 		}
 
 		internal static void DestroyNow(Object obj)

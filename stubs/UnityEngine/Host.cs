@@ -52,6 +52,13 @@ namespace UnityEngine
 				Input.keys.Remove(key);
 		}
 
+		// The app going to the background (true) or coming back (false): OnApplicationPause to every active script.
+		public static void Pause(bool paused)
+		{
+			foreach (Object o in Object.FindObjectsOfType(typeof(MonoBehaviour)))
+				Engine.Lifecycle((Component)o, "OnApplicationPause", paused);
+		}
+
 		public static T Create<T>() where T : Component
 		{
 			return (T)Create(typeof(T));
