@@ -59,6 +59,7 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
+		[System.NonSerialized]
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		string defaultClip = "";
 

@@ -473,6 +473,14 @@ namespace UnityEngine
 					copy.SetValue(Remap(array.GetValue(i), map), i);
 				return copy;
 			}
+			IDictionary dictionary = value as IDictionary;
+			if (dictionary != null && value.GetType().IsGenericType)
+			{
+				IDictionary copy = (IDictionary)Activator.CreateInstance(value.GetType());
+				foreach (DictionaryEntry entry in dictionary)
+					copy[Remap(entry.Key, map)] = Remap(entry.Value, map);
+				return copy;
+			}
 			IList list = value as IList;
 			if (list != null && value.GetType().IsGenericType)
 			{

@@ -7,6 +7,7 @@ namespace UnityEngine
 	{
 		bool isEnabled = true;
 		Material[] rendererMaterials = { new Material() };
+		[System.NonSerialized]
 		internal bool visible;
 
 		public bool enabled
