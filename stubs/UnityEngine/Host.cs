@@ -17,10 +17,20 @@ namespace UnityEngine
 			Engine.Reset();
 		}
 
+		// When set, frames keep pace with the wall clock (30 a second, as on a device), so threads and the network
+		// answer within the game time they would take; otherwise frames run as fast as they can.
+		public static bool RealTime;
+
 		// One frame: Start, Update, coroutines, Invoke, LateUpdate, level loads, destroys.
 		public static void Step()
 		{
 			Engine.Frame();
+			if (RealTime)
+			{
+				int ahead = (int)((Time.unscaledTime - (float)Time.clock.Elapsed.TotalSeconds) * 1000f);
+				if (ahead > 0)
+					System.Threading.Thread.Sleep(ahead);
+			}
 		}
 
 		// Steps frames until the condition holds or maxSeconds of frames pass (whatever Time.timeScale is); returns the condition.
