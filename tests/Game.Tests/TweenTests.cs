@@ -38,4 +38,28 @@ public class TweenTests
 		Xunit.Assert.Equal(1f, bigStar.transform.localScale.x, 3);
 		Xunit.Assert.False(bigStar.renderer.enabled);
 	}
+
+	[Fact]
+	public void BlackLayerWaitsForItsFadesAndHidesOnlyAfterTheFadeOut()
+	{
+		Host.Reset();
+		BlackLayer layer = Host.Create<BlackLayer>();
+		tk2dSprite sprite = layer.GetComponent<tk2dSprite>();
+		bool shown = false;
+		layer.StartCoroutine(Then(layer.ShowLayerCoroutine(), () => shown = true));
+		Xunit.Assert.True(Host.RunUntil(() => shown, 1f));
+		Xunit.Assert.Equal(0.75f, sprite.Alpha, 3);
+
+		layer.StartCoroutine(layer.HideLayerCoroutine());
+		Host.RunUntil(() => false, 0.25f);
+		Xunit.Assert.True(layer.renderer.enabled);
+		Xunit.Assert.True(Host.RunUntil(() => !layer.renderer.enabled, 0.5f));
+		Xunit.Assert.Equal(0f, sprite.Alpha, 3);
+	}
+
+	static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, System.Action done)
+	{
+		yield return routine;
+		done();
+	}
 }
