@@ -2,7 +2,8 @@ using UnityEngine;
 using LitJson;
 
 /// <summary>
-/// Extension methods on GameObject (a whole branch at once) and on JsonData (key checks).
+/// Extension methods on GameObject (a whole branch at once), Transform, Camera and JsonData (key
+/// checks).
 /// </summary>
 public static class Extensions
 {
@@ -30,6 +31,20 @@ public static class Extensions
 		{
 			SetLayerRecursively(child.gameObject, layer);
 		}
+	}
+
+	public static void AddLocalPosition(this Transform transform, Vector3 offset)
+	{
+		transform.localPosition += offset;
+	}
+
+	/// <summary>
+	/// Whether any of the camera's viewport rectangle lies on the screen.
+	/// </summary>
+	public static bool OnScreen(this Camera camera)
+	{
+		Rect rect = camera.rect;
+		return rect.xMax > 0f && rect.xMin < 1f && rect.yMax > 0f && rect.yMin < 1f;
 	}
 
 	public static bool Contains(this JsonData data, string key)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -41,13 +42,16 @@ public static class PopupManager
 		}
 	}
 
-	public static void ShowPopup(PopupDataModel dm)
+	/// <summary>
+	/// blockInput keeps taps out until the popup's scene has loaded. pushToStack puts the popup
+	/// over the open ones; without it the popup takes the place of the top one, which closes.
+	/// </summary>
+	public static void ShowPopup(PopupDataModel dm, SceneTransitionManager.Scene scene = SceneTransitionManager.Scene.PopupScene, bool blockInput = true, bool pushToStack = true)
 	{
-		ShowPopup(dm, SceneTransitionManager.Scene.PopupScene);
-	}
-
-	public static void ShowPopup(PopupDataModel dm, SceneTransitionManager.Scene scene)
-	{
+		if (!pushToStack && CurrentPopupDM != null)
+		{
+			DestroyPopup(CurrentPopupDM);
+		}
 		// Each popup sits one level above the one under it (PopupController places it by id).
 		dm.id = _popups.Count + 1;
 		_popups.Add(dm);
@@ -55,14 +59,19 @@ public static class PopupManager
 		{
 			OpenPopUpCalback();
 		}
-		_loading.Add(Application.LoadLevelAdditiveAsync(scene.ToString()));
+		AsyncOperation loading = Application.LoadLevelAdditiveAsync(scene.ToString());
+		_loading.Add(loading);
+		if (blockInput)
+		{
+			Singleton<WorkQueue>.instance.StartCoroutine(BlockInputWhileLoading(loading));
+		}
 	}
 
-	public static void ShowPopup(PopupDataModel dm, SceneTransitionManager.Scene scene, bool callOpenCallback, bool callCloseCallback)
+	static IEnumerator BlockInputWhileLoading(AsyncOperation loading)
 	{
-		dm.callOpenCallback = callOpenCallback;
-		dm.callCloseCallback = callCloseCallback;
-		ShowPopup(dm, scene);
+		UIBlocker.StartBlockingInput();
+		yield return loading;
+		UIBlocker.StopBlockingInput();
 	}
 
 	/// <summary>
