@@ -1,7 +1,9 @@
-using UnityEngine;
-using Xunit;
-using Assert = Xunit.Assert;
+namespace Game.Tests
+{
+	using UnityEngine;
+	using Xunit;
 
+// PopupManager, SceneTransitionManager and LocalizationManager at work on the engine stand-in.
 public class CoreTests
 {
 	// A scene root that is ready as soon as it wakes, as a scene with nothing to load would be.
@@ -24,7 +26,10 @@ public class CoreTests
 		PopupManager.OpenPopUpCalback = () => opened++;
 		PopupManager.ClosePopUpCalback = () => closed++;
 
-		PopupManager.ShowPopup(PopupDataModel.Ok("title", "message", () => ok = true));
+		PopupDataModel model = PopupDataModel.Ok("title", "message", () => ok = true);
+		// The overlay's prefab is art this build lacks.
+		model.enableOverlay = false;
+		PopupManager.ShowPopup(model);
 		PopupController shown = null;
 		Assert.True(Host.RunUntil(() => { PopupManager.GetCurrentPopUpController<PopupController>(c => shown = c); return shown != null; }, 2f));
 		Assert.Equal(1, opened);
@@ -63,12 +68,18 @@ public class CoreTests
 		bool connected = false;
 		string path = System.IO.Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets", "dataModel.db");
 		Singleton<DataModelQueue>.instance.Enqueue(DataModelQueue.Request.Connect(path, response => connected = response.error == null));
-		Assert.True(Host.RunUntil(() => connected, 10f));
+		Assert.True(Threaded(() => connected));
 
 		LocalizationManager localization = Singleton<LocalizationManager>.instance;
 		localization.StartCoroutine(localization.Init());
-		Assert.True(Host.RunUntil(() => localization.Get("ui_ok") == "OK", 10f));
+		Assert.True(Threaded(() => localization.Get("ui_ok") == "OK"));
 		Assert.Equal("no_such_key", localization.Get("no_such_key"));
+	}
+
+	// Frames that leave the data model's own thread real time to answer.
+	static bool Threaded(System.Func<bool> answered)
+	{
+		return Host.RunUntil(() => { System.Threading.Thread.Sleep(1); return answered(); }, 10f);
 	}
 
 	// The loading animation that lets the old scene go out is art this build lacks: the test says
@@ -79,4 +90,5 @@ public class CoreTests
 		SceneTransitionManager.readyToTransitionOut = true;
 		Assert.True(Host.RunUntil(() => !SceneTransitionManager.transitionActive, 5f));
 	}
+}
 }
