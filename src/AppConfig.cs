@@ -1,5 +1,5 @@
 using System;
-using System.IO;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -90,17 +90,33 @@ public static class AppConfig
 	}
 
 	/// <summary>
-	/// Reads the server setting, then raises environmentConfigReady.
+	/// Reads the server setting, then raises environmentConfigReady. StreamingAssets is read
+	/// through WWW, as on a device where it sits inside the package.
 	/// </summary>
 	public static void LoadCurrentEnvironment()
 	{
 		Server = Environment.GetEnvironmentVariable(SERVER_SETTING_VARIABLE);
-		if (string.IsNullOrEmpty(Server))
+		if (!string.IsNullOrEmpty(Server))
 		{
-			string settingFile = Path.Combine(Application.streamingAssetsPath, SERVER_SETTING_FILE);
-			if (File.Exists(settingFile))
-				Server = File.ReadAllLines(settingFile)[0].Trim();
+			ServerSettingRead();
+			return;
 		}
+		Singleton<WorkQueue>.instance.StartCoroutine(ReadServerSettingFile());
+	}
+
+	static IEnumerator ReadServerSettingFile()
+	{
+		WWW settingFile = new WWW(Application.streamingAssetsPath + "/" + SERVER_SETTING_FILE);
+		yield return settingFile;
+		if (settingFile.error == null)
+		{
+			Server = settingFile.text.Split('\n')[0].Trim();
+		}
+		ServerSettingRead();
+	}
+
+	static void ServerSettingRead()
+	{
 		if (string.IsNullOrEmpty(Server))
 			Server = DEFAULT_SERVER;
 		Log.Info("AppConfig: server " + Server);
