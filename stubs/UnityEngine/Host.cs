@@ -23,11 +23,11 @@ namespace UnityEngine
 			Engine.Frame();
 		}
 
-		// Steps frames until the condition holds or maxSeconds of game time pass; returns the condition.
+		// Steps frames until the condition holds or maxSeconds of frames pass (whatever Time.timeScale is); returns the condition.
 		public static bool RunUntil(Func<bool> cond, float maxSeconds)
 		{
-			float end = Time.time + maxSeconds;
-			while (!cond() && Time.time < end)
+			float end = Time.unscaledTime + maxSeconds;
+			while (!cond() && Time.unscaledTime < end)
 				Step();
 			return cond();
 		}
@@ -124,9 +124,15 @@ namespace UnityEngine
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 				return Activator.CreateInstance(type);
-			if (typeof(Object).IsAssignableFrom(type) || (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type)))
+			if (typeof(Object).IsAssignableFrom(type) || Serializable(type))
 				return Blank(type, name);
 			return null;
+		}
+
+		// A [Serializable] class of the game's own (the engine fills those; not System types, generics or delegates).
+		static bool Serializable(Type type)
+		{
+			return type.IsClass && !type.IsGenericType && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly && type.Namespace != "System" && !(type.Namespace ?? "").StartsWith("System.");
 		}
 
 		// A blank asset of the type (texture, clip, material...), named for its use.

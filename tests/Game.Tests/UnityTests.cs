@@ -31,6 +31,58 @@ namespace Game.Tests
 			Assert.Equal(-1100f, top.localPosition.y, 2);
 			Assert.Equal(17 * 2000f / 30f, container.GetChild(0).localPosition.y + 1100f, 1);
 		}
-	}
 
+		[Fact]
+		public void ReleasingSKeyShakesForDecayingFrames()
+		{
+			Host.Reset();
+			Shake shake = Host.Create<Shake>();
+			Set(shake, "_initialIntensity", 0.5f);
+			shake._decay = 0.05f;
+			shake.transform.position = new Vector3(3f, 4f, 0f);
+			Host.Step();
+			Host.SetKey(KeyCode.S, true);
+			Host.Step();
+			Host.SetKey(KeyCode.S, false);
+			Host.Step();
+			Assert.Equal(new Vector3(3f, 4f, 0f), shake.transform.position);
+
+			int moved = 0;
+			for (int i = 0; i < 12; i++)
+			{
+				Vector3 before = shake.transform.position;
+				Host.Step();
+				if (shake.transform.position != before)
+					moved++;
+				Assert.InRange(shake.transform.position.x, 2.5f, 3.5f);
+			}
+			Assert.InRange(moved, 9, 10);
+		}
+
+		[Fact]
+		public void InputBlockIsReleasedOneFrameAfterStop()
+		{
+			Host.Reset();
+			UIBlocker.StartBlockingInput();
+			UIBlocker.StopBlockingInput();
+			Assert.True(UIBlocker.IsBlockingInput());
+			Host.Step();
+			Assert.False(UIBlocker.IsBlockingInput());
+		}
+
+		[Fact]
+		public void TallScreenGetsBarsTopAndBottomOverABlackBoxingCamera()
+		{
+			Host.Reset();
+			Screen.width = 1080;
+			Screen.height = 1920;
+			Camera cam = Host.Create<AspectRatioEnforcer>().GetComponent<Camera>();
+			Host.Step();
+			Screen.width = 640;
+			Screen.height = 960;
+			Assert.Equal(0.84375f, cam.rect.height, 4);
+			Assert.Equal(0.078125f, cam.rect.y, 4);
+			Assert.Contains(Object.FindObjectsOfType(typeof(Camera)), c => ((Camera)c).depth == -100f && ((Camera)c).cullingMask == 0);
+		}
+	}
 }

@@ -1,0 +1,41 @@
+using UnityEngine;
+using Xunit;
+
+public class TweenTests
+{
+	[Fact]
+	public void ArrowMovesToItsEndThenStartsAgainFromTheStart()
+	{
+		Host.Reset();
+		ArrowDraggingBehaviour arrow = Host.Create<ArrowDraggingBehaviour>();
+		arrow.Init(new Vector3(0, 0, 0), new Vector3(14, 0, 0));
+
+		// The 1.4 s move is linear: halfway at 0.7 s.
+		Host.RunUntil(() => false, 0.7f);
+		Xunit.Assert.InRange(arrow.transform.position.x, 6.5f, 7.5f);
+
+		// When it ends, its completion puts the arrow back at the start, and the next frame moves it again.
+		Xunit.Assert.True(Host.RunUntil(() => arrow.transform.position.x < 1f, 0.8f));
+		Host.RunUntil(() => false, 0.7f);
+		Xunit.Assert.InRange(arrow.transform.position.x, 6f, 7.5f);
+	}
+
+	[Fact]
+	public void BigStarShrinksOntoTheStarThenRevealsIt()
+	{
+		Host.Reset();
+		BigstarAnim bigStar = Host.Create<BigstarAnim>();
+		bigStar.gameObject.AddComponent<MeshRenderer>();
+		GameObject star = new GameObject("Star");
+		star.AddComponent<Animation>();
+		star.SetActive(false);
+		bigStar.StartCoroutine(bigStar.AnimationCoroutine(star));
+		Host.Step();
+		Xunit.Assert.True(bigStar.transform.localScale.x > 1f);
+
+		// The star shows once the 0.15 s shrink has ended at scale 1 (one loop: no way back).
+		Xunit.Assert.True(Host.RunUntil(() => star.activeSelf, 0.3f));
+		Xunit.Assert.Equal(1f, bigStar.transform.localScale.x, 3);
+		Xunit.Assert.False(bigStar.renderer.enabled);
+	}
+}
