@@ -1,180 +1,183 @@
-using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using MobageTools;
-using UnityEngine;
-using Xunit;
-using static ServerUtilities;
-
-// The game server stand-in, run on a free loopback port for the server tests.
-public class GameServerProcess : IDisposable
+namespace Game.Tests
 {
-	public readonly string url;
-	readonly Process process;
+	using System;
+	using System.Collections.Generic;
+	using System.Diagnostics;
+	using System.IO;
+	using System.Net;
+	using System.Net.Sockets;
+	using MobageTools;
+	using UnityEngine;
+	using Xunit;
+	using static ServerUtilities;
 
-	public GameServerProcess()
+	// The game server stand-in, run on a free loopback port for the server tests.
+	public class GameServerProcess : IDisposable
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		url = "http://127.0.0.1:" + port;
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1 --BoosterPrice=50 --Notices:0:title=Welcome");
-		start.WorkingDirectory = AppContext.BaseDirectory;
-		start.RedirectStandardOutput = true;
-		process = Process.Start(start);
-		Stopwatch clock = Stopwatch.StartNew();
-		while (clock.ElapsedMilliseconds < 20000)
+		public readonly string url;
+		readonly Process process;
+
+		public GameServerProcess()
 		{
-			try
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			url = "http://127.0.0.1:" + port;
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1 --BoosterPrice=50 --Notices:0:title=Welcome");
+			start.WorkingDirectory = AppContext.BaseDirectory;
+			start.RedirectStandardOutput = true;
+			process = Process.Start(start);
+			Stopwatch clock = Stopwatch.StartNew();
+			while (clock.ElapsedMilliseconds < 20000)
 			{
-				new TcpClient("127.0.0.1", port).Dispose();
-				return;
+				try
+				{
+					new TcpClient("127.0.0.1", port).Dispose();
+					return;
+				}
+				catch (SocketException)
+				{
+					System.Threading.Thread.Sleep(100);
+				}
 			}
-			catch (SocketException)
-			{
-				System.Threading.Thread.Sleep(100);
-			}
+		}
+
+		public void Dispose()
+		{
+			process.Kill();
+			process.WaitForExit();
 		}
 	}
 
-	public void Dispose()
+	// SessionManager against the server stand-in: the OAuth login, then each group of requests
+	// through ServerUtilities' parsing, with every reply sent encrypted.
+	public class ServerTests : IClassFixture<GameServerProcess>, IDisposable
 	{
-		process.Kill();
-		process.WaitForExit();
-	}
-}
+		readonly GameServerProcess server;
 
-// SessionManager against the server stand-in: the OAuth login, then each group of requests
-// through ServerUtilities' parsing, with every reply sent encrypted.
-public class ServerTests : IClassFixture<GameServerProcess>, IDisposable
-{
-	readonly GameServerProcess server;
-
-	public ServerTests(GameServerProcess server)
-	{
-		this.server = server;
-		Host.Reset();
-		DataModelAccess access = new DataModelAccess();
-		ConnectDataModel connect;
-		access.Connect(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "dataModel.db"), out connect);
-		access.CacheDataModel();
-	}
-
-	public void Dispose()
-	{
-		Host.Reset();
-	}
-
-	// Replies come over the network: frames run until the answer is back (or 10 s pass).
-	static bool Frames(Func<bool> cond)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!cond() && clock.ElapsedMilliseconds < 10000)
+		public ServerTests(GameServerProcess server)
 		{
-			Host.Step();
-			System.Threading.Thread.Sleep(1);
+			this.server = server;
 		}
-		return cond();
-	}
 
-	static T Call<T>(Action<Action<T>> send) where T : BaseResponse
-	{
-		T reply = null;
-		send((r) => reply = r);
-		Assert.True(Frames(() => reply != null));
-		return reply;
-	}
+		public void Dispose()
+		{
+			Host.Reset();
+		}
 
-	UserProfile Login(string device)
-	{
-		Host.Reset();
-		AppConfig.InitEnvironment();
-		AppConfig.Server = server.url;
-		SystemInfo.deviceUniqueIdentifier = device;
-		MobageHelper.Instance.LoginAsGuest();
-		UserProfileManager.instance.ResetListCoffeeTimer();
-		SessionManager.instance.Init();
-		Assert.True(Frames(() => SessionManager.instance.connectedState == SessionManager.ConnectedState.Connected));
-		return UserProfileManager.instance.UserProfile;
-	}
+		// Replies come over the network: frames run until the answer is back (or 10 s pass).
+		static bool Frames(Func<bool> cond)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			while (!cond() && clock.ElapsedMilliseconds < 10000)
+			{
+				Host.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			return cond();
+		}
 
-	[Fact]
-	public void LoginReachesConnectedWithTheServersProfile()
-	{
-		UserProfile profile = Login("login");
+		static T Call<T>(Action<Action<T>> send) where T : BaseResponse
+		{
+			T reply = null;
+			send((r) => reply = r);
+			Assert.True(Frames(() => reply != null));
+			return reply;
+		}
 
-		Assert.StartsWith("Player", profile.nickname);
-		UserCharacter starter = Assert.Single(profile.characterTeam.Values);
-		Assert.Same(profile.characterInventory[starter.id], starter);
-		Assert.Equal(profile.id, Login("login").id);
-	}
+		UserProfile Login(string device)
+		{
+			Host.Reset();
+			AppConfig.InitEnvironment();
+			AppConfig.Server = server.url;
+			SystemInfo.deviceUniqueIdentifier = device;
+			MobageHelper.Instance.LoginAsGuest();
+			bool connected = false;
+			string db = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "dataModel.db");
+			Singleton<DataModelQueue>.instance.Enqueue(DataModelQueue.Request.Connect(db, (r) => connected = r.error == null));
+			Assert.True(Frames(() => connected));
+			GameStatesManager.instance.Init();
+			UserProfileManager.instance.ResetListCoffeeTimer();
+			SessionManager.instance.Init();
+			Assert.True(Frames(() => SessionManager.instance.connectedState == SessionManager.ConnectedState.Connected));
+			return UserProfileManager.instance.UserProfile;
+		}
 
-	[Fact]
-	public void FriendRequestInboxAndGiftGoFromOnePlayerToTheOther()
-	{
-		string b = Login("player-b").id;
-		string a = Login("player-a").id;
-		Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(b, cb)).error);
+		[Fact]
+		public void LoginReachesConnectedWithTheServersProfile()
+		{
+			UserProfile profile = Login("login");
 
-		Login("player-b");
-		FriendInboxResponse inbox = Call<FriendInboxResponse>((cb) => SessionManager.instance.GetMessages(100, 1, cb));
-		Assert.Equal(a, Assert.Single(inbox.friendRequests.Values).id);
-		Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(a, cb)).error);
-		FriendResponse friends = Call<FriendResponse>((cb) => SessionManager.instance.GetMyFriends(10, 1, string.Empty, cb));
-		Assert.Equal(FriendStatus.ONLINE, friends.friends[a].status);
-		Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.SendGift(a, "9999", cb)).error);
-		Assert.NotNull(Call<BaseResponse>((cb) => SessionManager.instance.SendGift(a, "9999", cb)).error);
+			Assert.StartsWith("Player", profile.nickname);
+			UserCharacter starter = Assert.Single(profile.characterTeam.Values);
+			Assert.Same(profile.characterInventory[starter.id], starter);
+			Assert.Equal(profile.id, Login("login").id);
+		}
 
-		Login("player-a");
-		GiftResponse claimed = Call<GiftResponse>((cb) => SessionManager.instance.ClaimGift(cb));
-		GiftsDataModel gift = Assert.Single(claimed.gifts.Values);
-		Assert.Equal(b, gift.fromUserId);
-		Assert.Equal("9999", gift.id);
-		Assert.Empty(Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).gifts);
-	}
+		[Fact]
+		public void FriendRequestInboxAndGiftGoFromOnePlayerToTheOther()
+		{
+			string b = Login("player-b").id;
+			string a = Login("player-a").id;
+			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(b, cb)).error);
 
-	[Fact]
-	public void TeamChangeOfAnUnknownCharacterFailsAndKeepsTheTeam()
-	{
-		UserProfile profile = Login("team");
-		string starter = new List<string>(profile.characterTeam.Keys)[0];
+			Login("player-b");
+			FriendInboxResponse inbox = Call<FriendInboxResponse>((cb) => SessionManager.instance.GetMessages(100, 1, cb));
+			Assert.Equal(a, Assert.Single(inbox.friendRequests.Values).id);
+			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(a, cb)).error);
+			FriendResponse friends = Call<FriendResponse>((cb) => SessionManager.instance.GetMyFriends(10, 1, string.Empty, cb));
+			Assert.Equal(FriendStatus.ONLINE, friends.friends[a].status);
+			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.SendGift(a, "9999", cb)).error);
+			Assert.NotNull(Call<BaseResponse>((cb) => SessionManager.instance.SendGift(a, "9999", cb)).error);
 
-		BaseResponse failed = Call<BaseResponse>((cb) => SessionManager.instance.UpdateTeam(new string[] { "unknown" }, new string[] { "" }, cb));
-		Assert.Equal(Error.Code.API, failed.error.code);
-		Assert.Same(profile, UserProfileManager.instance.UserProfile);
+			Login("player-a");
+			GiftResponse claimed = Call<GiftResponse>((cb) => SessionManager.instance.ClaimGift(cb));
+			GiftsDataModel gift = Assert.Single(claimed.gifts.Values);
+			Assert.Equal(b, gift.fromUserId);
+			Assert.Equal("9999", gift.id);
+			Assert.Empty(Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).gifts);
+		}
 
-		Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.UpdateTeam(new string[0], new string[0], cb)).error);
-		Assert.Empty(UserProfileManager.instance.UserProfile.characterTeam);
-		Assert.True(UserProfileManager.instance.UserProfile.characterInventory.ContainsKey(starter));
-	}
+		[Fact]
+		public void TeamChangeOfAnUnknownCharacterFailsAndKeepsTheTeam()
+		{
+			UserProfile profile = Login("team");
+			string starter = new List<string>(profile.characterTeam.Keys)[0];
 
-	[Fact]
-	public void BossScoreIsFirstTimeOnceAndPvpSpendsBoughtBoosters()
-	{
-		Login("scores");
-		BossResponse first = Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 500, 10, 0, 60, 0f, true, cb));
-		Assert.True(first.isFirstTime);
-		Assert.Equal("10104", first.nextLevelId);
-		Assert.Equal(500, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory["10103"].score);
-		Assert.False(Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 100, 0, 0, 60, 0f, true, cb)).isFirstTime);
+			BaseResponse failed = Call<BaseResponse>((cb) => SessionManager.instance.UpdateTeam(new string[] { "unknown" }, new string[] { "" }, cb));
+			Assert.Equal(Error.Code.API, failed.error.code);
+			Assert.Same(profile, UserProfileManager.instance.UserProfile);
 
-		int food = UserProfileManager.instance.UserProfile.foodCount;
-		Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.BuySingleBooster(new List<string> { "201" }, cb)).error);
-		Assert.Equal(food - 50, UserProfileManager.instance.UserProfile.foodCount);
-		PvpResponse pvp = Call<PvpResponse>((cb) => SessionManager.instance.StartPvp("1", "10101", cb));
-		Assert.Equal(0, pvp.itemQuantity["201"]);
-	}
+			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.UpdateTeam(new string[0], new string[0], cb)).error);
+			Assert.Empty(UserProfileManager.instance.UserProfile.characterTeam);
+			Assert.True(UserProfileManager.instance.UserProfile.characterInventory.ContainsKey(starter));
+		}
 
-	[Fact]
-	public void NoticesComeInPages()
-	{
-		Login("notices");
-		NoticeResponse notices = Call<NoticeResponse>((cb) => SessionManager.instance.GetNotices(10, 1, cb));
-		Assert.Equal("Welcome", Assert.Single(notices.notices).title);
-		Assert.True(notices.isLastPage);
+		[Fact]
+		public void BossScoreIsFirstTimeOnceAndPvpSpendsBoughtBoosters()
+		{
+			Login("scores");
+			BossResponse first = Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 500, 10, 0, 60, 0f, true, cb));
+			Assert.True(first.isFirstTime);
+			Assert.Equal("10104", first.nextLevelId);
+			Assert.Equal(500, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory["10103"].score);
+			Assert.False(Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 100, 0, 0, 60, 0f, true, cb)).isFirstTime);
+
+			int food = UserProfileManager.instance.UserProfile.foodCount;
+			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.BuySingleBooster(new List<string> { "201" }, cb)).error);
+			Assert.Equal(food - 50, UserProfileManager.instance.UserProfile.foodCount);
+			PvpResponse pvp = Call<PvpResponse>((cb) => SessionManager.instance.StartPvp("1", "10101", cb));
+			Assert.Equal(0, pvp.itemQuantity["201"]);
+		}
+
+		[Fact]
+		public void NoticesComeInPages()
+		{
+			Login("notices");
+			NoticeResponse notices = Call<NoticeResponse>((cb) => SessionManager.instance.GetNotices(10, 1, cb));
+			Assert.Equal("Welcome", Assert.Single(notices.notices).title);
+			Assert.True(notices.isLastPage);
+		}
 	}
 }
