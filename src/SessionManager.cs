@@ -77,7 +77,12 @@ public class SessionManager : Singleton<SessionManager>
 	{
 		connectedState = ConnectedState.Connecting;
 
+		// The login scene offers the platform's sign-in and goes away once it is done.
 		LoadingText = InitializationManager.StartupStep.MobageLogin.ToString();
+		if (!MobageHelper.Instance.LoggedIn)
+		{
+			Application.LoadLevelAdditiveAsync(SceneTransitionManager.Scene.LoginScene.ToString());
+		}
 		while (!MobageHelper.Instance.LoggedIn)
 		{
 			yield return 0;
