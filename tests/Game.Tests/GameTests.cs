@@ -6,9 +6,14 @@ using Xunit;
 // The puzzle, PVP, battle and boss screens through the game's own code.
 public class GameTests
 {
+	static FieldInfo Field(object target, string field)
+	{
+		return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+	}
+
 	static void Set(object target, string field, object value)
 	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+		Field(target, field).SetValue(target, value);
 	}
 
 	// A prefab as the editor holds it: made like a scene object, kept inactive until copied.
@@ -100,5 +105,63 @@ public class GameTests
 		for (int i = 0; i < pm.TotalCol; i++)
 			for (int j = 0; j < pm.TotalRow; j++)
 				Xunit.Assert.NotNull(pm.PiecesMatrix[i, j]);
+	}
+
+	[Fact]
+	public void PrankItemFromTheOpponentGreysTheBoardUntilItWearsOff()
+	{
+		Host.Reset();
+		Tables();
+		PuzzleManager pm = Board();
+		pm.SetupPuzzle();
+		pm.StartPuzzle(1);
+		PVPComponent pvp = Host.Create<PVPComponent>();
+		PrankItemsHandler pranks = pvp.gameObject.AddComponent<PrankItemsHandler>();
+		pranks.Init(Host.Create<PVPFeedback>().gameObject, Host.Create<UIPlayerBattleStats>(), pm);
+
+		pranks.OpponentUseItem(PVPItemBase.ItemType.ColourBlindness, pvp);
+		Xunit.Assert.True(Host.RunUntil(() => pranks.GetCurrentEffect() == PVPItemBase.ItemType.ColourBlindness, 2f));
+		foreach (PieceBaseBehaviour piece in pm.PiecesMatrix)
+			Xunit.Assert.False(piece.IsColored);
+
+		Xunit.Assert.True(Host.RunUntil(() => pranks.GetCurrentEffect() == PVPItemBase.ItemType.None, 15f));
+		foreach (PieceBaseBehaviour piece in pm.PiecesMatrix)
+			Xunit.Assert.True(piece.IsColored);
+	}
+
+	// A creature of the battle scene, its creature prefab loaded.
+	static BattleCreatureBehaviour Creature(string id, int power)
+	{
+		BattleCreatureBehaviour creature = Host.Create<BattleCreatureBehaviour>();
+		Creature2DProxy proxy = (Creature2DProxy)Field(creature, "_creature").GetValue(creature);
+		Set(proxy, "prefab", Host.Create<AnimationPlayer>().gameObject);
+		creature.Init(id, power, Vector3.zero, Vector3.zero, Vector3.zero);
+		return creature;
+	}
+
+	[Fact]
+	public void BattleRoundIsWonByTheSideWithTheHigherScore()
+	{
+		Host.Reset();
+		// Creature power is base power times the side's round score (BattleController): base 10,
+		// scores 30 and 20.
+		MatchRoundResult result = new MatchRoundResult { playerScore = 30, enemyScore = 20 };
+		Singleton<MatchManager>.Instantiate();
+		Host.Step();
+		Singleton<MatchManager>.instance.matchRoundResult = result;
+		Singleton<MatchManager>.instance.TutorialmatchRoundResult = result;
+		List<BattleCreatureBehaviour> players = new List<BattleCreatureBehaviour> { Creature("player0", 300), Creature("player1", 300) };
+		List<BattleCreatureBehaviour> enemies = new List<BattleCreatureBehaviour> { Creature("enemy0", 200), Creature("enemy1", 200) };
+		BattleManager battle = Host.Create<BattleManager>();
+		battle.SetCreature(players, enemies);
+		battle.StartCoroutine(battle.Init());
+		Host.Step();
+		battle.StartBattle();
+
+		Xunit.Assert.True(Host.RunUntil(() => battle.State == BattleManager.BattleState.Finish, 60f));
+		// The fight drains both sides by the weaker side's total: the player keeps 600 - 400.
+		Xunit.Assert.All(enemies, e => Xunit.Assert.True(e.Power <= 0));
+		Xunit.Assert.InRange(players[0].Power + players[1].Power, 195, 205);
+		Xunit.Assert.Contains(players, p => p.State == BattleCreatureBehaviour.CreatureState.Win);
 	}
 }
