@@ -164,4 +164,62 @@ public class GameTests
 		Xunit.Assert.InRange(players[0].Power + players[1].Power, 195, 205);
 		Xunit.Assert.Contains(players, p => p.State == BattleCreatureBehaviour.CreatureState.Win);
 	}
+
+	// The time boss's round on the puzzle scene: level 1 of map 1 holds puzzle level 7, played
+	// by a team of two with no skills.
+	static BossType0Component TimedBossRound(int firstStar)
+	{
+		CacheManager.constantsDM.lastMapId = 1;
+		CacheManager.puzzleLevelDM["7"] = new PuzzleLevelDataModel { id = "7", scoreThreshold_1 = firstStar, scoreThreshold_2 = firstStar + 50, scoreThreshold_3 = firstStar + 100, timeLimit = 3 };
+		CacheManager.gameLevelDM["1"] = new GameLevelDataModel { id = "1", puzzleLevelId = 7 };
+		UserProfile profile = new UserProfile { nickname = "player", thumbnail = "", characterTeam = new Dictionary<string, UserCharacter>(), mapHistory = new Dictionary<string, MapHistory>() };
+		profile.characterTeam["a"] = new UserCharacter { id = "a", power = 1, characterDM = new CharacterDataModel { id = "c" } };
+		profile.characterTeam["b"] = new UserCharacter { id = "b", power = 1, characterDM = new CharacterDataModel { id = "c" } };
+		profile.mapHistory["1"] = new MapHistory("1", new List<GameLevelHistory> { new GameLevelHistory("1", 0, false) });
+		Set(Singleton<UserProfileManager>.instance, "_userProfile", profile);
+		MatchManager match = Singleton<MatchManager>.instance;
+		Host.Step();
+		match.SelectedMapID = "1";
+		match.SelectedLevelID = "1";
+		match.PuzzleType = MatchManager.MatchPuzzleType.BossType0;
+
+		PuzzleMainContent content = Host.Create<PuzzleMainContent>();
+		content.PuzzleManager = Board();
+		content.PlayerStats = Host.Create<UIPlayerBattleStats>();
+		// The timer shows two digits.
+		GameObject timerObject = new GameObject("Timer");
+		timerObject.SetActive(false);
+		timerObject.AddComponent<Animation>();
+		UITimer timer = timerObject.AddComponent<UITimer>();
+		Set(timer, "_digits", new List<tk2dSprite> { Host.Create<tk2dSprite>(), Host.Create<tk2dSprite>() });
+		timerObject.SetActive(true);
+		content.TimerManager = Host.Create<UITimerBar>();
+		Set(content.TimerManager, "_uITimer", timer);
+		Set(content.TimerManager, "_uIBar", Host.Create<UIBar>());
+		content.StarsBar = Host.Create<UIStarsBar>();
+		Set(content.StarsBar, "_bar", Host.Create<UIBar>());
+		content.TitleManager = Host.Create<UIGameLoopTitles>();
+		content.ScoreManager = Host.Create<UIScoreManager>();
+		content.SkillCharacter = new List<UICharacterSkill> { Host.Create<UICharacterSkill>(), Host.Create<UICharacterSkill>() };
+		BossType0Component boss = Host.Create<BossType0Component>();
+		boss.PuzzleGameInit(content, Host.Create<tk2dCamera>());
+		boss.StartCoroutine(boss.StartGameFlow());
+		return boss;
+	}
+
+	[Theory]
+	[InlineData(0, BossCharacter.State.Angry)]
+	[InlineData(50, BossCharacter.State.Happy)]
+	public void TimedBossIsBeatenOnlyByReachingTheFirstStarBeforeTimeRunsOut(int firstStar, BossCharacter.State bossMood)
+	{
+		Host.Reset();
+		Tables();
+		BossType0Component round = TimedBossRound(firstStar);
+		BossCharacter boss = (BossCharacter)Field(round, "_boss").GetValue(round);
+
+		Xunit.Assert.True(Host.RunUntil(() => round.MgState == PuzzleGameComponent.MiniGameState.Playing, 10f));
+		Xunit.Assert.True(Host.RunUntil(() => round.MgState == PuzzleGameComponent.MiniGameState.Ending, 5f));
+		Xunit.Assert.True(Host.RunUntil(() => boss.ForceState, 10f));
+		Xunit.Assert.Equal(bossMood, boss.CurrentState);
+	}
 }
