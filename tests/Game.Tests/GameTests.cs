@@ -222,4 +222,21 @@ public class GameTests
 		Xunit.Assert.True(Host.RunUntil(() => boss.ForceState, 10f));
 		Xunit.Assert.Equal(bossMood, boss.CurrentState);
 	}
+
+	[Fact]
+	public void BattleEndingInNextRoundGoesOnToThatRoundWithoutTheResults()
+	{
+		Host.Reset();
+		Singleton<MatchManager>.Instantiate();
+		Host.Step();
+		BattleController battle = Host.Create<BattleController>();
+		Set(battle, "_matchRoundResult", new MatchRoundResult { battleResult = MatchManager.BattleResult.NextRound, nextRound = 1 });
+		int popups = PopupManager.PopupCount;
+
+		battle.EndBattle();
+
+		Xunit.Assert.Equal(1, MatchManager.instance.CurrentMatchRound);
+		Xunit.Assert.Equal(MatchManager.CheckpointState.Ready, MatchManager.instance.Checkpoint);
+		Xunit.Assert.Equal(popups, PopupManager.PopupCount);
+	}
 }
