@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Root of the puzzle scene. Once the player is online it loads the puzzle component of the
@@ -15,6 +17,15 @@ public class PuzzleGameController : SceneController
 		{ MatchManager.MatchPuzzleType.BossType2, ResourcesPath.BossType2Component },
 		{ MatchManager.MatchPuzzleType.WordBoss, ResourcesPath.WordBossComponent },
 		{ MatchManager.MatchPuzzleType.TutorialPart1, ResourcesPath.TutorialPart1Component }
+	};
+
+	private static Dictionary<MatchManager.MatchPuzzleType, Type> _componentTypes = new Dictionary<MatchManager.MatchPuzzleType, Type>
+	{
+		{ MatchManager.MatchPuzzleType.PVP, typeof(PVPComponent) },
+		{ MatchManager.MatchPuzzleType.BossType0, typeof(BossType0Component) },
+		{ MatchManager.MatchPuzzleType.BossType2, typeof(BossType2Component) },
+		{ MatchManager.MatchPuzzleType.WordBoss, typeof(WordBossComponent) },
+		{ MatchManager.MatchPuzzleType.TutorialPart1, typeof(TutorialPart1Component) }
 	};
 
 	[SerializeField]
@@ -35,9 +46,9 @@ public class PuzzleGameController : SceneController
 
 	private void Init()
 	{
-		GameObject prefab = (GameObject)Resources.Load(_componentPaths[Singleton<MatchManager>.instance.PuzzleType], typeof(GameObject));
-		GameObject instance = (GameObject)Instantiate(prefab);
-		_gameComponent = (IPuzzleGameComponent)instance.GetComponent(typeof(IPuzzleGameComponent));
+		MatchManager.MatchPuzzleType puzzleType = Singleton<MatchManager>.instance.PuzzleType;
+		Object prefab = Resources.Load(_componentPaths[puzzleType], _componentTypes[puzzleType]);
+		_gameComponent = (IPuzzleGameComponent)Instantiate(prefab);
 		_gameComponent.GameComponentGameObject.transform.parent = transform;
 		_gameComponent.PuzzleGameInit(_mainContent, _camera2D);
 		PlayBackgroundMusic();
