@@ -9,12 +9,12 @@ using UnityEngine;
 public class PVPItemBase
 {
 	/// <summary>
-	/// Values are the item ids of the data model and the server.
+	/// Values are the item ids of the data model (the item table's PVP items) and the server.
 	/// </summary>
 	public enum ItemType
 	{
 		None = 0,
-		ColourBlindness = 1
+		ColourBlindness = 101
 	}
 
 	private static PVPComponent _controller;
