@@ -239,4 +239,22 @@ public class GameTests
 		Xunit.Assert.Equal(MatchManager.CheckpointState.Ready, MatchManager.instance.Checkpoint);
 		Xunit.Assert.Equal(popups, PopupManager.PopupCount);
 	}
+
+	[Fact]
+	public void HeadToHeadInProgressEndsOnceTheMatchIsReady()
+	{
+		Host.Reset();
+		Singleton<MatchManager>.Instantiate();
+		Host.Step();
+		H2HManager h2h = Singleton<H2HManager>.instance;
+		h2h.IsH2HInProgress = true;
+
+		Singleton<MatchManager>.instance.h2hState = MatchManager.H2HState.WaitingConfirmation;
+		h2h.ShowHeadToHead();
+		Xunit.Assert.True(h2h.IsH2HInProgress);
+
+		Singleton<MatchManager>.instance.h2hState = MatchManager.H2HState.ReadyToMatch;
+		h2h.ShowHeadToHead();
+		Xunit.Assert.False(h2h.IsH2HInProgress);
+	}
 }
