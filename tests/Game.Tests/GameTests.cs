@@ -80,10 +80,10 @@ public class GameTests
 		Host.Reset();
 		Tables();
 		PuzzleManager pm = Board();
-		// No three alike in a line, except once the pieces at (2,0) and (2,1) swap: row 0 then
-		// starts with three of the first type.
 		pm.SetupPuzzle();
 		pm.StartPuzzle(1);
+		// No three alike in a line, except once the pieces at (2,0) and (2,1) swap: row 0 then
+		// starts with three of the first type.
 		List<PieceBaseBehaviour.PieceType> types = pm.DefaultPieceTypes;
 		for (int i = 0; i < pm.TotalCol; i++)
 			for (int j = 0; j < pm.TotalRow; j++)
