@@ -1,5 +1,5 @@
-// Stand-in for 2D Toolkit's tk2dUITextInput: the text, its label and cursor. Its Keyboard (a UnityEngine.TouchScreenKeyboard)
-// waits for that type in the engine's stand-in.
+// Stand-in for 2D Toolkit's tk2dUITextInput: the text, its label and cursor, and the on-screen keyboard it opened (none here
+// unless the host sets one).
 using UnityEngine;
 
 public class tk2dUITextInput : MonoBehaviour
@@ -7,6 +7,7 @@ public class tk2dUITextInput : MonoBehaviour
 	public tk2dTextMesh inputLabel;
 	public GameObject cursor;
 	public int maxCharacterLength = 30;
+	public TouchScreenKeyboard Keyboard;
 
 	private string _text = "";
 
