@@ -109,12 +109,13 @@ namespace UnityEngine
 
 		internal static Component AddComponent(GameObject go, Type type, bool lifecycle)
 		{
-			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (req.m_Type0 != null && go.GetComponent(req.m_Type0) == null)
-					AddComponent(go, req.m_Type0, lifecycle);
+			// Held by the object before its requirements are met, so that two components requiring each other end.
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObjectRef = go;
 			go.components.Add(c);
+			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+				if (req.m_Type0 != null && go.GetComponent(req.m_Type0) == null)
+					AddComponent(go, req.m_Type0, lifecycle);
 			if (lifecycle)
 				Wake(c);
 			return c;
