@@ -107,11 +107,22 @@ namespace UnityEngine
 			Lifecycle(c, "Awake");
 		}
 
+		static List<Type> adding = new List<Type>();
+
+		// The components it requires come first; two that require each other are each added once.
 		internal static Component AddComponent(GameObject go, Type type, bool lifecycle)
 		{
-			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (req.m_Type0 != null && go.GetComponent(req.m_Type0) == null)
-					AddComponent(go, req.m_Type0, lifecycle);
+			adding.Add(type);
+			try
+			{
+				foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+					if (req.m_Type0 != null && !adding.Contains(req.m_Type0) && go.GetComponent(req.m_Type0) == null)
+						AddComponent(go, req.m_Type0, lifecycle);
+			}
+			finally
+			{
+				adding.Remove(type);
+			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObjectRef = go;
 			go.components.Add(c);

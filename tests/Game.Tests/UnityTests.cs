@@ -63,6 +63,11 @@ namespace Game.Tests
 		public void InputBlockIsReleasedOneFrameAfterStop()
 		{
 			Host.Reset();
+			while (UIBlocker.IsBlockingInput())
+			{
+				UIBlocker.StopBlockingInput();
+				Host.Step();
+			}
 			UIBlocker.StartBlockingInput();
 			UIBlocker.StopBlockingInput();
 			Assert.True(UIBlocker.IsBlockingInput());
@@ -98,6 +103,33 @@ namespace Game.Tests
 			Assert.NotNull(UnbundleUtility.UnbundleBlocking("file://" + from + ".missing", to + "2"));
 			Assert.False(System.IO.File.Exists(to + "2"));
 			System.IO.Directory.Delete(dir, true);
+		}
+
+		[Fact]
+		public void ABorderComingOnScreenStopsTheMapDragAtTheViewEdge()
+		{
+			Host.Reset();
+			Camera cam = new GameObject("cam").AddComponent<Camera>();
+			cam.transform.position = new Vector3(0f, 0f, -10f);
+			MapManager map = Host.Create<MapManager>();
+			map.MapCamera = cam;
+			map.InitGame(true);
+			GameObject border = new GameObject("left border");
+			border.AddComponent<MeshRenderer>();
+			border.transform.parent = map.transform;
+			border.transform.position = new Vector3(-5f, 0f, 0f);
+			EdgeVisibleBehaviour edge = border.AddComponent<EdgeVisibleBehaviour>();
+			edge._borderSide = EdgeVisibleBehaviour.BorderSide.LeftBorder;
+			edge.Init(map);
+			Host.Step();
+
+			map.SetMapPosition(new Vector2(1f, 0f));
+			Host.Step();
+			Assert.Equal(-4f, border.transform.position.x, 3);
+			map.SetMapPosition(new Vector2(1f, 0f));
+			Host.Step();
+			map.SetMapPosition(new Vector2(5f, 0f));
+			Assert.Equal(cam.ScreenToWorldPoint(Vector3.zero).x, border.transform.position.x, 3);
 		}
 	}
 }
