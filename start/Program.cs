@@ -29,6 +29,7 @@ public static class Program
 			if (controller != null)
 				Host.RegisterLevel(scene, controller);
 		}
+		Host.RealTime = true;
 		Application.LoadLevel(SceneTransitionManager.Scene.TitleScene.ToString());
 
 		SceneTransitionManager.Scene[] notYet = { SceneTransitionManager.Scene.Default, SceneTransitionManager.Scene.TitleScene, SceneTransitionManager.Scene._NULL };
