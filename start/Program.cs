@@ -9,7 +9,7 @@ using System.Linq;
 using System.Net.Sockets;
 using UnityEngine;
 
-public static class Program
+public static class Start
 {
 	public static int Main(string[] args)
 	{
