@@ -84,9 +84,8 @@ public class PubnubConnection : Singleton<PubnubConnection>
 			match.matchRoundResult.enemyLastFood = (int)payload["food"];
 			break;
 		case ITEM_USE:
-			string item = (string)payload["item"];
-			match.StoreItemsFromOpponent(item);
-			match.CurrentItem = (PVPItemBase.ItemType)int.Parse(item);
+			// The PVP puzzle picks it up from CurrentItem and plays it on the board.
+			match.CurrentItem = (PVPItemBase.ItemType)int.Parse((string)payload["item"]);
 			break;
 		}
 	}
