@@ -142,5 +142,19 @@ namespace Game.Tests
 			match.SendItem("104");
 			Assert.Equal((PVPItemBase.ItemType)104, match.CurrentItem);
 		}
+
+		// Facebook is never connected here: a post's login fails, and the post reports Fail to its caller.
+		[Fact]
+		public void FacebookPostWithoutASessionReportsFail()
+		{
+			Host.Reset();
+			SocialManagerAndroid social = Host.Create<SocialManagerAndroid>();
+			SocialManagerBase.SocialDataModel result = null;
+
+			social.PostToFacebook((model) => result = model);
+
+			Assert.True(Frames(() => result != null));
+			Assert.Equal(SocialManagerBase.ResponseServerType.Fail, result.type);
+		}
 	}
 }
