@@ -1,13 +1,10 @@
-// Stand-in for the social/billing SDK's (namespace Ixdalor) start-up call: it only records that the SDK was set up.
+// Stand-in for the social/billing SDK's (namespace Ixdalor) start-up call: there is no SDK service to set up here.
 namespace Ixdalor
 {
 	public static class Mobage
 	{
-		public static bool initialized;
-
 		public static void initializeMobageWithStandardParameters(string environment, string appId, string appVersion, string consumerKey, string consumerSecret)
 		{
-			initialized = true;
 		}
 	}
 }
