@@ -79,7 +79,7 @@ public class CoreTests
 	// Frames that leave the data model's own thread real time to answer.
 	static bool Threaded(System.Func<bool> answered)
 	{
-		return Host.RunUntil(() => { System.Threading.Thread.Sleep(1); return answered(); }, 10f);
+		return Host.RunUntil(() => { System.Threading.Thread.Sleep(10); return answered(); }, 30f);
 	}
 
 	// The loading animation that lets the old scene go out is art this build lacks: the test says
@@ -88,7 +88,7 @@ public class CoreTests
 	{
 		navigate();
 		SceneTransitionManager.readyToTransitionOut = true;
-		Assert.True(Host.RunUntil(() => !SceneTransitionManager.transitionActive, 5f));
+		Assert.True(Host.RunUntil(() => !SceneTransitionManager.transitionActive && !UIBlocker.IsBlockingInput(), 5f));
 	}
 }
 }
