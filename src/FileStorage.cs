@@ -1,6 +1,6 @@
 /// <summary>
-/// Keeper of the battle materials, made once at boot and kept for the whole run. Nothing asks it
-/// for anything yet.
+/// Keeper of the battle materials, made once at boot and kept for the whole run; no script asks
+/// anything of it.
 /// </summary>
 public class FileStorage : Singleton<FileStorage>
 {

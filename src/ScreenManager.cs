@@ -1,5 +1,5 @@
 /// <summary>
-/// Screen service, made once at boot and kept for the whole run. Nothing asks it for anything yet.
+/// Screen service, made once at boot and kept for the whole run; no script asks anything of it.
 /// </summary>
 public class ScreenManager : Singleton<ScreenManager>
 {
