@@ -3,7 +3,7 @@
 // OAuthSecret, EncryptionKey (every reply travels as "enc_body"; an empty value sends plain JSON),
 // DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns),
 // GachaCharacters (the ids a gacha draws from, else StartCharacters),
-// BoosterPrice; the defaults are the game's development settings.
+// BoosterPrice, RankingPeriodSeconds, RankingGiftId; the defaults are the game's development settings.
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -106,7 +106,8 @@ class User
 	public List<string> team = new List<string>();
 	public List<string> characterHistory = new List<string>();
 	public Dictionary<string, Dictionary<string, int>> mapHistory = new Dictionary<string, Dictionary<string, int>>();
-	public string mapId, levelId;
+	public string mapId, levelId, lastWeekWinner;
+	public JsonObject rankingReward;
 	public HashSet<string> friends = new HashSet<string>();
 	public List<string> friendRequests = new List<string>();
 	public List<Gift> gifts = new List<Gift>();
@@ -129,7 +130,7 @@ class World
 {
 	public static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNgYGBgAAAABQABh6FO1AAAAABJRU5ErkJggg==");
 	const long CoffeeTimeout = 24L * 3600 * 1000;
-	const long RankingPeriod = 7L * 24 * 3600 * 1000;
+	long rankingPeriod;
 
 	IConfiguration config;
 	Dictionary<string, string> sessionTokens = new Dictionary<string, string>();
@@ -138,15 +139,17 @@ class World
 	Dictionary<string, string> usersByLogin = new Dictionary<string, string>();
 	List<Notice> notices = new List<Notice>();
 	Dictionary<string, Match> matches = new Dictionary<string, Match>();
-	long rankingExpireAt = Now() + RankingPeriod;
+	long rankingExpireAt;
 	int nextId = 1;
 
 	public World(IConfiguration config)
 	{
 		this.config = config;
+		rankingPeriod = long.Parse(config["RankingPeriodSeconds"] ?? "604800") * 1000;
+		rankingExpireAt = Now() + rankingPeriod;
 		foreach (IConfigurationSection n in config.GetSection("Notices").GetChildren())
 		{
-			notices.Add(new Notice { id = NewId(), title = n["title"], description = n["description"], body = n["body"], start = Now(), end = Now() + RankingPeriod, frecuency = -1, order = notices.Count });
+			notices.Add(new Notice { id = NewId(), title = n["title"], description = n["description"], body = n["body"], start = Now(), end = Now() + 30L * 24 * 3600 * 1000, frecuency = -1, order = notices.Count });
 		}
 	}
 
@@ -187,10 +190,6 @@ class World
 		if (!string.IsNullOrEmpty(config["DataModelUrl"]))
 		{
 			reply["current_url"] = config["DataModelUrl"];
-		}
-		if (Now() > rankingExpireAt)
-		{
-			rankingExpireAt = Now() + RankingPeriod;
 		}
 		reply["ranking_expire_at"] = rankingExpireAt;
 		return reply;
@@ -277,8 +276,35 @@ class World
 		}
 	}
 
+	/// <summary>
+	/// When the ranking week is over, each player's friends ranking is settled: its leader is last
+	/// week's winner, and a leader with friends gets the top three as a reward.
+	/// </summary>
+	void CloseRankingWeek()
+	{
+		if (Now() <= rankingExpireAt)
+		{
+			return;
+		}
+		rankingExpireAt = Now() + rankingPeriod;
+		foreach (User u in users.Values)
+		{
+			List<User> ranked = Ranked(u, true);
+			u.lastWeekWinner = ranked[0].id;
+			if (ranked[0] == u && ranked.Count > 1)
+			{
+				u.rankingReward = new JsonObject();
+				for (int i = 0; i < Math.Min(3, ranked.Count); i++)
+				{
+					u.rankingReward[ranked[i].id] = new JsonObject { ["friendId"] = ranked[i].id, ["nickname"] = ranked[i].nickname, ["score"] = ranked[i].Score(), ["rank"] = i + 1, ["status"] = ranked[i].online ? "ONLINE" : "OFFLINE" };
+				}
+			}
+		}
+	}
+
 	public JsonObject Answer(Call call)
 	{
+		CloseRankingWeek();
 		string sid = call.ctx.Request.Cookies["sid"];
 		if (call.path == "/OAuth/request_temp_token")
 		{
@@ -340,7 +366,7 @@ class World
 		{
 			["id"] = f.id, ["nickname"] = f.nickname, ["rank"] = rank, ["score"] = f.Score(),
 			["pendingFriend"] = f.friendRequests.Contains(me.id), ["status"] = f.online ? "ONLINE" : "OFFLINE",
-			["coffeeTimeout"] = sent, ["lastWeekWinner"] = false
+			["coffeeTimeout"] = sent, ["lastWeekWinner"] = me.lastWeekWinner == f.id
 		};
 	}
 
@@ -681,8 +707,9 @@ class World
 			}
 			case "/ranking/rewards":
 			{
-				JsonObject ranking = new JsonObject();
-				return Ok(new JsonObject { ["giftId"] = null, ["RankingFriends"] = ranking });
+				JsonObject ranking = me.rankingReward ?? new JsonObject();
+				me.rankingReward = null;
+				return Ok(new JsonObject { ["giftId"] = ranking.Count > 0 ? config["RankingGiftId"] : null, ["RankingFriends"] = ranking });
 			}
 			case "/map/friends":
 			{
