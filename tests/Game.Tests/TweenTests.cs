@@ -57,6 +57,24 @@ public class TweenTests
 		Xunit.Assert.Equal(0f, sprite.Alpha, 3);
 	}
 
+	[Fact]
+	public void ThingiesLoadingGoesFromInToLoopToOutAsItsClipsAndFadesEnd()
+	{
+		Host.Reset();
+		ThingiesLoadingBehaviour loading = Host.Create<ThingiesLoadingBehaviour>();
+		tk2dSpineAnimation spine = loading.GetComponentInChildren<tk2dSpineAnimation>();
+		tk2dSprite black = loading.GetComponentInChildren<tk2dSprite>();
+
+		// The one-shot intro clip must end before the loop starts.
+		Xunit.Assert.True(Host.RunUntil(() => loading.CurrentState == ThingiesLoadingBehaviour.State.Loading_Loop, 1.5f));
+		Xunit.Assert.Equal(1f, black.Alpha, 3);
+
+		loading.IsReady = true;
+		Xunit.Assert.True(Host.RunUntil(() => loading.IsDone, 2.5f));
+		Xunit.Assert.Equal("Loading_Out", spine.animationName);
+		Xunit.Assert.Equal(0f, black.Alpha, 3);
+	}
+
 	static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, System.Action done)
 	{
 		yield return routine;
