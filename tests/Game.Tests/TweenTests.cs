@@ -40,6 +40,24 @@ public class TweenTests
 	}
 
 	[Fact]
+	public void FloatingDriftsDownThenFloatsUpAndDownForever()
+	{
+		Host.Reset();
+		FloatingBehaviour floating = Host.Create<FloatingBehaviour>();
+		Host.Step();
+		floating.StartFloat();
+
+		// Down 80 in 1.5 s, then each 3 s leg ends at the other extreme, loop after loop.
+		float[] ends = { -80f, 80f, -80f, 80f, -80f };
+		float[] legs = { 1.5f, 3f, 3f, 3f, 3f };
+		for (int i = 0; i < ends.Length; i++)
+		{
+			Host.RunUntil(() => false, legs[i]);
+			Xunit.Assert.InRange(floating.transform.localPosition.y, ends[i] - 5f, ends[i] + 5f);
+		}
+	}
+
+	[Fact]
 	public void BlackLayerWaitsForItsFadesAndHidesOnlyAfterTheFadeOut()
 	{
 		Host.Reset();
