@@ -83,6 +83,26 @@ public class Tk2dNguiTests
 		Xunit.Assert.True(button.animation.isPlaying);
 	}
 
+	[Fact]
+	public void ExplosionGoesBackToItsPoolWhenItsClipEnds()
+	{
+		Host.Reset();
+		ExplosionFx explosion = Host.Create<ExplosionFx>();
+		tk2dSpriteAnimator animator = explosion.GetComponentInChildren<tk2dSpriteAnimator>();
+		tk2dSpriteAnimationClip clip = new tk2dSpriteAnimationClip { name = "PuzzleExplosion_Line", fps = 30 };
+		clip.frames = new tk2dSpriteAnimationFrame[] { new tk2dSpriteAnimationFrame(), new tk2dSpriteAnimationFrame(), new tk2dSpriteAnimationFrame(), new tk2dSpriteAnimationFrame(), new tk2dSpriteAnimationFrame(), new tk2dSpriteAnimationFrame() };
+		animator.Library = new GameObject("library").AddComponent<tk2dSpriteAnimation>();
+		animator.Library.clips = new tk2dSpriteAnimationClip[] { clip };
+		GameObjectPool pool = new GameObject("pool").AddComponent<GameObjectPool>();
+
+		// Six frames at 30 fps: the explosion shows for 0.2 s, then the pool takes it back.
+		explosion.PlaySpriteAnim(Vector3.zero, ExplosionFx.Fx.Line, pool);
+		float start = Time.time;
+		Xunit.Assert.True(Host.RunUntil(() => !explosion.gameObject.activeSelf, 1f));
+		Xunit.Assert.InRange(Time.time - start, 0.19f, 0.25f);
+		Xunit.Assert.Same(explosion.gameObject, pool.GetGameObject());
+	}
+
 	static void Touch(TouchPhase phase, float y)
 	{
 		Host.SetTouches(new Touch { fingerId = 1, phase = phase, position = new Vector2(320, y) });
