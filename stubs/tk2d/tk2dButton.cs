@@ -1,6 +1,6 @@
 // Stand-in for 2D Toolkit's tk2dButton, in the modified shape the game's buttons derive from (virtual Awake, Start, Update and
 // Enabled; Id, Sprite, ResetSubscriptions). A press starts when the host's touch or mouse goes down over the button's
-// collider, seen through viewCamera; released over it, it plays the pressed sound, sends messageName to targetObject and
+// collider, seen through viewCamera; released over it, it shows the pressed sprite, sends messageName to targetObject and
 // raises ButtonPressedEvent. There is no audio device here: the button sounds are held, not played.
 using System.Collections;
 using UnityEngine;
