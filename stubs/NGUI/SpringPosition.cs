@@ -1,4 +1,5 @@
-// Stand-in for NGUI's SpringPosition: springs the local position to a target, then disables itself.
+// Stand-in for NGUI's SpringPosition: springs the local position to a target, then disables itself. It runs on Time.deltaTime;
+// ignoreTimeScale is only held (the game never scales time).
 using UnityEngine;
 
 public class SpringPosition : MonoBehaviour
