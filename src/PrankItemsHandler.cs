@@ -39,7 +39,6 @@ public class PrankItemsHandler : MonoBehaviour
 	{
 		_pvp = pvp;
 		_incomingItem = item;
-		Singleton<MatchManager>.instance.StoreItemsFromOpponent(((int)item).ToString());
 
 		PVPFeedback projectile = ((GameObject)Instantiate(_feedbackPrefab)).GetComponent<PVPFeedback>();
 		projectile.transform.parent = pvp.transform.parent;

@@ -39,7 +39,8 @@ public class SearchingOpponentPopupController : PopupController
 
 	private IEnumerator SearchCoroutine()
 	{
-		Singleton<MatchManager>.instance.StartMatchCoroutine();
+		// MatchManager joins the match channel on its next frame.
+		Singleton<MatchManager>.instance.state = MatchManager.State.startMatch;
 		while (Singleton<MatchManager>.instance.matchEnemy == null)
 		{
 			yield return 0;
