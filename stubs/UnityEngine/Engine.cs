@@ -19,7 +19,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string methodName;
 			public float due;
-			public float rate;
 		}
 
 		internal static List<GameObject> objects = new List<GameObject>();
@@ -28,7 +27,7 @@ namespace UnityEngine
 		internal static List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
 		internal static Dictionary<string, Type> levels = new Dictionary<string, Type>();
 		internal static List<Action> endOfFrame = new List<Action>();
-		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static Dictionary<ValueTuple<Type, string, bool>, MethodInfo> methods = new Dictionary<ValueTuple<Type, string, bool>, MethodInfo>();
 		const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		internal static Type FindType(string name)
@@ -45,7 +44,7 @@ namespace UnityEngine
 		// A message method by name anywhere in the class chain, private or public; one taking the value first when a value is sent.
 		internal static MethodInfo FindMethod(Type type, string name, object value)
 		{
-			string key = type.FullName + ":" + name + ":" + (value != null);
+			ValueTuple<Type, string, bool> key = ValueTuple.Create(type, name, value != null);
 			MethodInfo found;
 			if (methods.TryGetValue(key, out found))
 				return found;
@@ -280,15 +279,9 @@ namespace UnityEngine
 			{
 				if (i.due > Time.time)
 					continue;
-				if (i.rate >= 0f)
-					i.due += Math.Max(i.rate, Host.FixedStep);
-				else
-					invokes.Remove(i);
+				invokes.Remove(i);
 				if (i.owner.destroyed)
-				{
-					invokes.Remove(i);
 					continue;
-				}
 				MethodInfo m = FindMethod(i.owner.GetType(), i.methodName, null);
 				if (m != null)
 					Call(i.owner, m, null);

@@ -45,7 +45,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			Engine.invokes.Add(new Engine.Invocation { owner = this, methodName = methodName, due = Time.time + time, rate = -1f });
+			Engine.invokes.Add(new Engine.Invocation { owner = this, methodName = methodName, due = Time.time + time });
 		}
 
 		public static void print(object message)
