@@ -33,7 +33,8 @@ public static class Start
 		Application.LoadLevel(SceneTransitionManager.Scene.TitleScene.ToString());
 
 		SceneTransitionManager.Scene[] notYet = { SceneTransitionManager.Scene.Default, SceneTransitionManager.Scene.TitleScene, SceneTransitionManager.Scene._NULL };
-		bool done = Host.RunUntil(() => !notYet.Contains(SceneTransitionManager.CurrentScene) && !SceneTransitionManager.transitionActive, limit);
+		bool done = Host.RunUntil(() => Singleton<InitializationManager>.instance.CurrentState == InitializationManager.State.OnlineReady
+			&& !notYet.Contains(SceneTransitionManager.CurrentScene) && !SceneTransitionManager.transitionActive, limit);
 		Console.WriteLine(done
 			? "start: online; the router went to " + SceneTransitionManager.CurrentScene + " (" + Application.loadedLevelName + ")"
 			: "start: stopped after " + limit + " s in " + Application.loadedLevelName + ", state " + Singleton<InitializationManager>.instance.CurrentState);

@@ -11,10 +11,11 @@ namespace UnityEngine
 		public const float FixedStep = 1f / 30f;
 		const int PlaceholderDepth = 2;
 
-		// Destroys every object; Time back to 0; level registrations cleared.
+		// Destroys every object; Time back to 0; level registrations cleared; the scripts' static fields start again.
 		public static void Reset()
 		{
 			Engine.Reset();
+			Domain.Reload();
 		}
 
 		// When set, frames keep pace with the wall clock (30 a second, as on a device), so threads and the network

@@ -1,12 +1,12 @@
 namespace Game.Tests
 {
 	using System;
+	using System.Diagnostics;
 	using System.IO;
-	using UnityEngine;
 	using Xunit;
 
-	// The start, as a user runs it, against the server stand-in: the boot goes online and the router takes a new
-	// player into the tutorial.
+	// The start, run as a user runs it, against the server stand-in: the boot goes online and the router takes a new
+	// player into the tutorial, on a first run and again on a second run with the same persistent folder.
 	public class StartTests : IClassFixture<GameServerProcess>
 	{
 		readonly GameServerProcess server;
@@ -16,25 +16,31 @@ namespace Game.Tests
 			this.server = server;
 		}
 
+		string Run(string persistent)
+		{
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "Start.dll \"" + persistent + "\" 30");
+			start.WorkingDirectory = AppContext.BaseDirectory;
+			start.RedirectStandardOutput = true;
+			start.Environment["GAME_SERVER_URL"] = server.url;
+			using (Process process = Process.Start(start))
+			{
+				string log = process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
+				Assert.True(process.ExitCode == 0, log);
+				return log;
+			}
+		}
+
 		[Fact]
 		public void BootGoesOnlineAndRoutesANewPlayerToTheTutorial()
 		{
-			Host.Reset();
-			Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, server.url);
 			string persistent = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-			try
+			foreach (string log in new[] { Run(persistent), Run(persistent) })
 			{
-				Assert.Equal(0, Start.Main(new[] { persistent, "30" }));
-				Assert.Equal(InitializationManager.State.OnlineReady, Singleton<InitializationManager>.instance.CurrentState);
-				Assert.Equal(SceneTransitionManager.Scene.IntroTutorialScene, SceneTransitionManager.CurrentScene);
-				Assert.True(File.Exists(Path.Combine(persistent, "keyValue.db")));
+				Assert.Contains("State changed to: OnlineReady", log);
+				Assert.Contains("the router went to IntroTutorialScene", log);
 			}
-			finally
-			{
-				Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, null);
-				Host.RealTime = false;
-				Host.Reset();
-			}
+			Assert.True(File.Exists(Path.Combine(persistent, "keyValue.db")));
 		}
 	}
 }
