@@ -27,30 +27,14 @@ namespace Game.Tests
 
 		static bool Frames(Func<bool> cond)
 		{
-			Stopwatch clock = Stopwatch.StartNew();
-			while (!cond() && clock.ElapsedMilliseconds < 10000)
-			{
-				Host.Step();
-				System.Threading.Thread.Sleep(1);
-			}
-			return cond();
+			return GameServerProcess.Frames(cond);
 		}
 
 		// The session brings up the login scene and waits there until its guest button signs in.
 		UserProfile GuestLogin(string device)
 		{
-			Host.Reset();
-			MobageHelper.Instance.Logout();
-			AppConfig.InitEnvironment();
-			AppConfig.Server = server.url;
-			SystemInfo.deviceUniqueIdentifier = device;
+			server.Boot(device);
 			Host.RegisterLevel(SceneTransitionManager.Scene.LoginScene.ToString(), typeof(LoginController));
-			bool connected = false;
-			string db = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "dataModel.db");
-			Singleton<DataModelQueue>.instance.Enqueue(DataModelQueue.Request.Connect(db, (r) => connected = r.error == null));
-			Assert.True(Frames(() => connected));
-			GameStatesManager.instance.Init();
-			UserProfileManager.instance.ResetListCoffeeTimer();
 			SessionManager.instance.Init();
 
 			LoginController login = null;

@@ -48,6 +48,35 @@ namespace Game.Tests
 			process.Kill();
 			process.WaitForExit();
 		}
+
+		// Replies come over the network: frames run until the answer is back (or 10 s pass).
+		public static bool Frames(Func<bool> cond)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			while (!cond() && clock.ElapsedMilliseconds < 10000)
+			{
+				Host.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			return cond();
+		}
+
+		// A new play on this device, as the boot leaves it before the session starts: the data model connected,
+		// the game's state and profile managers set up, the server setting pointed here.
+		public void Boot(string device)
+		{
+			Host.Reset();
+			MobageHelper.Instance.Logout();
+			AppConfig.InitEnvironment();
+			AppConfig.Server = url;
+			SystemInfo.deviceUniqueIdentifier = device;
+			bool connected = false;
+			string db = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "dataModel.db");
+			Singleton<DataModelQueue>.instance.Enqueue(DataModelQueue.Request.Connect(db, (r) => connected = r.error == null));
+			Assert.True(Frames(() => connected));
+			GameStatesManager.instance.Init();
+			UserProfileManager.instance.ResetListCoffeeTimer();
+		}
 	}
 
 	// SessionManager against the server stand-in: the OAuth login, then each group of requests
@@ -66,16 +95,9 @@ namespace Game.Tests
 			Host.Reset();
 		}
 
-		// Replies come over the network: frames run until the answer is back (or 10 s pass).
 		static bool Frames(Func<bool> cond)
 		{
-			Stopwatch clock = Stopwatch.StartNew();
-			while (!cond() && clock.ElapsedMilliseconds < 10000)
-			{
-				Host.Step();
-				System.Threading.Thread.Sleep(1);
-			}
-			return cond();
+			return GameServerProcess.Frames(cond);
 		}
 
 		static T Call<T>(Action<Action<T>> send) where T : BaseResponse
@@ -88,17 +110,8 @@ namespace Game.Tests
 
 		UserProfile Login(string device)
 		{
-			Host.Reset();
-			AppConfig.InitEnvironment();
-			AppConfig.Server = server.url;
-			SystemInfo.deviceUniqueIdentifier = device;
+			server.Boot(device);
 			MobageHelper.Instance.LoginAsGuest();
-			bool connected = false;
-			string db = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "dataModel.db");
-			Singleton<DataModelQueue>.instance.Enqueue(DataModelQueue.Request.Connect(db, (r) => connected = r.error == null));
-			Assert.True(Frames(() => connected));
-			GameStatesManager.instance.Init();
-			UserProfileManager.instance.ResetListCoffeeTimer();
 			SessionManager.instance.Init();
 			Assert.True(Frames(() => SessionManager.instance.connectedState == SessionManager.ConnectedState.Connected));
 			return UserProfileManager.instance.UserProfile;
