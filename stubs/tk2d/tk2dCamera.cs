@@ -21,6 +21,11 @@ public class tk2dCamera : MonoBehaviour
 	private tk2dCameraResolutionOverride _resolutionOverride = new tk2dCameraResolutionOverride();
 
 	/// <summary>
+	/// The zoom the game tweens; nothing is rendered, so it is only held.
+	/// </summary>
+	public float ZoomFactor = 1f;
+
+	/// <summary>
 	/// The first tk2dCamera awakened that still exists.
 	/// </summary>
 	public static tk2dCamera Instance
