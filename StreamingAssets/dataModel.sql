@@ -46,8 +46,8 @@ INSERT INTO item VALUES (101, 'item_101_name', 'item_101_description', 1, 0, 1);
 INSERT INTO item VALUES (102, 'item_102_name', 'item_102_description', 1, 0, 1);
 INSERT INTO item VALUES (103, 'item_103_name', 'item_103_description', 1, 0, 1);
 INSERT INTO item VALUES (104, 'item_104_name', 'item_104_description', 1, 0, 1);
-INSERT INTO item VALUES (201, 'item_201_name', 'item_201_description', 2, 0, 1);
-INSERT INTO item VALUES (202, 'item_202_name', 'item_202_description', 2, 0, 1);
+INSERT INTO item VALUES (157, 'item_157_name', 'item_157_description', 2, 0, 1);
+INSERT INTO item VALUES (158, 'item_158_name', 'item_158_description', 2, 0, 1);
 INSERT INTO item VALUES (301, 'item_301_name', 'item_301_description', 3, 0, 1);
 INSERT INTO item VALUES (401, 'item_401_name', 'item_401_description', 4, 0, 1);
 
@@ -58,8 +58,8 @@ INSERT INTO shop VALUES (1, 101, 'item_101_name', 'item_101_description', 1, 100
 INSERT INTO shop VALUES (2, 102, 'item_102_name', 'item_102_description', 1, 100, 4, 1, '', '');
 INSERT INTO shop VALUES (3, 103, 'item_103_name', 'item_103_description', 1, 200, 4, 1, '', '');
 INSERT INTO shop VALUES (4, 104, 'item_104_name', 'item_104_description', 1, 200, 4, 1, '', '');
-INSERT INTO shop VALUES (5, 201, 'item_201_name', 'item_201_description', 0, 50, 4, 1, '', '');
-INSERT INTO shop VALUES (6, 202, 'item_202_name', 'item_202_description', 0, 50, 4, 1, '', '');
+INSERT INTO shop VALUES (5, 157, 'item_157_name', 'item_157_description', 0, 50, 4, 1, '', '');
+INSERT INTO shop VALUES (6, 158, 'item_158_name', 'item_158_description', 0, 50, 4, 1, '', '');
 INSERT INTO shop VALUES (7, 401, 'item_401_name', 'item_401_description', 4, 1, 5, 100, '', '');
 
 -- type: CharacterDataModel.Type (1 flammable .. 5 high voltage); rarity 0 common .. 3 super rare.
@@ -292,10 +292,10 @@ INSERT INTO localization VALUES ('item_103_name', 'Item 103', NULL, NULL);
 INSERT INTO localization VALUES ('item_103_description', 'A prank for your opponent.', NULL, NULL);
 INSERT INTO localization VALUES ('item_104_name', 'Item 104', NULL, NULL);
 INSERT INTO localization VALUES ('item_104_description', 'A prank for your opponent.', NULL, NULL);
-INSERT INTO localization VALUES ('item_201_name', 'Boost 201', NULL, NULL);
-INSERT INTO localization VALUES ('item_201_description', 'A boost for your next battle.', NULL, NULL);
-INSERT INTO localization VALUES ('item_202_name', 'Boost 202', NULL, NULL);
-INSERT INTO localization VALUES ('item_202_description', 'A boost for your next battle.', NULL, NULL);
+INSERT INTO localization VALUES ('item_157_name', 'Boost 157', NULL, NULL);
+INSERT INTO localization VALUES ('item_157_description', 'A boost for your next battle.', NULL, NULL);
+INSERT INTO localization VALUES ('item_158_name', 'Boost 158', NULL, NULL);
+INSERT INTO localization VALUES ('item_158_description', 'A boost for your next battle.', NULL, NULL);
 INSERT INTO localization VALUES ('item_301_name', 'Free food', NULL, NULL);
 INSERT INTO localization VALUES ('item_301_description', 'Food for free.', NULL, NULL);
 INSERT INTO localization VALUES ('item_401_name', 'Food', NULL, NULL);

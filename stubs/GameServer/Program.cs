@@ -528,11 +528,12 @@ class World
 				me.inventory.Remove(c);
 				me.team.Remove(c.id);
 				me.food += c.value;
+				// The seller's gain: the client adds it to its own count and shows it.
 				string docId = NewId();
 				JsonObject result = new JsonObject
 				{
 					["_id"] = docId, ["Type"] = "remove", ["Model"] = "UserCharacter",
-					["Update"] = new JsonObject { [me.id] = new JsonObject { ["docID"] = me.id, ["Foodresouces"] = me.food, ["Moneyresouces"] = 0, ["characterId"] = c.characterId, ["characterInventory"] = c.id, ["Items"] = new JsonObject() } },
+					["Update"] = new JsonObject { [me.id] = new JsonObject { ["docID"] = me.id, ["Foodresouces"] = c.value, ["Moneyresouces"] = 0, ["characterId"] = c.characterId, ["characterInventory"] = c.id, ["Items"] = new JsonObject() } },
 					["Remove"] = new JsonObject { [c.id] = new JsonObject { ["docID"] = c.id, ["instanceId"] = c.id, ["quantity"] = 1 } },
 					["Create"] = new JsonObject()
 				};

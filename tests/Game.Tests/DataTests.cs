@@ -55,7 +55,7 @@ public class DataTests : IDisposable
 		Xunit.Assert.Equal(GameLevelDataModel.BattleType.Boss, CacheManager.gameLevelDM["10103"].battleType);
 		Xunit.Assert.Equal(GameLevelDataModel.BattleType.PVP, CacheManager.gameLevelDM["10101"].battleType);
 		Xunit.Assert.Equal(4, CacheManager.pvpItemDM.Count);
-		Xunit.Assert.Equal(50, CacheManager.boostItemDM["201"].price);
+		Xunit.Assert.Equal(50, CacheManager.boostItemDM["157"].price);
 		Xunit.Assert.Equal(60, CacheManager.puzzleLevelDM["1"].timeLimit);
 		Xunit.Assert.Equal(2f, CacheManager.puzzleComboDM["3"].multiplier);
 		Xunit.Assert.Equal(2f, CacheManager.puzzleChainDM["3"].multiplier);

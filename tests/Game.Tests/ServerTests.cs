@@ -178,10 +178,10 @@ namespace Game.Tests
 			Assert.False(Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 100, 0, 0, 60, 0f, true, cb)).isFirstTime);
 
 			int food = UserProfileManager.instance.UserProfile.foodCount;
-			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.BuySingleBooster(new List<string> { "201" }, cb)).error);
+			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.BuySingleBooster(new List<string> { "157" }, cb)).error);
 			Assert.Equal(food - 50, UserProfileManager.instance.UserProfile.foodCount);
 			PvpResponse pvp = Call<PvpResponse>((cb) => SessionManager.instance.StartPvp("1", "10101", cb));
-			Assert.Equal(0, pvp.itemQuantity["201"]);
+			Assert.Equal(0, pvp.itemQuantity["157"]);
 		}
 
 		[Fact]
