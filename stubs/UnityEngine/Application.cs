@@ -40,8 +40,6 @@ namespace UnityEngine
 		public static int targetFrameRate = -1;
 		public static bool isPlaying = true;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static string openedURL;
-		public static bool quitRequested;
 
 		public static string loadedLevelName
 		{
@@ -86,20 +84,16 @@ namespace UnityEngine
 
 		public static void OpenURL(string url)
 		{
-			openedURL = url;
 			Debug.Log("OpenURL " + url);
 		}
 
 		public static void Quit()
 		{
-			quitRequested = true;
 		}
 
 		internal static void Reset()
 		{
 			levelName = "";
-			openedURL = null;
-			quitRequested = false;
 		}
 	}
 }
