@@ -153,12 +153,6 @@ namespace UnityEngine
 			return tmax >= tmin && tmax >= 0f;
 		}
 
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
 		public override string ToString()
 		{
 			return string.Format("Center: {0}, Extents: {1}", boundsCenter, boundsExtents);
