@@ -703,8 +703,16 @@ class World
 			}
 			case "/ranking":
 			{
-				List<User> ranked = Ranked(me, true).Where(u => u.mapHistory.Values.Any(m => m.ContainsKey(call["levelId"] ?? ""))).ToList();
-				return FriendList(me, ranked, call, call["levelId"]);
+				// A level's ranking orders and shows each player's best score on that level.
+				string levelId = call["levelId"] ?? "";
+				Func<User, int> levelScore = u => u.mapHistory.Values.Where(m => m.ContainsKey(levelId)).Max(m => m[levelId]);
+				List<User> ranked = Ranked(me, true).Where(u => u.mapHistory.Values.Any(m => m.ContainsKey(levelId))).OrderByDescending(levelScore).ToList();
+				JsonObject reply = FriendList(me, ranked, call, call["levelId"]);
+				foreach (var f in (JsonObject)reply["result"]["friends"])
+				{
+					f.Value["score"] = levelScore(users[f.Key]);
+				}
+				return reply;
 			}
 			case "/ranking/rewards":
 			{
