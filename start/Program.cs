@@ -70,6 +70,7 @@ public static class Start
 		info.WorkingDirectory = AppContext.BaseDirectory;
 		info.RedirectStandardOutput = true;
 		Process process = Process.Start(info);
+		process.BeginOutputReadLine();
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!Answers(server) && clock.ElapsedMilliseconds < 20000)
 			System.Threading.Thread.Sleep(100);
