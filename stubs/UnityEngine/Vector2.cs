@@ -101,7 +101,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
 		public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
 
 		public override string ToString()
