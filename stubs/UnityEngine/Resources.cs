@@ -64,11 +64,6 @@ namespace UnityEngine
 	{
 		Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
-		public Object Load(string name)
-		{
-			return Load(name, typeof(GameObject));
-		}
-
 		public Object Load(string name, Type type)
 		{
 			string key = type.FullName + ":" + name;
