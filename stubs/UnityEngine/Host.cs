@@ -43,16 +43,10 @@ namespace UnityEngine
 			return cond();
 		}
 
-		// The device's input as the host sets it: touches this frame, the mouse, held keys.
+		// The device's input as the host sets it: touches this frame, held keys.
 		public static void SetTouches(params Touch[] touches)
 		{
 			Input.touches = touches;
-		}
-
-		public static void SetMouse(Vector3 position, bool buttonHeld)
-		{
-			Input.mouse = position;
-			Input.buttons[0] = buttonHeld;
 		}
 
 		public static void SetKey(KeyCode key, bool held)
@@ -61,13 +55,6 @@ namespace UnityEngine
 				Input.keys.Add(key);
 			else
 				Input.keys.Remove(key);
-		}
-
-		// The app going to the background (true) or coming back (false): OnApplicationPause to every active script.
-		public static void Pause(bool paused)
-		{
-			foreach (Object o in Object.FindObjectsOfType(typeof(MonoBehaviour)))
-				Engine.Lifecycle((Component)o, "OnApplicationPause", paused);
 		}
 
 		public static T Create<T>() where T : Component

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: touches, mouse, keys and gyro hold what the host sets (Host.SetTouches/SetMouse/SetKey).
+// Stand-in for UnityEngine.Input: touches and keys hold what the host sets (Host.SetTouches/SetKey); the mouse stays still and up.
 using System.Collections.Generic;
 
 namespace UnityEngine
