@@ -89,13 +89,13 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Lifecycle(Component c, string name, params object[] args)
+		internal static void Lifecycle(Component c, string name)
 		{
 			if (c.destroyed || !(c is MonoBehaviour))
 				return;
-			MethodInfo m = FindMethod(c.GetType(), name, args.Length > 0 ? args[0] : null);
+			MethodInfo m = FindMethod(c.GetType(), name, null);
 			if (m != null)
-				Call(c, m, args.Length > 0 && m.GetParameters().Length == 1 ? args : null);
+				Call(c, m, null);
 		}
 
 		static void Awake(Component c)
