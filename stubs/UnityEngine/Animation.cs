@@ -7,10 +7,8 @@ namespace UnityEngine
 	{
 		Default = 0,
 		Once = 1,
-		Clamp = 1,
 		Loop = 2,
-		PingPong = 4,
-		ClampForever = 8
+		PingPong = 4
 	}
 
 	public class AnimationState
@@ -27,7 +25,7 @@ namespace UnityEngine
 		internal bool Ends(WrapMode owner)
 		{
 			WrapMode mode = wrapMode != WrapMode.Default ? wrapMode : owner;
-			return mode != WrapMode.Loop && mode != WrapMode.PingPong && mode != WrapMode.ClampForever;
+			return mode != WrapMode.Loop && mode != WrapMode.PingPong;
 		}
 
 		public float time
