@@ -29,8 +29,6 @@ public class UIFont : MonoBehaviour
 {
 	public enum SymbolStyle
 	{
-		None,
-		Uncolored,
 		Colored
 	}
 

@@ -16,14 +16,7 @@ public class UIAnchor : MonoBehaviour
 {
 	public enum Side
 	{
-		BottomLeft,
-		Left,
 		TopLeft,
-		Top,
-		TopRight,
-		Right,
-		BottomRight,
-		Bottom,
 		Center
 	}
 

@@ -7,14 +7,7 @@ public abstract class UIWidget : MonoBehaviour
 	public enum Pivot
 	{
 		TopLeft,
-		Top,
-		TopRight,
-		Left,
-		Center,
-		Right,
-		BottomLeft,
-		Bottom,
-		BottomRight
+		Center
 	}
 
 	[SerializeField]

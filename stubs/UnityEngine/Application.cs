@@ -27,8 +27,7 @@ namespace UnityEngine
 	{
 		English = 10,
 		Japanese = 22,
-		Spanish = 34,
-		Unknown = 42
+		Spanish = 34
 	}
 
 	public static class Application

@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		Began,
 		Moved,
-		Stationary,
 		Ended,
 		Canceled
 	}
