@@ -50,11 +50,6 @@ namespace UnityEngine
 			get { return gameObject.rigidbody; }
 		}
 
-		public GUIText guiText
-		{
-			get { return gameObject.guiText; }
-		}
-
 		public Component GetComponent(Type type)
 		{
 			return gameObject.GetComponent(type);

@@ -61,11 +61,6 @@ namespace UnityEngine
 			get { return GetComponent<Rigidbody>(); }
 		}
 
-		public GUIText guiText
-		{
-			get { return GetComponent<GUIText>(); }
-		}
-
 		public int layer
 		{
 			get { return objectLayer; }
