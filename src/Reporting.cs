@@ -1,13 +1,9 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// Analytics: tutorial progress, screen changes, game events and errors. There is no analytics
-/// service to send them to, so each one is written to the log and kept in events.
+/// service to send them to, so each one is written to the log.
 /// </summary>
 public class Reporting : Singleton<Reporting>
 {
-	public List<string> events = new List<string>();
-
 	public void TrackTutorialEvent(string step)
 	{
 		Report("TUTORIAL", "{\"step\":\"" + step + "\"}", "TUTORIAL", false);
@@ -23,16 +19,15 @@ public class Reporting : Singleton<Reporting>
 	/// </summary>
 	public void Report(string eventName, string payload, string category, bool flush)
 	{
-		string entry = category + " " + eventName + " " + payload;
-		events.Add(entry);
-		Log.Debug("Reporting: " + entry);
+		Log.Debug("Reporting: " + category + " " + eventName + " " + payload);
 	}
 
 	/// <summary>
-	/// Log.Error calls this, so it keeps the message without logging it again.
+	/// Log.Error calls this with the scene appended; written at debug level, so it does not come
+	/// back here.
 	/// </summary>
 	public void Error(string message)
 	{
-		events.Add("ERROR " + message);
+		Log.Debug("Reporting: ERROR " + message);
 	}
 }
