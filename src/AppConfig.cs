@@ -12,14 +12,12 @@ public static class AppConfig
 	public enum EnvironmentType
 	{
 		Development,
-		Staging,
 		Production
 	}
 
 	public enum Platform
 	{
-		Android,
-		iOS
+		Android
 	}
 
 	public const string SERVER_SETTING_VARIABLE = "GAME_SERVER_URL";
