@@ -14,7 +14,6 @@ public class AudioManager : Singleton<AudioManager>
 	public class RepeatingSfx
 	{
 		public AudioClip clip;
-		public float fadeTime;
 
 		public void Stop(float fadeTime = 0f)
 		{
@@ -24,7 +23,6 @@ public class AudioManager : Singleton<AudioManager>
 
 	private List<RepeatingSfx> _repeatingSfx = new List<RepeatingSfx>();
 	private AudioClip _music;
-	private bool _musicLoop;
 	private bool _musicPlaying;
 	private float _musicVolume = 1f;
 	private float _sfxVolume = 1f;
@@ -56,7 +54,6 @@ public class AudioManager : Singleton<AudioManager>
 		if (_musicPlaying && clip == _music)
 			return;
 		_music = clip;
-		_musicLoop = loop;
 		_musicPlaying = clip != null;
 	}
 
@@ -71,7 +68,7 @@ public class AudioManager : Singleton<AudioManager>
 
 	public RepeatingSfx PlayRepeatingSfx(AudioClip clip, float fadeTime = 0f)
 	{
-		RepeatingSfx sfx = new RepeatingSfx{ clip = clip, fadeTime = fadeTime };
+		RepeatingSfx sfx = new RepeatingSfx{ clip = clip };
 		_repeatingSfx.Add(sfx);
 		return sfx;
 	}
