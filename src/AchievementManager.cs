@@ -3,7 +3,8 @@ using System.Collections.Generic;
 /// <summary>
 /// Achievements the player has just reached, waiting to be announced. ShowAchievements announces
 /// the oldest with its notification popup; NotificationsPopUpManager calls it when the screen is
-/// free, so they come one after another.
+/// free, so they come one after another. No script here reports a reached achievement to it, so
+/// the queue stays empty.
 /// </summary>
 public class AchievementManager : Singleton<AchievementManager>
 {
@@ -12,14 +13,6 @@ public class AchievementManager : Singleton<AchievementManager>
 	public int Count
 	{
 		get { return _pending.Count; }
-	}
-
-	/// <summary>
-	/// For the session's handling of a server reply that reports an achievement reached.
-	/// </summary>
-	public void Add(string achievementName, string achievementDescription)
-	{
-		_pending.Enqueue(new KeyValuePair<string, string>(achievementName, achievementDescription));
 	}
 
 	public void ShowAchievements()
