@@ -618,7 +618,14 @@ class World
 				{
 					return Fail("API", "Not enough stamina");
 				}
-				if (me.energy > 0) { me.energy--; } else { me.coffee--; }
+				if (me.energy > 0)
+				{
+					me.energy--;
+				}
+				else
+				{
+					me.coffee--;
+				}
 				if (call.path == "/boss/stamina")
 				{
 					return Ok(null, me);
