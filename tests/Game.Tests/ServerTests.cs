@@ -28,6 +28,7 @@ namespace Game.Tests
 			start.WorkingDirectory = AppContext.BaseDirectory;
 			start.RedirectStandardOutput = true;
 			process = Process.Start(start);
+			process.BeginOutputReadLine();
 			Stopwatch clock = Stopwatch.StartNew();
 			while (clock.ElapsedMilliseconds < 20000)
 			{
