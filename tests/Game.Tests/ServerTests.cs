@@ -155,6 +155,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnExpiredSessionLogsInAgain()
+		{
+			Login("expired");
+			Session session = (Session)typeof(SessionManager).GetField("_session", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(SessionManager.instance);
+			session.sessionCookie = "sid=gone";
+
+			Assert.Equal(Error.Code.SessionExpired, Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).error.code);
+			Assert.True(Frames(() => SessionManager.instance.connectedState == SessionManager.ConnectedState.Connected));
+			Assert.Null(Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).error);
+		}
+
+		[Fact]
 		public void BossScoreIsFirstTimeOnceAndPvpSpendsBoughtBoosters()
 		{
 			Login("scores");
