@@ -63,6 +63,7 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
+			MobageHelper.Instance.Logout();
 			Host.Reset();
 		}
 
