@@ -93,6 +93,7 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
+			MobageHelper.Instance.Logout();
 			Host.Reset();
 		}
 
@@ -164,6 +165,18 @@ namespace Game.Tests
 			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.UpdateTeam(new string[0], new string[0], cb)).error);
 			Assert.Empty(UserProfileManager.instance.UserProfile.characterTeam);
 			Assert.True(UserProfileManager.instance.UserProfile.characterInventory.ContainsKey(starter));
+		}
+
+		[Fact]
+		public void AnExpiredSessionLogsInAgain()
+		{
+			Login("expired");
+			Session session = (Session)typeof(SessionManager).GetField("_session", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(SessionManager.instance);
+			session.sessionCookie = "sid=gone";
+
+			Assert.Equal(Error.Code.SessionExpired, Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).error.code);
+			Assert.True(Frames(() => SessionManager.instance.connectedState == SessionManager.ConnectedState.Connected));
+			Assert.Null(Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).error);
 		}
 
 		[Fact]
