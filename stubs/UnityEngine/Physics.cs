@@ -70,7 +70,7 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
+		internal const int DefaultRaycastLayers = ~(1 << 2);
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{

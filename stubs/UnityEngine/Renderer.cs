@@ -128,7 +128,7 @@ namespace UnityEngine
 		{
 		}
 
-		public Texture2D(int width, int height)
+		internal Texture2D(int width, int height)
 		{
 			w = width;
 			h = height;

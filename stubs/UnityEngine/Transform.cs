@@ -112,23 +112,6 @@ namespace UnityEngine
 			get { return children.Count; }
 		}
 
-		public Transform GetChild(int index)
-		{
-			return children[index];
-		}
-
-		public Transform Find(string name)
-		{
-			Transform t = this;
-			foreach (string part in name.Split('/'))
-			{
-				t = t.children.Find(c => c.name == part);
-				if (t == null)
-					return null;
-			}
-			return t;
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return children.ToArray().GetEnumerator();

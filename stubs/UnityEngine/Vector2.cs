@@ -27,7 +27,7 @@ namespace UnityEngine
 			get { return x * x + y * y; }
 		}
 
-		public Vector2 normalized
+		internal Vector2 normalized
 		{
 			get
 			{

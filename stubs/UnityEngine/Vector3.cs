@@ -44,7 +44,7 @@ namespace UnityEngine
 			get { return x * x + y * y + z * z; }
 		}
 
-		public Vector3 normalized
+		internal Vector3 normalized
 		{
 			get
 			{
@@ -58,7 +58,7 @@ namespace UnityEngine
 			this = normalized;
 		}
 
-		public static float Dot(Vector3 a, Vector3 b)
+		internal static float Dot(Vector3 a, Vector3 b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z;
 		}

@@ -1,5 +1,6 @@
 namespace Game.Tests
 {
+	using System.Collections.Generic;
 	using System.Reflection;
 	using UnityEngine;
 	using Xunit;
@@ -19,9 +20,12 @@ namespace Game.Tests
 			UIFuryBackground fury = Host.Create<UIFuryBackground>();
 			Set(fury, "_furyRaysClonesTotal", 3);
 			Host.Step();
-			Transform container = fury.transform.Find("_furyContainer");
-			Assert.Equal(3, container.childCount);
-			Transform top = container.GetChild(2);
+			Transform container = ((GameObject)typeof(UIFuryBackground).GetField("_furyContainer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fury)).transform;
+			List<Transform> clones = new List<Transform>();
+			foreach (Transform clone in container)
+				clones.Add(clone);
+			Assert.Equal(3, clones.Count);
+			Transform top = clones[2];
 			Assert.Equal(1100f, top.localPosition.y, 2);
 
 			fury.Show(true);
@@ -29,7 +33,7 @@ namespace Game.Tests
 			Assert.Equal(1100f + 2000f / 30f, top.localPosition.y, 2);
 			Host.RunUntil(() => top.localPosition.y < 0f, 1f);
 			Assert.Equal(-1100f, top.localPosition.y, 2);
-			Assert.Equal(17 * 2000f / 30f, container.GetChild(0).localPosition.y + 1100f, 1);
+			Assert.Equal(17 * 2000f / 30f, clones[0].localPosition.y + 1100f, 1);
 		}
 
 		[Fact]
