@@ -40,6 +40,24 @@ public class TweenTests
 	}
 
 	[Fact]
+	public void FloatingDriftsDownThenFloatsUpAndDownForever()
+	{
+		Host.Reset();
+		FloatingBehaviour floating = Host.Create<FloatingBehaviour>();
+		Host.Step();
+		floating.StartFloat();
+
+		// Down 80 in 1.5 s, then each 3 s leg ends at the other extreme, loop after loop.
+		float[] ends = { -80f, 80f, -80f, 80f, -80f };
+		float[] legs = { 1.5f, 3f, 3f, 3f, 3f };
+		for (int i = 0; i < ends.Length; i++)
+		{
+			Host.RunUntil(() => false, legs[i]);
+			Xunit.Assert.InRange(floating.transform.localPosition.y, ends[i] - 5f, ends[i] + 5f);
+		}
+	}
+
+	[Fact]
 	public void BlackLayerWaitsForItsFadesAndHidesOnlyAfterTheFadeOut()
 	{
 		Host.Reset();
@@ -55,6 +73,24 @@ public class TweenTests
 		Xunit.Assert.True(layer.renderer.enabled);
 		Xunit.Assert.True(Host.RunUntil(() => !layer.renderer.enabled, 0.5f));
 		Xunit.Assert.Equal(0f, sprite.Alpha, 3);
+	}
+
+	[Fact]
+	public void ThingiesLoadingGoesFromInToLoopToOutAsItsClipsAndFadesEnd()
+	{
+		Host.Reset();
+		ThingiesLoadingBehaviour loading = Host.Create<ThingiesLoadingBehaviour>();
+		tk2dSpineAnimation spine = loading.GetComponentInChildren<tk2dSpineAnimation>();
+		tk2dSprite black = loading.GetComponentInChildren<tk2dSprite>();
+
+		// The one-shot intro clip must end before the loop starts.
+		Xunit.Assert.True(Host.RunUntil(() => loading.CurrentState == ThingiesLoadingBehaviour.State.Loading_Loop, 1.5f));
+		Xunit.Assert.Equal(1f, black.Alpha, 3);
+
+		loading.IsReady = true;
+		Xunit.Assert.True(Host.RunUntil(() => loading.IsDone, 2.5f));
+		Xunit.Assert.Equal("Loading_Out", spine.animationName);
+		Xunit.Assert.Equal(0f, black.Alpha, 3);
 	}
 
 	static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, System.Action done)
