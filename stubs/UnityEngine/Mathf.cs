@@ -6,8 +6,8 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
-		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
+		internal const float Deg2Rad = PI / 180f;
+		internal const float Rad2Deg = 180f / PI;
 		public const float Infinity = float.PositiveInfinity;
 
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
