@@ -25,7 +25,7 @@ INSERT INTO CONSTANT VALUES ('recycle_base_return', '10');
 INSERT INTO CONSTANT VALUES ('recycle_growth_per_power', '1');
 INSERT INTO CONSTANT VALUES ('coffee_gift_timeout_hours', '24');
 INSERT INTO CONSTANT VALUES ('game_center_prefix_id', 'ach_');
-INSERT INTO CONSTANT VALUES ('last_map', '1');
+INSERT INTO CONSTANT VALUES ('last_map', '2');
 
 -- INITIAL_CHARACTER: the tutorial team {slot:character id,...}; INITIAL_CHARACTER_IN_LAB: the
 -- character the tutorial's gacha gives {slot:character id}.
@@ -39,8 +39,9 @@ CREATE TABLE ASSET_BUNDLES (id INTEGER PRIMARY KEY, priority INTEGER, iphone_has
 INSERT INTO ASSET_BUNDLES VALUES (10001, 1, '', '', '');
 INSERT INTO ASSET_BUNDLES VALUES (20001, 1, '', '', '');
 INSERT INTO ASSET_BUNDLES VALUES (30001, 1, '', '', '');
+INSERT INTO ASSET_BUNDLES VALUES (30002, 1, '', '', '');
 
--- type 1: PvP item, 2: boost item; 301 free food and 401 food are other items.
+-- type 1: PvP item, 2: boost item; 301 free food, 302 coffee, 401 food and 501 crystals are other items.
 CREATE TABLE item (id INTEGER PRIMARY KEY, key_name TEXT, key_description TEXT, type INTEGER, is_tradable INTEGER, is_enabled INTEGER);
 INSERT INTO item VALUES (101, 'item_101_name', 'item_101_description', 1, 0, 1);
 INSERT INTO item VALUES (102, 'item_102_name', 'item_102_description', 1, 0, 1);
@@ -49,7 +50,9 @@ INSERT INTO item VALUES (104, 'item_104_name', 'item_104_description', 1, 0, 1);
 INSERT INTO item VALUES (157, 'item_157_name', 'item_157_description', 2, 0, 1);
 INSERT INTO item VALUES (158, 'item_158_name', 'item_158_description', 2, 0, 1);
 INSERT INTO item VALUES (301, 'item_301_name', 'item_301_description', 3, 0, 1);
+INSERT INTO item VALUES (302, 'item_302_name', 'item_302_description', 3, 0, 1);
 INSERT INTO item VALUES (401, 'item_401_name', 'item_401_description', 4, 0, 1);
+INSERT INTO item VALUES (501, 'item_501_name', 'item_501_description', 5, 0, 1);
 
 -- item_type: ShopDataModel.ShopItemType (1 PvP, 3 stamina, 4 food, 5 crystal); payment_type:
 -- PurchaseCurrency (4 food, 5 crystals).
@@ -61,15 +64,17 @@ INSERT INTO shop VALUES (4, 104, 'item_104_name', 'item_104_description', 1, 200
 INSERT INTO shop VALUES (5, 157, 'item_157_name', 'item_157_description', 0, 50, 4, 1, '', '');
 INSERT INTO shop VALUES (6, 158, 'item_158_name', 'item_158_description', 0, 50, 4, 1, '', '');
 INSERT INTO shop VALUES (7, 401, 'item_401_name', 'item_401_description', 4, 1, 5, 100, '', '');
+INSERT INTO shop VALUES (8, 302, 'item_302_name', 'item_302_description', 3, 1, 5, 1, '', '');
+INSERT INTO shop VALUES (9, 501, 'item_501_name', 'item_501_description', 5, 10, 5, 10, '', '');
 
--- type: CharacterDataModel.Type (1 flammable .. 5 high voltage); rarity 0 common .. 3 super rare.
+-- type: CharacterDataModel.Type (1 flammable .. 5 high voltage); rarity 1 common .. 4 super rare.
 -- Evolutions of a family follow its first by id; evolution 0 is a special character.
 CREATE TABLE character (id INTEGER PRIMARY KEY, key_name TEXT, key_description TEXT, type INTEGER, rarity INTEGER, power INTEGER, max_power INTEGER, max_level INTEGER, evolution INTEGER, max_evolution INTEGER, key_growth_curve TEXT, price INTEGER, skill_id1 INTEGER, skill_id2 INTEGER, skill_id3 INTEGER, unlock_player_level INTEGER, asset_bundle_id INTEGER, is_tradable INTEGER, is_enabled INTEGER);
-INSERT INTO character VALUES (1, 'character_1_name', 'character_1_description', 1, 0, 100, 200, 5, 1, 2, 'normal', 50, 1, 0, 0, 1, 1, 1, 1);
-INSERT INTO character VALUES (2, 'character_2_name', 'character_2_description', 1, 1, 200, 400, 5, 2, 2, 'normal', 100, 1, 0, 0, 1, 1, 1, 1);
-INSERT INTO character VALUES (3, 'character_3_name', 'character_3_description', 2, 0, 100, 200, 5, 1, 2, 'normal', 50, 2, 0, 0, 1, 1, 1, 1);
-INSERT INTO character VALUES (4, 'character_4_name', 'character_4_description', 2, 1, 200, 400, 5, 2, 2, 'normal', 100, 2, 0, 0, 1, 1, 1, 1);
-INSERT INTO character VALUES (5, 'character_5_name', 'character_5_description', 3, 2, 150, 300, 5, 0, 0, 'normal', 80, 1, 0, 0, 1, 1, 1, 1);
+INSERT INTO character VALUES (1, 'character_1_name', 'character_1_description', 1, 1, 100, 200, 5, 1, 2, 'normal', 50, 1, 0, 0, 1, 1, 1, 1);
+INSERT INTO character VALUES (2, 'character_2_name', 'character_2_description', 1, 2, 200, 400, 5, 2, 2, 'normal', 100, 1, 0, 0, 1, 1, 1, 1);
+INSERT INTO character VALUES (3, 'character_3_name', 'character_3_description', 2, 1, 100, 200, 5, 1, 2, 'normal', 50, 2, 0, 0, 1, 1, 1, 1);
+INSERT INTO character VALUES (4, 'character_4_name', 'character_4_description', 2, 2, 200, 400, 5, 2, 2, 'normal', 100, 2, 0, 0, 1, 1, 1, 1);
+INSERT INTO character VALUES (5, 'character_5_name', 'character_5_description', 3, 3, 150, 300, 5, 0, 0, 'normal', 80, 1, 0, 0, 1, 1, 1, 1);
 
 -- exp: the food a level costs; value: the growth reached at a level (max_level's is the top).
 CREATE TABLE character_level (id INTEGER PRIMARY KEY, curve TEXT, level INTEGER, exp INTEGER);
@@ -92,16 +97,21 @@ INSERT INTO skill VALUES (2, 'skill_2_name', 'skill_2_description', 3, 1, 3, 0, 
 
 CREATE TABLE map (id INTEGER PRIMARY KEY, key_name TEXT, key_description TEXT, asset_bundle_id INTEGER, event_id INTEGER);
 INSERT INTO map VALUES (1, 'map_1_name', 'map_1_description', 1, 0);
+INSERT INTO map VALUES (2, 'map_2_name', 'map_2_description', 2, 0);
 
 CREATE TABLE zone (id INTEGER PRIMARY KEY, key_name TEXT, key_description TEXT, map_id TEXT, game_level_num INTEGER, start_game_level_id INTEGER, release_zone_id TEXT, release_map_id INTEGER);
-INSERT INTO zone VALUES (101, 'zone_101_name', 'zone_101_description', '1', 3, 10101, '', 0);
+INSERT INTO zone VALUES (101, 'zone_101_name', 'zone_101_description', '1', 5, 10101, '', 0);
+INSERT INTO zone VALUES (201, 'zone_201_name', 'zone_201_description', '2', 1, 20101, '', 0);
 
 -- Level ids are map, zone and level (10101 is map 1, zone 01, level 01). battle_type: 1 PvP,
 -- else the boss kind (2 normal, 21 flood, 41 word).
 CREATE TABLE game_level (id INTEGER PRIMARY KEY, zone_id INTEGER, game_level_no INTEGER, battle_type INTEGER, puzzle_level_id INTEGER, next_game_level_id TEXT, point_to_complete INTEGER, gift_character_id INTEGER, max_character_inventory INTEGER, asset_bundle_id INTEGER, key_player_rank TEXT, key_player_title TEXT);
 INSERT INTO game_level VALUES (10101, 101, 1, 1, 1, '10102', 3, 1, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
 INSERT INTO game_level VALUES (10102, 101, 2, 1, 1, '10103', 3, 2, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
-INSERT INTO game_level VALUES (10103, 101, 3, 2, 2, '', 3, 3, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
+INSERT INTO game_level VALUES (10103, 101, 3, 2, 2, '10104', 3, 3, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
+INSERT INTO game_level VALUES (10104, 101, 4, 21, 2, '10105', 3, 1, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
+INSERT INTO game_level VALUES (10105, 101, 5, 41, 2, '20101', 3, 2, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
+INSERT INTO game_level VALUES (20101, 201, 1, 1, 1, '', 3, 1, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
 
 CREATE TABLE puzzle_level (id INTEGER PRIMARY KEY, existing_probability INTEGER, nonexisting_probability INTEGER, drop_pattern_id INTEGER, score_threshold1 INTEGER, score_threshold2 INTEGER, score_threshold3 INTEGER, time_limit INTEGER);
 INSERT INTO puzzle_level VALUES (1, 50, 50, 1, 1000, 2000, 3000, 60);
@@ -131,10 +141,10 @@ CREATE TABLE boss_shadow (id INTEGER PRIMARY KEY, key_name TEXT, game_level_id I
 INSERT INTO boss_shadow VALUES (1, 'boss_1_name', 10103, 'ui_boss_time', 20, 5, 10, 2, 1, 3, 1.0, 3.0, 1, '50,50', 1, '50,50');
 
 CREATE TABLE boss_flood (id INTEGER PRIMARY KEY, key_name TEXT, game_level_id INTEGER, rise_rate REAL, rise_rate_update REAL, rise_rate_increase REAL, pause_min_time REAL, pause_max_time REAL, drain_per_piece REAL);
-INSERT INTO boss_flood VALUES (1, 'boss_1_name', 10103, 1.0, 5.0, 0.1, 1.0, 2.0, 0.5);
+INSERT INTO boss_flood VALUES (1, 'boss_1_name', 10104, 1.0, 5.0, 0.1, 1.0, 2.0, 0.5);
 
 CREATE TABLE boss_word (id INTEGER PRIMARY KEY, key_name TEXT, game_level_id INTEGER, word TEXT, min_movements_between_pieces INTEGER, max_movements_between_pieces INTEGER, min_time_to_recycle_pieces REAL, max_time_to_recycle_pieces REAL);
-INSERT INTO boss_word VALUES (1, 'boss_1_name', 10103, 'FOOD', 2, 4, 2.0, 4.0);
+INSERT INTO boss_word VALUES (1, 'boss_1_name', 10105, 'FOOD', 2, 4, 2.0, 4.0);
 
 -- Looked up by MatchManager.MatchPuzzleType (2, 21, 41); arg1 is the continue time or sponges.
 CREATE TABLE boss_shop (id INTEGER PRIMARY KEY, key_name TEXT, key_description TEXT, price_increment INTEGER, price_base INTEGER, payment_type INTEGER, arg1 INTEGER, arg2 INTEGER, arg3 TEXT);
@@ -143,7 +153,7 @@ INSERT INTO boss_shop VALUES (21, 'ui_boss_time', 'ui_boss_flood_description', 5
 INSERT INTO boss_shop VALUES (41, 'ui_boss_time', 'ui_boss_word_description', 5, 10, 5, 15, 0, '');
 
 CREATE TABLE enemy_party (id INTEGER PRIMARY KEY, game_level INTEGER, character_id1 INTEGER, character_id2 INTEGER, character_id3 INTEGER, character_id4 INTEGER, character_id5 INTEGER, character_id6 INTEGER, item_id1 INTEGER, item_id1_probability INTEGER, item_id2 INTEGER, item_id2_probability INTEGER, item_id3 INTEGER, item_id3_probability INTEGER, item_interval INTEGER, score_min INTEGER, score_max INTEGER);
-INSERT INTO enemy_party VALUES (1, 1, 1, 3, 0, 0, 0, 0, 101, 30, 102, 30, 103, 30, 10, 500, 1500);
+INSERT INTO enemy_party VALUES (1, 1, 1, 3, 2, 4, 5, 1, 101, 30, 102, 30, 103, 30, 10, 500, 1500);
 
 CREATE TABLE gacha (id INTEGER PRIMARY KEY, key_name TEXT, key_description TEXT, key_info TEXT, item_id INTEGER, payment_type INTEGER, price1 INTEGER, price2 INTEGER, num1 INTEGER, num2 INTEGER, opened_at TEXT, close_at TEXT, display_order INTEGER, max_draw_num INTEGER, show_card_rule TEXT, banner_id INTEGER, sr_bonus_banner_id INTEGER, sr_bonus_character_ids INTEGER, sr_bonus_opened_at TEXT, sr_bonus_closed_at TEXT, event_id INTEGER, is_count_down INTEGER, step_up_id INTEGER, step_up_num INTEGER, is_retry INTEGER, is_loop INTEGER);
 INSERT INTO gacha VALUES (1, 'gacha_1_name', 'gacha_1_description', 'gacha_1_info', 0, 4, 300, 0, 1, 0, '', '', 1, 0, '', 0, 0, 0, '', '', 0, 0, 0, 0, 0, 0);
@@ -153,6 +163,7 @@ CREATE TABLE gift (id INTEGER PRIMARY KEY, type INTEGER, bundle_id TEXT, object_
 INSERT INTO gift VALUES (1, 7, '', 2, '1');
 INSERT INTO gift VALUES (2, 4, '', 0, '100');
 INSERT INTO gift VALUES (3, 1, '', 101, '1');
+INSERT INTO gift VALUES (9999, 3, '', 0, '1');
 
 -- key is the achievement's id; type is an AchievementDataModel.achievementType name.
 CREATE TABLE achievement (key TEXT, id INTEGER PRIMARY KEY, key_name TEXT, key_description TEXT, game_stat_key TEXT, fb_points INTEGER, ios_points INTEGER, google_points INTEGER, operation TEXT, comparison TEXT, type TEXT, gift_id INTEGER);
@@ -298,12 +309,20 @@ INSERT INTO localization VALUES ('item_158_name', 'Boost 158', NULL, NULL);
 INSERT INTO localization VALUES ('item_158_description', 'A boost for your next battle.', NULL, NULL);
 INSERT INTO localization VALUES ('item_301_name', 'Free food', NULL, NULL);
 INSERT INTO localization VALUES ('item_301_description', 'Food for free.', NULL, NULL);
+INSERT INTO localization VALUES ('item_302_name', 'Coffee', NULL, NULL);
+INSERT INTO localization VALUES ('item_302_description', 'One more battle.', NULL, NULL);
 INSERT INTO localization VALUES ('item_401_name', 'Food', NULL, NULL);
 INSERT INTO localization VALUES ('item_401_description', 'Food for your creatures.', NULL, NULL);
+INSERT INTO localization VALUES ('item_501_name', 'Crystals', NULL, NULL);
+INSERT INTO localization VALUES ('item_501_description', 'A pile of crystals.', NULL, NULL);
 INSERT INTO localization VALUES ('map_1_name', 'Landiland', NULL, NULL);
 INSERT INTO localization VALUES ('map_1_description', 'The first map.', NULL, NULL);
 INSERT INTO localization VALUES ('zone_101_name', 'Zone 1', NULL, NULL);
 INSERT INTO localization VALUES ('zone_101_description', 'The first zone.', NULL, NULL);
+INSERT INTO localization VALUES ('map_2_name', 'Swampiland', NULL, NULL);
+INSERT INTO localization VALUES ('map_2_description', 'The second map.', NULL, NULL);
+INSERT INTO localization VALUES ('zone_201_name', 'Zone 1', NULL, NULL);
+INSERT INTO localization VALUES ('zone_201_description', 'The first zone of the second map.', NULL, NULL);
 INSERT INTO localization VALUES ('boss_1_name', 'The Boss', NULL, NULL);
 INSERT INTO localization VALUES ('gacha_1_name', 'Lab', NULL, NULL);
 INSERT INTO localization VALUES ('gacha_1_description', 'Rescue a thingie.', NULL, NULL);

@@ -2,9 +2,12 @@ using System.Reflection;
 
 public class CharacterDataModel : BaseLocalizationDataModel
 {
+	/// <summary>
+	/// The data's rarity column counts from 1 (RaritySlotBehaviour indexes its arrays with rarity - 1).
+	/// </summary>
 	public enum RarityType
 	{
-		Common,
+		Common = 1,
 		Uncommon,
 		Rare,
 		SuperRare
