@@ -4,10 +4,13 @@
 // DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns),
 // GachaCharacters (the ids a gacha draws from, else StartCharacters),
 // BoosterPrice, RankingPeriodSeconds, RankingGiftId; the defaults are the game's development settings.
+// The game's own data (StreamingAssets/dataModel.sql, copied beside the server) gives the constants, curves,
+// levels, shop and gifts the answers are computed from, as the client computes them from the same data.
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Data.Sqlite;
 
 WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
 if (builder.Configuration["urls"] == null)
@@ -78,7 +81,7 @@ class Call
 class UserCharacter
 {
 	public string id, characterId, userId;
-	public int power = 1, level = 1, value = 100;
+	public int power = 1, level = 1;
 	public long createdAt, updatedAt;
 	public bool isNew = true;
 }
@@ -99,13 +102,16 @@ class Notice
 class User
 {
 	public string id, nickname, channelId;
-	public int mobageId, food = 1000, coffee = 5, energy = 5, level = 1, xp, labSpace = 20;
+	// coffee: the bought coffee; the free energy is full at energyRecoveryAt, one unit fewer for each energy
+	// period still to run before it.
+	public int mobageId, food = 1000, coffee, level = 1, xp, labSpace = 20;
 	public long energyRecoveryAt;
 	public bool tutorialDone, startedGame, online;
 	public List<UserCharacter> inventory = new List<UserCharacter>();
 	public List<string> team = new List<string>();
 	public List<string> characterHistory = new List<string>();
 	public Dictionary<string, Dictionary<string, int>> mapHistory = new Dictionary<string, Dictionary<string, int>>();
+	public Dictionary<string, int> levelScores = new Dictionary<string, int>();
 	public string mapId, levelId, lastWeekWinner;
 	public JsonObject rankingReward;
 	public HashSet<string> friends = new HashSet<string>();
@@ -116,7 +122,7 @@ class User
 	public HashSet<string> narratives = new HashSet<string>();
 	public Dictionary<string, int> items = new Dictionary<string, int>();
 	public List<string> challengers = new List<string>();
-	public int Score() { return mapHistory.Values.Sum(m => m.Values.Sum()); }
+	public int Score() { return levelScores.Values.Sum(); }
 }
 
 class Match
@@ -141,10 +147,22 @@ class World
 	Dictionary<string, Match> matches = new Dictionary<string, Match>();
 	long rankingExpireAt;
 	int nextId = 1;
+	SqliteConnection data;
+	int energyUnits;
+	long energyPeriod;
 
 	public World(IConfiguration config)
 	{
 		this.config = config;
+		data = new SqliteConnection("Data Source=:memory:");
+		data.Open();
+		using (SqliteCommand load = data.CreateCommand())
+		{
+			load.CommandText = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "dataModel.sql"));
+			load.ExecuteNonQuery();
+		}
+		energyUnits = Data("SELECT VALUE FROM CONSTANT WHERE KEY = 'energy_units'");
+		energyPeriod = Data("SELECT VALUE FROM CONSTANT WHERE KEY = 'energy_time'") * 60000L;
 		rankingPeriod = long.Parse(config["RankingPeriodSeconds"] ?? "604800") * 1000;
 		rankingExpireAt = Now() + rankingPeriod;
 		foreach (IConfigurationSection n in config.GetSection("Notices").GetChildren())
@@ -155,6 +173,33 @@ class World
 
 	public static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
 	string NewId() { return (nextId++).ToString("x24"); }
+
+	// The first column of the first row the query finds in the game's data ($0, $1 ... are args), 0 when none.
+	int Data(string sql, params object[] args)
+	{
+		using (SqliteCommand query = data.CreateCommand())
+		{
+			query.CommandText = sql;
+			for (int i = 0; i < args.Length; i++)
+			{
+				query.Parameters.AddWithValue("$" + i, args[i]);
+			}
+			return Convert.ToInt32(query.ExecuteScalar());
+		}
+	}
+
+	// The free energy as the client counts it (UserProfileManager.CalculateEnergyRecharges).
+	int Energy(User u)
+	{
+		long left = Math.Max(u.energyRecoveryAt - Now(), 0);
+		return Math.Max(energyUnits - (int)((left + energyPeriod - 1) / energyPeriod), 0);
+	}
+
+	// What the game shows for recycling a creature (InventoryController.ShowRecyclePopUp).
+	int SaleValue(UserCharacter c)
+	{
+		return c.power * Data("SELECT VALUE FROM CONSTANT WHERE KEY = 'recycle_growth_per_power'") + Data("SELECT VALUE FROM CONSTANT WHERE KEY = 'recycle_base_return'");
+	}
 
 	public static string Encrypt(string text, string key)
 	{
@@ -200,7 +245,7 @@ class World
 		JsonArray inventory = new JsonArray();
 		foreach (UserCharacter c in u.inventory)
 		{
-			inventory.Add(new JsonObject { ["_id"] = c.id, ["power"] = c.power, ["level"] = c.level, ["created_at"] = c.createdAt, ["updated_at"] = c.updatedAt, ["is_new"] = c.isNew, ["current_value"] = c.value, ["user_id"] = c.userId, ["character_id"] = c.characterId });
+			inventory.Add(new JsonObject { ["_id"] = c.id, ["power"] = c.power, ["level"] = c.level, ["created_at"] = c.createdAt, ["updated_at"] = c.updatedAt, ["is_new"] = c.isNew, ["current_value"] = SaleValue(c), ["user_id"] = c.userId, ["character_id"] = c.characterId });
 		}
 		JsonArray history = new JsonArray();
 		foreach (var map in u.mapHistory)
@@ -215,8 +260,8 @@ class World
 		JsonObject json = new JsonObject
 		{
 			["_id"] = u.id, ["nickname"] = u.nickname, ["mobage_id"] = u.mobageId, ["is_tutorial_done"] = u.tutorialDone,
-			["has_started_game"] = u.startedGame, ["in_game_resource"] = u.food, ["total_coffee"] = u.coffee,
-			["current_energy_units"] = u.energy, ["energy_recovery_at"] = u.energyRecoveryAt, ["player_level"] = u.level,
+			["has_started_game"] = u.startedGame, ["in_game_resource"] = u.food, ["total_coffee"] = Energy(u) + u.coffee,
+			["current_energy_units"] = Energy(u), ["energy_recovery_at"] = u.energyRecoveryAt, ["player_level"] = u.level,
 			["channel_id"] = u.channelId, ["inventory_lab_space"] = u.labSpace, ["stats"] = new JsonObject { ["xp"] = u.xp },
 			["character_inventory"] = inventory, ["character_team"] = new JsonArray(u.team.Select(t => (JsonNode)t).ToArray()),
 			["character_history"] = new JsonArray(u.characterHistory.Select(t => (JsonNode)t).ToArray()), ["map_level_history"] = history
@@ -232,6 +277,10 @@ class World
 	{
 		User u = new User { id = NewId(), mobageId = 10000 + users.Count, channelId = "user_" + nextId, energyRecoveryAt = Now() };
 		u.nickname = "Player" + u.mobageId;
+		// On the first level, where the tutorial's own profile starts (UserProfileManager.GenerateTutorialMapLevelHistory).
+		u.mapHistory["1"] = new Dictionary<string, int> { ["10101"] = 0 };
+		u.mapId = "1";
+		u.levelId = "10101";
 		foreach (string characterId in (config["StartCharacters"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
 		{
 			UserCharacter c = new UserCharacter { id = NewId(), characterId = characterId, userId = u.id, createdAt = Now(), updatedAt = Now() };
@@ -454,7 +503,7 @@ class World
 					return Fail("API", "Gift already sent");
 				}
 				me.giftSentAt[f.id] = Now();
-				f.gifts.Add(new Gift { id = NewId(), giftId = call["giftId"], fromUserId = me.id, fromUserName = me.nickname, description = "", achievementKey = "", count = 1 });
+				f.gifts.Add(new Gift { id = NewId(), giftId = call["giftId"], fromUserId = me.id, fromUserName = me.nickname, description = null, achievementKey = null, count = 1 });
 				return Ok(null);
 			}
 			case "/gifts":
@@ -471,7 +520,21 @@ class World
 				}
 				foreach (Gift g in me.gifts)
 				{
-					me.items[g.giftId] = (me.items.TryGetValue(g.giftId, out int n) ? n : 0) + g.count;
+					// Coffee and food gifts (GiftDataModel.GiftType 3, 4) add their value to the player's coffee and food.
+					int type = Data("SELECT type FROM gift WHERE id = $0", g.giftId);
+					int amount = Data("SELECT value FROM gift WHERE id = $0", g.giftId) * g.count;
+					if (type == 3)
+					{
+						me.coffee += amount;
+					}
+					else if (type == 4)
+					{
+						me.food += amount;
+					}
+					else
+					{
+						me.items[g.giftId] = (me.items.TryGetValue(g.giftId, out int n) ? n : 0) + g.count;
+					}
 				}
 				me.gifts.Clear();
 				return Ok(new JsonObject { ["gifts"] = gifts }, me);
@@ -527,17 +590,18 @@ class World
 				}
 				me.inventory.Remove(c);
 				me.team.Remove(c.id);
-				me.food += c.value;
-				// The seller's gain: the client adds it to its own count and shows it.
+				int gain = SaleValue(c);
+				me.food += gain;
+				// The seller's gain, without the profile: the client adds it to its own count and shows it.
 				string docId = NewId();
 				JsonObject result = new JsonObject
 				{
 					["_id"] = docId, ["Type"] = "remove", ["Model"] = "UserCharacter",
-					["Update"] = new JsonObject { [me.id] = new JsonObject { ["docID"] = me.id, ["Foodresouces"] = c.value, ["Moneyresouces"] = 0, ["characterId"] = c.characterId, ["characterInventory"] = c.id, ["Items"] = new JsonObject() } },
+					["Update"] = new JsonObject { [me.id] = new JsonObject { ["docID"] = me.id, ["Foodresouces"] = gain, ["Moneyresouces"] = 0, ["characterId"] = c.characterId, ["characterInventory"] = c.id, ["Items"] = new JsonObject() } },
 					["Remove"] = new JsonObject { [c.id] = new JsonObject { ["docID"] = c.id, ["instanceId"] = c.id, ["quantity"] = 1 } },
 					["Create"] = new JsonObject()
 				};
-				return Ok(result, me);
+				return Ok(result);
 			}
 			case "/shop/purchase":
 			{
@@ -564,16 +628,17 @@ class World
 					}
 					result["Type"] = "create";
 					result["Model"] = "UserCharacter";
-					result["Create"][c.id] = new JsonObject { ["docID"] = c.id, ["userId"] = me.id, ["instanceId"] = c.id, ["characterId"] = c.characterId, ["level"] = c.level, ["power"] = c.power, ["price"] = c.value, ["createdAt"] = c.createdAt, ["updatedAt"] = c.updatedAt };
+					result["Create"][c.id] = new JsonObject { ["docID"] = c.id, ["userId"] = me.id, ["instanceId"] = c.id, ["characterId"] = c.characterId, ["level"] = c.level, ["power"] = c.power, ["price"] = SaleValue(c), ["createdAt"] = c.createdAt, ["updatedAt"] = c.updatedAt };
 					return Ok(result, me);
 				}
+				// Food and coffee come in the shop entry's amount.
 				if (itemId == "food")
 				{
-					me.food += price;
+					me.food += Data("SELECT num FROM shop WHERE id = $0", call.Int("shopId", 0));
 				}
 				else if (itemId == "stamina")
 				{
-					me.coffee += price;
+					me.coffee += Data("SELECT num FROM shop WHERE id = $0", call.Int("shopId", 0));
 				}
 				else if (itemId != "crystal")
 				{
@@ -591,6 +656,14 @@ class World
 				{
 					return Fail("API", "Character not in inventory");
 				}
+				// Feeding costs the next level's exp on the character's curve, refused when food is short, as the
+				// client's check (TeamCreatureBehaviour.BallonButtonFeedCoroutine) does.
+				int cost = Data("SELECT exp FROM character_level WHERE curve = (SELECT key_growth_curve FROM character WHERE id = $0) AND level = $1", c.characterId, c.level + 1);
+				if (me.food < cost)
+				{
+					return Fail("API", "Not enough food");
+				}
+				me.food -= cost;
 				c.level++;
 				c.power++;
 				c.updatedAt = Now();
@@ -614,13 +687,14 @@ class World
 			case "/boss/stamina":
 			case "/pvp/start":
 			{
-				if (me.energy + me.coffee <= 0)
+				if (Energy(me) + me.coffee <= 0)
 				{
 					return Fail("API", "Not enough stamina");
 				}
-				if (me.energy > 0)
+				// A spent energy unit comes back one energy period after the last one due.
+				if (Energy(me) > 0)
 				{
-					me.energy--;
+					me.energyRecoveryAt = Math.Max(me.energyRecoveryAt, Now()) + energyPeriod;
 				}
 				else
 				{
@@ -681,6 +755,10 @@ class World
 				if (matches.TryGetValue((string)p["match_id"] ?? "", out Match m))
 				{
 					m.scores[me.id] = (m.scores.TryGetValue(me.id, out int s) ? s : 0) + (int)p["score"];
+					if (m.levelId != null)
+					{
+						RecordLevel(me, m.mapId, m.levelId, 0);
+					}
 				}
 				me.food += (int)p["food"];
 				return Ok(null, me);
@@ -688,18 +766,15 @@ class World
 			case "/boss/score":
 			{
 				string mapId = call["mapId"], levelId = call["levelId"];
-				int score = call.Int("score", 0) + call.Int("bossBonus", 0);
-				if (!me.mapHistory.ContainsKey(mapId))
-				{
-					me.mapHistory[mapId] = new Dictionary<string, int>();
-				}
-				bool firstTime = !me.mapHistory[mapId].ContainsKey(levelId);
-				me.mapHistory[mapId][levelId] = Math.Max(score, firstTime ? 0 : me.mapHistory[mapId][levelId]);
+				// The battle score the client shows (PuzzleGameComponent.BattleScore): the puzzle score times the power of
+				// the round's two team members, plus the boss bonus; the history keeps the stars it reached, as the client
+				// reads them (SelectBossBoostPopUpController, BossResultsPopupController).
+				int score = call.Int("score", 0) * me.team.Take(2).Sum(id => users.Values.SelectMany(u => u.inventory).Where(c => c.id == id).Sum(c => c.power)) + call.Int("bossBonus", 0);
+				int stars = Data("SELECT (score_threshold1 <= $1) + (score_threshold2 <= $1) + (score_threshold3 <= $1) FROM puzzle_level WHERE id = (SELECT puzzle_level_id FROM game_level WHERE id = $0)", levelId, score);
+				bool firstTime = RecordLevel(me, mapId, levelId, stars);
+				me.levelScores[levelId] = Math.Max(score, me.levelScores.TryGetValue(levelId, out int best) ? best : 0);
 				me.food += call.Int("food", 0);
 				me.xp += score;
-				me.mapId = mapId;
-				me.levelId = levelId;
-				me.startedGame = true;
 				JsonObject result = new JsonObject
 				{
 					["isFirstTime"] = firstTime, ["characterId"] = null, ["userCharacterId"] = null,
@@ -712,8 +787,8 @@ class World
 			{
 				// A level's ranking orders and shows each player's best score on that level.
 				string levelId = call["levelId"] ?? "";
-				Func<User, int> levelScore = u => u.mapHistory.Values.Where(m => m.ContainsKey(levelId)).Max(m => m[levelId]);
-				List<User> ranked = Ranked(me, true).Where(u => u.mapHistory.Values.Any(m => m.ContainsKey(levelId))).OrderByDescending(levelScore).ToList();
+				Func<User, int> levelScore = u => u.levelScores[levelId];
+				List<User> ranked = Ranked(me, true).Where(u => u.levelScores.ContainsKey(levelId)).OrderByDescending(levelScore).ToList();
 				JsonObject reply = FriendList(me, ranked, call, call["levelId"]);
 				foreach (var f in (JsonObject)reply["result"]["friends"])
 				{
@@ -768,6 +843,21 @@ class World
 				return Ok(null, me);
 		}
 		return null;
+	}
+
+	// Records a played level in the map history, keeping its best score, and makes it the player's current level.
+	static bool RecordLevel(User me, string mapId, string levelId, int score)
+	{
+		if (!me.mapHistory.ContainsKey(mapId))
+		{
+			me.mapHistory[mapId] = new Dictionary<string, int>();
+		}
+		bool firstTime = !me.mapHistory[mapId].ContainsKey(levelId);
+		me.mapHistory[mapId][levelId] = Math.Max(score, firstTime ? 0 : me.mapHistory[mapId][levelId]);
+		me.mapId = mapId;
+		me.levelId = levelId;
+		me.startedGame = true;
+		return firstTime;
 	}
 
 	JsonObject UseItems(User me)

@@ -127,6 +127,8 @@ namespace Game.Tests
 			Assert.StartsWith("Player", profile.nickname);
 			UserCharacter starter = Assert.Single(profile.characterTeam.Values);
 			Assert.Same(profile.characterInventory[starter.id], starter);
+			Assert.Equal("10101", profile.mapLevelState.levelId);
+			Assert.Equal(30001, profile.mapHistory[profile.mapLevelState.mapId].mapDM.bundleId);
 		}
 
 		[Fact]
@@ -144,11 +146,13 @@ namespace Game.Tests
 			Assert.Equal(FriendStatus.ONLINE, friends.friends[a].status);
 			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.SendGift(a, "9999", cb)).error);
 
-			Login("player-a");
+			int coffee = Login("player-a").staminaCount;
 			GiftResponse claimed = Call<GiftResponse>((cb) => SessionManager.instance.ClaimGift(cb));
 			GiftsDataModel gift = Assert.Single(claimed.gifts.Values);
 			Assert.Equal(b, gift.fromUserId);
-			Assert.Equal("9999", gift.id);
+			Assert.Null(gift.achievementKey);
+			Assert.Equal(GiftDataModel.GiftType.Coffe, CacheManager.giftDm[gift.id].giftType);
+			Assert.Equal(coffee + CacheManager.giftDm[gift.id].value, UserProfileManager.instance.UserProfile.staminaCount);
 			Assert.Empty(Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).gifts);
 		}
 
@@ -183,16 +187,82 @@ namespace Game.Tests
 		public void BossScoreIsRecordedAndPvpSpendsBoughtBoosters()
 		{
 			Login("scores");
-			BossResponse first = Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 500, 10, 0, 60, 0f, true, cb));
+			BossResponse first = Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 2000, 10, 0, 60, 0f, true, cb));
 			Assert.True(first.isFirstTime);
 			Assert.Equal("10104", first.nextLevelId);
-			Assert.Equal(500, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory["10103"].score);
+			// The history keeps the stars, the thresholds the battle score (score times the team's power of 1) reached.
+			Assert.Equal(2, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory["10103"].score);
 
 			int food = UserProfileManager.instance.UserProfile.foodCount;
 			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.BuySingleBooster(new List<string> { "157" }, cb)).error);
 			Assert.Equal(food - 50, UserProfileManager.instance.UserProfile.foodCount);
 			PvpResponse pvp = Call<PvpResponse>((cb) => SessionManager.instance.StartPvp("1", "10101", cb));
 			Assert.Equal(0, pvp.itemQuantity["157"]);
+		}
+
+		[Fact]
+		public void SpentEnergyShowsOneLessAndComesBackAfterTheEnergyTime()
+		{
+			Login("stamina");
+			// The recharge loop that UserProfileManager.Init starts, counting the shown stamina every second.
+			UserProfileManager.instance.StartCoroutine((System.Collections.IEnumerator)typeof(UserProfileManager).GetMethod("EnergyRechargerCoroutine", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(UserProfileManager.instance, null));
+			Assert.Null(Call<PvpResponse>((cb) => SessionManager.instance.StartPvp("1", "10101", cb)).error);
+			UserProfile profile = UserProfileManager.instance.UserProfile;
+			Host.RunUntil(() => false, 1.5f);
+			Assert.Equal(4, profile.localStaminaCount);
+
+			TimeUtility.SetServerTime(TimeUtility.ServerTs + TimeUtility.ConvertMinutesToMiliseconds(CacheManager.constantsDM.energyTime));
+			Host.RunUntil(() => false, 1.5f);
+			Assert.Equal(5, profile.localStaminaCount);
+		}
+
+		[Fact]
+		public void RecyclingPaysTheValueThePopupShows()
+		{
+			UserProfile profile = Login("recycle");
+			UserCharacter creature = Assert.Single(profile.characterInventory.Values);
+			int shown = creature.power * CacheManager.constantsDM.recycleGrowthPerPower + CacheManager.constantsDM.recycleBaseReturn;
+			int food = profile.foodCount;
+
+			PurchaseResponse sold = Call<PurchaseResponse>((cb) => SessionManager.instance.PurchaseSellCharacter(creature.id, cb));
+			int gain = Assert.Single(sold.Update.Values).Foodresouces;
+			UserProfileManager.instance.UpdateFoodCount(gain);
+			Assert.Equal(shown, gain);
+			Assert.Equal(food + shown, UserProfileManager.instance.UserProfile.foodCount);
+			Assert.Equal(food + shown, Login("recycle").foodCount);
+		}
+
+		// The food the feed popup asks for the creature's next level (TeamCreatureBehaviour.BallonButtonFeedCoroutine).
+		static int FeedCost(string id)
+		{
+			UserCharacter creature = UserProfileManager.instance.UserProfile.characterInventory[id];
+			CharacterLevelDataModel next = null;
+			DataModelQueue.GetCharacterCurveValue<CharacterLevelDataModel>(creature.characterDM.keyGrowthCurve, creature.level + 1, (l) => next = l);
+			Assert.True(Frames(() => next != null));
+			return next.exp;
+		}
+
+		[Fact]
+		public void FeedingChargesTheNextLevelsCostAndIsRefusedWhenFoodIsShort()
+		{
+			string id = new List<string>(Login("feed").characterInventory.Keys)[0];
+			int food = UserProfileManager.instance.UserProfile.foodCount;
+			int cost = FeedCost(id);
+			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.Evolve(id, cb)).error);
+			Assert.Equal(food - cost, UserProfileManager.instance.UserProfile.foodCount);
+
+			cost = FeedCost(id);
+			List<string> boosters = new List<string>();
+			for (food = UserProfileManager.instance.UserProfile.foodCount; food >= cost; food -= 50)
+			{
+				boosters.Add("157");
+			}
+			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.BuySingleBooster(boosters, cb)).error);
+			Assert.Equal(food, UserProfileManager.instance.UserProfile.foodCount);
+			Assert.False(IAPManager.HaveEnoughCurrency(cost, PurchaseCurrency.Food));
+			Assert.Equal(Error.Code.API, Call<BaseResponse>((cb) => SessionManager.instance.Evolve(id, cb)).error.code);
+			Assert.Equal(food, Login("feed").foodCount);
+			Assert.Equal(2, UserProfileManager.instance.UserProfile.characterInventory[id].level);
 		}
 
 		[Fact]
