@@ -13,7 +13,7 @@ namespace UnityEngine
 		static List<KeyValuePair<FieldInfo, object>> initial;
 
 		// The first call notes every static field of the scripts (the assemblies built against the engine); each later
-		// call puts those values back, with a new empty collection where one was noted.
+		// call puts those values back, with a new collection of the noted one's first contents where one was noted.
 		internal static void Reload()
 		{
 			if (initial == null)
@@ -26,16 +26,19 @@ namespace UnityEngine
 							if (!t.ContainsGenericParameters)
 								foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 									if (!f.IsLiteral && !f.IsInitOnly)
-										initial.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+										initial.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
 				return;
 			}
 			foreach (KeyValuePair<FieldInfo, object> field in initial)
 			{
-				object value = field.Value;
-				if (value is ICollection && !(value is Array))
-					value = Activator.CreateInstance(value.GetType());
-				field.Key.SetValue(null, value);
+				field.Key.SetValue(null, Copy(field.Value));
 			}
+		}
+
+		// A collection (not an array) is copied by its constructor from a collection, so the scripts fill a copy.
+		static object Copy(object value)
+		{
+			return value is ICollection && !(value is Array) ? Activator.CreateInstance(value.GetType(), value) : value;
 		}
 	}
 }

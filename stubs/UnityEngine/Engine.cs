@@ -501,6 +501,13 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray())
 				if (go.transform.parentRef == null)
 					DestroyNow(go);
+			// What an OnDestroy above made goes as well, as at the end of play, with no messages of its own.
+			foreach (GameObject go in objects)
+			{
+				foreach (Component c in go.components)
+					c.destroyed = true;
+				go.destroyed = true;
+			}
 			objects.Clear();
 			coroutines.Clear();
 			invokes.Clear();
