@@ -34,8 +34,10 @@ public class BackButton : MonoBehaviour
         }
         else
         {
+            // With nothing to go back to (the first scene), Back asks to quit.
             if (!SceneTransitionManager.PopScene())
             {
+                ConfirmQuitApplication();
             }
         }
     }

@@ -43,9 +43,13 @@ public class SceneController : MonoBehaviour
 	{
 	}
 
+	// As BackButton: with nothing to go back to (the first scene), Back asks to quit.
 	public virtual void OnBackButton()
 	{
-		SceneTransitionManager.PopScene();
+		if (!SceneTransitionManager.PopScene())
+		{
+			BackButton.ConfirmQuitApplication();
+		}
 	}
 
 	public virtual void PlayBackgroundMusic()

@@ -29,11 +29,13 @@ public static class Start
 			if (controller != null)
 				Host.RegisterLevel(scene, controller);
 		}
+		// The one level whose controller's name differs: SearchFriendsPopUpScene is held by SearchFriendPopUpController.
+		Host.RegisterLevel(SceneTransitionManager.Scene.SearchFriendsPopUpScene.ToString(), typeof(SearchFriendPopUpController));
 		Host.RealTime = true;
 		Application.LoadLevel(SceneTransitionManager.Scene.TitleScene.ToString());
 
 		SceneTransitionManager.Scene[] notYet = { SceneTransitionManager.Scene.Default, SceneTransitionManager.Scene.TitleScene, SceneTransitionManager.Scene._NULL };
-		bool done = Host.RunUntil(() => Singleton<InitializationManager>.instance.CurrentState == InitializationManager.State.OnlineReady
+		bool done = Host.RunUntil(() => Application.quitRequested || Singleton<InitializationManager>.instance.CurrentState == InitializationManager.State.OnlineReady
 			&& !notYet.Contains(SceneTransitionManager.CurrentScene) && !SceneTransitionManager.transitionActive, limit);
 		Console.WriteLine(done
 			? "start: online; the router went to " + SceneTransitionManager.CurrentScene + " (" + Application.loadedLevelName + ")"

@@ -39,6 +39,8 @@ namespace UnityEngine
 		public static int targetFrameRate = -1;
 		public static bool isPlaying = true;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
+		// Set by Quit: the host ends its frame loop.
+		public static bool quitRequested;
 
 		public static string loadedLevelName
 		{
@@ -88,11 +90,13 @@ namespace UnityEngine
 
 		public static void Quit()
 		{
+			quitRequested = true;
 		}
 
 		internal static void Reset()
 		{
 			levelName = "";
+			quitRequested = false;
 		}
 	}
 }
