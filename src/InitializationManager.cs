@@ -440,6 +440,7 @@ public class InitializationManager : Singleton<InitializationManager> {
 
 		// Narrative
 		Singleton<NarrativeManager>.Instantiate();
+		Singleton<NarrativeManager>.instance.Init();
 
 		LoadingPopupManager.ClearLoadingPopup(loadingPopupId);
 	}

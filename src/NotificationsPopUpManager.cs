@@ -68,6 +68,8 @@ public class NotificationsPopUpManager : Singleton<NotificationsPopUpManager>
         {
             yield return 0;
         }
+        // The server's notices are fetched once the session is up; Update shows them.
+        Singleton<NoticeManager>.instance.GetNotices();
         _init = true;
     }
 
