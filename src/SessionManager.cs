@@ -73,6 +73,17 @@ public class SessionManager : Singleton<SessionManager>
 		_onConnected += cb;
 	}
 
+	// A logout (settings) leaves the session: the login starts again and brings up the login scene.
+	private void Update()
+	{
+		if (connectedState == ConnectedState.Connected && !MobageHelper.Instance.LoggedIn)
+		{
+			connectedState = ConnectedState.Disconnected;
+			_session = null;
+			Init();
+		}
+	}
+
 	private IEnumerator LoginCoroutine()
 	{
 		connectedState = ConnectedState.Connecting;
@@ -337,9 +348,17 @@ public class SessionManager : Singleton<SessionManager>
 		Send("/gifts/send", "POST", Form("friendId", friendId, "giftId", giftId), cb);
 	}
 
+	// The server grants a reached achievement's reward gift when the achievements are listed, so they are listed
+	// first; a reward gift announces its achievement.
 	public void GetMyGifts(Action<GiftResponse> cb)
 	{
-		Send("/gifts", "GET", null, cb);
+		ListUserAchievements((achievements) => Send<GiftResponse>("/gifts", "GET", null, (resp) => {
+			if (resp.error == null)
+			{
+				AchievementManager.instance.Reached(resp.gifts.Values);
+			}
+			cb(resp);
+		}));
 	}
 
 	public void ClaimGift(Action<GiftResponse> cb)

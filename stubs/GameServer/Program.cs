@@ -113,6 +113,7 @@ class User
 	public List<Gift> gifts = new List<Gift>();
 	public Dictionary<string, long> giftSentAt = new Dictionary<string, long>();
 	public Dictionary<string, string> stats = new Dictionary<string, string>();
+	public HashSet<string> achievements = new HashSet<string>();
 	public HashSet<string> narratives = new HashSet<string>();
 	public Dictionary<string, int> items = new Dictionary<string, int>();
 	public List<string> challengers = new List<string>();
@@ -492,6 +493,11 @@ class World
 				{
 					int progress = int.TryParse(me.stats.TryGetValue(a["stat"] ?? "", out string v) ? v : "0", out int p) ? p : 0;
 					int outOf = int.Parse(a["outOf"] ?? "1");
+					// Reached for the first time: its reward gift (the gift setting, the game's achievement gift_id) is granted.
+					if (progress >= outOf && a["gift"] != null && me.achievements.Add(a.Key))
+					{
+						me.gifts.Add(new Gift { id = NewId(), giftId = a["gift"], achievementKey = a.Key, count = 1 });
+					}
 					list.Add(new JsonObject { ["key"] = a.Key, ["gameStatKey"] = a["stat"], ["complete"] = progress >= outOf, ["progress"] = Math.Min(progress, outOf), ["outOf"] = outOf });
 				}
 				return Ok(new JsonObject { ["achievementsStats"] = list });
