@@ -24,7 +24,7 @@ namespace Game.Tests
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
 			url = "http://127.0.0.1:" + port;
-			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1 --BoosterPrice=50 --Notices:0:title=Welcome");
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1 --BoosterPrice=50 --Notices:0:title=Welcome --Achievements:first_win:stat=WINS --Achievements:first_win:gift=2");
 			start.WorkingDirectory = AppContext.BaseDirectory;
 			start.RedirectStandardOutput = true;
 			process = Process.Start(start);
