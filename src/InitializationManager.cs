@@ -419,6 +419,8 @@ public class InitializationManager : Singleton<InitializationManager> {
 		Singleton<WorkQueue>.Instantiate();
 		Singleton<NetworkQueue>.Instantiate();
 		// need to init pubnub before we init user since we need to subscribe to their channel
+		// (the channel comes with the profile at login)
+		Singleton<SessionManager>.instance.ExecuteOnStateConnected(() => StartCoroutine(Singleton<MatchManager>.instance.Init(Singleton<UserProfileManager>.instance.UserProfile.channelId)));
 		
 		Singleton<UserProfileManager>.instance.Init();
 

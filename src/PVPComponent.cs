@@ -260,6 +260,9 @@ public class PVPComponent : PuzzleGameComponent
     protected override void PlayingLoop()
     {
         base.PlayingLoop();
+        // A bot opponent plays its items from here, each frame of the round.
+        if (Singleton<MatchManager>.instance.matchEnemy is OfflineBot)
+            ((OfflineBot)Singleton<MatchManager>.instance.matchEnemy).Update(Time.deltaTime);
         CheckPVPItems();
         PVPTouchHandler();
     }

@@ -22,6 +22,12 @@ config["EncryptionKey"] ??= "development-app-encryption";
 World world = new World(config);
 
 app.MapGet("/user/{id}/thumb", (string id) => Results.File(World.BlankPng, "image/png"));
+app.MapGet("/pubnub/subscribe/{channel}", async (string channel, long since, HttpContext ctx) => Results.Text((await Relay.Subscribe(channel, since, ctx.RequestAborted)).ToJsonString(), "application/json"));
+app.MapPost("/pubnub/publish/{channel}", async (string channel, HttpContext ctx) =>
+{
+	Relay.Publish(channel, await new StreamReader(ctx.Request.Body).ReadToEndAsync());
+	return Results.Ok();
+});
 app.MapMethods("/{**path}", new[] { "GET", "POST", "PUT", "DELETE" }, async (HttpContext ctx, string path) =>
 {
 	string body = await new StreamReader(ctx.Request.Body).ReadToEndAsync();
@@ -119,14 +125,14 @@ class User
 	public int Score() { return mapHistory.Values.Sum(m => m.Values.Sum()); }
 }
 
-class Match
+partial class Match
 {
 	public string id, mapId, levelId;
 	public List<string> players = new List<string>();
 	public Dictionary<string, int> scores = new Dictionary<string, int>();
 }
 
-class World
+partial class World
 {
 	public static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNgYGBgAAAABQABh6FO1AAAAABJRU5ErkJggg==");
 	const long CoffeeTimeout = 24L * 3600 * 1000;
@@ -630,9 +636,7 @@ class World
 				{
 					return Ok(null, me);
 				}
-				Match m = new Match { id = NewId(), mapId = call["mapId"], levelId = call["levelId"] };
-				m.players.Add(me.id);
-				matches[m.id] = m;
+				Search(me, call["mapId"], call["levelId"]);
 				return Ok(UseItems(me), me);
 			}
 			case "/h2h/request":
@@ -646,6 +650,7 @@ class World
 				{
 					f.challengers.Add(me.id);
 				}
+				Request(me, f);
 				return Ok(null);
 			}
 			case "/h2h/accept":
@@ -656,15 +661,7 @@ class World
 				{
 					return Fail("API", "No challenge from " + challenger);
 				}
-				if (call.path == "/h2h/reject")
-				{
-					return Ok(null);
-				}
-				Match m = new Match { id = NewId() };
-				m.players.Add(challenger);
-				m.players.Add(me.id);
-				matches[m.id] = m;
-				return Ok(new JsonObject { ["matchReferenceId"] = m.id });
+				return AnswerChallenge(me, Other(challenger), call.path == "/h2h/accept");
 			}
 			case "/h2h/start":
 			{
@@ -672,6 +669,7 @@ class World
 				{
 					return Fail("API", "No such match");
 				}
+				StartH2H(me, m);
 				return Ok(UseItems(me), me);
 			}
 			case "/pvp/result":
@@ -681,6 +679,7 @@ class World
 				if (matches.TryGetValue((string)p["match_id"] ?? "", out Match m))
 				{
 					m.scores[me.id] = (m.scores.TryGetValue(me.id, out int s) ? s : 0) + (int)p["score"];
+					RoundScore(me, m, (int)p["round"], (int)p["score"], (int)p["food"]);
 				}
 				me.food += (int)p["food"];
 				return Ok(null, me);

@@ -1,53 +1,88 @@
-// Stand-in for the PubNub realtime service and its client: the service cannot be had, so the channels live in memory in
-// this process. A publish hands the message to every client subscribed to that channel, on the publisher's call (the main loop).
+// Stand-in for the PubNub realtime service's client: the service cannot be had, so its channels are relayed by the game
+// server's stand-in on this machine (its /pubnub/ routes), shared by the server and every player's process. A publish posts
+// the message there; each subscribed channel is read by a waiting request on a thread of its own, which hands every message
+// to the subscriber's callback on that thread, as the service's client does.
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
 
 public class Pubnub
 {
-	private static readonly Dictionary<string, List<Pubnub>> channels = new Dictionary<string, List<Pubnub>>();
+	private static readonly HttpClient http = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
-	private readonly Dictionary<string, Action<string>> _subscriptions = new Dictionary<string, Action<string>>();
+	private readonly string _origin;
+	private readonly Dictionary<string, CancellationTokenSource> _subscriptions = new Dictionary<string, CancellationTokenSource>();
 
+	public Pubnub(string origin)
+	{
+		_origin = origin.TrimEnd('/') + "/pubnub/";
+	}
+
+	// Listens from now on: what is published once this returns reaches onMessage.
 	public void Subscribe(string channel, Action<string> onMessage)
 	{
-		_subscriptions[channel] = onMessage;
-		List<Pubnub> subscribers;
-		if (!channels.TryGetValue(channel, out subscribers))
+		Unsubscribe(channel);
+		CancellationTokenSource stop = new CancellationTokenSource();
+		lock (_subscriptions)
 		{
-			subscribers = new List<Pubnub>();
-			channels[channel] = subscribers;
+			_subscriptions[channel] = stop;
 		}
-		if (!subscribers.Contains(this))
+		long next = Read(channel, -1, onMessage, stop.Token).Result;
+		Task.Run(async () =>
 		{
-			subscribers.Add(this);
+			while (!stop.IsCancellationRequested)
+			{
+				try
+				{
+					next = await Read(channel, next, onMessage, stop.Token);
+				}
+				catch (OperationCanceledException)
+				{
+				}
+				catch (HttpRequestException)
+				{
+					await Task.Delay(1000).ConfigureAwait(false);
+				}
+			}
+		});
+	}
+
+	// One waiting request: the messages from index since on (none, when since is -1) and the index after them.
+	private async Task<long> Read(string channel, long since, Action<string> onMessage, CancellationToken stop)
+	{
+		string reply = await http.GetStringAsync(_origin + "subscribe/" + Uri.EscapeDataString(channel) + "?since=" + since, stop).ConfigureAwait(false);
+		using (JsonDocument doc = JsonDocument.Parse(reply))
+		{
+			foreach (JsonElement message in doc.RootElement.GetProperty("messages").EnumerateArray())
+			{
+				if (!stop.IsCancellationRequested)
+				{
+					onMessage(message.GetString());
+				}
+			}
+			return doc.RootElement.GetProperty("next").GetInt64();
 		}
 	}
 
 	public void Unsubscribe(string channel)
 	{
-		_subscriptions.Remove(channel);
-		List<Pubnub> subscribers;
-		if (channels.TryGetValue(channel, out subscribers))
+		lock (_subscriptions)
 		{
-			subscribers.Remove(this);
+			CancellationTokenSource stop;
+			if (_subscriptions.TryGetValue(channel, out stop))
+			{
+				stop.Cancel();
+				_subscriptions.Remove(channel);
+			}
 		}
 	}
 
 	public void Publish(string channel, string message)
 	{
-		List<Pubnub> subscribers;
-		if (!channels.TryGetValue(channel, out subscribers))
-		{
-			return;
-		}
-		foreach (Pubnub subscriber in subscribers.ToArray())
-		{
-			Action<string> onMessage;
-			if (subscriber._subscriptions.TryGetValue(channel, out onMessage))
-			{
-				onMessage(message);
-			}
-		}
+		http.Send(new HttpRequestMessage(HttpMethod.Post, _origin + "publish/" + Uri.EscapeDataString(channel)) { Content = new StringContent(message, Encoding.UTF8, "application/json") }).EnsureSuccessStatusCode();
 	}
 }

@@ -96,35 +96,52 @@ namespace Game.Tests
 			Assert.Equal(food - 40, UserProfileManager.instance.UserProfile.foodCount);
 		}
 
-		[Fact]
-		public void RoundScoreAndItemUseTravelBetweenThePlayersOfAMatch()
+		// The player's realtime channel, as the boot joins it once the session is connected.
+		static MatchManager Online(UserProfile profile)
 		{
-			UserProfile profile = GuestLogin("pvp");
 			MatchManager match = MatchManager.instance;
-			IEnumerator init = match.Init(profile.channelId);
-			while (init.MoveNext())
+			match.StartCoroutine(match.Init(profile.channelId));
+			Host.Step();
+			match.SelectedMapID = "1";
+			match.SelectedLevelID = "10101";
+			match.StartNewMatch();
+			return match;
+		}
+
+		// A round's score goes to the server; the battle waits for its result on the realtime channel.
+		static MatchRoundResult PlayRound(MatchManager match, int score)
+		{
+			match.StartNewRound();
+			match.LastPuzzleScore = score;
+			match.LastFoodScore = 10;
+			match.StartCoroutine(match.SendMatchScore());
+			Assert.True(Frames(() => match.state == MatchManager.State.inBattle));
+			match.CurrentMatchRound = match.matchRoundResult.nextRound;
+			return match.matchRoundResult;
+		}
+
+		[Fact]
+		public void APlayerAloneIsPairedWithABotAndPlaysTheMatchToItsResult()
+		{
+			MatchManager match = Online(GuestLogin("alone"));
+			SessionManager.instance.StartPvp(match.SelectedMapID, match.SelectedLevelID, null);
+			match.state = MatchManager.State.startMatch;
+
+			Assert.True(Frames(() => match.matchEnemy != null));
+			Assert.IsType<OfflineBot>(match.matchEnemy);
+			Assert.Equal(6, match.matchEnemy.enemyCharacters.Count);
+			MatchRoundResult result;
+			int rounds = 0;
+			do
 			{
+				result = PlayRound(match, 1000);
+				rounds++;
 			}
-			PubnubConnection opponent = Host.Create<PubnubConnection>();
-			opponent.playerId = "opponent";
-			opponent.userChannelId = "opponent_channel";
-			opponent.StartConnections();
-			opponent.SubscribeToPlayerChanel();
-			// The server names the match on each player's channel.
-			Pubnub service = new Pubnub();
-			service.Publish(profile.channelId, "{\"t\": 1, \"p\": {\"match_id\": \"match_pvp\"}}");
-			service.Publish("opponent_channel", "{\"t\": 1, \"p\": {\"match_id\": \"match_pvp\"}}");
-			match.StartMatchCoroutine();
-			opponent.SubscribeMatchChannel();
-
-			opponent.PublishInformation("{\"t\": 4, \"p\": {\"match_id\": \"match_pvp\", \"round\": 1, \"from\": \"opponent\", \"score\": 1234, \"food\": 56, \"used_items\":[], \"received_items\":[], \"max_combo\":3, \"moves\":9, \"matches\":7, \"health\": 100 }}");
-			Assert.Equal("opponent", match.matchRoundResult.enemyId);
-			Assert.Equal(1234, match.matchRoundResult.enemyScore);
-			Assert.Equal(56, match.matchRoundResult.enemyLastFood);
-
-			// The player's own item use reaches the opponent's connection.
-			match.SendItem("104");
-			Assert.Equal((PVPItemBase.ItemType)104, match.CurrentItem);
+			while (result.nextRound != -1);
+			Assert.InRange(rounds, 2, 3);
+			Assert.Equal(2, Math.Max(result.playerRoundWin, result.enemyRoundWin));
+			Assert.Equal(result.playerRoundWin == 2 ? MatchManager.BattleResult.PlayerWin : MatchManager.BattleResult.EnemyWin, result.battleResult);
+			Assert.Equal(10 * rounds, result.playerTotalFood);
 		}
 
 		// Facebook is never connected here: a post's login fails, and the post reports Fail to its caller.
