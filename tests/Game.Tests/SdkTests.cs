@@ -9,7 +9,7 @@ namespace Game.Tests
 	using UnityEngine;
 	using Xunit;
 
-	// Sign-in, purchases and the PVP realtime channel through the game's code, against the server stand-in.
+	// Sign-in and purchases through the game's code, against the server stand-in.
 	public class SdkTests : IClassFixture<GameServerProcess>, IDisposable
 	{
 		readonly GameServerProcess server;
@@ -31,7 +31,7 @@ namespace Game.Tests
 		}
 
 		// The session brings up the login scene and waits there until its guest button signs in.
-		UserProfile GuestLogin(string device)
+		internal static UserProfile GuestLogin(GameServerProcess server, string device)
 		{
 			server.Boot(device);
 			Host.RegisterLevel(SceneTransitionManager.Scene.LoginScene.ToString(), typeof(LoginController));
@@ -50,7 +50,7 @@ namespace Game.Tests
 		[Fact]
 		public void GuestSignInOnTheLoginSceneReachesTheSession()
 		{
-			UserProfile profile = GuestLogin("guest");
+			UserProfile profile = GuestLogin(server, "guest");
 
 			Assert.False(string.IsNullOrEmpty(profile.id));
 		}
@@ -75,7 +75,7 @@ namespace Game.Tests
 		[Fact]
 		public void CrystalPurchaseIsRefusedAsUnpaidAndFoodPurchaseIsTaken()
 		{
-			UserProfile profile = GuestLogin("shop");
+			UserProfile profile = GuestLogin(server, "shop");
 			UserProfileManager.instance.ASCAmount = 30;
 			int food = profile.foodCount;
 			bool notEnough = false;
@@ -94,54 +94,6 @@ namespace Game.Tests
 			Assert.True(Frames(() => bought));
 			Assert.False(notEnough);
 			Assert.Equal(food - 40, UserProfileManager.instance.UserProfile.foodCount);
-		}
-
-		// The player's realtime channel, as the boot joins it once the session is connected.
-		static MatchManager Online(UserProfile profile)
-		{
-			MatchManager match = MatchManager.instance;
-			match.StartCoroutine(match.Init(profile.channelId));
-			Host.Step();
-			match.SelectedMapID = "1";
-			match.SelectedLevelID = "10101";
-			match.StartNewMatch();
-			return match;
-		}
-
-		// A round's score goes to the server; the battle waits for its result on the realtime channel.
-		static MatchRoundResult PlayRound(MatchManager match, int score)
-		{
-			match.StartNewRound();
-			match.LastPuzzleScore = score;
-			match.LastFoodScore = 10;
-			match.StartCoroutine(match.SendMatchScore());
-			Assert.True(Frames(() => match.state == MatchManager.State.inBattle));
-			match.CurrentMatchRound = match.matchRoundResult.nextRound;
-			return match.matchRoundResult;
-		}
-
-		[Fact]
-		public void APlayerAloneIsPairedWithABotAndPlaysTheMatchToItsResult()
-		{
-			MatchManager match = Online(GuestLogin("alone"));
-			SessionManager.instance.StartPvp(match.SelectedMapID, match.SelectedLevelID, null);
-			match.state = MatchManager.State.startMatch;
-
-			Assert.True(Frames(() => match.matchEnemy != null));
-			Assert.IsType<OfflineBot>(match.matchEnemy);
-			Assert.Equal(6, match.matchEnemy.enemyCharacters.Count);
-			MatchRoundResult result;
-			int rounds = 0;
-			do
-			{
-				result = PlayRound(match, 1000);
-				rounds++;
-			}
-			while (result.nextRound != -1);
-			Assert.InRange(rounds, 2, 3);
-			Assert.Equal(2, Math.Max(result.playerRoundWin, result.enemyRoundWin));
-			Assert.Equal(result.playerRoundWin == 2 ? MatchManager.BattleResult.PlayerWin : MatchManager.BattleResult.EnemyWin, result.battleResult);
-			Assert.Equal(10 * rounds, result.playerTotalFood);
 		}
 
 		// Facebook is never connected here: a post's login fails, and the post reports Fail to its caller.

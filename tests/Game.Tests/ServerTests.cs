@@ -44,6 +44,12 @@ namespace Game.Tests
 			}
 		}
 
+		// The server another process started: a second player's device joins it.
+		internal GameServerProcess(string url)
+		{
+			this.url = url;
+		}
+
 		public void Dispose()
 		{
 			process.Kill();

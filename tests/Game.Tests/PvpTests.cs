@@ -1,0 +1,270 @@
+namespace Game.Tests
+{
+	using System;
+	using System.Diagnostics;
+	using UnityEngine;
+	using Xunit;
+
+	// PVP through MatchManager, SessionManager and the realtime channel against the server stand-in: a bot for a player
+	// alone; two players (the second in a process of its own) paired by a search, or by a head-to-head challenge.
+	public class PvpTests : IClassFixture<GameServerProcess>, IDisposable
+	{
+		readonly GameServerProcess server;
+
+		public PvpTests(GameServerProcess server)
+		{
+			this.server = server;
+		}
+
+		public void Dispose()
+		{
+			Host.Reset();
+			MobageTools.MobageHelper.Instance.Logout();
+		}
+
+		static bool Frames(Func<bool> cond)
+		{
+			return GameServerProcess.Frames(cond);
+		}
+
+		// The player's realtime channel started as the boot starts it once connected, a PVP level chosen.
+		internal static MatchManager Online(GameServerProcess server, string device)
+		{
+			UserProfile profile = SdkTests.GuestLogin(server, device);
+			MatchManager match = MatchManager.instance;
+			match.StartCoroutine(match.Init(profile.channelId));
+			match.SelectedMapID = "1";
+			match.SelectedLevelID = "10101";
+			match.StartNewMatch();
+			return match;
+		}
+
+		// As the boost popup and the search popup do.
+		internal static void Search(MatchManager match)
+		{
+			SessionManager.instance.StartPvp(match.SelectedMapID, match.SelectedLevelID, null);
+			match.state = MatchManager.State.startMatch;
+			Assert.True(Frames(() => match.matchEnemy != null));
+		}
+
+		// The round's score goes to the server from the battle, which waits for the round's result.
+		internal static MatchRoundResult PlayRound(MatchManager match, int score)
+		{
+			match.StartNewRound();
+			match.LastPuzzleScore = score;
+			match.LastFoodScore = 10;
+			match.StartCoroutine(match.SendMatchScore());
+			Assert.True(Frames(() => match.state == MatchManager.State.inBattle));
+			match.CurrentMatchRound = match.matchRoundResult.nextRound;
+			return match.matchRoundResult;
+		}
+
+		[Fact]
+		public void APlayerAloneIsPairedWithABotAndPlaysTheMatchToItsResult()
+		{
+			MatchManager match = Online(server, "alone");
+			Search(match);
+
+			Assert.IsType<OfflineBot>(match.matchEnemy);
+			Assert.Equal(6, match.matchEnemy.enemyCharacters.Count);
+			MatchRoundResult result;
+			int rounds = 0;
+			do
+			{
+				result = PlayRound(match, 1000);
+				rounds++;
+			}
+			while (result.nextRound != -1);
+			Assert.InRange(rounds, 2, 3);
+			Assert.Equal(2, Math.Max(result.playerRoundWin, result.enemyRoundWin));
+			Assert.Equal(result.playerRoundWin == 2 ? MatchManager.BattleResult.PlayerWin : MatchManager.BattleResult.EnemyWin, result.battleResult);
+			Assert.Equal(10 * rounds, result.playerTotalFood);
+		}
+
+		[Fact]
+		public void TwoSearchingPlayersArePairedTradeItemsAndPlayThreeRounds()
+		{
+			using (SecondPlayer other = new SecondPlayer(server.url, "searcher-b"))
+			{
+				MatchManager match = Online(server, "searcher-a");
+				other.Send("search");
+				Search(match);
+				Assert.Equal(other.nickname, match.matchEnemy.name);
+				Assert.Equal("enemy " + UserProfileManager.instance.UserProfile.nickname, other.Read());
+
+				match.SendItem("101");
+				Assert.Equal("item ColourBlindness", other.Ask("await-item"));
+				other.Ask("item 102");
+				PVPItemBase.ItemType item = PVPItemBase.ItemType.None;
+				Assert.True(Frames(() => item != PVPItemBase.ItemType.None || (item = match.CurrentItem) != PVPItemBase.ItemType.None));
+				Assert.Equal((PVPItemBase.ItemType)102, item);
+
+				int[] scores = { 2000, 500, 2000 };
+				string[] theirs = { "round 1 0 1", "round 2 1 1", "round -1 1 2 EnemyWin" };
+				for (int round = 0; round < 3; round++)
+				{
+					other.Send("round 1000");
+					MatchRoundResult result = PlayRound(match, scores[round]);
+					Assert.Equal(theirs[round], other.Read());
+					Assert.Equal(1000, result.enemyScore);
+				}
+				Assert.Equal(MatchManager.BattleResult.PlayerWin, match.matchRoundResult.battleResult);
+				Assert.Equal(2, match.playerRoundWin);
+			}
+		}
+
+		[Fact]
+		public void AChallengedFriendAcceptsAndPlaysThenRejectsTheNextChallenge()
+		{
+			using (SecondPlayer friend = new SecondPlayer(server.url, "friend-b"))
+			{
+				MatchManager match = Online(server, "challenger-a");
+				UserProfile me = UserProfileManager.instance.UserProfile;
+				friend.Ask("befriend " + me.id);
+				bool accepted = false;
+				SessionManager.instance.AcceptFriendRequest(friend.id, (r) => accepted = r.error == null);
+				Assert.True(Frames(() => accepted));
+
+				// As the challenger's popup does.
+				Action challenge = () => SessionManager.instance.HeadToHeadRequest(friend.id, () => {
+					MatchRequestPayload payload = new MatchRequestPayload();
+					payload.playerFromId = friend.id;
+					payload.playerFromNickName = friend.nickname;
+					match.AddH2HChallenger(payload);
+				});
+				challenge();
+				Assert.Equal("challenged " + me.nickname, friend.Ask("await-challenge"));
+				friend.Send("accept");
+				Assert.True(Frames(() => match.h2hState == MatchManager.H2HState.ReadyToMatch));
+				match.StartNewMatch();
+				SessionManager.instance.StartH2H(match.MatchRequestList[0].matchReferenceId, null);
+				Assert.True(Frames(() => match.matchEnemy != null));
+				Assert.Equal("enemy " + me.nickname, friend.Read());
+				for (int round = 0; round < 2; round++)
+				{
+					friend.Send("round 1000");
+					PlayRound(match, 2000);
+					friend.Read();
+				}
+				Assert.Equal(1, match.matchRoundResult.h2hPlayerWins);
+
+				match.DeleteH2HChallenger();
+				match.ResetGameStatus();
+				challenge();
+				friend.Ask("await-challenge");
+				friend.Ask("reject");
+				Assert.True(Frames(() => match.h2hState == MatchManager.H2HState.RequestRejected));
+			}
+		}
+	}
+
+	// A second player's device in a process of its own (dotnet Game.Tests.dll <server> <device>): it signs in as a guest,
+	// starts its realtime channel, and then plays the commands given on its input, answering each on its output.
+	public sealed class SecondPlayer : IDisposable
+	{
+		readonly Process process;
+		public readonly string id, nickname;
+
+		public SecondPlayer(string url, string device)
+		{
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "Game.Tests.dll " + url + " " + device);
+			start.WorkingDirectory = AppContext.BaseDirectory;
+			start.RedirectStandardInput = true;
+			start.RedirectStandardOutput = true;
+			process = Process.Start(start);
+			string[] ready = Read().Split(' ');
+			id = ready[1];
+			nickname = ready[2];
+		}
+
+		public void Send(string command)
+		{
+			process.StandardInput.WriteLine(command);
+			process.StandardInput.Flush();
+		}
+
+		// The next line the player answers, skipping the game's log.
+		public string Read()
+		{
+			string line;
+			while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("> "))
+			{
+			}
+			Assert.NotNull(line);
+			return line.Substring(2);
+		}
+
+		public string Ask(string command)
+		{
+			Send(command);
+			return Read();
+		}
+
+		public void Dispose()
+		{
+			process.StandardInput.Close();
+			if (!process.WaitForExit(10000))
+			{
+				process.Kill();
+			}
+		}
+
+		public static int Main(string[] args)
+		{
+			Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("second-player").FullName;
+			GameServerProcess server = new GameServerProcess(args[0]);
+			MatchManager match = PvpTests.Online(server, args[1]);
+			UserProfile me = UserProfileManager.instance.UserProfile;
+			Console.WriteLine("> ready " + me.id + " " + me.nickname);
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				string[] c = line.Split(' ');
+				string answer = "ok";
+				switch (c[0])
+				{
+				case "search":
+					PvpTests.Search(match);
+					answer = "enemy " + match.matchEnemy.name;
+					break;
+				case "item":
+					match.SendItem(c[1]);
+					break;
+				case "await-item":
+					PVPItemBase.ItemType item = PVPItemBase.ItemType.None;
+					GameServerProcess.Frames(() => item != PVPItemBase.ItemType.None || (item = match.CurrentItem) != PVPItemBase.ItemType.None);
+					answer = "item " + item;
+					break;
+				case "round":
+					MatchRoundResult r = PvpTests.PlayRound(match, int.Parse(c[1]));
+					answer = "round " + r.nextRound + " " + r.playerRoundWin + " " + r.enemyRoundWin + (r.nextRound == -1 ? " " + r.battleResult : "");
+					break;
+				case "befriend":
+					bool sent = false;
+					SessionManager.instance.AddFriendRequest(c[1], (resp) => sent = true);
+					GameServerProcess.Frames(() => sent);
+					break;
+				case "await-challenge":
+					GameServerProcess.Frames(() => match.h2hState == MatchManager.H2HState.GotRequest);
+					answer = "challenged " + match.GetChallengerRequestData().playerFromNickName;
+					break;
+				case "accept":
+					// As the challenged player's popup does, then the boost popup's start.
+					SessionManager.instance.SentH2HAccept(match.CurrentChallengerID, null);
+					GameServerProcess.Frames(() => match.h2hState == MatchManager.H2HState.ReadyToMatch);
+					match.StartNewMatch();
+					SessionManager.instance.StartH2H(match.MatchRequestList[0].matchReferenceId, null);
+					GameServerProcess.Frames(() => match.matchEnemy != null);
+					answer = "enemy " + match.matchEnemy.name;
+					break;
+				case "reject":
+					match.RejectChallenge();
+					match.DeleteH2HChallenger();
+					break;
+				}
+				Console.WriteLine("> " + answer);
+			}
+			return 0;
+		}
+	}
+}
