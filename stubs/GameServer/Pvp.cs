@@ -1,7 +1,7 @@
 // Stands in for the game server's PVP matchmaking and referee, which speak to the players on the realtime service (Relay):
-// two players searching on one level are paired (a player alone, after BotWaitSeconds, with a bot whose round scores fall
-// in BotScore=min,max), each is named to the other on their channel, and when both scores of a round are in each hears
-// the round's result; two round wins end the match. A head-to-head request goes to the friend's channel with the
+// two players searching on one level are paired (a player alone, after BotWaitSeconds, with a bot scoring within the
+// level's enemy_party row), each is named to the other on their channel, and when both scores of a round are in each
+// hears the round's result; two round wins end the match, worth the point_* constants. A head-to-head request goes to the friend's channel with the
 // reference of its match, the accept or reject to the challenger's, and the match starts once both have started it.
 // Messages are {"t": type, "p": payload}: t 1 match, t 2 round result, t 3 request, t 6 accepted, t 7 rejected.
 using System.Text.Json.Nodes;
@@ -67,7 +67,7 @@ partial class World
 				enemy["id"] = o.id;
 				enemy["channel_id"] = o.channelId;
 				enemy["level"] = o.level;
-				enemy["characters"] = new JsonArray(o.team.Select(id => o.inventory.First(c => c.id == id)).Select(c => (JsonNode)new JsonObject { ["id"] = c.id, ["character_id"] = c.characterId, ["power"] = c.power }).ToArray());
+				enemy["characters"] = new JsonArray(o.team.Select(id => users.Values.SelectMany(x => x.inventory).First(c => c.id == id)).Select(c => (JsonNode)new JsonObject { ["id"] = c.id, ["character_id"] = c.characterId, ["power"] = c.power }).ToArray());
 			}
 			Tell(u, 1, new JsonObject { ["match_id"] = m.id, ["enemy"] = enemy });
 		}
@@ -84,8 +84,8 @@ partial class World
 		scores[me.id] = new[] { score, food };
 		if (m.bot)
 		{
-			string[] range = (config["BotScore"] ?? "500,1500").Split(',');
-			scores[BotId] = new[] { Random.Shared.Next(int.Parse(range[0]), int.Parse(range[1]) + 1), 0 };
+			const string party = "SELECT {0} FROM enemy_party WHERE game_level = (SELECT game_level_no FROM game_level WHERE id = $0)";
+			scores[BotId] = new[] { Random.Shared.Next(Data(string.Format(party, "score_min"), m.levelId), Data(string.Format(party, "score_max"), m.levelId) + 1), 0 };
 		}
 		if (scores.Count < 2 || m.players.Any(p => m.wins.ContainsKey(p) && m.wins[p] == 2))
 		{
@@ -109,6 +109,7 @@ partial class World
 		{
 			string o = m.players.First(p => p != u.id);
 			bool won = u.id == winner;
+			string points = won ? (m.wins[o] == 0 ? "point_perfect_win" : "point_win") : (m.wins[u.id] == 0 ? "point_perfect_lose" : "point_lose");
 			Tell(u, 2, new JsonObject
 			{
 				["match_id"] = m.id, ["enemyId"] = o, ["isFriend"] = u.friends.Contains(o),
@@ -116,7 +117,7 @@ partial class World
 				["playerLastFood"] = scores[u.id][1], ["enemyLastFood"] = scores[o][1], ["playerTotalFood"] = m.food[u.id],
 				["playerBestScore"] = m.best[u.id], ["enemyBestScore"] = m.best[o],
 				["playerRoundWin"] = m.wins[u.id], ["enemyRoundWin"] = m.wins[o], ["nextRound"] = over ? -1 : round + 1,
-				["roundResult"] = won ? 0 : 1, ["battleResult"] = !over ? 0 : won ? 1 : 2, ["playerMatchPoints"] = over && won ? 3 : 0,
+				["roundResult"] = won ? 0 : 1, ["battleResult"] = !over ? 0 : won ? 1 : 2, ["playerMatchPoints"] = over ? Data("SELECT value FROM CONSTANT WHERE key = $0", points) : 0,
 				["h2hPlayerWins"] = h2hWins.TryGetValue(u.id + "/" + o, out int pw) ? pw : 0, ["h2hEnemyWins"] = h2hWins.TryGetValue(o + "/" + u.id, out int ew) ? ew : 0
 			});
 		}

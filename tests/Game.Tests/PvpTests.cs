@@ -109,6 +109,7 @@ namespace Game.Tests
 					Assert.Equal(1000, result.enemyScore);
 				}
 				Assert.Equal(MatchManager.BattleResult.PlayerWin, match.matchRoundResult.battleResult);
+				Assert.Equal(2, match.matchRoundResult.playerMatchPoints);
 				Assert.Equal(2, match.playerRoundWin);
 			}
 		}
