@@ -9,7 +9,7 @@ namespace Game.Tests
 	using UnityEngine;
 	using Xunit;
 
-	// Sign-in, purchases and the PVP realtime channel through the game's code, against the server stand-in.
+	// Sign-in and purchases through the game's code, against the server stand-in.
 	public class SdkTests : IClassFixture<GameServerProcess>, IDisposable
 	{
 		readonly GameServerProcess server;
@@ -31,7 +31,7 @@ namespace Game.Tests
 		}
 
 		// The session brings up the login scene and waits there until its guest button signs in.
-		UserProfile GuestLogin(string device)
+		internal static UserProfile GuestLogin(GameServerProcess server, string device)
 		{
 			server.Boot(device);
 			Host.RegisterLevel(SceneTransitionManager.Scene.LoginScene.ToString(), typeof(LoginController));
@@ -50,7 +50,7 @@ namespace Game.Tests
 		[Fact]
 		public void GuestSignInOnTheLoginSceneReachesTheSession()
 		{
-			UserProfile profile = GuestLogin("guest");
+			UserProfile profile = GuestLogin(server, "guest");
 
 			Assert.False(string.IsNullOrEmpty(profile.id));
 		}
@@ -75,7 +75,7 @@ namespace Game.Tests
 		[Fact]
 		public void CrystalPurchaseIsRefusedAsUnpaidAndFoodPurchaseIsTaken()
 		{
-			UserProfile profile = GuestLogin("shop");
+			UserProfile profile = GuestLogin(server, "shop");
 			UserProfileManager.instance.ASCAmount = 30;
 			int food = profile.foodCount;
 			bool notEnough = false;
@@ -94,37 +94,6 @@ namespace Game.Tests
 			Assert.True(Frames(() => bought));
 			Assert.False(notEnough);
 			Assert.Equal(food - 40, UserProfileManager.instance.UserProfile.foodCount);
-		}
-
-		[Fact]
-		public void RoundScoreAndItemUseTravelBetweenThePlayersOfAMatch()
-		{
-			UserProfile profile = GuestLogin("pvp");
-			MatchManager match = MatchManager.instance;
-			IEnumerator init = match.Init(profile.channelId);
-			while (init.MoveNext())
-			{
-			}
-			PubnubConnection opponent = Host.Create<PubnubConnection>();
-			opponent.playerId = "opponent";
-			opponent.userChannelId = "opponent_channel";
-			opponent.StartConnections();
-			opponent.SubscribeToPlayerChanel();
-			// The server names the match on each player's channel.
-			Pubnub service = new Pubnub();
-			service.Publish(profile.channelId, "{\"t\": 1, \"p\": {\"match_id\": \"match_pvp\"}}");
-			service.Publish("opponent_channel", "{\"t\": 1, \"p\": {\"match_id\": \"match_pvp\"}}");
-			match.StartMatchCoroutine();
-			opponent.SubscribeMatchChannel();
-
-			opponent.PublishInformation("{\"t\": 4, \"p\": {\"match_id\": \"match_pvp\", \"round\": 1, \"from\": \"opponent\", \"score\": 1234, \"food\": 56, \"used_items\":[], \"received_items\":[], \"max_combo\":3, \"moves\":9, \"matches\":7, \"health\": 100 }}");
-			Assert.Equal("opponent", match.matchRoundResult.enemyId);
-			Assert.Equal(1234, match.matchRoundResult.enemyScore);
-			Assert.Equal(56, match.matchRoundResult.enemyLastFood);
-
-			// The player's own item use reaches the opponent's connection.
-			match.SendItem("104");
-			Assert.Equal((PVPItemBase.ItemType)104, match.CurrentItem);
 		}
 
 		// Facebook is never connected here: a post's login fails, and the post reports Fail to its caller.
