@@ -38,7 +38,7 @@ public class UIDraggableCamera : MonoBehaviour
 	{
 		for (Transform t = transform; t != null && mRoot == null; t = t.parent)
 		{
-			mRoot = t.GetComponent<UIRoot>();
+			mRoot = (UIRoot)t.gameObject.Held(typeof(UIRoot));
 		}
 	}
 

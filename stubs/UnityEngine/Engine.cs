@@ -115,7 +115,7 @@ namespace UnityEngine
 			try
 			{
 				foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-					if (req.m_Type0 != null && !adding.Contains(req.m_Type0) && go.GetComponent(req.m_Type0) == null)
+					if (req.m_Type0 != null && !adding.Contains(req.m_Type0) && go.Held(req.m_Type0) == null)
 						AddComponent(go, req.m_Type0, lifecycle);
 			}
 			finally
@@ -409,6 +409,7 @@ namespace UnityEngine
 			GameObject go = new GameObject(source.name);
 			go.active = source.active;
 			go.layer = source.layer;
+			go.blank = source.blank;
 			map[source] = go;
 			map[source.transform] = go.transform;
 			go.transform.localPosition = source.transform.localPosition;

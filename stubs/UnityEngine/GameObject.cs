@@ -11,6 +11,8 @@ namespace UnityEngine
 		internal bool active = true;
 		internal bool dontDestroyOnLoad;
 		internal bool isAsset;
+		// A blank placeholder (a reference the host filled, a loaded asset, or a copy of one): see Host.Answer.
+		internal bool blank;
 		int objectLayer;
 
 		public GameObject() : this("New Game Object")
@@ -113,6 +115,12 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type)
 		{
+			return Held(type) ?? Host.Answer(this, type);
+		}
+
+		// The component of the type this object holds, never a blank one.
+		internal Component Held(Type type)
+		{
 			foreach (Component c in components)
 				if (type.IsInstanceOfType(c) && !c.destroyed)
 					return c;
@@ -139,11 +147,11 @@ namespace UnityEngine
 			foreach (GameObject go in transform.Tree())
 				if (go.activeInHierarchy || go == this)
 				{
-					Component c = go.GetComponent(type);
+					Component c = go.Held(type);
 					if (c != null)
 						return c;
 				}
-			return null;
+			return Host.Answer(this, type);
 		}
 
 		public T GetComponentInChildren<T>() where T : Component
@@ -157,6 +165,9 @@ namespace UnityEngine
 			foreach (GameObject go in transform.Tree())
 				if (includeInactive || go.activeInHierarchy)
 					found.AddRange(go.GetComponents(type));
+			Component answer = found.Count == 0 ? Host.Answer(this, type) : null;
+			if (answer != null)
+				found.Add(answer);
 			return found.ToArray();
 		}
 

@@ -9,7 +9,9 @@ namespace UnityEngine
 	public static class Host
 	{
 		public const float FixedStep = 1f / 30f;
-		const int PlaceholderDepth = 2;
+		// Elements of a serialized array or list of engine objects: enough for the indices the scripts use
+		// (InventoryController's _creaturePositions[5], TeamCreatureBehaviour's _teamCreatures[5]).
+		const int FewElements = 6;
 
 		// Destroys every object; Time back to 0; level registrations cleared; the scripts' static fields start again.
 		public static void Reset()
@@ -79,21 +81,65 @@ namespace UnityEngine
 			Engine.levels[levelName] = rootComponent;
 		}
 
+		// A blank placeholder: an object holding the component, each serialized reference filled in turn as deep as the
+		// references reach (a type already on the path is left empty, so that a cycle ends), then woken.
 		static Component Create(Type t, string name, Transform parent, List<Type> path, bool asset)
 		{
 			GameObject go = new GameObject(name);
 			go.isAsset = asset;
+			go.blank = asset || path.Count > 0;
 			if (parent != null)
 				go.transform.SetParent(parent, false);
 			Component c = t == typeof(Transform) ? go.transform : Engine.AddComponent(go, t, false);
-			path.Add(t);
-			if (path.Count <= PlaceholderDepth)
-				foreach (Component part in go.components.ToArray())
-					Fill(part, path);
-			path.RemoveAt(path.Count - 1);
-			foreach (Component part in go.components.ToArray())
-				Engine.Wake(part);
+			FillAndWake(go, 0, t, path);
 			return c;
+		}
+
+		// The components of the object from the index on (the one made and those it requires), filled and woken.
+		static void FillAndWake(GameObject go, int from, Type t, List<Type> path)
+		{
+			List<Component> made = go.components.GetRange(from, go.components.Count - from);
+			path.Add(t);
+			foreach (Component part in made)
+				Fill(part, path);
+			path.RemoveAt(path.Count - 1);
+			foreach (Component part in made)
+				Engine.Wake(part);
+		}
+
+		// A lookup on a blank placeholder that finds nothing of the type on the object: its whole tree is searched,
+		// active or not, and, when nothing there is of the type either, a blank of it (a concrete one for an abstract
+		// type) is added to the object, filled and woken as the host fills scene objects. Anything else answers null.
+		internal static Component Answer(GameObject go, Type type)
+		{
+			if (!go.blank || go.destroyed)
+				return null;
+			foreach (GameObject part in go.transform.Tree())
+			{
+				Component c = part.Held(type);
+				if (c != null)
+					return c;
+			}
+			Type concrete = Concrete(type);
+			if (concrete == null)
+				return null;
+			int from = go.components.Count;
+			Component blank = Engine.AddComponent(go, concrete, false);
+			FillAndWake(go, from, concrete, new List<Type>());
+			return blank;
+		}
+
+		// The type itself, or for an abstract component type the first concrete one its assembly derives from it.
+		static Type Concrete(Type type)
+		{
+			if (!typeof(Component).IsAssignableFrom(type) || type.ContainsGenericParameters)
+				return null;
+			if (!type.IsAbstract)
+				return type;
+			foreach (Type t in type.Assembly.GetTypes())
+				if (!t.IsAbstract && !t.ContainsGenericParameters && type.IsAssignableFrom(t))
+					return t;
+			return null;
 		}
 
 		static void Fill(Component c, List<Type> path)
@@ -103,7 +149,17 @@ namespace UnityEngine
 			foreach (FieldInfo f in Engine.SerializedFields(c.GetType(), false))
 			{
 				object value = f.GetValue(c);
-				if (value != null && !(value is Object && !(Object)value))
+				IList list = value as IList;
+				Type element = Element(f.FieldType);
+				// An array the script sized itself (new T[4]) gets its empty slots filled.
+				if (list != null && list.Count > 0 && element != null)
+				{
+					for (int i = 0; i < list.Count; i++)
+						if (Missing(list[i]))
+							list[i] = Placeholder(element, f.Name, c.transform, path);
+					continue;
+				}
+				if (!Missing(value))
 					continue;
 				object placeholder = Placeholder(f.FieldType, f.Name, c.transform, path);
 				if (placeholder != null)
@@ -111,24 +167,50 @@ namespace UnityEngine
 			}
 		}
 
+		static bool Missing(object value)
+		{
+			return value == null || (value is Object && !(Object)value);
+		}
+
+		// The element type of an array or list of engine objects, else null.
+		static Type Element(Type type)
+		{
+			Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+			return element != null && typeof(Object).IsAssignableFrom(element) ? element : null;
+		}
+
 		static object Placeholder(Type type, string name, Transform parent, List<Type> path)
 		{
 			if (type == typeof(string))
 				return "";
-			if (type.IsArray)
-				return Array.CreateInstance(type.GetElementType(), 0);
-			if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
+			if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+			{
+				Type element = Element(type);
+				int count = element != null ? FewElements : 0;
+				IList list = type.IsArray ? Array.CreateInstance(type.GetElementType(), count) : (IList)Activator.CreateInstance(type);
+				for (int i = 0; i < count; i++)
+				{
+					object item = Placeholder(element, name, parent, path);
+					if (type.IsArray)
+						list[i] = item;
+					else
+						list.Add(item);
+				}
+				return list;
+			}
+			if (type.IsInterface || type.ContainsGenericParameters)
 				return null;
 			if (type == typeof(GameObject))
-				return new GameObject(name) { }.Attach(parent);
+				return new GameObject(name) { blank = true }.Attach(parent);
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				if (path.Contains(type))
+				Type concrete = Concrete(type);
+				if (concrete == null || path.Contains(concrete))
 					return null;
-				return Create(type, name, parent, path, false);
+				return Create(concrete, name, parent, path, false);
 			}
-			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-				return Activator.CreateInstance(type);
+			if (type.IsAbstract)
+				return null;
 			if (typeof(Object).IsAssignableFrom(type) || Serializable(type))
 				return Blank(type, name);
 			return null;

@@ -9,7 +9,7 @@ namespace UnityEngine
 		public float distance;
 	}
 
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
 		bool isEnabled = true;
 

@@ -52,13 +52,14 @@ public class tk2dButton : MonoBehaviour
 		if (viewCamera == null)
 		{
 			Transform node = transform;
-			while (node != null && node.camera == null)
+			// Only a camera an object holds: the walk makes no blank one on a placeholder.
+			while (node != null && node.gameObject.Held(typeof(Camera)) == null)
 			{
 				node = node.parent;
 			}
 			if (node != null)
 			{
-				viewCamera = node.camera;
+				viewCamera = (Camera)node.gameObject.Held(typeof(Camera));
 			}
 			if (viewCamera == null && tk2dCamera.Instance != null)
 			{

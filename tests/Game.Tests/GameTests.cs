@@ -185,22 +185,6 @@ public class GameTests
 
 		PuzzleMainContent content = Host.Create<PuzzleMainContent>();
 		content.PuzzleManager = Board();
-		content.PlayerStats = Host.Create<UIPlayerBattleStats>();
-		// The timer shows two digits.
-		GameObject timerObject = new GameObject("Timer");
-		timerObject.SetActive(false);
-		timerObject.AddComponent<Animation>();
-		UITimer timer = timerObject.AddComponent<UITimer>();
-		Set(timer, "_digits", new List<tk2dSprite> { Host.Create<tk2dSprite>(), Host.Create<tk2dSprite>() });
-		timerObject.SetActive(true);
-		content.TimerManager = Host.Create<UITimerBar>();
-		Set(content.TimerManager, "_uITimer", timer);
-		Set(content.TimerManager, "_uIBar", Host.Create<UIBar>());
-		content.StarsBar = Host.Create<UIStarsBar>();
-		Set(content.StarsBar, "_bar", Host.Create<UIBar>());
-		content.TitleManager = Host.Create<UIGameLoopTitles>();
-		content.ScoreManager = Host.Create<UIScoreManager>();
-		content.SkillCharacter = new List<UICharacterSkill> { Host.Create<UICharacterSkill>(), Host.Create<UICharacterSkill>() };
 		BossType0Component boss = Host.Create<BossType0Component>();
 		boss.PuzzleGameInit(content, Host.Create<tk2dCamera>());
 		boss.StartCoroutine(boss.StartGameFlow());
