@@ -159,15 +159,14 @@ namespace UnityEngine
 			return (T)GetComponentInChildren(typeof(T));
 		}
 
+		// Every one held: none is an answer the scripts walk (PrefabInflator tells by the markers found whether to
+		// restore anything), so no blank is made here.
 		internal Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> found = new List<Component>();
 			foreach (GameObject go in transform.Tree())
 				if (includeInactive || go.activeInHierarchy)
 					found.AddRange(go.GetComponents(type));
-			Component answer = found.Count == 0 ? Host.Answer(this, type) : null;
-			if (answer != null)
-				found.Add(answer);
 			return found.ToArray();
 		}
 

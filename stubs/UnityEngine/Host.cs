@@ -108,8 +108,10 @@ namespace UnityEngine
 		}
 
 		// A lookup on a blank placeholder that finds nothing of the type on the object: its whole tree is searched,
-		// active or not, and, when nothing there is of the type either, a blank of it (a concrete one for an abstract
-		// type) is added to the object, filled and woken as the host fills scene objects. Anything else answers null.
+		// active or not, then the objects above it (a part of a scene finds the scene's script it belongs to, as
+		// MapLevelInteraction its MapController), and, when none holds the type, a blank of it (a concrete one for an
+		// abstract type) is added to the object, filled and woken as the host fills scene objects. Anything else
+		// answers null.
 		internal static Component Answer(GameObject go, Type type)
 		{
 			if (!go.blank || go.destroyed)
@@ -120,13 +122,35 @@ namespace UnityEngine
 				if (c != null)
 					return c;
 			}
+			for (Transform t = go.transform.parentRef; t != null; t = t.parentRef)
+			{
+				Component c = t.gameObjectRef.Held(type);
+				if (c != null)
+					return c;
+			}
 			Type concrete = Concrete(type);
-			if (concrete == null)
+			if (concrete == null || Marker(concrete))
 				return null;
+			// The path is what the object and those above it hold, so that a lookup made while waking cannot nest for ever.
+			List<Type> path = new List<Type>();
+			for (Transform t = go.transform; t != null; t = t.parentRef)
+				foreach (Component held in t.gameObjectRef.components)
+					path.Add(held.GetType());
 			int from = go.components.Count;
 			Component blank = Engine.AddComponent(go, concrete, false);
-			FillAndWake(go, from, concrete, new List<Type>());
+			FillAndWake(go, from, concrete, path);
 			return blank;
+		}
+
+		// A script that holds data only (no method or property of its own or of its script bases): a marker that tells
+		// by being there, as the Prefab* markers PrefabInflator restores art from; a blank one would claim data that
+		// the asset never held, so none is made.
+		static bool Marker(Type type)
+		{
+			for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
+				if (t == null || t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Length > 0)
+					return false;
+			return true;
 		}
 
 		// The type itself, or for an abstract component type the first concrete one its assembly derives from it.
