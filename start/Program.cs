@@ -1,7 +1,7 @@
 // The start: does what Unity does before and around the game's scripts, and no more. It points the paths and
 // the server setting at this machine (launching the game server's stand-in when nothing answers there),
-// registers each scene's controller for its level name, loads the title scene and steps frames until the
-// router has taken the player on, or the time limit passes.
+// registers each scene's controller for its level name, loads the title scene (or the level given third) and
+// steps frames until the router has taken the player on, or the time limit passes.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -15,32 +15,50 @@ public static class Start
 	{
 		string persistent = Path.GetFullPath(args.Length > 0 ? args[0] : "run");
 		float limit = args.Length > 1 ? float.Parse(args[1]) : 60f;
-		Directory.CreateDirectory(persistent);
-		Application.persistentDataPath = persistent;
-		Application.streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+		string level = args.Length > 2 ? args[2] : SceneTransitionManager.Scene.TitleScene.ToString();
 
 		Uri server = new Uri(Environment.GetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE) ?? AppConfig.DEFAULT_SERVER);
 		Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, server.ToString().TrimEnd('/'));
 		Process serverProcess = Answers(server) ? null : LaunchServer(server);
 
+		Register();
+		Host.RealTime = true;
+		Load(persistent, level);
+
+		// From the title scene the router takes the player on; another first level is up once its scene says it is ready.
+		SceneTransitionManager.Scene[] notYet = { SceneTransitionManager.Scene.Default, SceneTransitionManager.Scene.TitleScene, SceneTransitionManager.Scene._NULL };
+		bool title = level == SceneTransitionManager.Scene.TitleScene.ToString();
+		bool done = Host.RunUntil(() => Singleton<InitializationManager>.instance.CurrentState == InitializationManager.State.OnlineReady
+			&& (title ? !notYet.Contains(SceneTransitionManager.CurrentScene) : SceneTransitionManager.readyToTransitionIn) && !SceneTransitionManager.transitionActive, limit);
+		Console.WriteLine(done
+			? (title ? "start: online; the router went to " + SceneTransitionManager.CurrentScene : "start: online") + " (" + Application.loadedLevelName + ")"
+			: "start: stopped after " + limit + " s in " + Application.loadedLevelName + ", state " + Singleton<InitializationManager>.instance.CurrentState);
+		if (serverProcess != null)
+			serverProcess.Kill();
+		return done ? 0 : 1;
+	}
+
+	// Each scene's controller registered for its level's name, and the table of what a few prefabs and scenes hold.
+	// CreaturesDebugScene has no Scene entry: nothing in the game opens it, a developer plays it as the first level.
+	public static void Register()
+	{
 		foreach (string scene in Enum.GetNames(typeof(SceneTransitionManager.Scene)))
 		{
 			Type controller = ControllerOf(scene);
 			if (controller != null)
 				Host.RegisterLevel(scene, controller);
 		}
-		Host.RealTime = true;
-		Application.LoadLevel(SceneTransitionManager.Scene.TitleScene.ToString());
+		Host.RegisterLevel("CreaturesDebugScene", typeof(CreaturesDebugController));
+		Host.Contents = SceneContents.Of;
+	}
 
-		SceneTransitionManager.Scene[] notYet = { SceneTransitionManager.Scene.Default, SceneTransitionManager.Scene.TitleScene, SceneTransitionManager.Scene._NULL };
-		bool done = Host.RunUntil(() => Singleton<InitializationManager>.instance.CurrentState == InitializationManager.State.OnlineReady
-			&& !notYet.Contains(SceneTransitionManager.CurrentScene) && !SceneTransitionManager.transitionActive, limit);
-		Console.WriteLine(done
-			? "start: online; the router went to " + SceneTransitionManager.CurrentScene + " (" + Application.loadedLevelName + ")"
-			: "start: stopped after " + limit + " s in " + Application.loadedLevelName + ", state " + Singleton<InitializationManager>.instance.CurrentState);
-		if (serverProcess != null)
-			serverProcess.Kill();
-		return done ? 0 : 1;
+	// The paths pointed at this machine (the persistent folder made when missing), then the first level loaded.
+	public static void Load(string persistent, string level)
+	{
+		Directory.CreateDirectory(persistent);
+		Application.persistentDataPath = persistent;
+		Application.streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+		Application.LoadLevel(level);
 	}
 
 	// The scene's controller, by the level's name: ShopPopUpScene is held by ShopPopUpController, and so on.

@@ -17,8 +17,16 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Engine.Reset();
+			Contents = null;
 			Domain.Reload();
 		}
+
+		// What a few prefabs and scenes hold that no lookup tells (the start's table). Asked with the name of what the
+		// host makes, it gives what adds to the blank the scripts and references that thing holds, or null: the class
+		// and field ("PuzzleManager._piecePrefab") for a prefab a serialized reference holds, made as an asset as
+		// prefabs are; the asset's name for a Resources or asset-bundle load; the component's class name for the root
+		// Create makes (a level's root). Reset clears it.
+		public static Func<string, Action<GameObject>> Contents;
 
 		// When set, frames keep pace with the wall clock (30 a second, as on a device), so threads and the network
 		// answer within the game time they would take; otherwise frames run as fast as they can.
@@ -67,13 +75,34 @@ namespace UnityEngine
 		// A GameObject holding the component as a scene would: each serialized reference filled with a blank placeholder of its type.
 		public static Component Create(Type t, string name = null)
 		{
-			return Create(t, name ?? t.Name, null, new List<Type>(), false);
+			return Build(t.Name, Create(t, name ?? t.Name, null, new List<Type>(), false));
 		}
 
 		// A prefab-like asset: made the same way, kept out of the scene (not woken, not found) until instantiated.
 		internal static Component CreateAsset(Type t, string name)
 		{
-			return Create(t, name, null, new List<Type>(), true);
+			return Build(name, Create(t, name, null, new List<Type>(), true));
+		}
+
+		// What the table holds for the name, added to the blank; the objects it makes are blanks too (under a blank),
+		// and the references it leaves empty are filled.
+		static Component Build(string what, Component c)
+		{
+			Action<GameObject> build = Contents == null ? null : Contents(what);
+			if (build == null)
+				return c;
+			HashSet<Component> before = new HashSet<Component>();
+			foreach (GameObject part in c.transform.Tree())
+				before.UnionWith(part.components);
+			build(c.gameObject);
+			foreach (GameObject part in c.transform.Tree())
+			{
+				part.blank |= c.gameObject.blank;
+				foreach (Component added in part.components.ToArray())
+					if (!before.Contains(added))
+						Fill(added, new List<Type> { added.GetType() });
+			}
+			return c;
 		}
 
 		public static void RegisterLevel(string levelName, Type rootComponent)
@@ -185,7 +214,7 @@ namespace UnityEngine
 				}
 				if (!Missing(value))
 					continue;
-				object placeholder = Placeholder(f.FieldType, f.Name, c.transform, path);
+				object placeholder = Contents != null && Contents(f.DeclaringType.Name + "." + f.Name) != null ? Prefab(f, path) : Placeholder(f.FieldType, f.Name, c.transform, path);
 				if (placeholder != null)
 					f.SetValue(c, placeholder);
 			}
@@ -201,6 +230,14 @@ namespace UnityEngine
 		{
 			Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 			return element != null && typeof(Object).IsAssignableFrom(element) ? element : null;
+		}
+
+		// A prefab the table holds for a reference: an asset, built from the table.
+		static object Prefab(FieldInfo f, List<Type> path)
+		{
+			Type type = f.FieldType == typeof(GameObject) ? typeof(Transform) : Concrete(f.FieldType);
+			Component c = Build(f.DeclaringType.Name + "." + f.Name, Create(type, f.Name, null, path, true));
+			return f.FieldType == typeof(GameObject) ? (object)c.gameObject : c;
 		}
 
 		static object Placeholder(Type type, string name, Transform parent, List<Type> path)

@@ -16,14 +16,6 @@ public class GameTests
 		Field(target, field).SetValue(target, value);
 	}
 
-	// A prefab as the editor holds it: made like a scene object, kept inactive until copied.
-	static GameObject Prefab<T>() where T : Component
-	{
-		GameObject prefab = Host.Create<T>().gameObject;
-		prefab.SetActive(false);
-		return prefab;
-	}
-
 	static void Tables()
 	{
 		CacheManager.constantsDM = new ConstantsDataModel { puzzleChainDuration = 2f, puzzleHintDelay = 5f, puzzleFuryModeDuration = 5f, puzzleMatchedPieceToFood = 0.5f };
@@ -34,44 +26,11 @@ public class GameTests
 		}
 	}
 
-	// The piece prefab: the piece, its graphic with its animation, and the animated sprite.
-	static GameObject PiecePrefab()
-	{
-		GameObject piece = new GameObject("Piece");
-		piece.SetActive(false);
-		GameObject graphic = new GameObject("Graphic");
-		graphic.transform.parent = piece.transform;
-		graphic.AddComponent<Animation>();
-		GameObject sprite = new GameObject("Sprite");
-		sprite.transform.parent = graphic.transform;
-		sprite.AddComponent<tk2dSpriteAnimator>();
-		GameObject animation = new GameObject("Animation");
-		animation.transform.parent = graphic.transform;
-		animation.AddComponent<Animation>();
-		PieceGraphicBehaviour pieceGraphic = graphic.AddComponent<PieceGraphicBehaviour>();
-		Set(pieceGraphic, "_spriteAnimationGO", sprite);
-		Set(pieceGraphic, "_animationGO", animation);
-		Set(piece.AddComponent<PieceBaseBehaviour>(), "_pGraphic", pieceGraphic);
-		piece.AddComponent<PieceMovementBehaviour>();
-		return piece;
-	}
-
-	// A 7 x 7 board of real pieces, as the puzzle scene holds it.
+	// A 7 x 7 board of real pieces, its piece and effect prefabs as the start holds them.
 	static PuzzleManager Board()
 	{
-		GameObject board = new GameObject("Puzzle");
-		board.SetActive(false);
-		PuzzleManager pm = board.AddComponent<PuzzleManager>();
-		Set(pm, "_piecePrefab", PiecePrefab());
-		PuzzleFeedback feedback = board.GetComponent<PuzzleFeedback>();
-		Set(feedback, "_explosionFxPrefab", Prefab<ExplosionFx>());
-		Set(feedback, "_singleScoreFxPrefab", Prefab<SingleScoreFx>());
-		Set(feedback, "_scoreFxPrefab", Prefab<ScoreFx>());
-		GameObject food = Prefab<FoodFx>();
-		food.AddComponent<tk2dSprite>();
-		Set(feedback, "_foodFxPrefab", food);
-		board.SetActive(true);
-		return pm;
+		Start.Register();
+		return Host.Create<PuzzleManager>();
 	}
 
 	[Fact]

@@ -1,0 +1,61 @@
+// The start's table of what a few prefabs and scenes hold that no lookup tells: the scripts that act on their own
+// and the references between them, no art and no positions (the engine's stand-in asks it through Host.Contents
+// and fills the rest with blanks). Only what a job needs is here; everything else stays a plain blank.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class SceneContents
+{
+	static readonly Dictionary<string, Action<GameObject>> table = new Dictionary<string, Action<GameObject>>
+	{
+		// The thingies loading screen: its behaviour sets SceneTransitionManager.readyToTransitionOut, and
+		// LoadingPopupController.HideCoroutine waits on it.
+		{ "LoadingPopupController._thingiesLoadingPrefab", go => go.AddComponent<ThingiesLoadingBehaviour>() },
+		// A puzzle piece: the piece and its movement, which moves it on its own (its graphic, sprite animator and
+		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
+		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
+	};
+
+	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
+	// ("Map_<id>.prefab"), or a scene's root (a SceneController), which holds the BackButton that reads Escape.
+	public static Action<GameObject> Of(string what)
+	{
+		Action<GameObject> build;
+		if (table.TryGetValue(what, out build))
+			return build;
+		if (what.StartsWith("Map_") && what.EndsWith(".prefab"))
+			return go => Map(go, what.Substring(4, what.Length - 11));
+		Type root = typeof(SceneController).Assembly.GetType(what);
+		if (root != null && typeof(SceneController).IsAssignableFrom(root))
+			return go => go.AddComponent<BackButton>().alternateTarget = go;
+		return null;
+	}
+
+	// The map: a VisualMapBehaviour whose level nodes are the levels of that map in the data model, in order (by
+	// zone, then number), the first one where the map starts.
+	static void Map(GameObject map, string mapId)
+	{
+		IEnumerable<GameLevelDataModel> levels = CacheManager.gameLevelDM.Values
+			.Where(l => CacheManager.zoneDM.ContainsKey(l.zoneId) && CacheManager.zoneDM[l.zoneId].mapId == mapId)
+			.OrderBy(l => int.Parse(l.zoneId)).ThenBy(l => l.gameLevelNo);
+		List<VisualLevelBehaviour> nodes = new List<VisualLevelBehaviour>();
+		foreach (GameLevelDataModel level in levels)
+		{
+			GameObject node = new GameObject("Level_" + level.id);
+			node.transform.parent = map.transform;
+			nodes.Add(node.AddComponent<VisualLevelBehaviour>());
+			nodes[nodes.Count - 1].GameLevelID = level.id;
+		}
+		VisualMapBehaviour visualMap = map.AddComponent<VisualMapBehaviour>();
+		Set(visualMap, "_visualLevels", nodes.ToArray());
+		Set(visualMap, "FirstLevel", nodes.Count > 0 ? nodes[0].transform : null);
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+}
