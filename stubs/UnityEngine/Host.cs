@@ -160,11 +160,13 @@ namespace UnityEngine
 			Type concrete = Concrete(type);
 			if (concrete == null || Marker(concrete))
 				return null;
-			// The path is what the object and those above it hold, so that a lookup made while waking cannot nest for ever.
+			// The path is what the object and those above it hold (past the Transform each holds), so that a lookup made
+			// while waking cannot nest for ever.
 			List<Type> path = new List<Type>();
 			for (Transform t = go.transform; t != null; t = t.parentRef)
 				foreach (Component held in t.gameObjectRef.components)
-					path.Add(held.GetType());
+					if (!(held is Transform))
+						path.Add(held.GetType());
 			int from = go.components.Count;
 			Component blank = Engine.AddComponent(go, concrete, false);
 			FillAndWake(go, from, concrete, path);
