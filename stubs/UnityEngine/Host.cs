@@ -17,8 +17,16 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Engine.Reset();
+			Contents = null;
 			Domain.Reload();
 		}
+
+		// What a few prefabs and scenes hold that no lookup tells (the start's table). Asked with the name of what the
+		// host makes, it gives what adds to the blank the scripts and references that thing holds, or null: the class
+		// and field ("PuzzleManager._piecePrefab") for a prefab a serialized reference holds, made as an asset as
+		// prefabs are; the asset's name for a Resources or asset-bundle load; the component's class name for the root
+		// Create makes (a level's root). Reset clears it.
+		public static Func<string, Action<GameObject>> Contents;
 
 		// When set, frames keep pace with the wall clock (30 a second, as on a device), so threads and the network
 		// answer within the game time they would take; otherwise frames run as fast as they can.
@@ -67,13 +75,34 @@ namespace UnityEngine
 		// A GameObject holding the component as a scene would: each serialized reference filled with a blank placeholder of its type.
 		public static Component Create(Type t, string name = null)
 		{
-			return Create(t, name ?? t.Name, null, new List<Type>(), false);
+			return Build(t.Name, Create(t, name ?? t.Name, null, new List<Type>(), false));
 		}
 
 		// A prefab-like asset: made the same way, kept out of the scene (not woken, not found) until instantiated.
 		internal static Component CreateAsset(Type t, string name)
 		{
-			return Create(t, name, null, new List<Type>(), true);
+			return Build(name, Create(t, name, null, new List<Type>(), true));
+		}
+
+		// What the table holds for the name, added to the blank; the objects it makes are blanks too (under a blank),
+		// and the references it leaves empty are filled.
+		static Component Build(string what, Component c)
+		{
+			Action<GameObject> build = Contents == null ? null : Contents(what);
+			if (build == null)
+				return c;
+			HashSet<Component> before = new HashSet<Component>();
+			foreach (GameObject part in c.transform.Tree())
+				before.UnionWith(part.components);
+			build(c.gameObject);
+			foreach (GameObject part in c.transform.Tree())
+			{
+				part.blank |= c.gameObject.blank;
+				foreach (Component added in part.components.ToArray())
+					if (!before.Contains(added))
+						Fill(added, new List<Type> { added.GetType() });
+			}
+			return c;
 		}
 
 		public static void RegisterLevel(string levelName, Type rootComponent)
@@ -108,8 +137,10 @@ namespace UnityEngine
 		}
 
 		// A lookup on a blank placeholder that finds nothing of the type on the object: its whole tree is searched,
-		// active or not, and, when nothing there is of the type either, a blank of it (a concrete one for an abstract
-		// type) is added to the object, filled and woken as the host fills scene objects. Anything else answers null.
+		// active or not, then the objects above it (a part of a scene finds the scene's script it belongs to, as
+		// MapLevelInteraction its MapController), and, when none holds the type, a blank of it (a concrete one for an
+		// abstract type) is added to the object, filled and woken as the host fills scene objects. Anything else
+		// answers null.
 		internal static Component Answer(GameObject go, Type type)
 		{
 			if (!go.blank || go.destroyed)
@@ -120,13 +151,37 @@ namespace UnityEngine
 				if (c != null)
 					return c;
 			}
+			for (Transform t = go.transform.parentRef; t != null; t = t.parentRef)
+			{
+				Component c = t.gameObjectRef.Held(type);
+				if (c != null)
+					return c;
+			}
 			Type concrete = Concrete(type);
-			if (concrete == null)
+			if (concrete == null || Marker(concrete))
 				return null;
+			// The path is what the object and those above it hold (past the Transform each holds), so that a lookup made
+			// while waking cannot nest for ever.
+			List<Type> path = new List<Type>();
+			for (Transform t = go.transform; t != null; t = t.parentRef)
+				foreach (Component held in t.gameObjectRef.components)
+					if (!(held is Transform))
+						path.Add(held.GetType());
 			int from = go.components.Count;
 			Component blank = Engine.AddComponent(go, concrete, false);
-			FillAndWake(go, from, concrete, new List<Type>());
+			FillAndWake(go, from, concrete, path);
 			return blank;
+		}
+
+		// A script that holds data only (no method or property of its own or of its script bases): a marker that tells
+		// by being there, as the Prefab* markers PrefabInflator restores art from; a blank one would claim data that
+		// the asset never held, so none is made.
+		static bool Marker(Type type)
+		{
+			for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
+				if (t == null || t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Length > 0)
+					return false;
+			return true;
 		}
 
 		// The type itself, or for an abstract component type the first concrete one its assembly derives from it.
@@ -161,7 +216,7 @@ namespace UnityEngine
 				}
 				if (!Missing(value))
 					continue;
-				object placeholder = Placeholder(f.FieldType, f.Name, c.transform, path);
+				object placeholder = Contents != null && Contents(f.DeclaringType.Name + "." + f.Name) != null ? Prefab(f, path) : Placeholder(f.FieldType, f.Name, c.transform, path);
 				if (placeholder != null)
 					f.SetValue(c, placeholder);
 			}
@@ -177,6 +232,14 @@ namespace UnityEngine
 		{
 			Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 			return element != null && typeof(Object).IsAssignableFrom(element) ? element : null;
+		}
+
+		// A prefab the table holds for a reference: an asset, built from the table.
+		static object Prefab(FieldInfo f, List<Type> path)
+		{
+			Type type = f.FieldType == typeof(GameObject) ? typeof(Transform) : Concrete(f.FieldType);
+			Component c = Build(f.DeclaringType.Name + "." + f.Name, Create(type, f.Name, null, path, true));
+			return f.FieldType == typeof(GameObject) ? (object)c.gameObject : c;
 		}
 
 		static object Placeholder(Type type, string name, Transform parent, List<Type> path)
