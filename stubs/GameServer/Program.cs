@@ -25,6 +25,7 @@ config["EncryptionKey"] ??= "development-app-encryption";
 World world = new World(config);
 
 app.MapGet("/user/{id}/thumb", (string id) => Results.File(World.BlankPng, "image/png"));
+app.MapGet("/notices/{id}/image", (string id) => Results.File(World.BlankPng, "image/png"));
 app.MapGet("/pubnub/subscribe/{channel}", async (string channel, long since, HttpContext ctx) => Results.Text((await Relay.Subscribe(channel, since, ctx.RequestAborted)).ToJsonString(), "application/json"));
 app.MapPost("/pubnub/publish/{channel}", async (string channel, HttpContext ctx) =>
 {
@@ -830,7 +831,7 @@ partial class World
 				JsonArray list = new JsonArray();
 				foreach (Notice n in Page(notices.Where(x => x.start <= Now() && x.end > Now()).ToList(), call, result))
 				{
-					list.Add(new JsonObject { ["id"] = n.id, ["title"] = n.title, ["description"] = n.description, ["body"] = n.body, ["start"] = n.start, ["end"] = n.end, ["action"] = "None", ["frecuency"] = n.frecuency, ["order"] = n.order, ["showCountdown"] = false });
+					list.Add(new JsonObject { ["id"] = n.id, ["title"] = n.title, ["description"] = n.description, ["body"] = n.body ?? call.ctx.Request.Scheme + "://" + call.ctx.Request.Host + "/notices/" + n.id + "/image", ["start"] = n.start, ["end"] = n.end, ["action"] = "None", ["frecuency"] = n.frecuency, ["order"] = n.order, ["showCountdown"] = false });
 				}
 				result["notices"] = list;
 				return Ok(result);

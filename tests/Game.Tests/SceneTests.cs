@@ -1,32 +1,16 @@
 namespace Game.Tests
 {
 	using System;
-	using System.IO;
 	using System.Linq;
 	using System.Reflection;
-	using MobageTools;
 	using UnityEngine;
 	using Xunit;
 
 	// The scenes a returning player reaches from the start, booted in this process as the start boots them.
-	public class SceneTests : IClassFixture<GameServerProcess>, IDisposable
+	public class SceneTests : Played
 	{
-		readonly GameServerProcess server;
-
-		public SceneTests(GameServerProcess server)
+		public SceneTests(GameServerProcess server) : base(server)
 		{
-			this.server = server;
-		}
-
-		public void Dispose()
-		{
-			Host.Reset();
-			MobageHelper.Instance.Logout();
-		}
-
-		static bool Frames(Func<bool> cond)
-		{
-			return GameServerProcess.Frames(cond);
 		}
 
 		static T Find<T>() where T : UnityEngine.Object
@@ -39,64 +23,10 @@ namespace Game.Tests
 			return SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive;
 		}
 
-		// The start's boot from the level, the persistent folder prepared first (as a device holds it).
-		void Boot(string level, Action<string> device)
-		{
-			string persistent = Path.Combine(Path.GetTempPath(), "scene-" + Guid.NewGuid().ToString("N"));
-			Host.Reset();
-			MobageHelper.Instance.Logout();
-			Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, server.url);
-			Directory.CreateDirectory(persistent);
-			Application.persistentDataPath = persistent;
-			device(persistent);
-			Start.Register();
-			Start.Load(persistent, level);
-		}
-
-		// Signed in with the login scene's guest button. The server stand-in of this branch sends no map state for a
-		// new profile (issue 18 mends it); until then the map's state is the first level of map 1, as a new player's.
-		static void SignIn()
-		{
-			LoginController login = null;
-			Assert.True(Frames(() => (login = Find<LoginController>()) != null));
-			Host.Step();
-			login.gameObject.SendMessage("SkipButton");
-			Assert.True(Frames(() => SessionManager.instance.connectedState == SessionManager.ConnectedState.Connected));
-			UserProfile profile = UserProfileManager.instance.UserProfile;
-			if (profile.mapLevelState == null)
-			{
-				profile.mapLevelState = new MapLevelState { mapId = "1", levelId = "10101" };
-				profile.mapHistory["1"] = new MapHistory("1", new System.Collections.Generic.List<GameLevelHistory> { new GameLevelHistory("10101", 0, false) });
-			}
-		}
-
-		// A returning player: the device store says the tutorial is done (as TutorialState.FinishTutorial writes it),
-		// the server profile too (SessionManager's tutorial-done call); signed in, the router takes them to the map.
 		MapController ReturningPlayer()
 		{
-			string persistent = null;
-			Boot(SceneTransitionManager.Scene.TitleScene.ToString(), (folder) =>
-			{
-				persistent = folder;
-				File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "keyValue.db"), Path.Combine(folder, "keyValue.db"));
-				KeyValueStorage.Init();
-				KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL).SetValue<string>("CURRENT_STEP", "_END");
-			});
-			SignIn();
-			bool told = false;
-			SessionManager.instance.TutorialDone((r) => told = true);
-			Assert.True(Frames(() => told));
-			MobageHelper.Instance.Logout();
-			Host.Reset();
-			Start.Register();
-			Start.Load(persistent, SceneTransitionManager.Scene.TitleScene.ToString());
-			SignIn();
-			Assert.True(Frames(() => In(SceneTransitionManager.Scene.MapScene)));
-			MapController map = Find<MapController>();
-			MapLevelInteraction levels = (MapLevelInteraction)typeof(MapController).GetField("_levelInteraction", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
-			FieldInfo ready = typeof(MapLevelInteraction).GetField("_initScene", BindingFlags.Instance | BindingFlags.NonPublic);
-			Assert.True(Frames(() => (bool)ready.GetValue(levels)));
-			return map;
+			Returning();
+			return Find<MapController>();
 		}
 
 		// What a level node's tap calls: MapLevelInteraction notes the node's level and asks the map.
@@ -113,7 +43,7 @@ namespace Game.Tests
 			MapController map = ReturningPlayer();
 
 			string[] nodes = UnityEngine.Object.FindObjectsOfType(typeof(VisualLevelBehaviour)).Select(o => ((VisualLevelBehaviour)o).GameLevelID).ToArray();
-			Assert.Equal(new[] { "10101", "10102", "10103" }, nodes);
+			Assert.Equal(CacheManager.gameLevelDM.Values.Where(l => CacheManager.zoneDM[l.zoneId].mapId == "1").Select(l => l.id).OrderBy(id => id), nodes);
 
 			Choose(map, "10101");
 			Assert.True(Frames(() => Find<SelectBoostPopupController>() != null));
@@ -151,9 +81,8 @@ namespace Game.Tests
 		[Fact]
 		public void CreaturesDebugSceneListsTheCreatures()
 		{
-			Boot("CreaturesDebugScene", (folder) => { });
+			Assert.Equal(0, Start(30, "CreaturesDebugScene"));
 
-			Assert.True(Frames(() => SceneTransitionManager.readyToTransitionIn));
 			System.Collections.Generic.Dictionary<string, CharacterDataModel> all = null;
 			DataModelQueue.GetAll<CharacterDataModel>((d) => all = d);
 			Assert.True(Frames(() => all != null));

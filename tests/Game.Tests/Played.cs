@@ -1,0 +1,103 @@
+namespace Game.Tests
+{
+	using System;
+	using System.Collections;
+	using System.Reflection;
+	using System.IO;
+	using System.Linq;
+	using MobageTools;
+	using UnityEngine;
+	using Xunit;
+
+	// A job's test plays from the start, as the README's start does, in this test process against the server
+	// stand-in: a new player (a fresh persistent folder), or a returning one (the tutorial saved done on the device,
+	// as TutorialState saves it, and told to the server, as the tutorial's end does; signed in on the login scene).
+	public abstract class Played : IClassFixture<GameServerProcess>, IDisposable
+	{
+		protected readonly GameServerProcess server;
+		protected readonly string persistent = Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
+
+		protected Played(GameServerProcess server)
+		{
+			this.server = server;
+			Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, server.url);
+			SystemInfo.deviceUniqueIdentifier = persistent;
+		}
+
+		public void Dispose()
+		{
+			Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, null);
+			MobageHelper.Instance.Logout();
+			Host.Reset();
+		}
+
+		protected static bool Frames(Func<bool> cond)
+		{
+			return GameServerProcess.Frames(cond);
+		}
+
+		// The start's Main on the folder, after the engine's reset; frames then run as fast as they can again.
+		protected int Start(float limit = 30, string level = null)
+		{
+			Host.Reset();
+			int exit = global::Start.Main(level == null ? new[] { persistent, limit.ToString() } : new[] { persistent, limit.ToString(), level });
+			Host.RealTime = false;
+			return exit;
+		}
+
+		// The returning player's launch: the router takes the player home to the map. With home, the player closes what
+		// the map shows first (notices, narrative, rewards) and the map's sequence runs to its end, the map taking taps.
+		protected void Returning(bool home = true)
+		{
+			SdkTests.GuestLogin(server, persistent);
+			bool told = false;
+			SessionManager.instance.TutorialDone((r) => told = r.error == null);
+			Assert.True(Frames(() => told));
+			Directory.CreateDirectory(persistent);
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "keyValue.db"), Path.Combine(persistent, "keyValue.db"));
+			Application.persistentDataPath = persistent;
+			KeyValueStorage.Init();
+			KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL).SetValue<string>("CURRENT_STEP", "_END");
+
+			Assert.Equal(0, Start());
+			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
+			MapLevelInteraction map = null;
+			Assert.True(!home || Frames(() =>
+			{
+				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
+					Close();
+				return (map = (MapLevelInteraction)UnityEngine.Object.FindObjectOfType(typeof(MapLevelInteraction))) != null && map.IsTouchEnabled;
+			}));
+		}
+
+		// The top popup closed as its close button does: the button sends OnCloseButton to the popup.
+		protected static void Close()
+		{
+			PopupManager.GetCurrentPopUpController<PopupController>((popup) => popup.gameObject.SendMessage("OnCloseButton"));
+			Host.Step();
+		}
+
+		// The popup's controller, once its level has loaded; and the model the top popup shows.
+		protected static T Popup<T>() where T : PopupController
+		{
+			T popup = null;
+			Assert.True(Frames(() => (popup = UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(p => p.GetType() == typeof(T))) != null));
+			Host.Step();
+			return popup;
+		}
+
+		// A tap on a button, as its press ends on a release over it: its message to its target and its pressed event,
+		// through the button's own press (no pointer held, so it is released at once); then the frames of the press.
+		protected static void Tap(tk2dButton button)
+		{
+			MethodInfo press = typeof(tk2dButton).GetMethod("coHandleButtonPress", BindingFlags.Instance | BindingFlags.NonPublic);
+			button.StartCoroutine((IEnumerator)press.Invoke(button, new object[] { -2 }));
+			Host.RunUntil(() => false, 0.5f);
+		}
+
+		protected static T Shown<T>() where T : PopupDataModel
+		{
+			return Assert.IsType<T>(PopupManager.CurrentPopupDM);
+		}
+	}
+}
