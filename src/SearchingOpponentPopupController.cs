@@ -34,6 +34,11 @@ public class SearchingOpponentPopupController : PopupController
 		{
 			StartCoroutine(SearchCoroutine());
 		}
+		else
+		{
+			// In the tutorial the popup's showing ends its step; the next steps script the search.
+			TutorialState.FinishStep = true;
+		}
 		yield return StartCoroutine(base.Start());
 	}
 
@@ -76,6 +81,14 @@ public class SearchingOpponentPopupController : PopupController
 	public void TutorialFinishSearch()
 	{
 		ShowOpponent();
+		StartCoroutine(TutorialShowOpponentCoroutine());
+	}
+
+	// The found opponent stays on screen as long as in a search of its own before the step ends (and the next closes
+	// the popup), so the popup has finished opening by then.
+	private IEnumerator TutorialShowOpponentCoroutine()
+	{
+		yield return new WaitForSeconds(FOUND_SHOW_TIME);
 		TutorialState.FinishStep = true;
 	}
 

@@ -32,6 +32,8 @@ public class UICharacterBar : MonoBehaviour
     private void Awake()
     {
         _desaturation = gameObject.GetComponent<DesaturationManager>();
+        // The avatar's sprite that UpdateCurrentEnergy greys out, found as UICharacterAvatar finds its own.
+        _characterAvatarSprite = _characterAvatar.GetComponent<tk2dSprite>();
     }
 
     /// <summary>

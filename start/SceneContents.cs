@@ -14,9 +14,14 @@ public static class SceneContents
 		// The thingies loading screen: its behaviour sets SceneTransitionManager.readyToTransitionOut, and
 		// LoadingPopupController.HideCoroutine waits on it.
 		{ "LoadingPopupController._thingiesLoadingPrefab", go => go.AddComponent<ThingiesLoadingBehaviour>() },
+		// The puzzle-to-battle loading screen: its behaviour shows the round and then has the BattleController remove it
+		// (RemoveLoadingPopup), the battle keeping the scene transition's popup for it.
+		{ "LoadingPopupController._puzzleToBattleLoadingPrefab", go => go.AddComponent<PuzzleToBattleLoadingBehaviour>() },
 		// A puzzle piece: the piece and its movement, which moves it on its own (its graphic, sprite animator and
 		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
+		// The tutorial's puzzle: a hint for each of its steps (TutorialStep1..16 show _tutorialHints[step - 1]).
+		{ "TutorialPart1Component", go => Parts(go.GetComponent<PuzzleTutorialComponent>(), "_tutorialHints", 16) },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -52,6 +57,18 @@ public static class SceneContents
 		VisualMapBehaviour visualMap = map.AddComponent<VisualMapBehaviour>();
 		Set(visualMap, "_visualLevels", nodes.ToArray());
 		Set(visualMap, "FirstLevel", nodes.Count > 0 ? nodes[0].transform : null);
+	}
+
+	// The script's list of objects grown to the count with plain objects under it.
+	static void Parts(Component script, string field, int count)
+	{
+		List<GameObject> list = (List<GameObject>)script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(script);
+		while (list.Count < count)
+		{
+			GameObject part = new GameObject(field);
+			part.transform.parent = script.transform;
+			list.Add(part);
+		}
 	}
 
 	static void Set(object target, string field, object value)

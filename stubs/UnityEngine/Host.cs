@@ -216,6 +216,14 @@ namespace UnityEngine
 				}
 				if (!Missing(value))
 					continue;
+				// A reference to another script the object itself holds is that script, as a prefab's scripts on one
+				// object refer to each other (a BattleCreatureBehaviour made by a lookup on a Creature2DProxy, its _creature).
+				Component own = typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(Transform) ? c.gameObject.Held(f.FieldType) : null;
+				if (own != null && own != c)
+				{
+					f.SetValue(c, own);
+					continue;
+				}
 				object placeholder = Contents != null && Contents(f.DeclaringType.Name + "." + f.Name) != null ? Prefab(f, path) : Placeholder(f.FieldType, f.Name, c.transform, path);
 				if (placeholder != null)
 					f.SetValue(c, placeholder);

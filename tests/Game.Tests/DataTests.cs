@@ -97,7 +97,7 @@ public class DataTests : IDisposable
 		Xunit.Assert.True(Frames(() => single != null && all != null));
 		Xunit.Assert.Equal(CharacterDataModel.Type.Waterproof, single.type);
 		Xunit.Assert.Equal(10001, single.bundleId);
-		Xunit.Assert.Equal(5, all.Count);
+		Xunit.Assert.Equal(11, all.Count);
 
 		CharacterLevelDataModel level = null;
 		DataModelQueue.GetCharacterCurveValue<CharacterLevelDataModel>("normal", 2, l => level = l);
