@@ -27,10 +27,10 @@ INSERT INTO CONSTANT VALUES ('coffee_gift_timeout_hours', '24');
 INSERT INTO CONSTANT VALUES ('game_center_prefix_id', 'ach_');
 INSERT INTO CONSTANT VALUES ('last_map', '2');
 
--- INITIAL_CHARACTER: the tutorial team {slot:character id,...}; INITIAL_CHARACTER_IN_LAB: the
--- character the tutorial's gacha gives {slot:character id}.
+-- INITIAL_CHARACTER: the tutorial team {slot:character id,...}, two for each round of a match; INITIAL_CHARACTER_IN_LAB:
+-- the character the tutorial's gacha gives {slot:character id}.
 CREATE TABLE TUTORIAL_KEY_VALUE (key TEXT PRIMARY KEY, value TEXT);
-INSERT INTO TUTORIAL_KEY_VALUE VALUES ('INITIAL_CHARACTER', '{1:1,2:3}');
+INSERT INTO TUTORIAL_KEY_VALUE VALUES ('INITIAL_CHARACTER', '{1:1,2:3,3:2,4:4,5:1000305,6:1000605}');
 INSERT INTO TUTORIAL_KEY_VALUE VALUES ('INITIAL_CHARACTER_IN_LAB', '{1:5}');
 
 -- Bundle ids are a table's asset_bundle_id plus its kind's offset (creatures 10000, battle

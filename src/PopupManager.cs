@@ -14,7 +14,6 @@ public static class PopupManager
 	static List<PopupDataModel> _popups = new List<PopupDataModel>();
 	static Dictionary<PopupDataModel, PopupController> _controllers = new Dictionary<PopupDataModel, PopupController>();
 	static List<AsyncOperation> _loading = new List<AsyncOperation>();
-	static int _closing = 0;
 	static int _notificationCount = 0;
 
 	public static Action OpenPopUpCalback;
@@ -31,14 +30,16 @@ public static class PopupManager
 	}
 
 	/// <summary>
-	/// True while a popup scene loads, a popup closes or a notification plays.
+	/// True while a popup scene loads or a notification plays. A closing popup, already off the
+	/// stack, holds no scene change back: a tutorial step that closes a popup goes on to the next
+	/// step's scene at once (TutorialPushToScene needs the transition started).
 	/// </summary>
 	public static bool Acting
 	{
 		get
 		{
 			_loading.RemoveAll(operation => operation.isDone);
-			return _loading.Count > 0 || _closing > 0 || _notificationCount > 0;
+			return _loading.Count > 0 || _notificationCount > 0;
 		}
 	}
 
@@ -94,7 +95,6 @@ public static class PopupManager
 		PopupController controller;
 		if (_controllers.TryGetValue(dm, out controller))
 		{
-			_closing++;
 			controller.Dispose();
 		}
 		else
@@ -110,7 +110,6 @@ public static class PopupManager
 	{
 		if (_controllers.Remove(dm))
 		{
-			_closing--;
 			Removed(dm);
 		}
 	}

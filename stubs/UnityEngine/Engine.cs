@@ -255,6 +255,9 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in live)
 				if (Live(b))
 					Lifecycle(b, "FixedUpdate");
+			// The physics step: each Rigidbody moves its object by its velocity (no forces or collisions).
+			foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody)))
+				((Rigidbody)o).transform.position += ((Rigidbody)o).velocity * Time.deltaTime;
 			foreach (MonoBehaviour b in live)
 				if (Live(b))
 					Lifecycle(b, "Update");

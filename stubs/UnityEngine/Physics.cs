@@ -63,6 +63,7 @@ namespace UnityEngine
 		}
 	}
 
+	// Moved by its velocity each frame (Engine.Frame's physics step).
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;

@@ -37,8 +37,7 @@ public class CoreTests
 		shown.OnRightButton();
 		Assert.True(ok);
 		Assert.Equal(0, PopupManager.PopupCount);
-		Assert.True(Host.RunUntil(() => !PopupManager.Acting, 5f));
-		Assert.Equal(1, closed);
+		Assert.True(Host.RunUntil(() => closed == 1, 5f));
 		Assert.False(shown);
 		PopupManager.ResetCallbacks();
 	}

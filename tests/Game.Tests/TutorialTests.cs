@@ -10,7 +10,9 @@ namespace Game.Tests
 
 	// Job 2: a new player plays the tutorial from the start, tapping what the player taps: the secretary's lines once
 	// typed, the guest sign-in, the pieces the puzzle's hints leave free, the map's level node, the boost popup's
-	// find button. Frames run as fast as they can; a tap comes a third of a second after it can.
+	// find button, the results' dismiss, the menu's factory button, the shop's gacha, the machine's stop and the
+	// keep button. Frames run as fast as they can; a tap comes a third of a second after it can. The island's
+	// steps (swap, recycle, feed) and the tutorial's end do not play yet.
 	public class TutorialTests : Played
 	{
 		public TutorialTests(GameServerProcess server) : base(server)
@@ -33,7 +35,7 @@ namespace Game.Tests
 			return ((tk2dTextMesh)Field(Find<SecretaryDialogueController>(), "_dialogueText")).text;
 		}
 
-		// Frames until the step is reached and its line is typed out (or up to 90 s of game time), the player tapping
+		// Frames until the step is reached and its line is typed out (or up to 300 s of game time), the player tapping
 		// on the way what the step before waits for.
 		static void PlayTo(Step step)
 		{
@@ -44,7 +46,7 @@ namespace Game.Tests
 				if (!reached && ++frame % 10 == 0)
 					Tap();
 				return reached;
-			}, 90), "stopped at " + TutorialState.CurrentStep);
+			}, 300), "stopped at " + TutorialState.CurrentStep);
 		}
 
 		static void Tap()
@@ -76,6 +78,21 @@ namespace Game.Tests
 					foreach (string handler in new[] { "HandleTouchedObject", "HandleSelectedObject" })
 						typeof(MapLevelInteraction).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(levels, new object[] { node });
 			}
+			else if (step == Step.ThirdMapShowShopBtn && BasicMenuController.Instantiated)
+				// The basic menu's factory button.
+				BasicMenuController.instance.gameObject.SendMessage("ShopButtonFunction");
+			else if (step == Step.ThirdMapShopBlackLayer && Find<ShopPopUpController>() != null)
+				// The shop's gacha button.
+				Find<ShopPopUpController>().gameObject.SendMessage("BuyGashaButton");
+			else if (step == Step.ThirdMapOpenGachaAnimation && Find<GachaAnimationController>() != null)
+				// The machine's stop button.
+				Find<GachaAnimationController>().gameObject.SendMessage("StopMachine");
+			else if (step == Step.ThirdMapEndGachaAnimation && Find<GachaResultPopUpController>() != null)
+				// The result's keep button.
+				Find<GachaResultPopUpController>().gameObject.SendMessage("OnKeepButton");
+			else if (step == Step.LoseMatchEndBattle && Find<ResultsPopupController>() != null)
+				// The results popup's dismiss button.
+				Find<ResultsPopupController>().gameObject.SendMessage("OnDismissButton");
 			else if ((step == Step.FirstMapSelectBoostPopUp2 || step == Step.SecondMapSelectBoostPopUp2) && Find<SelectBoostPopupController>() != null)
 			{
 				// The find-opponent button: its message to the popup.
@@ -85,7 +102,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void NewPlayerIsTaughtThePuzzleAndWinsTheFirstBattle()
+		public void NewPlayerIsTaughtThePuzzleBattlesAndGetsAThingie()
 		{
 			Assert.Equal(0, Start());
 			Assert.Equal(SceneTransitionManager.Scene.IntroTutorialScene, SceneTransitionManager.CurrentScene);
@@ -118,10 +135,20 @@ namespace Game.Tests
 			Assert.Equal(1, MatchManager.instance.playerRoundWin);
 			Assert.Equal("You kicked ass! Now, here is where you take names.", Dialogue());
 
-			// Back on the map for the second match: the next checkpoint saved.
+			// Back on the map for the second match: the next checkpoint saved. The match is lost over two rounds.
 			PlayTo(Step.SecondMapDialog);
 			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
 			Assert.Equal("FirstPvpComplete", saved.GetValue<string>("CHECK_POINT"));
+			PlayTo(Step.ThirdMap);
+			Assert.Equal(2, MatchManager.instance.CurrentMatchRound + 1);
+			Assert.Equal("GashaTutorial", saved.GetValue<string>("CHECK_POINT"));
+
+			// The factory's gacha machine, stopped, gives the lab's thingie; kept, the island's button is shown.
+			PlayTo(Step.ThirdMapEndGachaAnimation);
+			Assert.Equal(UserProfileManager.instance.GetTutorialGachaCharacter(), ((CharacterDataModel)Field(Find<GachaResultPopUpController>(), "_characterDm")).id);
+			PlayTo(Step.ThirdMapShowInventoryBtn);
+			Assert.True(Host.RunUntil(() => TutorialState.FinishShowDialogue, 5));
+			Assert.Equal("Tap here to go to your ISLAND.", Dialogue());
 		}
 	}
 }
