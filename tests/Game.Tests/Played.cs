@@ -49,16 +49,7 @@ namespace Game.Tests
 		// the map shows first (notices, narrative, rewards) and the map's sequence runs to its end, the map taking taps.
 		protected void Returning(bool home = true)
 		{
-			SdkTests.GuestLogin(server, persistent);
-			bool told = false;
-			SessionManager.instance.TutorialDone((r) => told = r.error == null);
-			Assert.True(Frames(() => told));
-			Directory.CreateDirectory(persistent);
-			File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "keyValue.db"), Path.Combine(persistent, "keyValue.db"));
-			Application.persistentDataPath = persistent;
-			KeyValueStorage.Init();
-			KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL).SetValue<string>("CURRENT_STEP", "_END");
-
+			Saved();
 			Assert.Equal(0, Start());
 			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
 			MapLevelInteraction map = null;
@@ -68,6 +59,20 @@ namespace Game.Tests
 					Close();
 				return (map = (MapLevelInteraction)UnityEngine.Object.FindObjectOfType(typeof(MapLevelInteraction))) != null && map.IsTouchEnabled;
 			}));
+		}
+
+		// What a returning player's device and the server hold: the tutorial done on both, the device's SDK signed in.
+		protected void Saved()
+		{
+			SdkTests.GuestLogin(server, persistent);
+			bool told = false;
+			SessionManager.instance.TutorialDone((r) => told = r.error == null);
+			Assert.True(Frames(() => told));
+			Directory.CreateDirectory(persistent);
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "keyValue.db"), Path.Combine(persistent, "keyValue.db"));
+			Application.persistentDataPath = persistent;
+			KeyValueStorage.Init();
+			KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL).SetValue<string>("CURRENT_STEP", "_END");
 		}
 
 		// The top popup closed as its close button does: the button sends OnCloseButton to the popup.
