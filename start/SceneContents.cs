@@ -17,6 +17,9 @@ public static class SceneContents
 		// A puzzle piece: the piece and its movement, which moves it on its own (its graphic, sprite animator and
 		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
+		// The basic menu: the buttons whose messageName it sets per scene (ShopButtonFunction, InventoryButton...) send
+		// it to the menu itself.
+		{ "BasicMenuController", go => { foreach (string b in new[] { "_topLeftButton", "_topRighttButton", "_leftButton", "_rightButton", "_floatingButton" }) Get<UIButton>(go.GetComponent<BasicMenuController>(), b).targetObject = go; } },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -52,6 +55,11 @@ public static class SceneContents
 		VisualMapBehaviour visualMap = map.AddComponent<VisualMapBehaviour>();
 		Set(visualMap, "_visualLevels", nodes.ToArray());
 		Set(visualMap, "FirstLevel", nodes.Count > 0 ? nodes[0].transform : null);
+	}
+
+	static T Get<T>(object target, string field)
+	{
+		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 	}
 
 	static void Set(object target, string field, object value)
