@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -255,6 +256,11 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in live)
 				if (Live(b))
 					Lifecycle(b, "FixedUpdate");
+			// The physics step: a body on an active object moves by its velocity.
+			foreach (GameObject go in objects.ToArray())
+				foreach (Rigidbody body in go.components.OfType<Rigidbody>())
+					if (!go.destroyed && go.activeInHierarchy)
+						go.transform.position += body.velocity * Time.deltaTime;
 			foreach (MonoBehaviour b in live)
 				if (Live(b))
 					Lifecycle(b, "Update");
