@@ -3,6 +3,7 @@ namespace Game.Tests
 	using System.Reflection;
 	using UnityEngine;
 	using Xunit;
+	using static ServerUtilities;
 
 	// The home menu over the map, the shop and its gacha, the resource popups and the gifts, played by a returning player.
 	public class EconomyTests : Played
@@ -65,6 +66,77 @@ namespace Game.Tests
 			Assert.Equal(2, UserProfileManager.instance.UserProfile.characterInventory.Count);
 			Assert.Contains(shown.instanceId, UserProfileManager.instance.UserProfile.characterInventory.Keys);
 			Assert.Equal(CacheManager.characterDM[shown.characterId].name, Field<tk2dTextMesh>(result, "_characterName").text);
+		}
+
+		[Fact]
+		public void ShopBuysInItsCurrencyAndTopsUpWhenShortAndBillingRefusesCrystals()
+		{
+			Returning();
+			Send("OnFoodButton");
+			BuyResourcesPopUpController food = Popup<BuyResourcesPopUpController>();
+			Assert.Equal(ShopDataModel.ShopItemType.Food, Shown<BuyResourcesPopUpController.Model>().shopType);
+			ShopItemBehaviour row = Field<System.Collections.Generic.List<ShopItemBehaviour>>(food, "_items")[0];
+			Assert.Equal("1", Field<tk2dTextMesh>(row, "_priceTextMesh").text);
+
+			// No crystals: the top-up of crystals opens.
+			Tap(row);
+			Popup<BuyASCPopUpController>();
+			Assert.Equal(ShopDataModel.ShopItemType.Crystal, Shown<BuyASCPopUpController.Model>().shopType);
+			Close();
+
+			// Crystals on the SDK's balance: billing answers unpaid, so no food comes and the popup stays.
+			UserProfileManager.instance.ASCAmount = 1;
+			Send("OnFoodButton");
+			row = Field<System.Collections.Generic.List<ShopItemBehaviour>>(Popup<BuyResourcesPopUpController>(), "_items")[0];
+			Tap(row);
+			Host.RunUntil(() => false, 1);
+			Shown<BuyResourcesPopUpController.Model>();
+			Assert.Equal(new[] { 1000, 1 }, new[] { UserProfileManager.instance.UserProfile.foodCount, UserProfileManager.instance.UserProfile.moneyCount });
+			Assert.Equal("1000", Shows("_uiScoreFood"));
+		}
+
+		static T Call<T>(System.Action<System.Action<T>> send) where T : BaseResponse
+		{
+			T reply = null;
+			send((r) => reply = r);
+			Assert.True(Frames(() => reply != null));
+			Assert.Null(reply.error);
+			return reply;
+		}
+
+		string Login(string device)
+		{
+			server.Boot(device);
+			MobageTools.MobageHelper.Instance.LoginAsGuest();
+			SessionManager.instance.Init();
+			Assert.True(Frames(() => SessionManager.instance.connectedState == SessionManager.ConnectedState.Connected));
+			return UserProfileManager.instance.UserProfile.id;
+		}
+
+		// A friend (made on the server as the friends' screens do) sends the coffee gift the basic menu sends (9999).
+		[Fact]
+		public void AFriendsCoffeeGiftIsListedAndClaimedIntoTheStamina()
+		{
+			string me = Login(persistent);
+			string other = Login(persistent + "-friend");
+			string nickname = UserProfileManager.instance.UserProfile.nickname;
+			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
+			Login(persistent);
+			Call<BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(other, cb));
+			Login(persistent + "-friend");
+			Call<BaseResponse>((cb) => SessionManager.instance.SendGift(me, "9999", cb));
+
+			Returning();
+			Assert.Equal("1", Field<tk2dTextMesh>(BasicMenuController.instance, "_giftCount").text);
+			Send("OnGiftButtonPressed");
+			GiftPopUpController gifts = Popup<GiftPopUpController>();
+			GiftItemBehaviour row = Assert.Single(Field<ScrollableList>(gifts, "_giftScrollableList").GetRowInstances()).GetComponent<GiftItemBehaviour>();
+			Assert.Equal(new[] { nickname, "1" }, new[] { Field<tk2dTextMesh>(row, "_playerNameText").text, Field<tk2dTextMesh>(row, "_countGiftText").text });
+
+			gifts.gameObject.SendMessage("OnAcceptAll");
+			Assert.True(Frames(() => UserProfileManager.instance.UserGift.Count == 0 && Shows("_textStamina") == "6"));
+			Assert.Equal(6, UserProfileManager.instance.UserProfile.localStaminaCount);
+			Assert.True(Field<tk2dTextMesh>(gifts, "_noGiftText").gameObject.activeSelf);
 		}
 	}
 }
