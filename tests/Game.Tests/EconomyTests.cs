@@ -72,6 +72,17 @@ namespace Game.Tests
 		public void ShopBuysInItsCurrencyAndTopsUpWhenShortAndBillingRefusesCrystals()
 		{
 			Returning();
+			Tap(Field<UIButton>(BasicMenuController.instance, "_leftButton"));
+			ShopPopUpController shop = Popup<ShopPopUpController>();
+			shop.gameObject.SendMessage("ItemButton");
+			Host.RunUntil(() => false, 1);
+			ShopPvpItemBehaviour item = Field<ScrollableList>(shop, "_itemScrollableList").GetRowInstances()[0].GetComponent<ShopPvpItemBehaviour>();
+			Assert.Equal("100", Field<tk2dTextMesh>(item, "_priceTextMesh").text);
+			Tap(item);
+			Assert.True(Frames(() => Shows("_uiScoreFood") == "900"));
+			Assert.Equal(900, UserProfileManager.instance.UserProfile.foodCount);
+			Close();
+
 			Send("OnFoodButton");
 			BuyResourcesPopUpController food = Popup<BuyResourcesPopUpController>();
 			Assert.Equal(ShopDataModel.ShopItemType.Food, Shown<BuyResourcesPopUpController.Model>().shopType);
@@ -91,8 +102,8 @@ namespace Game.Tests
 			Tap(row);
 			Host.RunUntil(() => false, 1);
 			Shown<BuyResourcesPopUpController.Model>();
-			Assert.Equal(new[] { 1000, 1 }, new[] { UserProfileManager.instance.UserProfile.foodCount, UserProfileManager.instance.UserProfile.moneyCount });
-			Assert.Equal("1000", Shows("_uiScoreFood"));
+			Assert.Equal(new[] { 900, 1 }, new[] { UserProfileManager.instance.UserProfile.foodCount, UserProfileManager.instance.UserProfile.moneyCount });
+			Assert.Equal("900", Shows("_uiScoreFood"));
 		}
 
 		static T Call<T>(System.Action<System.Action<T>> send) where T : BaseResponse
