@@ -32,6 +32,7 @@ public class UICharacterBar : MonoBehaviour
     private void Awake()
     {
         _desaturation = gameObject.GetComponent<DesaturationManager>();
+        _characterAvatarSprite = _characterAvatar.GetComponent<tk2dSprite>();
     }
 
     /// <summary>

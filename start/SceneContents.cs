@@ -17,6 +17,9 @@ public static class SceneContents
 		// A puzzle piece: the piece and its movement, which moves it on its own (its graphic, sprite animator and
 		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
+		// The battle scene: each creature's proxy sits on the creature that fights (BattleController.ConfigureMatchData
+		// looks it up there), whose proxy is that one.
+		{ "BattleController", go => { Root(go); foreach (string side in new[] { "_playerCreaturesAssets", "_enemyCreaturesAssets" }) foreach (Creature2DProxy proxy in (Creature2DProxy[])Get(go.GetComponent<BattleController>(), side)) Set(proxy.gameObject.AddComponent<BattleCreatureBehaviour>(), "_creature", proxy); } },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -30,8 +33,13 @@ public static class SceneContents
 			return go => Map(go, what.Substring(4, what.Length - 11));
 		Type root = typeof(SceneController).Assembly.GetType(what);
 		if (root != null && typeof(SceneController).IsAssignableFrom(root))
-			return go => go.AddComponent<BackButton>().alternateTarget = go;
+			return Root;
 		return null;
+	}
+
+	static void Root(GameObject go)
+	{
+		go.AddComponent<BackButton>().alternateTarget = go;
 	}
 
 	// The map: a VisualMapBehaviour whose level nodes are the levels of that map in the data model, in order (by
@@ -52,6 +60,11 @@ public static class SceneContents
 		VisualMapBehaviour visualMap = map.AddComponent<VisualMapBehaviour>();
 		Set(visualMap, "_visualLevels", nodes.ToArray());
 		Set(visualMap, "FirstLevel", nodes.Count > 0 ? nodes[0].transform : null);
+	}
+
+	static object Get(object target, string field)
+	{
+		return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 	}
 
 	static void Set(object target, string field, object value)

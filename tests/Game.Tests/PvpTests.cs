@@ -2,6 +2,8 @@ namespace Game.Tests
 {
 	using System;
 	using System.Diagnostics;
+	using System.Linq;
+	using System.Reflection;
 	using UnityEngine;
 	using Xunit;
 
@@ -57,28 +59,6 @@ namespace Game.Tests
 			Assert.True(Frames(() => match.state == MatchManager.State.inBattle));
 			match.CurrentMatchRound = match.matchRoundResult.nextRound;
 			return match.matchRoundResult;
-		}
-
-		[Fact]
-		public void APlayerAloneIsPairedWithABotAndPlaysTheMatchToItsResult()
-		{
-			MatchManager match = Online(server, "alone");
-			Search(match);
-
-			Assert.IsType<OfflineBot>(match.matchEnemy);
-			Assert.Equal(6, match.matchEnemy.enemyCharacters.Count);
-			MatchRoundResult result;
-			int rounds = 0;
-			do
-			{
-				result = PlayRound(match, 1000);
-				rounds++;
-			}
-			while (result.nextRound != -1);
-			Assert.InRange(rounds, 2, 3);
-			Assert.Equal(2, Math.Max(result.playerRoundWin, result.enemyRoundWin));
-			Assert.Equal(result.playerRoundWin == 2 ? MatchManager.BattleResult.PlayerWin : MatchManager.BattleResult.EnemyWin, result.battleResult);
-			Assert.Equal(10 * rounds, result.playerTotalFood);
 		}
 
 		[Fact]
@@ -266,6 +246,83 @@ namespace Game.Tests
 				Console.WriteLine("> " + answer);
 			}
 			return 0;
+		}
+	}
+
+	// PVP played from the returning player's map.
+	public class PvpPlayTests : Played, IClassFixture<PvpPlayTests.Server>
+	{
+		// A server whose new players field a team of six, two creatures a round.
+		public class Server : GameServerProcess
+		{
+			public Server() : base("1", "2", "3", "4", "5", "1")
+			{
+			}
+		}
+
+		public PvpPlayTests(Server server) : base(server)
+		{
+		}
+
+		static T Find<T>() where T : UnityEngine.Object
+		{
+			return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+		}
+
+		// What a level node's tap calls: MapLevelInteraction notes the node's level and asks the map.
+		static void Choose(string level)
+		{
+			MapController map = Find<MapController>();
+			MapLevelInteraction levels = (MapLevelInteraction)typeof(MapController).GetField("_levelInteraction", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
+			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, level);
+			map.CheckLevelSelected();
+		}
+
+		static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		// The win marks a side's stats show on the battle.
+		static int Marks(BattleController battle, string side)
+		{
+			return Field<System.Collections.Generic.List<GameObject>>(Field<UIPlayerBattleStats>(battle, side), "_winMarks").Count(m => m.activeSelf);
+		}
+
+		static bool In(SceneTransitionManager.Scene scene)
+		{
+			return SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive;
+		}
+
+		[Fact]
+		public void APlayerAloneIsPairedWithABotAndPlaysTheMatchToItsResult()
+		{
+			Returning();
+			Choose("10101");
+			Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
+			Popup<SearchingOpponentPopupController>();
+			Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
+			Assert.IsType<OfflineBot>(MatchManager.instance.matchEnemy);
+
+			// Each round: the puzzle's time runs out (the player scores nothing), then the creatures fight it out.
+			int rounds = 0;
+			ResultsPopupController results = null;
+			while (results == null)
+			{
+				Assert.True(Host.RunUntil(() => In(SceneTransitionManager.Scene.BattleScene), 120));
+				rounds++;
+				int[] marks = null;
+				Assert.True(Frames(() =>
+				{
+					BattleController battle = Find<BattleController>();
+					if (battle != null)
+						marks = new[] { Marks(battle, "_playerManager"), Marks(battle, "_enemyManager") };
+					return (results = Find<ResultsPopupController>()) != null || In(SceneTransitionManager.Scene.PuzzleGameScene);
+				}));
+				Assert.Equal(new[] { 0, rounds }, marks);
+			}
+			Assert.Equal(2, rounds);
+			Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
 		}
 	}
 }
