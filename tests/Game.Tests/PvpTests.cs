@@ -324,5 +324,27 @@ namespace Game.Tests
 			Assert.Equal(2, rounds);
 			Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
 		}
+
+		[Fact]
+		public void BoostersChosenBeforeTheMatchAreBoughtAndSpentOnTheBoard()
+		{
+			Returning();
+			int food = UserProfileManager.instance.UserProfile.foodCount;
+			Choose("10101");
+			SelectBoostPopupController boost = Popup<SelectBoostPopupController>();
+			foreach (BoostItemBehaviour row in UnityEngine.Object.FindObjectsOfType(typeof(BoostItemBehaviour)))
+				Tap(row);
+			Assert.Equal(new[] { Boost.BoostType.FuryBoost, Boost.BoostType.Special }, MatchManager.instance.GetCurrentBoostItems().OrderBy(b => b));
+			boost.gameObject.SendMessage("LetsButton");
+			Popup<SearchingOpponentPopupController>();
+
+			// Bought at 50 food each (the server's price), and spent on the match's board: specials drop, fury comes at
+			// half the combo.
+			Assert.Equal(food - 100, UserProfileManager.instance.UserProfile.foodCount);
+			Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
+			PuzzleManager board = Find<PuzzleManager>();
+			Assert.True(Frames(() => board.EnableSpecialPiecesToDrop));
+			Assert.Equal(7, board.FuryMinimumCombo);
+		}
 	}
 }
