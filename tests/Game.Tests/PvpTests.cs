@@ -345,6 +345,11 @@ namespace Game.Tests
 			PuzzleManager board = Find<PuzzleManager>();
 			Assert.True(Frames(() => board.EnableSpecialPiecesToDrop));
 			Assert.Equal(7, board.FuryMinimumCombo);
+
+			// The bot's items (its level's enemy_party row: 101 to 103, one every 10 s) land on the player's board.
+			PrankItemsHandler pranks = Find<PrankItemsHandler>();
+			Assert.True(Host.RunUntil(() => pranks.GetCurrentEffect() != PVPItemBase.ItemType.None, 45));
+			Assert.InRange((int)pranks.GetCurrentEffect(), 101, 103);
 		}
 	}
 }
