@@ -351,5 +351,36 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(() => pranks.GetCurrentEffect() != PVPItemBase.ItemType.None, 45));
 			Assert.InRange((int)pranks.GetCurrentEffect(), 101, 103);
 		}
+
+		[Fact]
+		public void TwoSearchingPlayersArePairedSeeEachOtherAndPlayToTheResults()
+		{
+			using (SecondPlayer other = new SecondPlayer(server.url, "map-b"))
+			{
+				Returning();
+				Choose("10101");
+				Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
+				SearchingOpponentPopupController search = Popup<SearchingOpponentPopupController>();
+				other.Send("search");
+				Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_opponentName").text == other.nickname));
+				Assert.Equal("enemy " + UserProfileManager.instance.UserProfile.nickname, other.Read());
+				Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
+
+				// The other's item lands on this board; each round this player scores nothing, the other 1000.
+				other.Ask("item 101");
+				PrankItemsHandler pranks = Find<PrankItemsHandler>();
+				Assert.True(Frames(() => pranks.GetCurrentEffect() == PVPItemBase.ItemType.ColourBlindness));
+				string[] theirs = { "round 1 1 0", "round -1 2 0 PlayerWin" };
+				ResultsPopupController results = null;
+				for (int round = 0; results == null; round++)
+				{
+					Assert.True(Host.RunUntil(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.BattleScene, 120));
+					other.Send("round 1000");
+					Assert.True(Frames(() => (results = Find<ResultsPopupController>()) != null || In(SceneTransitionManager.Scene.PuzzleGameScene)));
+					Assert.Equal(theirs[round], other.Read());
+				}
+				Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
+			}
+		}
 	}
 }
