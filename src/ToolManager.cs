@@ -39,6 +39,8 @@ public class ToolManager : Singleton<ToolManager>
 
 	public void MapSearchOpponent()
 	{
+		// A head-to-head comes here from its challenge, not through MapOpenLevel: it is a PVP puzzle too.
+		Singleton<MatchManager>.instance.PuzzleType = MatchManager.MatchPuzzleType.PVP;
 		PopupManager.ShowPopup(PopupDataModel.SearchingOpponent(OpponentFound), SceneTransitionManager.Scene.SearchingOpponentPopupScene);
 	}
 

@@ -382,5 +382,46 @@ namespace Game.Tests
 				Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
 			}
 		}
+
+		// What the friend list's challenge button calls (BasicMenuController, with the friend's id and name).
+		static HeadToHeadChallengeController Challenge(SecondPlayer friend)
+		{
+			H2HManager.instance.ShowH2HToChallengeOpponent(friend.id, friend.nickname);
+			return Popup<HeadToHeadChallengeController>();
+		}
+
+		[Fact]
+		public void AFriendChallengedFromTheMapAcceptsAndBothPlayThenRejectsTheNextChallenge()
+		{
+			using (SecondPlayer friend = new SecondPlayer(server.url, "h2h-b"))
+			{
+				Returning();
+				UserProfile me = UserProfileManager.instance.UserProfile;
+				friend.Ask("befriend " + me.id);
+				bool accepted = false;
+				SessionManager.instance.AcceptFriendRequest(friend.id, (r) => accepted = r.error == null);
+				Assert.True(Frames(() => accepted));
+
+				Challenge(friend);
+				Assert.Equal("challenged " + me.nickname, friend.Ask("await-challenge"));
+				Assert.True(Frames(() => MatchManager.instance.MatchRequestList.Count > 0));
+				friend.Send("accept");
+				SelectBoostPopupController boost = Popup<SelectBoostPopupController>();
+				boost.gameObject.SendMessage("OnLetsH2HButton");
+				SearchingOpponentPopupController search = Popup<SearchingOpponentPopupController>();
+				Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_opponentName").text == friend.nickname));
+				Assert.Equal("enemy " + me.nickname, friend.Read());
+				Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
+				ResultsPopupController results = null;
+				while (results == null)
+				{
+					Assert.True(Host.RunUntil(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.BattleScene, 120));
+					friend.Send("round 1000");
+					Assert.True(Frames(() => (results = Find<ResultsPopupController>()) != null || In(SceneTransitionManager.Scene.PuzzleGameScene)));
+					friend.Read();
+				}
+				Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
+			}
+		}
 	}
 }
