@@ -7,8 +7,9 @@ namespace Game.Tests
 	using UnityEngine;
 	using Xunit;
 
-	// PVP through MatchManager, SessionManager and the realtime channel against the server stand-in: a bot for a player
-	// alone; two players (the second in a process of its own) paired by a search, or by a head-to-head challenge.
+	// PVP below the map, through MatchManager, SessionManager and the realtime channel against the server stand-in: what
+	// the map's plays (PvpPlayTests) don't reach, an item sent to the other and a match of three rounds; and the second
+	// player, in a process of its own.
 	public class PvpTests : IClassFixture<GameServerProcess>, IDisposable
 	{
 		readonly GameServerProcess server;
@@ -74,10 +75,6 @@ namespace Game.Tests
 
 				match.SendItem("101");
 				Assert.Equal("item ColourBlindness", other.Ask("await-item"));
-				other.Ask("item 102");
-				PVPItemBase.ItemType item = PVPItemBase.ItemType.None;
-				Assert.True(Frames(() => item != PVPItemBase.ItemType.None || (item = match.CurrentItem) != PVPItemBase.ItemType.None));
-				Assert.Equal((PVPItemBase.ItemType)102, item);
 
 				int[] scores = { 2000, 500, 2000 };
 				string[] theirs = { "round 1 0 1", "round 2 1 1", "round -1 1 2 EnemyWin" };
@@ -91,50 +88,6 @@ namespace Game.Tests
 				Assert.Equal(MatchManager.BattleResult.PlayerWin, match.matchRoundResult.battleResult);
 				Assert.Equal(2, match.matchRoundResult.playerMatchPoints);
 				Assert.Equal(2, match.playerRoundWin);
-			}
-		}
-
-		[Fact]
-		public void AChallengedFriendAcceptsAndPlaysThenRejectsTheNextChallenge()
-		{
-			using (SecondPlayer friend = new SecondPlayer(server.url, "friend-b"))
-			{
-				MatchManager match = Online(server, "challenger-a");
-				UserProfile me = UserProfileManager.instance.UserProfile;
-				friend.Ask("befriend " + me.id);
-				bool accepted = false;
-				SessionManager.instance.AcceptFriendRequest(friend.id, (r) => accepted = r.error == null);
-				Assert.True(Frames(() => accepted));
-
-				// As the challenger's popup does.
-				Action challenge = () => SessionManager.instance.HeadToHeadRequest(friend.id, () => {
-					MatchRequestPayload payload = new MatchRequestPayload();
-					payload.playerFromId = friend.id;
-					payload.playerFromNickName = friend.nickname;
-					match.AddH2HChallenger(payload);
-				});
-				challenge();
-				Assert.Equal("challenged " + me.nickname, friend.Ask("await-challenge"));
-				friend.Send("accept");
-				Assert.True(Frames(() => match.h2hState == MatchManager.H2HState.ReadyToMatch));
-				match.StartNewMatch();
-				SessionManager.instance.StartH2H(match.MatchRequestList[0].matchReferenceId, null);
-				Assert.True(Frames(() => match.matchEnemy != null));
-				Assert.Equal("enemy " + me.nickname, friend.Read());
-				for (int round = 0; round < 2; round++)
-				{
-					friend.Send("round 1000");
-					PlayRound(match, 2000);
-					friend.Read();
-				}
-				Assert.Equal(1, match.matchRoundResult.h2hPlayerWins);
-
-				match.DeleteH2HChallenger();
-				match.ResetGameStatus();
-				challenge();
-				friend.Ask("await-challenge");
-				friend.Ask("reject");
-				Assert.True(Frames(() => match.h2hState == MatchManager.H2HState.RequestRejected));
 			}
 		}
 	}
@@ -421,6 +374,14 @@ namespace Game.Tests
 					friend.Read();
 				}
 				Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
+
+				Close();
+				HeadToHeadChallengeController again = Challenge(friend);
+				friend.Ask("await-challenge");
+				Assert.True(Frames(() => MatchManager.instance.MatchRequestList.Count > 0));
+				friend.Send("reject");
+				Assert.True(Frames(() => Field<tk2dTextMesh>(again, "_descriptionText").text == LocalizationManager.instance.Get("ui_h2hbattle_rejected")));
+				friend.Read();
 			}
 		}
 	}
