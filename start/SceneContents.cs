@@ -20,6 +20,9 @@ public static class SceneContents
 		// The basic menu: the buttons whose messageName it sets per scene (ShopButtonFunction, InventoryButton...) send
 		// it to the menu itself.
 		{ "BasicMenuController", go => { foreach (string b in new[] { "_topLeftButton", "_topRighttButton", "_leftButton", "_rightButton", "_floatingButton" }) Get<UIButton>(go.GetComponent<BasicMenuController>(), b).targetObject = go; } },
+		// The battle scene: each creature's proxy sits on the creature that fights (BattleController.ConfigureMatchData
+		// looks it up there), whose proxy is that one.
+		{ "BattleController", go => { Root(go); foreach (string side in new[] { "_playerCreaturesAssets", "_enemyCreaturesAssets" }) foreach (Creature2DProxy proxy in Get<Creature2DProxy[]>(go.GetComponent<BattleController>(), side)) Set(proxy.gameObject.AddComponent<BattleCreatureBehaviour>(), "_creature", proxy); } },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -33,8 +36,13 @@ public static class SceneContents
 			return go => Map(go, what.Substring(4, what.Length - 11));
 		Type root = typeof(SceneController).Assembly.GetType(what);
 		if (root != null && typeof(SceneController).IsAssignableFrom(root))
-			return go => go.AddComponent<BackButton>().alternateTarget = go;
+			return Root;
 		return null;
+	}
+
+	static void Root(GameObject go)
+	{
+		go.AddComponent<BackButton>().alternateTarget = go;
 	}
 
 	// The map: a VisualMapBehaviour whose level nodes are the levels of that map in the data model, in order (by
