@@ -1,0 +1,113 @@
+namespace Game.Tests
+{
+	using System;
+	using System.Linq;
+	using System.Reflection;
+	using MobageTools;
+	using UnityEngine;
+	using Xunit;
+
+	// The social screens and what the map shows a returning player: friends, search, inbox, achievements, notices,
+	// narrative, settings, played from the map through the basic menu's buttons.
+	public class SocialTests : Played
+	{
+		public SocialTests(GameServerProcess server) : base(server)
+		{
+		}
+
+		static T Field<T>(object target, string name)
+		{
+			return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+		}
+
+		// A tap on one of the basic menu's buttons: the message it sends to the menu.
+		static void Menu(string button)
+		{
+			BasicMenuController menu = BasicMenuController.instance;
+			menu.gameObject.SendMessage(Field<UIButton>(menu, button).messageName);
+			Host.Step();
+		}
+
+		// What the map shows first, closed in turn with the back key (a notice's close button is its dismiss, as the
+		// back key's), until the map takes taps.
+		static System.Collections.Generic.List<PopupDataModel> Home()
+		{
+			System.Collections.Generic.List<PopupDataModel> seen = new System.Collections.Generic.List<PopupDataModel>();
+			PopupController last = null;
+			Assert.True(Frames(() =>
+			{
+				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
+				{
+					PopupManager.GetCurrentPopUpController<PopupController>((popup) =>
+					{
+						// Once it has started (a frame after it is found).
+						if (popup != null && popup == last)
+						{
+							seen.Add(PopupManager.CurrentPopupDM);
+							popup.OnBackButton();
+						}
+						last = popup;
+					});
+					Host.Step();
+				}
+				MapLevelInteraction map = (MapLevelInteraction)UnityEngine.Object.FindObjectOfType(typeof(MapLevelInteraction));
+				return map != null && map.IsTouchEnabled && PopupManager.CurrentPopupDM == null && !NotificationsPopUpManager.instance.HasNotification;
+			}));
+			return seen;
+		}
+
+		[Fact]
+		public void NoticeIsShownAtHomeAndKeptInTheHistory()
+		{
+			Returning(home: false);
+			Assert.Equal("Welcome", Assert.Single(Home().OfType<NoticePopupController.Model>().Distinct()).notice.title);
+			Assert.Equal(0, NoticeManager.instance.Count);
+
+			Menu("_topLeftButton");
+			// The settings' notices button sends its message to the popup.
+			Popup<SettingsPopUpController>().gameObject.SendMessage("NoticeButton");
+			Popup<NoticeHistoryPopupController>();
+			Assert.True(Frames(() => UnityEngine.Object.FindObjectsOfType(typeof(NoticeBehaviour)).Any(n => Field<tk2dTextMesh>(n, "_noticeTitle").text == "Welcome")));
+		}
+
+		[Fact]
+		public void FirstEntryToTheMapShowsItsNarrativeOnce()
+		{
+			Returning(home: false);
+			Assert.Equal("narrative_1", Assert.Single(Home().OfType<NarrativePopUpController.Model>().Distinct()).narrativeData.keyName);
+
+			// To the inventory and back home with the menu's right button.
+			Menu("_rightButton");
+			Assert.True(Frames(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.InventoryScene && !SceneTransitionManager.transitionActive));
+			Host.Step();
+			Menu("_rightButton");
+			Assert.True(Frames(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.MapScene && !SceneTransitionManager.transitionActive));
+			Assert.Empty(Home().OfType<NarrativePopUpController.Model>());
+		}
+
+		[Fact]
+		public void SettingsSaveMusicSoundAndNotificationsAndLogOut()
+		{
+			Returning();
+			Menu("_topLeftButton");
+			SettingsPopUpController settings = Popup<SettingsPopUpController>();
+			Assert.StartsWith(UserProfileManager.instance.UserProfile.nickname + "\n", Field<tk2dTextMesh>(settings, "_userAndBuildData").text);
+
+			Tap(Field<UIOnOffButton>(settings, "_musicOnOffButton").OffButton);
+			Tap(Field<UIOnOffButton>(settings, "_soundFxOnOffButton").OffButton);
+			UIOnOffButton push = Field<UIOnOffButton>(settings, "_notificationOnOffButton");
+			Tap(UserProfileManager.instance.GetCacheUserPushNotification() ? push.OffButton : push.OnButton);
+			Assert.Equal(0f, AudioManager.instance.MusicVolume);
+			Assert.Equal(0f, AudioManager.instance.SfxVolume);
+			Assert.True(UserProfileManager.instance.GetCacheUserPushNotification());
+
+			// The logout button sends its message to the popup.
+			settings.gameObject.SendMessage("MobageLogoutButton");
+			PopupController confirm = Popup<PopupController>();
+			Shown<PopupDataModel>();
+			confirm.OnRightButton();
+			Assert.True(Frames(() => UnityEngine.Object.FindObjectOfType(typeof(LoginController)) != null));
+			Assert.Equal(SessionManager.ConnectedState.Connecting, SessionManager.instance.connectedState);
+		}
+	}
+}
