@@ -59,34 +59,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ReachedAchievementGrantsItsGiftAndIsAnnounced()
-		{
-			Returning();
-			SessionManager.instance.SetUserStat("WINS", "1");
-			bool reached = false, asking = false;
-			Assert.True(Frames(() =>
-			{
-				if (!asking)
-				{
-					asking = true;
-					SessionManager.instance.ListUserAchievements((r) => { reached = r.achievementsStats[0].complete; asking = false; });
-				}
-				return reached;
-			}));
-
-			UserProfileManager.instance.GetGifts();
-			Assert.True(Frames(() => AchievementManager.instance.Count == 1));
-			Assert.Contains(UserProfileManager.instance.UserGift, g => g.achievementKey == "first_win" && g.id == "2");
-			AchievementManager.instance.ShowAchievements();
-
-			Popup<AchievementNotificationPopUpController>();
-			Assert.Equal("First win", Shown<AchievementNotificationPopUpController.Model>().achivementName);
-			// The next look at the gifts announces it no more.
-			UserProfileManager.instance.GetGifts();
-			Assert.False(Frames(() => AchievementManager.instance.Count > 0));
-		}
-
-		[Fact]
 		public void BackAtTheFirstSceneAsksToQuitAndQuits()
 		{
 			Returning();

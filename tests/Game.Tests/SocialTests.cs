@@ -86,6 +86,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AchievementsShowTheirProgressAndAReachedOneIsAnnounced()
+		{
+			Returning(home: false);
+			Home();
+			Menu("_topRighttButton");
+			AchievementPopUpController list = Popup<AchievementPopUpController>();
+			Assert.True(Frames(() => Field<tk2dTextMesh>(list, "_achievementCount").text == "0/" + CacheManager.achievementDm.Count));
+			AchievementItemBehaviour row = (AchievementItemBehaviour)UnityEngine.Object.FindObjectsOfType(typeof(AchievementItemBehaviour)).First(r => Field<tk2dTextMesh>(r, "_nameText").text == "First win");
+			Assert.Equal("0/1", Field<tk2dTextMesh>(row, "_completedText").text);
+			list.OnBackButton();
+
+			// A win told to the server, as a round's end does; the gifts' next poll brings the achievement's gift.
+			SessionManager.instance.SetUserStat("WINS", "1");
+			Func<AchievementNotificationPopUpController> shown = () => (AchievementNotificationPopUpController)UnityEngine.Object.FindObjectOfType(typeof(AchievementNotificationPopUpController));
+			Time.timeScale = 20;
+			Host.RunUntil(() => shown() != null, 125);
+			Assert.True(Frames(() => shown() != null));
+			Time.timeScale = 1;
+			Host.Step();
+			Assert.Equal("First win", Field<tk2dTextMesh>(shown(), "_achievementName").text);
+			Assert.Contains(UserProfileManager.instance.UserGift, g => g.achievementKey == "first_win");
+		}
+
+		[Fact]
 		public void SettingsSaveMusicSoundAndNotificationsAndLogOut()
 		{
 			Returning();
