@@ -17,6 +17,9 @@ public static class SceneContents
 		// A puzzle piece: the piece and its movement, which moves it on its own (its graphic, sprite animator and
 		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
+		// The basic menu's friend list: its camera sees in pixels, as the screen's tk2d camera, and its rows stand a
+		// row apart (the list starts 335 below its first row, which asks for the first page once seen).
+		{ "BasicMenuController", go => FriendList(go.GetComponent<BasicMenuController>()) },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -52,6 +55,13 @@ public static class SceneContents
 		VisualMapBehaviour visualMap = map.AddComponent<VisualMapBehaviour>();
 		Set(visualMap, "_visualLevels", nodes.ToArray());
 		Set(visualMap, "FirstLevel", nodes.Count > 0 ? nodes[0].transform : null);
+	}
+
+	static void FriendList(BasicMenuController menu)
+	{
+		ScrollableList list = (ScrollableList)typeof(BasicMenuController).GetField("_friendPageableList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
+		list.camera.orthographicSize = Screen.height / 2f;
+		list.rowSize = 100;
 	}
 
 	static void Set(object target, string field, object value)

@@ -4,6 +4,7 @@ namespace Game.Tests
 	using System.Linq;
 	using System.Reflection;
 	using MobageTools;
+	using static ServerUtilities;
 	using UnityEngine;
 	using Xunit;
 
@@ -18,6 +19,22 @@ namespace Game.Tests
 		static T Field<T>(object target, string name)
 		{
 			return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+		}
+
+		// The server's answer to one of the session's calls, with no error.
+		static T Call<T>(Action<Action<T>> send) where T : BaseResponse
+		{
+			T reply = null;
+			send((r) => reply = r);
+			Assert.True(Frames(() => reply != null));
+			Assert.Null(reply.error);
+			return reply;
+		}
+
+		// Another player, signed in on another device: its id.
+		string Other(string device)
+		{
+			return SdkTests.GuestLogin(server, persistent + device).id;
 		}
 
 		// A tap on one of the basic menu's buttons: the message it sends to the menu.
@@ -83,6 +100,34 @@ namespace Game.Tests
 			Menu("_rightButton");
 			Assert.True(Frames(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.MapScene && !SceneTransitionManager.transitionActive));
 			Assert.Empty(Home().OfType<NarrativePopUpController.Model>());
+		}
+
+		[Fact]
+		public void FriendsAreListedOnTheMenuAndGetOneCoffeeADay()
+		{
+			string friend = Other("-b");
+			string me = SdkTests.GuestLogin(server, persistent).id;
+			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(friend, cb));
+			Other("-b");
+			Call<BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(me, cb));
+			string name = UserProfileManager.instance.UserProfile.nickname;
+			Returning();
+
+			// The slider's button opens the friend list.
+			BasicMenuController.instance.gameObject.SendMessage("ShowHidePopUp");
+			FriendItemBehaviour row = null;
+			Assert.True(Frames(() => (row = UnityEngine.Object.FindObjectsOfType(typeof(FriendItemBehaviour)).Cast<FriendItemBehaviour>().FirstOrDefault(r => Field<tk2dTextMesh>(r, "_playerNameText").text == name)) != null));
+			Host.Step();
+			Assert.True(Field<GameObject>(row, "_coffeeSend").activeSelf);
+
+			Tap(row.SendCoffeeButton);
+			Assert.True(Frames(() => Field<GameObject>(row, "_coffeeEmpty").activeSelf && !Field<GameObject>(row, "_coffeeSend").activeSelf));
+			// A second send the same day is refused by the server, and the row keeps its timer.
+			Tap(row.SendCoffeeButton);
+			Assert.True(Field<GameObject>(row, "_coffeeEmpty").activeSelf);
+
+			Other("-b");
+			Assert.Equal(me, Assert.Single(Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).gifts.Values).fromUserId);
 		}
 
 		[Fact]
