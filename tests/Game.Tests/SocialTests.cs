@@ -130,6 +130,38 @@ namespace Game.Tests
 			Assert.Equal(me, Assert.Single(Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).gifts.Values).fromUserId);
 		}
 
+		// The inbox's rows showing a player's name.
+		static InboxItemBehaviour Request(string name)
+		{
+			return UnityEngine.Object.FindObjectsOfType(typeof(InboxItemBehaviour)).Cast<InboxItemBehaviour>().FirstOrDefault(r => r.gameObject.activeInHierarchy && Field<tk2dTextMesh>(r, "_playerNameText").text == name);
+		}
+
+		[Fact]
+		public void InboxListsRequestsWithABadgeAndAcceptsOneAndDeclinesTheOther()
+		{
+			string me = SdkTests.GuestLogin(server, persistent).id;
+			string accepted = Other("-b"), acceptedName = UserProfileManager.instance.UserProfile.nickname;
+			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
+			Other("-c");
+			string declinedName = UserProfileManager.instance.UserProfile.nickname;
+			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
+			Returning();
+			BasicMenuController menu = BasicMenuController.instance;
+			Assert.True(Frames(() => Field<tk2dTextMesh>(menu, "_mailCount").text == "2" && Field<GameObject>(menu, "_mailTopGameObject").activeSelf));
+
+			// The slider's inbox button.
+			menu.gameObject.SendMessage("OnInboxButtonPressed");
+			Popup<InboxPopUpController>();
+			Assert.True(Frames(() => Request(acceptedName) != null && Request(declinedName) != null));
+			Tap(Request(acceptedName).AcceptButton);
+			Assert.True(Frames(() => Request(acceptedName) == null && UserProfileManager.instance.UserFriendRequest.Count == 1));
+			Tap(Request(declinedName).DeclineButton);
+			Assert.True(Frames(() => UserProfileManager.instance.UserFriendRequest.Count == 0));
+			Host.Step();
+			Assert.False(Field<GameObject>(menu, "_mailTopGameObject").activeSelf);
+			Assert.Equal(new[] { accepted }, Call<FriendResponse>((cb) => SessionManager.instance.GetMyFriends(10, 1, string.Empty, cb)).friends.Keys);
+		}
+
 		[Fact]
 		public void AchievementsShowTheirProgressAndAReachedOneIsAnnounced()
 		{
