@@ -17,9 +17,11 @@ public static class SceneContents
 		// A puzzle piece: the piece and its movement, which moves it on its own (its graphic, sprite animator and
 		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
-		// The basic menu's friend list: its camera sees in pixels, as the screen's tk2d camera, and its rows stand a
-		// row apart (the list starts 335 below its first row, which asks for the first page once seen).
-		{ "BasicMenuController", go => FriendList(go.GetComponent<BasicMenuController>()) },
+		// The basic menu's friend list and the friend search's list: the list's camera sees in pixels, as the screen's
+		// tk2d camera, and its rows stand a row apart (each list starts some rows below its first row, which asks for
+		// the first page once seen).
+		{ "BasicMenuController", go => List(go.GetComponent<BasicMenuController>(), "_friendPageableList") },
+		{ "SearchFriendPopUpController", go => List(go.GetComponent<SearchFriendPopUpController>(), "_searchScrollableList") },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -57,9 +59,9 @@ public static class SceneContents
 		Set(visualMap, "FirstLevel", nodes.Count > 0 ? nodes[0].transform : null);
 	}
 
-	static void FriendList(BasicMenuController menu)
+	static void List(Component owner, string field)
 	{
-		ScrollableList list = (ScrollableList)typeof(BasicMenuController).GetField("_friendPageableList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
+		ScrollableList list = (ScrollableList)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 		list.camera.orthographicSize = Screen.height / 2f;
 		list.rowSize = 100;
 	}

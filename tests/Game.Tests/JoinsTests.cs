@@ -48,17 +48,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FriendSearchPopupOpensOnItsLevel()
-		{
-			Assert.Equal(0, Start());
-
-			PopupManager.ShowPopup(PopupDataModel.SearchFriend(null), SceneTransitionManager.Scene.SearchFriendsPopUpScene);
-
-			Popup<SearchFriendPopUpController>();
-			Shown<SearchFriendPopUpController.Model>();
-		}
-
-		[Fact]
 		public void BackAtTheFirstSceneAsksToQuitAndQuits()
 		{
 			Returning();

@@ -162,6 +162,47 @@ namespace Game.Tests
 			Assert.Equal(new[] { accepted }, Call<FriendResponse>((cb) => SessionManager.instance.GetMyFriends(10, 1, string.Empty, cb)).friends.Keys);
 		}
 
+		// The search's text typed on the device's keyboard, then the keyboard's done.
+		static void Type(SearchFriendPopUpController search, string text)
+		{
+			tk2dUITextInput input = Field<tk2dUITextInput>(search, "_textInput");
+			input.Keyboard = new TouchScreenKeyboard { active = true };
+			input.Text = text;
+			Host.Step();
+			input.Keyboard.done = true;
+			Host.Step();
+			input.Keyboard = null;
+		}
+
+		[Fact]
+		public void FriendSearchFindsByNameHandlesShortAndUnknownTextsAndSendsARequest()
+		{
+			string friend = Other("-b"), name = UserProfileManager.instance.UserProfile.nickname;
+			Returning();
+			// The slider's add-friend button, then the popup's search button.
+			BasicMenuController.instance.gameObject.SendMessage("OnAddFriendButtonPressed");
+			SearchFriendPopUpController search = Popup<SearchFriendPopUpController>();
+			search.gameObject.SendMessage("SearchButton");
+			Host.RunUntil(() => false, 0.5f);
+
+			Type(search, "ab");
+			Assert.True(Frames(() => PopupManager.CurrentPopupDM != null && PopupManager.CurrentPopupDM.message == LocalizationManager.instance.Get("ui_search_friend_min_word_to_search")));
+			Popup<PopupController>().OnRightButton();
+			Assert.True(Frames(() => !UnityEngine.Object.FindObjectsOfType(typeof(PopupController)).Any(p => p.GetType() == typeof(PopupController))));
+			Type(search, "nobody" + Guid.NewGuid().ToString("N").Substring(0, 8));
+			Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_emptyResultText").gameObject.activeSelf));
+
+			Type(search, name);
+			ItemSearchBehaviour row = null;
+			Assert.True(Frames(() => (row = UnityEngine.Object.FindObjectsOfType(typeof(ItemSearchBehaviour)).Cast<ItemSearchBehaviour>().FirstOrDefault(r => Field<tk2dTextMesh>(r, "_playerNameText").text == name)) != null));
+			Assert.False(Field<tk2dTextMesh>(search, "_emptyResultText").gameObject.activeSelf);
+			Tap(row.AddButton);
+			string me = UserProfileManager.instance.UserProfile.id;
+
+			Other("-b");
+			Assert.Equal(me, Assert.Single(Call<FriendInboxResponse>((cb) => SessionManager.instance.GetMessages(100, 1, cb)).friendRequests.Keys));
+		}
+
 		[Fact]
 		public void AchievementsShowTheirProgressAndAReachedOneIsAnnounced()
 		{
