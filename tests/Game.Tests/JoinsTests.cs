@@ -52,12 +52,10 @@ namespace Game.Tests
 		{
 			Returning();
 			Assert.Equal(AppConfig.defaultScene, SceneTransitionManager.CurrentScene);
-			BackButton back = Host.Create<BackButton>();
-			back.alternateTarget = null;
+			// The Escape key on the map.
+			Host.SetKey(KeyCode.Escape, true);
 			Host.Step();
-
-			// A tap on the button (the Escape key waits while the map's loading holds the input).
-			back.gameObject.SendMessage("OnClick");
+			Host.SetKey(KeyCode.Escape, false);
 			PopupController confirm = Popup<PopupController>();
 			Assert.False(Application.quitRequested);
 			confirm.OnRightButton();
