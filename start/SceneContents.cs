@@ -18,11 +18,15 @@ public static class SceneContents
 		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
 		// The basic menu: the buttons whose messageName it sets per scene (ShopButtonFunction, InventoryButton...) send
-		// it to the menu itself.
-		{ "BasicMenuController", go => { foreach (string b in new[] { "_topLeftButton", "_topRighttButton", "_leftButton", "_rightButton", "_floatingButton" }) Get<UIButton>(go.GetComponent<BasicMenuController>(), b).targetObject = go; } },
+		// it to the menu itself; its friend list as below.
+		{ "BasicMenuController", go => { foreach (string b in new[] { "_topLeftButton", "_topRighttButton", "_leftButton", "_rightButton", "_floatingButton" }) Get<UIButton>(go.GetComponent<BasicMenuController>(), b).targetObject = go; List(go.GetComponent<BasicMenuController>(), "_friendPageableList"); } },
 		// The battle scene: each creature's proxy sits on the creature that fights (BattleController.ConfigureMatchData
 		// looks it up there), whose proxy is that one.
 		{ "BattleController", go => { Root(go); foreach (string side in new[] { "_playerCreaturesAssets", "_enemyCreaturesAssets" }) foreach (Creature2DProxy proxy in Get<Creature2DProxy[]>(go.GetComponent<BattleController>(), side)) Set(proxy.gameObject.AddComponent<BattleCreatureBehaviour>(), "_creature", proxy); } },
+		// The friend search's list (and the basic menu's friend list): the list's camera sees in pixels, as the screen's
+		// tk2d camera, and its rows stand a row apart (each list starts some rows below its first row, which asks for
+		// the first page once seen).
+		{ "SearchFriendPopUpController", go => List(go.GetComponent<SearchFriendPopUpController>(), "_searchScrollableList") },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -68,6 +72,13 @@ public static class SceneContents
 	static T Get<T>(object target, string field)
 	{
 		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	static void List(Component owner, string field)
+	{
+		ScrollableList list = Get<ScrollableList>(owner, field);
+		list.camera.orthographicSize = Screen.height / 2f;
+		list.rowSize = 100;
 	}
 
 	static void Set(object target, string field, object value)
