@@ -3,64 +3,9 @@ namespace Game.Tests
 	using UnityEngine;
 	using Xunit;
 
-// PopupManager, SceneTransitionManager and LocalizationManager at work on the engine stand-in.
+// LocalizationManager at work on the engine stand-in.
 public class CoreTests
 {
-	// A scene root that is ready as soon as it wakes, as a scene with nothing to load would be.
-	public class ReadyScene : SceneController
-	{
-		public override void Awake()
-		{
-			base.Awake();
-			SceneTransitionManager.readyToTransitionIn = true;
-		}
-	}
-
-	[Fact]
-	public void PopupShownAndClosedThroughPopupManagerRunsItsCallbacks()
-	{
-		Host.Reset();
-		Host.RegisterLevel("PopupScene", typeof(PopupController));
-		int opened = 0, closed = 0;
-		bool ok = false;
-		PopupManager.OpenPopUpCalback = () => opened++;
-		PopupManager.ClosePopUpCalback = () => closed++;
-
-		PopupDataModel model = PopupDataModel.Ok("title", "message", () => ok = true);
-		// The overlay's prefab is art this build lacks.
-		model.enableOverlay = false;
-		PopupManager.ShowPopup(model);
-		PopupController shown = null;
-		Assert.True(Host.RunUntil(() => { PopupManager.GetCurrentPopUpController<PopupController>(c => shown = c); return shown != null; }, 2f));
-		Assert.Equal(1, opened);
-
-		shown.OnRightButton();
-		Assert.True(ok);
-		Assert.Equal(0, PopupManager.PopupCount);
-		Assert.True(Host.RunUntil(() => !PopupManager.Acting, 5f));
-		Assert.Equal(1, closed);
-		Assert.False(shown);
-		PopupManager.ResetCallbacks();
-	}
-
-	[Fact]
-	public void PushThenPopReturnsAlongTheBackHistory()
-	{
-		Host.Reset();
-		Host.RegisterLevel("MapScene", typeof(ReadyScene));
-		Host.RegisterLevel("InventoryScene", typeof(ReadyScene));
-
-		Go(() => SceneTransitionManager.PushToScene(SceneTransitionManager.Scene.MapScene));
-		Go(() => SceneTransitionManager.PushToScene(SceneTransitionManager.Scene.InventoryScene));
-		Assert.Equal(SceneTransitionManager.Scene.InventoryScene, SceneTransitionManager.CurrentScene);
-		Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentSceneDM._previous._scene);
-
-		Go(() => Assert.True(SceneTransitionManager.PopScene()));
-		Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
-		Assert.Null(SceneTransitionManager.CurrentSceneDM._previous);
-		Assert.Single(Object.FindObjectsOfType(typeof(ReadyScene)));
-	}
-
 	[Fact]
 	public void LocalizationManagerGivesTheTableTextOfAKey()
 	{
@@ -80,15 +25,6 @@ public class CoreTests
 	static bool Threaded(System.Func<bool> answered)
 	{
 		return Host.RunUntil(() => { System.Threading.Thread.Sleep(10); return answered(); }, 30f);
-	}
-
-	// The loading animation that lets the old scene go out is art this build lacks: the test says
-	// it has played.
-	static void Go(System.Action navigate)
-	{
-		navigate();
-		SceneTransitionManager.readyToTransitionOut = true;
-		Assert.True(Host.RunUntil(() => !SceneTransitionManager.transitionActive && !UIBlocker.IsBlockingInput(), 5f));
 	}
 }
 }

@@ -2,6 +2,7 @@ namespace Game.Tests
 {
 	using System;
 	using System.Collections;
+	using System.Collections.Generic;
 	using System.Reflection;
 	using System.IO;
 	using System.Linq;
@@ -52,13 +53,36 @@ namespace Game.Tests
 			Saved();
 			Assert.Equal(0, Start());
 			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
-			MapLevelInteraction map = null;
-			Assert.True(!home || Frames(() =>
+			if (home)
+				Home();
+		}
+
+		// What the map shows first, closed in turn with the back key (a notice's close button is its dismiss, as the
+		// back key's), until the map takes taps.
+		protected static List<PopupDataModel> Home()
+		{
+			List<PopupDataModel> seen = new List<PopupDataModel>();
+			PopupController last = null;
+			Assert.True(Frames(() =>
 			{
 				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
-					Close();
-				return (map = (MapLevelInteraction)UnityEngine.Object.FindObjectOfType(typeof(MapLevelInteraction))) != null && map.IsTouchEnabled;
+				{
+					PopupManager.GetCurrentPopUpController<PopupController>((popup) =>
+					{
+						// Once it has started (a frame after it is found).
+						if (popup != null && popup == last)
+						{
+							seen.Add(PopupManager.CurrentPopupDM);
+							popup.OnBackButton();
+						}
+						last = popup;
+					});
+					Host.Step();
+				}
+				MapLevelInteraction map = (MapLevelInteraction)UnityEngine.Object.FindObjectOfType(typeof(MapLevelInteraction));
+				return map != null && map.IsTouchEnabled && PopupManager.CurrentPopupDM == null && !NotificationsPopUpManager.instance.HasNotification;
 			}));
+			return seen;
 		}
 
 		// What a returning player's device and the server hold: the tutorial done on both, the device's SDK signed in.

@@ -45,34 +45,6 @@ namespace Game.Tests
 			Host.Step();
 		}
 
-		// What the map shows first, closed in turn with the back key (a notice's close button is its dismiss, as the
-		// back key's), until the map takes taps.
-		static System.Collections.Generic.List<PopupDataModel> Home()
-		{
-			System.Collections.Generic.List<PopupDataModel> seen = new System.Collections.Generic.List<PopupDataModel>();
-			PopupController last = null;
-			Assert.True(Frames(() =>
-			{
-				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
-				{
-					PopupManager.GetCurrentPopUpController<PopupController>((popup) =>
-					{
-						// Once it has started (a frame after it is found).
-						if (popup != null && popup == last)
-						{
-							seen.Add(PopupManager.CurrentPopupDM);
-							popup.OnBackButton();
-						}
-						last = popup;
-					});
-					Host.Step();
-				}
-				MapLevelInteraction map = (MapLevelInteraction)UnityEngine.Object.FindObjectOfType(typeof(MapLevelInteraction));
-				return map != null && map.IsTouchEnabled && PopupManager.CurrentPopupDM == null && !NotificationsPopUpManager.instance.HasNotification;
-			}));
-			return seen;
-		}
-
 		[Fact]
 		public void NoticeIsShownAtHomeAndKeptInTheHistory()
 		{
