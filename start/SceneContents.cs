@@ -17,6 +17,9 @@ public static class SceneContents
 		// A puzzle piece: the piece and its movement, which moves it on its own (its graphic, sprite animator and
 		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
+		// The inventory scene: its list's row size and the height its camera sees, which ScrollableList makes its
+		// visible rows from (the list starts scrolled to INVENTORY_LIST_INITIAL_POSITION).
+		{ "InventoryController", go => { Root(go); List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480); } },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -30,8 +33,20 @@ public static class SceneContents
 			return go => Map(go, what.Substring(4, what.Length - 11));
 		Type root = typeof(SceneController).Assembly.GetType(what);
 		if (root != null && typeof(SceneController).IsAssignableFrom(root))
-			return go => go.AddComponent<BackButton>().alternateTarget = go;
+			return Root;
 		return null;
+	}
+
+	static void Root(GameObject go)
+	{
+		go.AddComponent<BackButton>().alternateTarget = go;
+	}
+
+	static void List(object holder, string field, float rowSize, float height)
+	{
+		ScrollableList list = (ScrollableList)holder.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(holder);
+		list.rowSize = rowSize;
+		list.camera.orthographicSize = height;
 	}
 
 	// The map: a VisualMapBehaviour whose level nodes are the levels of that map in the data model, in order (by

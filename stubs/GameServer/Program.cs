@@ -1,7 +1,7 @@
 // Stands in for the game server: the OAuth login, user thumbnails and the requests SessionManager makes,
 // answered from state held in memory. Settings (command line --Name=value or environment): OAuthKey,
 // OAuthSecret, EncryptionKey (every reply travels as "enc_body"; an empty value sends plain JSON),
-// DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns),
+// DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns, the first six its team),
 // GachaCharacters (the ids a gacha draws from, else StartCharacters),
 // BoosterPrice, RankingPeriodSeconds, RankingGiftId; the defaults are the game's development settings.
 // The game's own data (StreamingAssets/dataModel.sql, copied beside the server) gives the constants, curves,
@@ -291,9 +291,13 @@ partial class World
 		u.levelId = "10101";
 		foreach (string characterId in (config["StartCharacters"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
 		{
-			UserCharacter c = new UserCharacter { id = NewId(), characterId = characterId, userId = u.id, createdAt = Now(), updatedAt = Now() };
+			UserCharacter c = new UserCharacter { id = NewId(), characterId = characterId, power = Data("SELECT power FROM character WHERE id = $0", characterId), userId = u.id, createdAt = Now(), updatedAt = Now() };
 			u.inventory.Add(c);
-			u.team.Add(c.id);
+			// The team's six places (the inventory's team positions, an enemy party's six); the rest wait in the inventory.
+			if (u.team.Count < 6)
+			{
+				u.team.Add(c.id);
+			}
 			u.characterHistory.Add(characterId);
 		}
 		users[u.id] = u;
@@ -634,6 +638,7 @@ partial class World
 				{
 					string[] pool = (config["GachaCharacters"] ?? config["StartCharacters"] ?? "1").Split(',', StringSplitOptions.RemoveEmptyEntries);
 					UserCharacter c = new UserCharacter { id = NewId(), characterId = pool[Random.Shared.Next(pool.Length)], userId = me.id, createdAt = Now(), updatedAt = Now() };
+					c.power = Data("SELECT power FROM character WHERE id = $0", c.characterId);
 					me.inventory.Add(c);
 					if (!me.characterHistory.Contains(c.characterId))
 					{
@@ -678,7 +683,9 @@ partial class World
 				}
 				me.food -= cost;
 				c.level++;
-				c.power++;
+				// The power the feed popup shows next (UserCharacter.GetNextPower): from the base power toward max_power by
+				// the level's growth over the growth at max_level.
+				c.power = Data("SELECT c.power + CAST(g.value AS INTEGER) * (c.max_power - c.power) / c.max_level FROM character c JOIN character_growth_curve g ON g.curve = c.key_growth_curve AND g.level = $1 WHERE c.id = $0", c.characterId, c.level);
 				c.updatedAt = Now();
 				return Ok(null, me);
 			}

@@ -4,6 +4,7 @@ namespace Game.Tests
 	using System.Collections.Generic;
 	using System.Diagnostics;
 	using System.IO;
+	using System.Linq;
 	using System.Net;
 	using System.Net.Sockets;
 	using MobageTools;
@@ -24,7 +25,7 @@ namespace Game.Tests
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
 			url = "http://127.0.0.1:" + port;
-			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1 --BoosterPrice=50 --Notices:0:title=Welcome --Achievements:first_win:stat=WINS --Achievements:first_win:gift=2");
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1,3,1,3,1,3,2 --BoosterPrice=50 --Notices:0:title=Welcome --Achievements:first_win:stat=WINS --Achievements:first_win:gift=2");
 			start.WorkingDirectory = AppContext.BaseDirectory;
 			start.RedirectStandardOutput = true;
 			process = Process.Start(start);
@@ -131,7 +132,8 @@ namespace Game.Tests
 			UserProfile profile = Login("login");
 
 			Assert.StartsWith("Player", profile.nickname);
-			UserCharacter starter = Assert.Single(profile.characterTeam.Values);
+			Assert.Equal(6, profile.characterTeam.Count);
+			UserCharacter starter = profile.characterTeam.Values.First();
 			Assert.Same(profile.characterInventory[starter.id], starter);
 			Assert.Equal("10101", profile.mapLevelState.levelId);
 			Assert.Equal(30001, profile.mapHistory[profile.mapLevelState.mapId].mapDM.bundleId);
@@ -193,10 +195,10 @@ namespace Game.Tests
 		public void BossScoreIsRecordedAndPvpSpendsBoughtBoosters()
 		{
 			Login("scores");
-			BossResponse first = Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 2000, 10, 0, 60, 0f, true, cb));
+			BossResponse first = Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 10, 10, 0, 60, 0f, true, cb));
 			Assert.True(first.isFirstTime);
 			Assert.Equal("10104", first.nextLevelId);
-			// The history keeps the stars, the thresholds the battle score (score times the team's power of 1) reached.
+			// The history keeps the stars, the thresholds the battle score (score times the power of the team's first two, 100 each) reached.
 			Assert.Equal(2, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory["10103"].score);
 
 			int food = UserProfileManager.instance.UserProfile.foodCount;
@@ -226,7 +228,7 @@ namespace Game.Tests
 		public void RecyclingPaysTheValueThePopupShows()
 		{
 			UserProfile profile = Login("recycle");
-			UserCharacter creature = Assert.Single(profile.characterInventory.Values);
+			UserCharacter creature = profile.characterInventory.Values.First();
 			int shown = creature.power * CacheManager.constantsDM.recycleGrowthPerPower + CacheManager.constantsDM.recycleBaseReturn;
 			int food = profile.foodCount;
 

@@ -1,0 +1,89 @@
+namespace Game.Tests
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Linq;
+	using System.Reflection;
+	using UnityEngine;
+	using Xunit;
+
+	// The creatures' jobs from the returning player's map: the inventory (team, feed, recycle), the collection, the
+	// ranking's reward and the stamina.
+	public class CreatureTests : Played
+	{
+		public CreatureTests(GameServerProcess server) : base(server)
+		{
+		}
+
+		static T Find<T>() where T : UnityEngine.Object
+		{
+			return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+		}
+
+		static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		// A blank button's message, sent to the script that named it (the prefab's target), and the frames of the press.
+		static void Press(Component target, string button)
+		{
+			target.gameObject.SendMessage(Field<tk2dButton>(target, button).messageName);
+			Host.RunUntil(() => false, 0.5f);
+		}
+
+		static void In(SceneTransitionManager.Scene scene)
+		{
+			Assert.True(Frames(() => SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive));
+			Host.Step();
+		}
+
+		// The profile the game holds now (each server answer with the user replaces it).
+		static UserProfile Profile
+		{
+			get { return UserProfileManager.instance.UserProfile; }
+		}
+
+		static object Call(object o, string method, params object[] args)
+		{
+			return o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
+		}
+
+		[Fact]
+		public void InventoryChangesTheTeamFeedsACreatureAndRecyclesOne()
+		{
+			Returning();
+			Press(BasicMenuController.instance, "_rightButton");
+			In(SceneTransitionManager.Scene.InventoryScene);
+			InventoryController inventory = Find<InventoryController>();
+			Assert.True(Frames(() => Field<bool>(inventory, "_initGame")));
+			List<TeamCreatureBehaviour> team = Field<List<TeamCreatureBehaviour>>(inventory, "_teamCreatures");
+			Assert.Equal(Profile.characterTeam.Values, team.Select(t => t.CharacterInstance));
+			Func<InventoryItemBehaviour> row = () => Field<ScrollableList>(inventory, "_inventoryScrollableList").GetRowInstances().Select(r => r.GetComponent<InventoryItemBehaviour>()).Single();
+
+			// The one creature left out of the team, dropped on the last team place, takes its place.
+			UserCharacter outside = row().CharacterInstance;
+			UserCharacter last = team[5].CharacterInstance;
+			inventory.StartCoroutine((System.Collections.IEnumerator)Call(inventory, "ChangeCharacterFromInventoryToTeam", team[5], row()));
+			Assert.True(Frames(() => Profile.characterTeam.ContainsKey(outside.id) && row().CharacterInstance.id == last.id));
+			Assert.Equal(outside.id, team[5].CharacterInstance.id);
+
+			// Fed: the popup shows the power now and next; the food pays the next level's cost and the level goes up.
+			int food = Profile.foodCount;
+			team[0].gameObject.SendMessage("BallonButtonFeed");
+			FeedPopupController feed = Popup<FeedPopupController>();
+			UserCharacter fed = team[0].CharacterInstance;
+			Assert.Equal("100 140", Field<tk2dTextMesh>(feed, "_currentPowerText").text + " " + Field<tk2dTextMesh>(feed, "_nextPowerText").text);
+			feed.gameObject.SendMessage("FeedButton");
+			Assert.True(Frames(() => Profile.foodCount == food - 100 && Profile.characterInventory[fed.id].power == 140));
+
+			// Recycled: the blender's popup shows the food it pays, and the creature leaves the inventory.
+			food = Profile.foodCount;
+			Call(inventory, "ShowRecyclePopUp", last, row());
+			RecyclePopupController recycle = Popup<RecyclePopupController>();
+			Assert.Equal("110", Field<tk2dTextMesh>(recycle, "_foodValueText").text);
+			recycle.gameObject.SendMessage("RecicleButton");
+			Assert.True(Frames(() => Profile.foodCount == food + 110 && !Profile.characterInventory.ContainsKey(last.id)));
+		}
+	}
+}
