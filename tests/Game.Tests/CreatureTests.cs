@@ -85,5 +85,23 @@ namespace Game.Tests
 			recycle.gameObject.SendMessage("RecicleButton");
 			Assert.True(Frames(() => Profile.foodCount == food + 110 && !Profile.characterInventory.ContainsKey(last.id)));
 		}
+
+		// The stamina the map's HUD shows: one spent on a level's start, one back after the energy time.
+		[Fact]
+		public void StaminaIsSpentOnALevelStartAndComesBackOverTime()
+		{
+			Returning();
+			Func<string> hud = () => Field<tk2dTextMesh>(Field<UIScore>(BasicMenuController.instance, "_textStamina"), "_text").text;
+			Assert.Equal("5", hud());
+
+			MapLevelInteraction levels = Find<MapLevelInteraction>();
+			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, "10101");
+			Find<MapController>().CheckLevelSelected();
+			Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
+			Assert.True(Frames(() => hud() == "4"));
+
+			TimeUtility.SetServerTime(TimeUtility.ServerTs + TimeUtility.ConvertMinutesToMiliseconds(CacheManager.constantsDM.energyTime));
+			Assert.True(Frames(() => hud() == "5"));
+		}
 	}
 }
