@@ -20,6 +20,7 @@ public static class SceneContents
 		// The inventory scene: its list's row size and the height its camera sees, which ScrollableList makes its
 		// visible rows from (the list starts scrolled to INVENTORY_LIST_INITIAL_POSITION).
 		{ "InventoryController", go => { Root(go); List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480); } },
+		{ "CollectionController", go => { Root(go); List(go.GetComponent<CollectionController>(), "_collectionScrollableList", 200, 480); } },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles

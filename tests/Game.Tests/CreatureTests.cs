@@ -103,5 +103,23 @@ namespace Game.Tests
 			TimeUtility.SetServerTime(TimeUtility.ServerTs + TimeUtility.ConvertMinutesToMiliseconds(CacheManager.constantsDM.energyTime));
 			Assert.True(Frames(() => hud() == "5"));
 		}
+
+		// The collection from the shop's list button: the creatures the player has had stand open, the rest boxed.
+		[Fact]
+		public void CollectionShowsOwnedCreaturesOpenAndTheRestBoxed()
+		{
+			Returning();
+			Press(BasicMenuController.instance, "_leftButton");
+			Popup<ShopPopUpController>().gameObject.SendMessage("ListButton");
+			In(SceneTransitionManager.Scene.CollectionScene);
+
+			Assert.True(Frames(() => UnityEngine.Object.FindObjectsOfType(typeof(RaritySlotBehaviour)).Length > 0));
+			Host.Step();
+			ScrollableList list = Field<ScrollableList>(Find<CollectionController>(), "_collectionScrollableList");
+			var shown = list.GetRowInstances().Select(r => r.GetComponent<CollectionItemBehaviour>()).SelectMany(r => Enumerable.Range(0, Field<int>(r, "monstersCount"))
+				.Select(i => Field<CharacterDataModel[]>(r, "_characterDm")[i].id + (Field<tk2dSprite>(Field<RaritySlotBehaviour[]>(r, "_raritySlotBehaviour")[i], "_box").gameObject.activeSelf ? " boxed" : " open")));
+			// The normal creatures (5 is special): 1, 2 and 3 had, 4 never.
+			Assert.Equal(new[] { "1 open", "2 open", "3 open", "4 boxed" }, shown.OrderBy(t => t));
+		}
 	}
 }
