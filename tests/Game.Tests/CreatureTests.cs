@@ -122,4 +122,67 @@ namespace Game.Tests
 			Assert.Equal(new[] { "1 open", "2 open", "3 open", "4 boxed" }, shown.OrderBy(t => t));
 		}
 	}
+
+	// A ranking week of two seconds, whose leader with friends gets gift 2.
+	public class RankingServer : GameServerProcess
+	{
+		public RankingServer() : base(new[] { "--RankingPeriodSeconds=2", "--RankingGiftId=2" })
+		{
+		}
+	}
+
+	public class RankingTests : Played, IClassFixture<RankingServer>
+	{
+		public RankingTests(RankingServer server) : base(server)
+		{
+		}
+
+		static T Call<T>(Action<Action<T>> send) where T : ServerUtilities.BaseResponse
+		{
+			T reply = null;
+			send((r) => reply = r);
+			Assert.True(GameServerProcess.Frames(() => reply != null));
+			return reply;
+		}
+
+		// The player leads a friend when the week closes: the map shows the period's reward, the friends ranked and the gift's food.
+		[Fact]
+		public void TheWeeksLeaderSeesItsRankingRewardOnTheMap()
+		{
+			string leader = SdkTests.GuestLogin(server, persistent).id;
+			UserProfile friend = SdkTests.GuestLogin(server, persistent + "-friend");
+			Assert.Null(Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(leader, cb)).error);
+			SdkTests.GuestLogin(server, persistent);
+			Assert.Null(Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(friend.id, cb)).error);
+			MobageTools.MobageHelper.Instance.Logout();
+			System.Threading.Thread.Sleep(2500);
+
+			// The map shows its notices and narratives first (the player dismisses a notice, taps a narrative on); the reward comes after
+			// the map's first sequence, so it shows when the player is next home (from the inventory).
+			Returning(false);
+			Func<bool> shown = () =>
+			{
+				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting && !(PopupManager.CurrentPopupDM is RankingRewardPopUpController.Model))
+				{
+					string tap = PopupManager.CurrentPopupDM is NarrativePopUpController.Model ? "HurryUpFinish" : PopupManager.CurrentPopupDM is NoticePopupController.Model ? "OnDismissButton" : "OnCloseButton";
+					PopupManager.GetCurrentPopUpController<PopupController>((popup) => popup.gameObject.SendMessage(tap));
+					Host.RunUntil(() => false, 0.5f);
+				}
+				return PopupManager.CurrentPopupDM is RankingRewardPopUpController.Model;
+			};
+			Assert.True(Frames(() => !shown() && RewardsManager.instance.ToShowCount == 1 && PopupManager.PopupCount == 0 && NotificationsPopUpManager.instance.IsShowEnable));
+			foreach (SceneTransitionManager.Scene scene in new[] { SceneTransitionManager.Scene.InventoryScene, SceneTransitionManager.Scene.MapScene })
+			{
+				BasicMenuController.instance.gameObject.SendMessage(((tk2dButton)typeof(BasicMenuController).GetField("_rightButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(BasicMenuController.instance)).messageName);
+				Assert.True(Frames(() => SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive));
+				Host.Step();
+			}
+			Assert.True(Frames(shown));
+			RankingRewardPopUpController reward = Popup<RankingRewardPopUpController>();
+			Func<string, string> text = (name) => ((tk2dTextMesh)typeof(RankingRewardPopUpController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(reward)).text;
+			Func<string, int, string> texts = (name, i) => ((tk2dTextMesh[])typeof(RankingRewardPopUpController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(reward))[i].text;
+			Assert.Equal("100", text("_foodScore"));
+			Assert.Equal(new[] { UserProfileManager.instance.UserProfile.nickname, friend.nickname }, new[] { texts("_names", 0), texts("_names", 1) });
+		}
+	}
 }
