@@ -19,14 +19,18 @@ public static class SceneContents
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
 		// The basic menu: the buttons whose messageName it sets per scene (ShopButtonFunction, InventoryButton...) send
 		// it to the menu itself; its friend list as below.
-		{ "BasicMenuController", go => { foreach (string b in new[] { "_topLeftButton", "_topRighttButton", "_leftButton", "_rightButton", "_floatingButton" }) Get<UIButton>(go.GetComponent<BasicMenuController>(), b).targetObject = go; List(go.GetComponent<BasicMenuController>(), "_friendPageableList"); } },
+		{ "BasicMenuController", go => { foreach (string b in new[] { "_topLeftButton", "_topRighttButton", "_leftButton", "_rightButton", "_floatingButton" }) Get<UIButton>(go.GetComponent<BasicMenuController>(), b).targetObject = go; List(go.GetComponent<BasicMenuController>(), "_friendPageableList", 100, Screen.height / 2f); } },
 		// The battle scene: each creature's proxy sits on the creature that fights (BattleController.ConfigureMatchData
 		// looks it up there), whose proxy is that one.
 		{ "BattleController", go => { Root(go); foreach (string side in new[] { "_playerCreaturesAssets", "_enemyCreaturesAssets" }) foreach (Creature2DProxy proxy in Get<Creature2DProxy[]>(go.GetComponent<BattleController>(), side)) Set(proxy.gameObject.AddComponent<BattleCreatureBehaviour>(), "_creature", proxy); } },
 		// The friend search's list (and the basic menu's friend list): the list's camera sees in pixels, as the screen's
 		// tk2d camera, and its rows stand a row apart (each list starts some rows below its first row, which asks for
 		// the first page once seen).
-		{ "SearchFriendPopUpController", go => List(go.GetComponent<SearchFriendPopUpController>(), "_searchScrollableList") },
+		{ "SearchFriendPopUpController", go => List(go.GetComponent<SearchFriendPopUpController>(), "_searchScrollableList", 100, Screen.height / 2f) },
+		// The inventory scene: its list's row size and the height its camera sees, which ScrollableList makes its
+		// visible rows from (the list starts scrolled to INVENTORY_LIST_INITIAL_POSITION).
+		{ "InventoryController", go => { Root(go); List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480); } },
+		{ "CollectionController", go => { Root(go); List(go.GetComponent<CollectionController>(), "_collectionScrollableList", 200, 480); } },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -74,11 +78,12 @@ public static class SceneContents
 		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 	}
 
-	static void List(Component owner, string field)
+	// A list's row size and the height its camera sees, which ScrollableList makes its visible rows from.
+	static void List(object holder, string field, float rowSize, float height)
 	{
-		ScrollableList list = Get<ScrollableList>(owner, field);
-		list.camera.orthographicSize = Screen.height / 2f;
-		list.rowSize = 100;
+		ScrollableList list = Get<ScrollableList>(holder, field);
+		list.rowSize = rowSize;
+		list.camera.orthographicSize = height;
 	}
 
 	static void Set(object target, string field, object value)
