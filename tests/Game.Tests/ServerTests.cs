@@ -17,14 +17,19 @@ namespace Game.Tests
 		public readonly string url;
 		readonly Process process;
 
-		public GameServerProcess()
+		public GameServerProcess() : this(new string[0])
+		{
+		}
+
+		// With settings of its own after the usual ones (the later of a setting given twice counts).
+		protected GameServerProcess(string[] settings)
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
 			url = "http://127.0.0.1:" + port;
-			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1 --BoosterPrice=50 --Notices:0:title=Welcome --Achievements:first_win:stat=WINS --Achievements:first_win:gift=2");
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1 --BoosterPrice=50 --Notices:0:title=Welcome --Achievements:first_win:stat=WINS --Achievements:first_win:gift=2 " + string.Join(" ", settings));
 			start.WorkingDirectory = AppContext.BaseDirectory;
 			start.RedirectStandardOutput = true;
 			process = Process.Start(start);

@@ -1,0 +1,89 @@
+namespace Game.Tests
+{
+	using System.Linq;
+	using System.Reflection;
+	using UnityEngine;
+	using Xunit;
+
+	// A team of six, two for each round of a match (UserProfileManager.GetCharacterOfRound), as the puzzle's skills read.
+	public class TeamServer : GameServerProcess
+	{
+		public TeamServer() : base(new[] { "--StartCharacters=1,2,3,4,5,1" })
+		{
+		}
+	}
+
+	// The map's levels played from a returning player's map: a level chosen, its popup's go, the round on the board.
+	public class PuzzleTests : Played, IClassFixture<TeamServer>
+	{
+		public PuzzleTests(TeamServer server) : base(server)
+		{
+		}
+
+		static T Find<T>() where T : Object
+		{
+			return (T)Object.FindObjectOfType(typeof(T));
+		}
+
+		// What a level node's tap calls: MapLevelInteraction notes the node's level and asks the map.
+		static void Choose(string level)
+		{
+			MapLevelInteraction levels = Find<MapLevelInteraction>();
+			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, level);
+			Find<MapController>().CheckLevelSelected();
+		}
+
+		// The player's swap of the first two neighbours that make a line, tapped one after the other as the board's
+		// touch handler does; false when none is found.
+		static bool SwapForAMatch(PuzzleManager board)
+		{
+			PieceBaseBehaviour[,] m = board.PiecesMatrix;
+			for (int c = 0; c < board.TotalCol; c++)
+				for (int r = 0; r < board.TotalRow; r++)
+					foreach (int[] d in new[] { new[] { 1, 0 }, new[] { 0, 1 } })
+					{
+						int c2 = c + d[0], r2 = r + d[1];
+						if (c2 >= board.TotalCol || r2 >= board.TotalRow || !Makes(m, board, c, r, m[c2, r2].Type, c2, r2) && !Makes(m, board, c2, r2, m[c, r].Type, c, r))
+							continue;
+						board.SelectPiece(m[c, r]);
+						board.SelectPiece(m[c2, r2]);
+						return true;
+					}
+			return false;
+		}
+
+		// Whether the type put at (c, r), coming from (fc, fr), lines up three.
+		static bool Makes(PieceBaseBehaviour[,] m, PuzzleManager board, int c, int r, PieceBaseBehaviour.PieceType type, int fc, int fr)
+		{
+			System.Func<int, int, bool> same = (i, j) => i >= 0 && j >= 0 && i < board.TotalCol && j < board.TotalRow && !(i == fc && j == fr) && m[i, j].Type == type;
+			int h = 1, v = 1;
+			for (int i = c - 1; same(i, r); i--) h++;
+			for (int i = c + 1; same(i, r); i++) h++;
+			for (int j = r - 1; same(c, j); j--) v++;
+			for (int j = r + 1; same(c, j); j++) v++;
+			return h >= 3 || v >= 3;
+		}
+
+		[Fact]
+		public void PuzzleRoundAgainstTheBotScoresTheSwapsAndSendsTheScore()
+		{
+			Returning();
+			Choose("10101");
+			SelectBoostPopupController boost = Popup<SelectBoostPopupController>();
+			boost.gameObject.SendMessage("LetsButton");
+
+			PuzzleGameComponent game = null;
+			Assert.True(Frames(() => (game = Find<PuzzleGameComponent>()) != null && game.MgState == PuzzleGameComponent.MiniGameState.Playing));
+			PuzzleManager board = Find<PuzzleManager>();
+			Assert.IsType<OfflineBot>(MatchManager.instance.matchEnemy);
+			for (int swaps = 0; swaps < 3; swaps++)
+			{
+				Assert.True(Frames(() => board.NothingHappens()));
+				int before = board.Score;
+				Assert.True(SwapForAMatch(board));
+				Assert.True(Frames(() => board.Score > before), swaps + " " + board.Score + " " + string.Join(",", board.PiecesMatrix.Cast<PieceBaseBehaviour>().Select(p => p.State + "/" + p.IsLocked + "/" + p.Type)));
+			}
+			Assert.True(Frames(() => board.PiecesMatrix.Cast<PieceBaseBehaviour>().All(p => p != null)));
+		}
+	}
+}
