@@ -65,7 +65,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PuzzleRoundAgainstTheBotScoresTheSwapsAndSendsTheScore()
+		public void PuzzleRoundAgainstTheBotScoresTheSwapsUntilTheTimeRunsOutAndGoesToItsBattle()
 		{
 			Returning();
 			Choose("10101");
@@ -74,16 +74,21 @@ namespace Game.Tests
 
 			PuzzleGameComponent game = null;
 			Assert.True(Frames(() => (game = Find<PuzzleGameComponent>()) != null && game.MgState == PuzzleGameComponent.MiniGameState.Playing));
-			PuzzleManager board = Find<PuzzleManager>();
 			Assert.IsType<OfflineBot>(MatchManager.instance.matchEnemy);
+			PuzzleManager board = Find<PuzzleManager>();
 			for (int swaps = 0; swaps < 3; swaps++)
 			{
 				Assert.True(Frames(() => board.NothingHappens()));
 				int before = board.Score;
 				Assert.True(SwapForAMatch(board));
-				Assert.True(Frames(() => board.Score > before), swaps + " " + board.Score + " " + string.Join(",", board.PiecesMatrix.Cast<PieceBaseBehaviour>().Select(p => p.State + "/" + p.IsLocked + "/" + p.Type)));
+				Assert.True(Frames(() => board.Score > before));
 			}
 			Assert.True(Frames(() => board.PiecesMatrix.Cast<PieceBaseBehaviour>().All(p => p != null)));
+
+			// The round's time runs out; its score goes to the match for the round's battle (the battle is job 9's).
+			Assert.True(Host.RunUntil(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.BattleScene, 90));
+			Assert.Equal(board.Score, MatchManager.instance.LastPuzzleScore);
+			Assert.True(MatchManager.instance.NumberOfMatches >= 3);
 		}
 	}
 }
