@@ -2,6 +2,7 @@
 // answered from state held in memory. Settings (command line --Name=value or environment): OAuthKey,
 // OAuthSecret, EncryptionKey (every reply travels as "enc_body"; an empty value sends plain JSON),
 // DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns),
+// StartLevels (the levels of map 1 a new user has reached, else the first),
 // GachaCharacters (the ids a gacha draws from, else StartCharacters),
 // BoosterPrice, RankingPeriodSeconds, RankingGiftId; the defaults are the game's development settings.
 // The game's own data (StreamingAssets/dataModel.sql, copied beside the server) gives the constants, curves,
@@ -287,6 +288,10 @@ partial class World
 		u.nickname = "Player" + u.mobageId;
 		// On the first level, where the tutorial's own profile starts (UserProfileManager.GenerateTutorialMapLevelHistory).
 		u.mapHistory["1"] = new Dictionary<string, int> { ["10101"] = 0 };
+		foreach (string levelId in (config["StartLevels"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+		{
+			u.mapHistory["1"][levelId] = 0;
+		}
 		u.mapId = "1";
 		u.levelId = "10101";
 		foreach (string characterId in (config["StartCharacters"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))

@@ -70,10 +70,12 @@ namespace Game.Tests
 			}));
 		}
 
-		// The top popup closed as its close button does: the button sends OnCloseButton to the popup.
+		// The top popup closed as its close button does: the button sends OnDismissButton to a popup that has it (a
+		// notice's, which tells NoticeManager), else OnCloseButton; a narrative is tapped through (its end tells
+		// NarrativeManager). Each lets the next notification show.
 		protected static void Close()
 		{
-			PopupManager.GetCurrentPopUpController<PopupController>((popup) => popup.gameObject.SendMessage("OnCloseButton"));
+			PopupManager.GetCurrentPopUpController<PopupController>((popup) => popup.gameObject.SendMessage(popup is NarrativePopUpController ? "HurryUpFinish" : popup.GetType().GetMethod("OnDismissButton", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null ? "OnDismissButton" : "OnCloseButton"));
 			Host.Step();
 		}
 

@@ -5,10 +5,11 @@ namespace Game.Tests
 	using UnityEngine;
 	using Xunit;
 
-	// A team of six, two for each round of a match (UserProfileManager.GetCharacterOfRound), as the puzzle's skills read.
+	// A team of six, two for each round of a match (UserProfileManager.GetCharacterOfRound), as the puzzle's skills read;
+	// the first map's levels reached, its bosses among them.
 	public class TeamServer : GameServerProcess
 	{
-		public TeamServer() : base(new[] { "--StartCharacters=1,2,3,4,5,1" })
+		public TeamServer() : base(new[] { "--StartCharacters=1,2,3,4,5,1", "--StartLevels=10102,10103,10104,10105" })
 		{
 		}
 	}
@@ -62,6 +63,59 @@ namespace Game.Tests
 			for (int j = r - 1; same(c, j); j--) v++;
 			for (int j = r + 1; same(c, j); j++) v++;
 			return h >= 3 || v >= 3;
+		}
+
+		// The map taking taps again, what it shows on coming home closed as the player closes it.
+		static void Home()
+		{
+			Assert.True(Host.RunUntil(() =>
+			{
+				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
+					Close();
+				return SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.MapScene && PopupManager.PopupCount == 0 && !NotificationsPopUpManager.instance.HasNotification && Find<MapLevelInteraction>() != null && Find<MapLevelInteraction>().IsTouchEnabled;
+			}, 60), string.Join(" ", NoticeManager.instance.Count, NarrativeManager.instance.Count, AchievementManager.instance.Count, MatchManager.instance.MatchRequestList.Count, PopupManager.PopupCount, NotificationsPopUpManager.instance.IsShowEnable));
+		}
+
+		// The boss's go: the popup's play button sends LetsButton; the boss's board then plays.
+		static PuzzleManager Boss(string level)
+		{
+			Choose(level);
+			Popup<SelectBossBoostPopUpController>().gameObject.SendMessage("LetsButton");
+			PuzzleGameComponent game = null;
+			Assert.True(Frames(() => (game = Find<PuzzleGameComponent>()) != null && game.MgState == PuzzleGameComponent.MiniGameState.Playing));
+			return Find<PuzzleManager>();
+		}
+
+		static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		[Fact]
+		public void TimedAndFloodBossesArePlayedToTheirResults()
+		{
+			Returning();
+			Home();
+			foreach (string level in new[] { "10103", "10104" })
+			{
+				PuzzleManager board = Boss(level);
+				Assert.True(SwapForAMatch(board));
+				Assert.True(Frames(() => board.Score > 0));
+
+				// The time runs out (or the flood rises): the score goes to the server, the results show it with its stars.
+				Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
+				BossResultsPopupController results = Popup<BossResultsPopupController>();
+				BossResultsPopupController.Model shown = Shown<BossResultsPopupController.Model>();
+				Assert.True(shown.score > 0);
+				Assert.Equal(shown.score.ToString(), Field<tk2dTextMesh>(Field<UIScore>(results, "_score"), "_text").text);
+				int stars = shown.thresholds.Count(t => shown.score >= t);
+				Assert.Equal(stars, Field<System.Collections.Generic.List<GameObject>>(results, "_stars").Count(s => s.activeSelf));
+				Assert.Equal(shown.result == BossResultsPopupController.Result.Lose, Field<GameObject>(results, "_buyMoreTimeButton").activeSelf);
+				Assert.Equal(stars, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory[level].score);
+
+				results.gameObject.SendMessage("OnMapButton");
+				Home();
+			}
 		}
 
 		[Fact]
