@@ -119,6 +119,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WordBossHangsItsWordsLettersOnTheBoardAndIsPlayedToItsResult()
+		{
+			Returning();
+			Home();
+			PuzzleManager board = Boss("10105");
+			LetterPieceAttachment[] letters = null;
+			for (int swaps = 0; swaps < 6 && (letters = Object.FindObjectsOfType(typeof(LetterPieceAttachment)).Cast<LetterPieceAttachment>().Where(l => l.Piece != null).ToArray()).Length == 0; swaps++)
+			{
+				Assert.True(Frames(() => board.NothingHappens()));
+				int before = board.Score;
+				Assert.True(SwapForAMatch(board));
+				Assert.True(Frames(() => board.Score > before));
+			}
+			Assert.NotEmpty(letters);
+			Assert.All(letters, l => Assert.Contains(l.Letter, "FOOD"));
+			Assert.All(letters, l => Assert.True(l.Piece.HasAttachments));
+
+			Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
+			Popup<BossResultsPopupController>();
+			BossResultsPopupController.Model shown = Shown<BossResultsPopupController.Model>();
+			Assert.Equal(MatchManager.MatchPuzzleType.WordBoss, shown.typeOfBoss);
+			Assert.True(shown.score > 0);
+		}
+
+		[Fact]
 		public void PuzzleRoundAgainstTheBotScoresTheSwapsUntilTheTimeRunsOutAndGoesToItsBattle()
 		{
 			Returning();
