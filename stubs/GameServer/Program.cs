@@ -2,7 +2,7 @@
 // answered from state held in memory. Settings (command line --Name=value or environment): OAuthKey,
 // OAuthSecret, EncryptionKey (every reply travels as "enc_body"; an empty value sends plain JSON),
 // DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns),
-// StartLevels (the levels of map 1 a new user has reached, else the first),
+// StartLevels (the levels a new user has reached besides the first; a level id's map is its digits before the last four),
 // GachaCharacters (the ids a gacha draws from, else StartCharacters),
 // BoosterPrice, RankingPeriodSeconds, RankingGiftId; the defaults are the game's development settings.
 // The game's own data (StreamingAssets/dataModel.sql, copied beside the server) gives the constants, curves,
@@ -290,7 +290,12 @@ partial class World
 		u.mapHistory["1"] = new Dictionary<string, int> { ["10101"] = 0 };
 		foreach (string levelId in (config["StartLevels"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
 		{
-			u.mapHistory["1"][levelId] = 0;
+			string mapId = levelId.Substring(0, levelId.Length - 4);
+			if (!u.mapHistory.ContainsKey(mapId))
+			{
+				u.mapHistory[mapId] = new Dictionary<string, int>();
+			}
+			u.mapHistory[mapId][levelId] = 0;
 		}
 		u.mapId = "1";
 		u.levelId = "10101";

@@ -6,10 +6,10 @@ namespace Game.Tests
 	using Xunit;
 
 	// A team of six, two for each round of a match (UserProfileManager.GetCharacterOfRound), as the puzzle's skills read;
-	// the first map's levels reached, its bosses among them.
+	// the first map's levels reached, its bosses among them, and the second map's.
 	public class TeamServer : GameServerProcess
 	{
-		public TeamServer() : base(new[] { "--StartCharacters=1,2,3,4,5,1", "--StartLevels=10102,10103,10104,10105" })
+		public TeamServer() : base(new[] { "--StartCharacters=1,2,3,4,5,1", "--StartLevels=10102,10103,10104,10105,20101" })
 		{
 		}
 	}
@@ -89,6 +89,29 @@ namespace Game.Tests
 		static T Field<T>(object o, string name)
 		{
 			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		[Fact]
+		public void MapShowsTheReachedLevelsAndTheWorldMapOpensTheSecondMap()
+		{
+			Returning();
+			Home();
+			LevelData[] nodes = Object.FindObjectsOfType(typeof(LevelData)).Cast<LevelData>().ToArray();
+			Assert.Equal(new[] { "10101", "10102", "10103", "10104", "10105" }, nodes.Select(n => n.GetLevelID()).OrderBy(id => id));
+			Assert.Equal("10101:CurrentPosition:PVP 10102:Unlock:PVP 10103:Unlock:Boss 10104:Unlock:Boss 10105:Unlock:Boss", string.Join(" ", nodes.OrderBy(n => n.GetLevelID()).Select(n => n.GetLevelID() + ":" + n.GetLevelState() + ":" + n.GetLevelType())));
+
+			Find<BasicMenuController>().gameObject.SendMessage("OnWorldMapButton");
+			WorldMapController world = null;
+			Assert.True(Frames(() => (world = Find<WorldMapController>()) != null && !SceneTransitionManager.transitionActive));
+			Host.Step();
+			Assert.Equal(new[] { CacheManager.worldDm["1"].name, CacheManager.worldDm["2"].name, "" }, Field<tk2dTextMesh[]>(world, "_textArray").Take(3).Select(t => t.text));
+			Assert.Equal(new[] { false, false, true }, Field<GameObject[]>(world, "_lockArray").Take(3).Select(l => l.activeSelf));
+
+			world.gameObject.SendMessage("OnClickMap2");
+			Home();
+			Assert.Equal(new[] { "20101" }, Object.FindObjectsOfType(typeof(VisualLevelBehaviour)).Select(o => ((VisualLevelBehaviour)o).GameLevelID));
+			Choose("20101");
+			Popup<SelectBoostPopupController>();
 		}
 
 		[Fact]
