@@ -49,6 +49,21 @@ namespace Game.Tests
 		// the map shows first (notices, narrative, rewards) and the map's sequence runs to its end, the map taking taps.
 		protected void Returning(bool home = true)
 		{
+			Saved();
+			Assert.Equal(0, Start());
+			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
+			MapLevelInteraction map = null;
+			Assert.True(!home || Frames(() =>
+			{
+				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
+					Close();
+				return (map = (MapLevelInteraction)UnityEngine.Object.FindObjectOfType(typeof(MapLevelInteraction))) != null && map.IsTouchEnabled && PopupManager.PopupCount == 0 && !NotificationsPopUpManager.instance.HasNotification;
+			}));
+		}
+
+		// What a returning player's device and the server hold: the tutorial done on both, the device's SDK signed in.
+		protected void Saved()
+		{
 			SdkTests.GuestLogin(server, persistent);
 			bool told = false;
 			SessionManager.instance.TutorialDone((r) => told = r.error == null);
@@ -58,16 +73,6 @@ namespace Game.Tests
 			Application.persistentDataPath = persistent;
 			KeyValueStorage.Init();
 			KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL).SetValue<string>("CURRENT_STEP", "_END");
-
-			Assert.Equal(0, Start());
-			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
-			MapLevelInteraction map = null;
-			Assert.True(!home || Frames(() =>
-			{
-				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
-					Close();
-				return (map = (MapLevelInteraction)UnityEngine.Object.FindObjectOfType(typeof(MapLevelInteraction))) != null && map.IsTouchEnabled;
-			}));
 		}
 
 		// The top popup closed as its close button does: the button sends OnDismissButton to a popup that has it (a

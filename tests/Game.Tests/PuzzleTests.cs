@@ -95,7 +95,6 @@ namespace Game.Tests
 		public void MapShowsTheReachedLevelsAndTheWorldMapOpensTheSecondMap()
 		{
 			Returning();
-			Home();
 			LevelData[] nodes = Object.FindObjectsOfType(typeof(LevelData)).Cast<LevelData>().ToArray();
 			Assert.Equal(new[] { "10101", "10102", "10103", "10104", "10105" }, nodes.Select(n => n.GetLevelID()).OrderBy(id => id));
 			Assert.Equal("10101:CurrentPosition:PVP 10102:Unlock:PVP 10103:Unlock:Boss 10104:Unlock:Boss 10105:Unlock:Boss", string.Join(" ", nodes.OrderBy(n => n.GetLevelID()).Select(n => n.GetLevelID() + ":" + n.GetLevelState() + ":" + n.GetLevelType())));
@@ -118,7 +117,6 @@ namespace Game.Tests
 		public void TimedAndFloodBossesArePlayedToTheirResults()
 		{
 			Returning();
-			Home();
 			foreach (string level in new[] { "10103", "10104" })
 			{
 				PuzzleManager board = Boss(level);
@@ -145,7 +143,6 @@ namespace Game.Tests
 		public void WordBossHangsItsWordsLettersOnTheBoardAndIsPlayedToItsResult()
 		{
 			Returning();
-			Home();
 			PuzzleManager board = Boss("10105");
 			LetterPieceAttachment[] letters = null;
 			for (int swaps = 0; swaps < 6 && (letters = Object.FindObjectsOfType(typeof(LetterPieceAttachment)).Cast<LetterPieceAttachment>().Where(l => l.Piece != null).ToArray()).Length == 0; swaps++)
