@@ -53,6 +53,15 @@ namespace Game.Tests
 			return false;
 		}
 
+		// A swap once the board has settled, scored as its match is removed.
+		static void Swap(PuzzleManager board)
+		{
+			Assert.True(Frames(() => board.NothingHappens()));
+			int before = board.Score;
+			Assert.True(SwapForAMatch(board));
+			Assert.True(Frames(() => board.Score > before));
+		}
+
 		// Whether the type put at (c, r), coming from (fc, fr), lines up three.
 		static bool Makes(PieceBaseBehaviour[,] m, PuzzleManager board, int c, int r, PieceBaseBehaviour.PieceType type, int fc, int fr)
 		{
@@ -120,8 +129,7 @@ namespace Game.Tests
 			foreach (string level in new[] { "10103", "10104" })
 			{
 				PuzzleManager board = Boss(level);
-				Assert.True(SwapForAMatch(board));
-				Assert.True(Frames(() => board.Score > 0));
+				Swap(board);
 
 				// The time runs out (or the flood rises): the score goes to the server, the results show it with its stars.
 				Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
@@ -146,12 +154,7 @@ namespace Game.Tests
 			PuzzleManager board = Boss("10105");
 			LetterPieceAttachment[] letters = null;
 			for (int swaps = 0; swaps < 6 && (letters = Object.FindObjectsOfType(typeof(LetterPieceAttachment)).Cast<LetterPieceAttachment>().Where(l => l.Piece != null).ToArray()).Length == 0; swaps++)
-			{
-				Assert.True(Frames(() => board.NothingHappens()));
-				int before = board.Score;
-				Assert.True(SwapForAMatch(board));
-				Assert.True(Frames(() => board.Score > before));
-			}
+				Swap(board);
 			Assert.NotEmpty(letters);
 			Assert.All(letters, l => Assert.Contains(l.Letter, "FOOD"));
 			Assert.All(letters, l => Assert.True(l.Piece.HasAttachments));
@@ -176,12 +179,7 @@ namespace Game.Tests
 			Assert.IsType<OfflineBot>(MatchManager.instance.matchEnemy);
 			PuzzleManager board = Find<PuzzleManager>();
 			for (int swaps = 0; swaps < 3; swaps++)
-			{
-				Assert.True(Frames(() => board.NothingHappens()));
-				int before = board.Score;
-				Assert.True(SwapForAMatch(board));
-				Assert.True(Frames(() => board.Score > before));
-			}
+				Swap(board);
 			Assert.True(Frames(() => board.PiecesMatrix.Cast<PieceBaseBehaviour>().All(p => p != null)));
 
 			// The round's time runs out; its score goes to the match for the round's battle (the battle is job 9's).
