@@ -9,7 +9,7 @@ namespace Game.Tests
 	// the first map's levels reached, its bosses among them, and the second map's.
 	public class TeamServer : GameServerProcess
 	{
-		public TeamServer() : base(new[] { "--StartCharacters=1,2,3,4,5,1", "--StartLevels=10102,10103,10104,10105,20101" })
+		public TeamServer() : base(new[] { "1", "2", "3", "4", "5", "1" }, "--StartLevels=10102,10103,10104,10105,20101")
 		{
 		}
 	}
