@@ -51,6 +51,7 @@ namespace Game.Tests
 		public void GachaPaysFoodAndItsAnimationShowsTheNewCreature()
 		{
 			Returning();
+			int owned = UserProfileManager.instance.UserProfile.characterInventory.Count;
 			Tap(Field<UIButton>(BasicMenuController.instance, "_leftButton"));
 			ShopPopUpController shop = Popup<ShopPopUpController>();
 			Assert.Equal("300", Field<tk2dTextMesh>(shop, "_gachaButtonText").text);
@@ -63,7 +64,7 @@ namespace Game.Tests
 			animation.gameObject.SendMessage("StopMachine");
 			GachaResultPopUpController result = Popup<GachaResultPopUpController>();
 			GachaResultPopUpController.Model shown = Shown<GachaResultPopUpController.Model>();
-			Assert.Equal(2, UserProfileManager.instance.UserProfile.characterInventory.Count);
+			Assert.Equal(owned + 1, UserProfileManager.instance.UserProfile.characterInventory.Count);
 			Assert.Contains(shown.instanceId, UserProfileManager.instance.UserProfile.characterInventory.Keys);
 			Assert.Equal(CacheManager.characterDM[shown.characterId].name, Field<tk2dTextMesh>(result, "_characterName").text);
 		}

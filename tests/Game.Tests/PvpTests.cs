@@ -208,7 +208,7 @@ namespace Game.Tests
 		// A server whose new players field a team of six, two creatures a round.
 		public class Server : GameServerProcess
 		{
-			public Server() : base("--StartCharacters=1,2,3,4,5,1")
+			public Server() : base(new[] { "--StartCharacters=1,2,3,4,5,1" })
 			{
 			}
 		}
