@@ -15,16 +15,6 @@ namespace Game.Tests
 		{
 		}
 
-		static T Find<T>() where T : UnityEngine.Object
-		{
-			return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-		}
-
-		static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		}
-
 		// A blank button's message, sent to the script that named it (the prefab's target), and the frames of the press.
 		static void Press(Component target, string button)
 		{

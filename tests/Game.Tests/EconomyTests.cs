@@ -12,11 +12,6 @@ namespace Game.Tests
 		{
 		}
 
-		static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		}
-
 		// What the menu's counter shows: food, crystals or stamina.
 		static string Shows(string counter)
 		{

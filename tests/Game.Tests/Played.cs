@@ -130,5 +130,29 @@ namespace Game.Tests
 		{
 			return Assert.IsType<T>(PopupManager.CurrentPopupDM);
 		}
+
+		protected static T Find<T>() where T : UnityEngine.Object
+		{
+			return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+		}
+
+		protected static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		protected static bool In(SceneTransitionManager.Scene scene)
+		{
+			return SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive;
+		}
+
+		// What a level node's tap calls: MapLevelInteraction notes the node's level and asks the map.
+		protected static void Choose(string level)
+		{
+			MapController map = Find<MapController>();
+			MapLevelInteraction levels = (MapLevelInteraction)typeof(MapController).GetField("_levelInteraction", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
+			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, level);
+			map.CheckLevelSelected();
+		}
 	}
 }

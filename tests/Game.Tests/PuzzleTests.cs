@@ -21,19 +21,6 @@ namespace Game.Tests
 		{
 		}
 
-		static T Find<T>() where T : Object
-		{
-			return (T)Object.FindObjectOfType(typeof(T));
-		}
-
-		// What a level node's tap calls: MapLevelInteraction notes the node's level and asks the map.
-		static void Choose(string level)
-		{
-			MapLevelInteraction levels = Find<MapLevelInteraction>();
-			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, level);
-			Find<MapController>().CheckLevelSelected();
-		}
-
 		// The player's swap of the first two neighbours that make a line, tapped one after the other as the board's
 		// touch handler does; false when none is found.
 		static bool SwapForAMatch(PuzzleManager board)
@@ -93,11 +80,6 @@ namespace Game.Tests
 			PuzzleGameComponent game = null;
 			Assert.True(Frames(() => (game = Find<PuzzleGameComponent>()) != null && game.MgState == PuzzleGameComponent.MiniGameState.Playing));
 			return Find<PuzzleManager>();
-		}
-
-		static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 		}
 
 		[Fact]

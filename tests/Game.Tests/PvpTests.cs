@@ -217,34 +217,10 @@ namespace Game.Tests
 		{
 		}
 
-		static T Find<T>() where T : UnityEngine.Object
-		{
-			return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-		}
-
-		// What a level node's tap calls: MapLevelInteraction notes the node's level and asks the map.
-		static void Choose(string level)
-		{
-			MapController map = Find<MapController>();
-			MapLevelInteraction levels = (MapLevelInteraction)typeof(MapController).GetField("_levelInteraction", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
-			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, level);
-			map.CheckLevelSelected();
-		}
-
-		static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		}
-
 		// The win marks a side's stats show on the battle.
 		static int Marks(BattleController battle, string side)
 		{
 			return Field<System.Collections.Generic.List<GameObject>>(Field<UIPlayerBattleStats>(battle, side), "_winMarks").Count(m => m.activeSelf);
-		}
-
-		static bool In(SceneTransitionManager.Scene scene)
-		{
-			return SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive;
 		}
 
 		[Fact]

@@ -2,7 +2,6 @@ namespace Game.Tests
 {
 	using System;
 	using System.Linq;
-	using System.Reflection;
 	using UnityEngine;
 	using Xunit;
 
@@ -13,61 +12,22 @@ namespace Game.Tests
 		{
 		}
 
-		static T Find<T>() where T : UnityEngine.Object
-		{
-			return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-		}
-
-		static bool In(SceneTransitionManager.Scene scene)
-		{
-			return SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive;
-		}
-
-		MapController ReturningPlayer()
-		{
-			Returning();
-			return Find<MapController>();
-		}
-
-		// What a level node's tap calls: MapLevelInteraction notes the node's level and asks the map.
-		static void Choose(MapController map, string level)
-		{
-			MapLevelInteraction levels = (MapLevelInteraction)typeof(MapController).GetField("_levelInteraction", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
-			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, level);
-			map.CheckLevelSelected();
-		}
-
 		[Fact]
 		public void ReturningPlayerReachesTheMapOfItsLevelsAndALevelOpensItsBoostPopup()
 		{
-			MapController map = ReturningPlayer();
+			Returning();
 
 			string[] nodes = UnityEngine.Object.FindObjectsOfType(typeof(VisualLevelBehaviour)).Select(o => ((VisualLevelBehaviour)o).GameLevelID).ToArray();
 			Assert.Equal(CacheManager.gameLevelDM.Values.Where(l => CacheManager.zoneDM[l.zoneId].mapId == "1").Select(l => l.id).OrderBy(id => id), nodes);
 
-			Choose(map, "10101");
+			Choose("10101");
 			Assert.True(Frames(() => Find<SelectBoostPopupController>() != null));
-		}
-
-		[Fact]
-		public void PuzzleRoundFromTheMapFillsItsBoard()
-		{
-			MapController map = ReturningPlayer();
-			Choose(map, "10101");
-			Assert.True(Frames(() => Find<SelectBoostPopupController>() != null));
-			Host.Step();
-
-			// The opponent search ends in ToolManager.OpponentFound; the search itself (the match channel) is the PVP job's.
-			typeof(ToolManager).GetMethod("OpponentFound", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Singleton<ToolManager>.instance, null);
-			PuzzleManager board = null;
-			Assert.True(Frames(() => (board = Find<PuzzleManager>()) != null && board.PiecesMatrix != null));
-			Assert.True(Frames(() => board.PiecesMatrix.Cast<PieceBaseBehaviour>().All(p => p != null)));
 		}
 
 		[Fact]
 		public void EscapeOnTheInventoryGoesBackToTheMap()
 		{
-			ReturningPlayer();
+			Returning();
 			SceneTransitionManager.PushToScene(SceneTransitionManager.Scene.InventoryScene);
 			Assert.True(Frames(() => In(SceneTransitionManager.Scene.InventoryScene)));
 			Host.Step();

@@ -16,11 +16,6 @@ namespace Game.Tests
 		{
 		}
 
-		static T Field<T>(object target, string name)
-		{
-			return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-		}
-
 		// The server's answer to one of the session's calls, with no error.
 		static T Call<T>(Action<Action<T>> send) where T : BaseResponse
 		{
