@@ -22,6 +22,20 @@ public static class SceneContents
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
 		// The tutorial's puzzle: a hint for each of its steps (TutorialStep1..16 show _tutorialHints[step - 1]).
 		{ "TutorialPart1Component", go => Parts(go.GetComponent<PuzzleTutorialComponent>(), "_tutorialHints", 16) },
+		// The basic menu: the buttons whose messageName it sets per scene (ShopButtonFunction, InventoryButton...) send
+		// it to the menu itself; its friend list as below.
+		{ "BasicMenuController", go => { foreach (string b in new[] { "_topLeftButton", "_topRighttButton", "_leftButton", "_rightButton", "_floatingButton" }) Get<UIButton>(go.GetComponent<BasicMenuController>(), b).targetObject = go; List(go.GetComponent<BasicMenuController>(), "_friendPageableList", 100, Screen.height / 2f); } },
+		// The battle scene: each creature's proxy sits on the creature that fights (BattleController.ConfigureMatchData
+		// looks it up there), whose proxy is that one.
+		{ "BattleController", go => { Root(go); foreach (string side in new[] { "_playerCreaturesAssets", "_enemyCreaturesAssets" }) foreach (Creature2DProxy proxy in Get<Creature2DProxy[]>(go.GetComponent<BattleController>(), side)) Set(proxy.gameObject.AddComponent<BattleCreatureBehaviour>(), "_creature", proxy); } },
+		// The friend search's list (and the basic menu's friend list): the list's camera sees in pixels, as the screen's
+		// tk2d camera, and its rows stand a row apart (each list starts some rows below its first row, which asks for
+		// the first page once seen).
+		{ "SearchFriendPopUpController", go => List(go.GetComponent<SearchFriendPopUpController>(), "_searchScrollableList", 100, Screen.height / 2f) },
+		// The inventory scene: its list's row size and the height its camera sees, which ScrollableList makes its
+		// visible rows from (the list starts scrolled to INVENTORY_LIST_INITIAL_POSITION).
+		{ "InventoryController", go => { Root(go); List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480); } },
+		{ "CollectionController", go => { Root(go); List(go.GetComponent<CollectionController>(), "_collectionScrollableList", 200, 480); } },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -35,8 +49,13 @@ public static class SceneContents
 			return go => Map(go, what.Substring(4, what.Length - 11));
 		Type root = typeof(SceneController).Assembly.GetType(what);
 		if (root != null && typeof(SceneController).IsAssignableFrom(root))
-			return go => go.AddComponent<BackButton>().alternateTarget = go;
+			return Root;
 		return null;
+	}
+
+	static void Root(GameObject go)
+	{
+		go.AddComponent<BackButton>().alternateTarget = go;
 	}
 
 	// The map: a VisualMapBehaviour whose level nodes are the levels of that map in the data model, in order (by
@@ -59,10 +78,23 @@ public static class SceneContents
 		Set(visualMap, "FirstLevel", nodes.Count > 0 ? nodes[0].transform : null);
 	}
 
+	static T Get<T>(object target, string field)
+	{
+		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	// A list's row size and the height its camera sees, which ScrollableList makes its visible rows from.
+	static void List(object holder, string field, float rowSize, float height)
+	{
+		ScrollableList list = Get<ScrollableList>(holder, field);
+		list.rowSize = rowSize;
+		list.camera.orthographicSize = height;
+	}
+
 	// The script's list of objects grown to the count with plain objects under it.
 	static void Parts(Component script, string field, int count)
 	{
-		List<GameObject> list = (List<GameObject>)script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(script);
+		List<GameObject> list = Get<List<GameObject>>(script, field);
 		while (list.Count < count)
 		{
 			GameObject part = new GameObject(field);

@@ -2,6 +2,7 @@ namespace Game.Tests
 {
 	using System;
 	using System.Collections;
+	using System.Collections.Generic;
 	using System.Reflection;
 	using System.IO;
 	using System.Linq;
@@ -49,6 +50,44 @@ namespace Game.Tests
 		// the map shows first (notices, narrative, rewards) and the map's sequence runs to its end, the map taking taps.
 		protected void Returning(bool home = true)
 		{
+			Saved();
+			Assert.Equal(0, Start());
+			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
+			if (home)
+				Home();
+		}
+
+		// What the map shows first, closed in turn with the back key (a notice's close button is its dismiss, as the
+		// back key's), until the map takes taps.
+		protected static List<PopupDataModel> Home()
+		{
+			List<PopupDataModel> seen = new List<PopupDataModel>();
+			PopupController last = null;
+			Assert.True(Frames(() =>
+			{
+				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
+				{
+					PopupManager.GetCurrentPopUpController<PopupController>((popup) =>
+					{
+						// Once it has started (a frame after it is found).
+						if (popup != null && popup == last)
+						{
+							seen.Add(PopupManager.CurrentPopupDM);
+							popup.OnBackButton();
+						}
+						last = popup;
+					});
+					Host.Step();
+				}
+				MapLevelInteraction map = (MapLevelInteraction)UnityEngine.Object.FindObjectOfType(typeof(MapLevelInteraction));
+				return map != null && map.IsTouchEnabled && PopupManager.CurrentPopupDM == null && !NotificationsPopUpManager.instance.HasNotification;
+			}));
+			return seen;
+		}
+
+		// What a returning player's device and the server hold: the tutorial done on both, the device's SDK signed in.
+		protected void Saved()
+		{
 			SdkTests.GuestLogin(server, persistent);
 			bool told = false;
 			SessionManager.instance.TutorialDone((r) => told = r.error == null);
@@ -58,22 +97,14 @@ namespace Game.Tests
 			Application.persistentDataPath = persistent;
 			KeyValueStorage.Init();
 			KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL).SetValue<string>("CURRENT_STEP", "_END");
-
-			Assert.Equal(0, Start());
-			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
-			MapLevelInteraction map = null;
-			Assert.True(!home || Frames(() =>
-			{
-				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
-					Close();
-				return (map = (MapLevelInteraction)UnityEngine.Object.FindObjectOfType(typeof(MapLevelInteraction))) != null && map.IsTouchEnabled;
-			}));
 		}
 
-		// The top popup closed as its close button does: the button sends OnCloseButton to the popup.
+		// The top popup closed as its close button does: the button sends OnDismissButton to a popup that has it (a
+		// notice's, which tells NoticeManager), else OnCloseButton; a narrative is tapped through (its end tells
+		// NarrativeManager). Each lets the next notification show.
 		protected static void Close()
 		{
-			PopupManager.GetCurrentPopUpController<PopupController>((popup) => popup.gameObject.SendMessage("OnCloseButton"));
+			PopupManager.GetCurrentPopUpController<PopupController>((popup) => popup.gameObject.SendMessage(popup is NarrativePopUpController ? "HurryUpFinish" : popup.GetType().GetMethod("OnDismissButton", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null ? "OnDismissButton" : "OnCloseButton"));
 			Host.Step();
 		}
 
@@ -98,6 +129,30 @@ namespace Game.Tests
 		protected static T Shown<T>() where T : PopupDataModel
 		{
 			return Assert.IsType<T>(PopupManager.CurrentPopupDM);
+		}
+
+		protected static T Find<T>() where T : UnityEngine.Object
+		{
+			return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+		}
+
+		protected static T Field<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		protected static bool In(SceneTransitionManager.Scene scene)
+		{
+			return SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive;
+		}
+
+		// What a level node's tap calls: MapLevelInteraction notes the node's level and asks the map.
+		protected static void Choose(string level)
+		{
+			MapController map = Find<MapController>();
+			MapLevelInteraction levels = (MapLevelInteraction)typeof(MapController).GetField("_levelInteraction", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
+			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, level);
+			map.CheckLevelSelected();
 		}
 	}
 }

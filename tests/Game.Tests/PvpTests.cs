@@ -2,11 +2,14 @@ namespace Game.Tests
 {
 	using System;
 	using System.Diagnostics;
+	using System.Linq;
+	using System.Reflection;
 	using UnityEngine;
 	using Xunit;
 
-	// PVP through MatchManager, SessionManager and the realtime channel against the server stand-in: a bot for a player
-	// alone; two players (the second in a process of its own) paired by a search, or by a head-to-head challenge.
+	// PVP below the map, through MatchManager, SessionManager and the realtime channel against the server stand-in: what
+	// the map's plays (PvpPlayTests) don't reach, an item sent to the other and a match of three rounds; and the second
+	// player, in a process of its own.
 	public class PvpTests : IClassFixture<GameServerProcess>, IDisposable
 	{
 		readonly GameServerProcess server;
@@ -60,28 +63,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void APlayerAloneIsPairedWithABotAndPlaysTheMatchToItsResult()
-		{
-			MatchManager match = Online(server, "alone");
-			Search(match);
-
-			Assert.IsType<OfflineBot>(match.matchEnemy);
-			Assert.Equal(6, match.matchEnemy.enemyCharacters.Count);
-			MatchRoundResult result;
-			int rounds = 0;
-			do
-			{
-				result = PlayRound(match, 1000);
-				rounds++;
-			}
-			while (result.nextRound != -1);
-			Assert.InRange(rounds, 2, 3);
-			Assert.Equal(2, Math.Max(result.playerRoundWin, result.enemyRoundWin));
-			Assert.Equal(result.playerRoundWin == 2 ? MatchManager.BattleResult.PlayerWin : MatchManager.BattleResult.EnemyWin, result.battleResult);
-			Assert.Equal(10 * rounds, result.playerTotalFood);
-		}
-
-		[Fact]
 		public void TwoSearchingPlayersArePairedTradeItemsAndPlayThreeRounds()
 		{
 			using (SecondPlayer other = new SecondPlayer(server.url, "searcher-b"))
@@ -94,10 +75,6 @@ namespace Game.Tests
 
 				match.SendItem("101");
 				Assert.Equal("item ColourBlindness", other.Ask("await-item"));
-				other.Ask("item 102");
-				PVPItemBase.ItemType item = PVPItemBase.ItemType.None;
-				Assert.True(Frames(() => item != PVPItemBase.ItemType.None || (item = match.CurrentItem) != PVPItemBase.ItemType.None));
-				Assert.Equal((PVPItemBase.ItemType)102, item);
 
 				int[] scores = { 2000, 500, 2000 };
 				string[] theirs = { "round 1 0 1", "round 2 1 1", "round -1 1 2 EnemyWin" };
@@ -111,50 +88,6 @@ namespace Game.Tests
 				Assert.Equal(MatchManager.BattleResult.PlayerWin, match.matchRoundResult.battleResult);
 				Assert.Equal(2, match.matchRoundResult.playerMatchPoints);
 				Assert.Equal(2, match.playerRoundWin);
-			}
-		}
-
-		[Fact]
-		public void AChallengedFriendAcceptsAndPlaysThenRejectsTheNextChallenge()
-		{
-			using (SecondPlayer friend = new SecondPlayer(server.url, "friend-b"))
-			{
-				MatchManager match = Online(server, "challenger-a");
-				UserProfile me = UserProfileManager.instance.UserProfile;
-				friend.Ask("befriend " + me.id);
-				bool accepted = false;
-				SessionManager.instance.AcceptFriendRequest(friend.id, (r) => accepted = r.error == null);
-				Assert.True(Frames(() => accepted));
-
-				// As the challenger's popup does.
-				Action challenge = () => SessionManager.instance.HeadToHeadRequest(friend.id, () => {
-					MatchRequestPayload payload = new MatchRequestPayload();
-					payload.playerFromId = friend.id;
-					payload.playerFromNickName = friend.nickname;
-					match.AddH2HChallenger(payload);
-				});
-				challenge();
-				Assert.Equal("challenged " + me.nickname, friend.Ask("await-challenge"));
-				friend.Send("accept");
-				Assert.True(Frames(() => match.h2hState == MatchManager.H2HState.ReadyToMatch));
-				match.StartNewMatch();
-				SessionManager.instance.StartH2H(match.MatchRequestList[0].matchReferenceId, null);
-				Assert.True(Frames(() => match.matchEnemy != null));
-				Assert.Equal("enemy " + me.nickname, friend.Read());
-				for (int round = 0; round < 2; round++)
-				{
-					friend.Send("round 1000");
-					PlayRound(match, 2000);
-					friend.Read();
-				}
-				Assert.Equal(1, match.matchRoundResult.h2hPlayerWins);
-
-				match.DeleteH2HChallenger();
-				match.ResetGameStatus();
-				challenge();
-				friend.Ask("await-challenge");
-				friend.Ask("reject");
-				Assert.True(Frames(() => match.h2hState == MatchManager.H2HState.RequestRejected));
 			}
 		}
 	}
@@ -266,6 +199,166 @@ namespace Game.Tests
 				Console.WriteLine("> " + answer);
 			}
 			return 0;
+		}
+	}
+
+	// PVP played from the returning player's map.
+	public class PvpPlayTests : Played, IClassFixture<PvpPlayTests.Server>
+	{
+		// A server whose new players field a team of six, two creatures a round.
+		public class Server : GameServerProcess
+		{
+			public Server() : base(new[] { "--StartCharacters=1,2,3,4,5,1" })
+			{
+			}
+		}
+
+		public PvpPlayTests(Server server) : base(server)
+		{
+		}
+
+		// The win marks a side's stats show on the battle.
+		static int Marks(BattleController battle, string side)
+		{
+			return Field<System.Collections.Generic.List<GameObject>>(Field<UIPlayerBattleStats>(battle, side), "_winMarks").Count(m => m.activeSelf);
+		}
+
+		[Fact]
+		public void APlayerAloneIsPairedWithABotAndPlaysTheMatchToItsResult()
+		{
+			Returning();
+			Choose("10101");
+			Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
+			Popup<SearchingOpponentPopupController>();
+			Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
+			Assert.IsType<OfflineBot>(MatchManager.instance.matchEnemy);
+
+			// Each round: the puzzle's time runs out (the player scores nothing), then the creatures fight it out.
+			int rounds = 0;
+			ResultsPopupController results = null;
+			while (results == null)
+			{
+				Assert.True(Host.RunUntil(() => In(SceneTransitionManager.Scene.BattleScene), 120));
+				rounds++;
+				int[] marks = null;
+				Assert.True(Frames(() =>
+				{
+					BattleController battle = Find<BattleController>();
+					if (battle != null)
+						marks = new[] { Marks(battle, "_playerManager"), Marks(battle, "_enemyManager") };
+					return (results = Find<ResultsPopupController>()) != null || In(SceneTransitionManager.Scene.PuzzleGameScene);
+				}));
+				Assert.Equal(new[] { 0, rounds }, marks);
+			}
+			Assert.Equal(2, rounds);
+			Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
+		}
+
+		[Fact]
+		public void BoostersChosenBeforeTheMatchAreBoughtAndSpentOnTheBoard()
+		{
+			Returning();
+			int food = UserProfileManager.instance.UserProfile.foodCount;
+			Choose("10101");
+			SelectBoostPopupController boost = Popup<SelectBoostPopupController>();
+			foreach (BoostItemBehaviour row in UnityEngine.Object.FindObjectsOfType(typeof(BoostItemBehaviour)))
+				Tap(row);
+			Assert.Equal(new[] { Boost.BoostType.FuryBoost, Boost.BoostType.Special }, MatchManager.instance.GetCurrentBoostItems().OrderBy(b => b));
+			boost.gameObject.SendMessage("LetsButton");
+			Popup<SearchingOpponentPopupController>();
+
+			// Bought at 50 food each (the server's price), and spent on the match's board: specials drop, fury comes at
+			// half the combo.
+			Assert.Equal(food - 100, UserProfileManager.instance.UserProfile.foodCount);
+			Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
+			PuzzleManager board = Find<PuzzleManager>();
+			Assert.True(Frames(() => board.EnableSpecialPiecesToDrop));
+			Assert.Equal(7, board.FuryMinimumCombo);
+
+			// The bot's items (its level's enemy_party row: 101 to 103, one every 10 s) land on the player's board.
+			PrankItemsHandler pranks = Find<PrankItemsHandler>();
+			Assert.True(Host.RunUntil(() => pranks.GetCurrentEffect() != PVPItemBase.ItemType.None, 45));
+			Assert.InRange((int)pranks.GetCurrentEffect(), 101, 103);
+		}
+
+		[Fact]
+		public void TwoSearchingPlayersArePairedSeeEachOtherAndPlayToTheResults()
+		{
+			using (SecondPlayer other = new SecondPlayer(server.url, "map-b"))
+			{
+				Returning();
+				Choose("10101");
+				Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
+				SearchingOpponentPopupController search = Popup<SearchingOpponentPopupController>();
+				other.Send("search");
+				Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_opponentName").text == other.nickname));
+				Assert.Equal("enemy " + UserProfileManager.instance.UserProfile.nickname, other.Read());
+				Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
+
+				// The other's item lands on this board; each round this player scores nothing, the other 1000.
+				other.Ask("item 101");
+				PrankItemsHandler pranks = Find<PrankItemsHandler>();
+				Assert.True(Frames(() => pranks.GetCurrentEffect() == PVPItemBase.ItemType.ColourBlindness));
+				string[] theirs = { "round 1 1 0", "round -1 2 0 PlayerWin" };
+				ResultsPopupController results = null;
+				for (int round = 0; results == null; round++)
+				{
+					Assert.True(Host.RunUntil(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.BattleScene, 120));
+					other.Send("round 1000");
+					Assert.True(Frames(() => (results = Find<ResultsPopupController>()) != null || In(SceneTransitionManager.Scene.PuzzleGameScene)));
+					Assert.Equal(theirs[round], other.Read());
+				}
+				Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
+			}
+		}
+
+		// What the friend list's challenge button calls (BasicMenuController, with the friend's id and name).
+		static HeadToHeadChallengeController Challenge(SecondPlayer friend)
+		{
+			H2HManager.instance.ShowH2HToChallengeOpponent(friend.id, friend.nickname);
+			return Popup<HeadToHeadChallengeController>();
+		}
+
+		[Fact]
+		public void AFriendChallengedFromTheMapAcceptsAndBothPlayThenRejectsTheNextChallenge()
+		{
+			using (SecondPlayer friend = new SecondPlayer(server.url, "h2h-b"))
+			{
+				Returning();
+				UserProfile me = UserProfileManager.instance.UserProfile;
+				friend.Ask("befriend " + me.id);
+				bool accepted = false;
+				SessionManager.instance.AcceptFriendRequest(friend.id, (r) => accepted = r.error == null);
+				Assert.True(Frames(() => accepted));
+
+				Challenge(friend);
+				Assert.Equal("challenged " + me.nickname, friend.Ask("await-challenge"));
+				Assert.True(Frames(() => MatchManager.instance.MatchRequestList.Count > 0));
+				friend.Send("accept");
+				SelectBoostPopupController boost = Popup<SelectBoostPopupController>();
+				boost.gameObject.SendMessage("OnLetsH2HButton");
+				SearchingOpponentPopupController search = Popup<SearchingOpponentPopupController>();
+				Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_opponentName").text == friend.nickname));
+				Assert.Equal("enemy " + me.nickname, friend.Read());
+				Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
+				ResultsPopupController results = null;
+				while (results == null)
+				{
+					Assert.True(Host.RunUntil(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.BattleScene, 120));
+					friend.Send("round 1000");
+					Assert.True(Frames(() => (results = Find<ResultsPopupController>()) != null || In(SceneTransitionManager.Scene.PuzzleGameScene)));
+					friend.Read();
+				}
+				Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
+
+				Close();
+				HeadToHeadChallengeController again = Challenge(friend);
+				friend.Ask("await-challenge");
+				Assert.True(Frames(() => MatchManager.instance.MatchRequestList.Count > 0));
+				friend.Send("reject");
+				Assert.True(Frames(() => Field<tk2dTextMesh>(again, "_descriptionText").text == LocalizationManager.instance.Get("ui_h2hbattle_rejected")));
+				friend.Read();
+			}
 		}
 	}
 }

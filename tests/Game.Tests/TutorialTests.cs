@@ -2,7 +2,6 @@ namespace Game.Tests
 {
 	using System;
 	using System.Linq;
-	using System.Reflection;
 	using MobageTools;
 	using UnityEngine;
 	using Xunit;
@@ -19,20 +18,10 @@ namespace Game.Tests
 		{
 		}
 
-		static T Find<T>() where T : UnityEngine.Object
-		{
-			return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-		}
-
-		static object Field(object target, string name)
-		{
-			return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-		}
-
 		// What the secretary's bubble shows.
 		static string Dialogue()
 		{
-			return ((tk2dTextMesh)Field(Find<SecretaryDialogueController>(), "_dialogueText")).text;
+			return Field<tk2dTextMesh>(Find<SecretaryDialogueController>(), "_dialogueText").text;
 		}
 
 		// Frames until the step is reached and its line is typed out (or up to 300 s of game time), the player tapping
@@ -44,12 +33,12 @@ namespace Game.Tests
 			{
 				bool reached = TutorialState.CurrentStep == step && (TutorialState.FinishShowDialogue || TutorialState.CurrentStepType != TutorialState.StepType.Dialogue);
 				if (!reached && ++frame % 10 == 0)
-					Tap();
+					TapNext();
 				return reached;
 			}, 300), "stopped at " + TutorialState.CurrentStep);
 		}
 
-		static void Tap()
+		static void TapNext()
 		{
 			Step step = TutorialState.CurrentStep;
 			SecretaryDialogueController secretary = Find<SecretaryDialogueController>();
@@ -70,17 +59,14 @@ namespace Game.Tests
 			}
 			else if ((step == Step.FirstMapTabVs || step == Step.SecondMapDialog) && Find<MapController>() != null)
 			{
-				// A touch on the current level's node: MapLevelInteraction's touch began, then its release.
+				// The current level's node, once the map takes touches.
 				MapController map = Find<MapController>();
-				MapLevelInteraction levels = (MapLevelInteraction)Field(map, "_levelInteraction");
-				GameObject node = ((LevelManager)Field(map, "_levelManager")).CurrentLevel.GetComponentInChildren<LevelData>().gameObject;
-				if (levels.IsTouchEnabled)
-					foreach (string handler in new[] { "HandleTouchedObject", "HandleSelectedObject" })
-						typeof(MapLevelInteraction).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(levels, new object[] { node });
+				if (Field<MapLevelInteraction>(map, "_levelInteraction").IsTouchEnabled)
+					Choose(Field<LevelManager>(map, "_levelManager").CurrentLevel.GetComponentInChildren<LevelData>().GetLevelID());
 			}
 			else if (step == Step.ThirdMapShowShopBtn && BasicMenuController.Instantiated)
 				// The basic menu's factory button.
-				BasicMenuController.instance.gameObject.SendMessage("ShopButtonFunction");
+				Tap(Field<UIButton>(BasicMenuController.instance, "_leftButton"));
 			else if (step == Step.ThirdMapShopBlackLayer && Find<ShopPopUpController>() != null)
 				// The shop's gacha button.
 				Find<ShopPopUpController>().gameObject.SendMessage("BuyGashaButton");
@@ -97,7 +83,7 @@ namespace Game.Tests
 			{
 				// The find-opponent button: its message to the popup.
 				SelectBoostPopupController boost = Find<SelectBoostPopupController>();
-				boost.gameObject.SendMessage(((UIButton)Field(boost, "_findOpponentButton")).messageName);
+				boost.gameObject.SendMessage(Field<UIButton>(boost, "_findOpponentButton").messageName);
 			}
 		}
 
@@ -145,7 +131,7 @@ namespace Game.Tests
 
 			// The factory's gacha machine, stopped, gives the lab's thingie; kept, the island's button is shown.
 			PlayTo(Step.ThirdMapEndGachaAnimation);
-			Assert.Equal(UserProfileManager.instance.GetTutorialGachaCharacter(), ((CharacterDataModel)Field(Find<GachaResultPopUpController>(), "_characterDm")).id);
+			Assert.Equal(UserProfileManager.instance.GetTutorialGachaCharacter(), Field<CharacterDataModel>(Find<GachaResultPopUpController>(), "_characterDm").id);
 			PlayTo(Step.ThirdMapShowInventoryBtn);
 			Assert.True(Host.RunUntil(() => TutorialState.FinishShowDialogue, 5));
 			Assert.Equal("Tap here to go to your ISLAND.", Dialogue());

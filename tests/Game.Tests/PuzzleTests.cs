@@ -1,0 +1,173 @@
+namespace Game.Tests
+{
+	using System.Linq;
+	using System.Reflection;
+	using UnityEngine;
+	using Xunit;
+
+	// A team of six, two for each round of a match (UserProfileManager.GetCharacterOfRound), as the puzzle's skills read;
+	// the first map's levels reached, its bosses among them, and the second map's.
+	public class TeamServer : GameServerProcess
+	{
+		public TeamServer() : base("--StartCharacters=1,2,3,4,5,1", "--StartLevels=10102,10103,10104,10105,20101")
+		{
+		}
+	}
+
+	// The map's levels played from a returning player's map: a level chosen, its popup's go, the round on the board.
+	public class PuzzleTests : Played, IClassFixture<TeamServer>
+	{
+		public PuzzleTests(TeamServer server) : base(server)
+		{
+		}
+
+		// The player's swap of the first two neighbours that make a line, tapped one after the other as the board's
+		// touch handler does; false when none is found.
+		static bool SwapForAMatch(PuzzleManager board)
+		{
+			PieceBaseBehaviour[,] m = board.PiecesMatrix;
+			for (int c = 0; c < board.TotalCol; c++)
+				for (int r = 0; r < board.TotalRow; r++)
+					foreach (int[] d in new[] { new[] { 1, 0 }, new[] { 0, 1 } })
+					{
+						int c2 = c + d[0], r2 = r + d[1];
+						if (c2 >= board.TotalCol || r2 >= board.TotalRow || !Makes(m, board, c, r, m[c2, r2].Type, c2, r2) && !Makes(m, board, c2, r2, m[c, r].Type, c, r))
+							continue;
+						board.SelectPiece(m[c, r]);
+						board.SelectPiece(m[c2, r2]);
+						return true;
+					}
+			return false;
+		}
+
+		// A swap once the board has settled, scored as its match is removed.
+		static void Swap(PuzzleManager board)
+		{
+			Assert.True(Frames(() => board.NothingHappens()));
+			int before = board.Score;
+			Assert.True(SwapForAMatch(board));
+			Assert.True(Frames(() => board.Score > before));
+		}
+
+		// Whether the type put at (c, r), coming from (fc, fr), lines up three.
+		static bool Makes(PieceBaseBehaviour[,] m, PuzzleManager board, int c, int r, PieceBaseBehaviour.PieceType type, int fc, int fr)
+		{
+			System.Func<int, int, bool> same = (i, j) => i >= 0 && j >= 0 && i < board.TotalCol && j < board.TotalRow && !(i == fc && j == fr) && m[i, j].Type == type;
+			int h = 1, v = 1;
+			for (int i = c - 1; same(i, r); i--) h++;
+			for (int i = c + 1; same(i, r); i++) h++;
+			for (int j = r - 1; same(c, j); j--) v++;
+			for (int j = r + 1; same(c, j); j++) v++;
+			return h >= 3 || v >= 3;
+		}
+
+		// The map taking taps again, what it shows on coming home closed as the player closes it.
+		static void Home()
+		{
+			Assert.True(Host.RunUntil(() =>
+			{
+				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
+					Close();
+				return SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.MapScene && PopupManager.PopupCount == 0 && !NotificationsPopUpManager.instance.HasNotification && Find<MapLevelInteraction>() != null && Find<MapLevelInteraction>().IsTouchEnabled;
+			}, 60), string.Join(" ", NoticeManager.instance.Count, NarrativeManager.instance.Count, AchievementManager.instance.Count, MatchManager.instance.MatchRequestList.Count, PopupManager.PopupCount, NotificationsPopUpManager.instance.IsShowEnable));
+		}
+
+		// The boss's go: the popup's play button sends LetsButton; the boss's board then plays.
+		static PuzzleManager Boss(string level)
+		{
+			Choose(level);
+			Popup<SelectBossBoostPopUpController>().gameObject.SendMessage("LetsButton");
+			PuzzleGameComponent game = null;
+			Assert.True(Frames(() => (game = Find<PuzzleGameComponent>()) != null && game.MgState == PuzzleGameComponent.MiniGameState.Playing));
+			return Find<PuzzleManager>();
+		}
+
+		[Fact]
+		public void MapShowsTheReachedLevelsAndTheWorldMapOpensTheSecondMap()
+		{
+			Returning();
+			LevelData[] nodes = Object.FindObjectsOfType(typeof(LevelData)).Cast<LevelData>().ToArray();
+			Assert.Equal(new[] { "10101", "10102", "10103", "10104", "10105" }, nodes.Select(n => n.GetLevelID()).OrderBy(id => id));
+			Assert.Equal("10101:CurrentPosition:PVP 10102:Unlock:PVP 10103:Unlock:Boss 10104:Unlock:Boss 10105:Unlock:Boss", string.Join(" ", nodes.OrderBy(n => n.GetLevelID()).Select(n => n.GetLevelID() + ":" + n.GetLevelState() + ":" + n.GetLevelType())));
+
+			Find<BasicMenuController>().gameObject.SendMessage("OnWorldMapButton");
+			WorldMapController world = null;
+			Assert.True(Frames(() => (world = Find<WorldMapController>()) != null && !SceneTransitionManager.transitionActive));
+			Host.Step();
+			Assert.Equal(new[] { CacheManager.worldDm["1"].name, CacheManager.worldDm["2"].name, "" }, Field<tk2dTextMesh[]>(world, "_textArray").Take(3).Select(t => t.text));
+			Assert.Equal(new[] { false, false, true }, Field<GameObject[]>(world, "_lockArray").Take(3).Select(l => l.activeSelf));
+
+			world.gameObject.SendMessage("OnClickMap2");
+			Home();
+			Assert.Equal(new[] { "20101" }, Object.FindObjectsOfType(typeof(VisualLevelBehaviour)).Select(o => ((VisualLevelBehaviour)o).GameLevelID));
+			Choose("20101");
+			Popup<SelectBoostPopupController>();
+		}
+
+		[Fact]
+		public void TimedAndFloodBossesArePlayedToTheirResults()
+		{
+			Returning();
+			foreach (string level in new[] { "10103", "10104" })
+			{
+				PuzzleManager board = Boss(level);
+				Swap(board);
+
+				// The time runs out (or the flood rises): the score goes to the server, the results show it with its stars.
+				Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
+				BossResultsPopupController results = Popup<BossResultsPopupController>();
+				BossResultsPopupController.Model shown = Shown<BossResultsPopupController.Model>();
+				Assert.True(shown.score > 0);
+				Assert.Equal(shown.score.ToString(), Field<tk2dTextMesh>(Field<UIScore>(results, "_score"), "_text").text);
+				int stars = shown.thresholds.Count(t => shown.score >= t);
+				Assert.Equal(stars, Field<System.Collections.Generic.List<GameObject>>(results, "_stars").Count(s => s.activeSelf));
+				Assert.Equal(shown.result == BossResultsPopupController.Result.Lose, Field<GameObject>(results, "_buyMoreTimeButton").activeSelf);
+				Assert.Equal(stars, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory[level].score);
+
+				results.gameObject.SendMessage("OnMapButton");
+				Home();
+			}
+		}
+
+		[Fact]
+		public void WordBossHangsItsWordsLettersOnTheBoardAndIsPlayedToItsResult()
+		{
+			Returning();
+			PuzzleManager board = Boss("10105");
+			LetterPieceAttachment[] letters = null;
+			for (int swaps = 0; swaps < 6 && (letters = Object.FindObjectsOfType(typeof(LetterPieceAttachment)).Cast<LetterPieceAttachment>().Where(l => l.Piece != null).ToArray()).Length == 0; swaps++)
+				Swap(board);
+			Assert.NotEmpty(letters);
+			Assert.All(letters, l => Assert.Contains(l.Letter, "FOOD"));
+			Assert.All(letters, l => Assert.True(l.Piece.HasAttachments));
+
+			Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
+			Popup<BossResultsPopupController>();
+			BossResultsPopupController.Model shown = Shown<BossResultsPopupController.Model>();
+			Assert.Equal(MatchManager.MatchPuzzleType.WordBoss, shown.typeOfBoss);
+			Assert.True(shown.score > 0);
+		}
+
+		[Fact]
+		public void PuzzleRoundAgainstTheBotScoresTheSwapsUntilTheTimeRunsOutAndGoesToItsBattle()
+		{
+			Returning();
+			Choose("10101");
+			SelectBoostPopupController boost = Popup<SelectBoostPopupController>();
+			boost.gameObject.SendMessage("LetsButton");
+
+			PuzzleGameComponent game = null;
+			Assert.True(Frames(() => (game = Find<PuzzleGameComponent>()) != null && game.MgState == PuzzleGameComponent.MiniGameState.Playing));
+			Assert.IsType<OfflineBot>(MatchManager.instance.matchEnemy);
+			PuzzleManager board = Find<PuzzleManager>();
+			for (int swaps = 0; swaps < 3; swaps++)
+				Swap(board);
+			Assert.True(Frames(() => board.PiecesMatrix.Cast<PieceBaseBehaviour>().All(p => p != null)));
+
+			// The round's time runs out; its score goes to the match for the round's battle (the battle is job 9's).
+			Assert.True(Host.RunUntil(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.BattleScene, 90));
+			Assert.Equal(board.Score, MatchManager.instance.LastPuzzleScore);
+			Assert.True(MatchManager.instance.NumberOfMatches >= 3);
+		}
+	}
+}

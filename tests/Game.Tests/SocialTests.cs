@@ -1,0 +1,222 @@
+namespace Game.Tests
+{
+	using System;
+	using System.Linq;
+	using System.Reflection;
+	using MobageTools;
+	using static ServerUtilities;
+	using UnityEngine;
+	using Xunit;
+
+	// The social screens and what the map shows a returning player: friends, search, inbox, achievements, notices,
+	// narrative, settings, played from the map through the basic menu's buttons.
+	public class SocialTests : Played
+	{
+		public SocialTests(GameServerProcess server) : base(server)
+		{
+		}
+
+		// The server's answer to one of the session's calls, with no error.
+		static T Call<T>(Action<Action<T>> send) where T : BaseResponse
+		{
+			T reply = null;
+			send((r) => reply = r);
+			Assert.True(Frames(() => reply != null));
+			Assert.Null(reply.error);
+			return reply;
+		}
+
+		// Another player, signed in on another device: its id.
+		string Other(string device)
+		{
+			return SdkTests.GuestLogin(server, persistent + device).id;
+		}
+
+		// A tap on one of the basic menu's buttons: the message it sends to the menu.
+		static void Menu(string button)
+		{
+			BasicMenuController menu = BasicMenuController.instance;
+			menu.gameObject.SendMessage(Field<UIButton>(menu, button).messageName);
+			Host.Step();
+		}
+
+		[Fact]
+		public void NoticeIsShownAtHomeAndKeptInTheHistory()
+		{
+			Returning(home: false);
+			Assert.Equal("Welcome", Assert.Single(Home().OfType<NoticePopupController.Model>().Distinct()).notice.title);
+			Assert.Equal(0, NoticeManager.instance.Count);
+
+			Menu("_topLeftButton");
+			// The settings' notices button sends its message to the popup.
+			Popup<SettingsPopUpController>().gameObject.SendMessage("NoticeButton");
+			Popup<NoticeHistoryPopupController>();
+			Assert.True(Frames(() => UnityEngine.Object.FindObjectsOfType(typeof(NoticeBehaviour)).Any(n => Field<tk2dTextMesh>(n, "_noticeTitle").text == "Welcome")));
+		}
+
+		[Fact]
+		public void FirstEntryToTheMapShowsItsNarrativeOnce()
+		{
+			Returning(home: false);
+			Assert.Equal("narrative_1", Assert.Single(Home().OfType<NarrativePopUpController.Model>().Distinct()).narrativeData.keyName);
+
+			// To the inventory and back home with the menu's right button.
+			Menu("_rightButton");
+			Assert.True(Frames(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.InventoryScene && !SceneTransitionManager.transitionActive));
+			Host.Step();
+			Menu("_rightButton");
+			Assert.True(Frames(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.MapScene && !SceneTransitionManager.transitionActive));
+			Assert.Empty(Home().OfType<NarrativePopUpController.Model>());
+		}
+
+		[Fact]
+		public void FriendsAreListedOnTheMenuAndGetOneCoffeeADay()
+		{
+			string friend = Other("-b");
+			string me = SdkTests.GuestLogin(server, persistent).id;
+			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(friend, cb));
+			Other("-b");
+			Call<BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(me, cb));
+			string name = UserProfileManager.instance.UserProfile.nickname;
+			Returning();
+
+			// The slider's button opens the friend list.
+			BasicMenuController.instance.gameObject.SendMessage("ShowHidePopUp");
+			FriendItemBehaviour row = null;
+			Assert.True(Frames(() => (row = UnityEngine.Object.FindObjectsOfType(typeof(FriendItemBehaviour)).Cast<FriendItemBehaviour>().FirstOrDefault(r => Field<tk2dTextMesh>(r, "_playerNameText").text == name)) != null));
+			Host.Step();
+			Assert.True(Field<GameObject>(row, "_coffeeSend").activeSelf);
+
+			Tap(row.SendCoffeeButton);
+			Assert.True(Frames(() => Field<GameObject>(row, "_coffeeEmpty").activeSelf && !Field<GameObject>(row, "_coffeeSend").activeSelf));
+			// A second send the same day is refused by the server, and the row keeps its timer.
+			Tap(row.SendCoffeeButton);
+			Assert.True(Field<GameObject>(row, "_coffeeEmpty").activeSelf);
+
+			Other("-b");
+			Assert.Equal(me, Assert.Single(Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).gifts.Values).fromUserId);
+		}
+
+		// The inbox's rows showing a player's name.
+		static InboxItemBehaviour Request(string name)
+		{
+			return UnityEngine.Object.FindObjectsOfType(typeof(InboxItemBehaviour)).Cast<InboxItemBehaviour>().FirstOrDefault(r => r.gameObject.activeInHierarchy && Field<tk2dTextMesh>(r, "_playerNameText").text == name);
+		}
+
+		[Fact]
+		public void InboxListsRequestsWithABadgeAndAcceptsOneAndDeclinesTheOther()
+		{
+			string me = SdkTests.GuestLogin(server, persistent).id;
+			string accepted = Other("-b"), acceptedName = UserProfileManager.instance.UserProfile.nickname;
+			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
+			Other("-c");
+			string declinedName = UserProfileManager.instance.UserProfile.nickname;
+			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
+			Returning();
+			BasicMenuController menu = BasicMenuController.instance;
+			Assert.True(Frames(() => Field<tk2dTextMesh>(menu, "_mailCount").text == "2" && Field<GameObject>(menu, "_mailTopGameObject").activeSelf));
+
+			// The slider's inbox button.
+			menu.gameObject.SendMessage("OnInboxButtonPressed");
+			Popup<InboxPopUpController>();
+			Assert.True(Frames(() => Request(acceptedName) != null && Request(declinedName) != null));
+			Tap(Request(acceptedName).AcceptButton);
+			Assert.True(Frames(() => Request(acceptedName) == null && UserProfileManager.instance.UserFriendRequest.Count == 1));
+			Tap(Request(declinedName).DeclineButton);
+			Assert.True(Frames(() => UserProfileManager.instance.UserFriendRequest.Count == 0));
+			Host.Step();
+			Assert.False(Field<GameObject>(menu, "_mailTopGameObject").activeSelf);
+			Assert.Equal(new[] { accepted }, Call<FriendResponse>((cb) => SessionManager.instance.GetMyFriends(10, 1, string.Empty, cb)).friends.Keys);
+		}
+
+		// The search's text typed on the device's keyboard, then the keyboard's done.
+		static void Type(SearchFriendPopUpController search, string text)
+		{
+			tk2dUITextInput input = Field<tk2dUITextInput>(search, "_textInput");
+			input.Keyboard = new TouchScreenKeyboard { active = true };
+			input.Text = text;
+			Host.Step();
+			input.Keyboard.done = true;
+			Host.Step();
+			input.Keyboard = null;
+		}
+
+		[Fact]
+		public void FriendSearchFindsByNameHandlesShortAndUnknownTextsAndSendsARequest()
+		{
+			string friend = Other("-b"), name = UserProfileManager.instance.UserProfile.nickname;
+			Returning();
+			// The slider's add-friend button, then the popup's search button.
+			BasicMenuController.instance.gameObject.SendMessage("OnAddFriendButtonPressed");
+			SearchFriendPopUpController search = Popup<SearchFriendPopUpController>();
+			search.gameObject.SendMessage("SearchButton");
+			Host.RunUntil(() => false, 0.5f);
+
+			Type(search, "ab");
+			Assert.True(Frames(() => PopupManager.CurrentPopupDM != null && PopupManager.CurrentPopupDM.message == LocalizationManager.instance.Get("ui_search_friend_min_word_to_search")));
+			Popup<PopupController>().OnRightButton();
+			Assert.True(Frames(() => !UnityEngine.Object.FindObjectsOfType(typeof(PopupController)).Any(p => p.GetType() == typeof(PopupController))));
+			Type(search, "nobody" + Guid.NewGuid().ToString("N").Substring(0, 8));
+			Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_emptyResultText").gameObject.activeSelf));
+
+			Type(search, name);
+			ItemSearchBehaviour row = null;
+			Assert.True(Frames(() => (row = UnityEngine.Object.FindObjectsOfType(typeof(ItemSearchBehaviour)).Cast<ItemSearchBehaviour>().FirstOrDefault(r => Field<tk2dTextMesh>(r, "_playerNameText").text == name)) != null));
+			Assert.False(Field<tk2dTextMesh>(search, "_emptyResultText").gameObject.activeSelf);
+			Tap(row.AddButton);
+			string me = UserProfileManager.instance.UserProfile.id;
+
+			Other("-b");
+			Assert.Equal(me, Assert.Single(Call<FriendInboxResponse>((cb) => SessionManager.instance.GetMessages(100, 1, cb)).friendRequests.Keys));
+		}
+
+		[Fact]
+		public void AchievementsShowTheirProgressAndAReachedOneIsAnnounced()
+		{
+			Returning(home: false);
+			Home();
+			Menu("_topRighttButton");
+			AchievementPopUpController list = Popup<AchievementPopUpController>();
+			Assert.True(Frames(() => Field<tk2dTextMesh>(list, "_achievementCount").text == "0/" + CacheManager.achievementDm.Count));
+			AchievementItemBehaviour row = (AchievementItemBehaviour)UnityEngine.Object.FindObjectsOfType(typeof(AchievementItemBehaviour)).First(r => Field<tk2dTextMesh>(r, "_nameText").text == "First win");
+			Assert.Equal("0/1", Field<tk2dTextMesh>(row, "_completedText").text);
+			list.OnBackButton();
+
+			// A win told to the server, as a round's end does; the gifts' next poll brings the achievement's gift.
+			SessionManager.instance.SetUserStat("WINS", "1");
+			Func<AchievementNotificationPopUpController> shown = () => (AchievementNotificationPopUpController)UnityEngine.Object.FindObjectOfType(typeof(AchievementNotificationPopUpController));
+			Time.timeScale = 20;
+			Host.RunUntil(() => shown() != null, 125);
+			Assert.True(Frames(() => shown() != null));
+			Time.timeScale = 1;
+			Host.Step();
+			Assert.Equal("First win", Field<tk2dTextMesh>(shown(), "_achievementName").text);
+			Assert.Contains(UserProfileManager.instance.UserGift, g => g.achievementKey == "first_win");
+		}
+
+		[Fact]
+		public void SettingsSaveMusicSoundAndNotificationsAndLogOut()
+		{
+			Returning();
+			Menu("_topLeftButton");
+			SettingsPopUpController settings = Popup<SettingsPopUpController>();
+			Assert.StartsWith(UserProfileManager.instance.UserProfile.nickname + "\n", Field<tk2dTextMesh>(settings, "_userAndBuildData").text);
+
+			Tap(Field<UIOnOffButton>(settings, "_musicOnOffButton").OffButton);
+			Tap(Field<UIOnOffButton>(settings, "_soundFxOnOffButton").OffButton);
+			UIOnOffButton push = Field<UIOnOffButton>(settings, "_notificationOnOffButton");
+			Tap(UserProfileManager.instance.GetCacheUserPushNotification() ? push.OffButton : push.OnButton);
+			Assert.Equal(0f, AudioManager.instance.MusicVolume);
+			Assert.Equal(0f, AudioManager.instance.SfxVolume);
+			Assert.True(UserProfileManager.instance.GetCacheUserPushNotification());
+
+			// The logout button sends its message to the popup.
+			settings.gameObject.SendMessage("MobageLogoutButton");
+			PopupController confirm = Popup<PopupController>();
+			Shown<PopupDataModel>();
+			confirm.OnRightButton();
+			Assert.True(Frames(() => UnityEngine.Object.FindObjectOfType(typeof(LoginController)) != null));
+			Assert.Equal(SessionManager.ConnectedState.Connecting, SessionManager.instance.connectedState);
+		}
+	}
+}
