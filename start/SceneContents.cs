@@ -14,6 +14,9 @@ public static class SceneContents
 		// The thingies loading screen: its behaviour sets SceneTransitionManager.readyToTransitionOut, and
 		// LoadingPopupController.HideCoroutine waits on it.
 		{ "LoadingPopupController._thingiesLoadingPrefab", go => go.AddComponent<ThingiesLoadingBehaviour>() },
+		// The puzzle-to-battle loading screen: its behaviour shows the round and then has the BattleController remove it
+		// (RemoveLoadingPopup), the battle keeping the scene transition's popup for it.
+		{ "LoadingPopupController._puzzleToBattleLoadingPrefab", go => go.AddComponent<PuzzleToBattleLoadingBehaviour>() },
 		// A puzzle piece: the piece and its movement, which moves it on its own (its graphic, sprite animator and
 		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
@@ -31,6 +34,8 @@ public static class SceneContents
 		// visible rows from (the list starts scrolled to INVENTORY_LIST_INITIAL_POSITION).
 		{ "InventoryController", go => { Root(go); List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480); } },
 		{ "CollectionController", go => { Root(go); List(go.GetComponent<CollectionController>(), "_collectionScrollableList", 200, 480); } },
+		// The tutorial's puzzle: a hint for each of its steps (TutorialStep1..16 show _tutorialHints[step - 1]).
+		{ "TutorialPart1Component", go => Parts(go.GetComponent<PuzzleTutorialComponent>(), "_tutorialHints", 16) },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
@@ -84,6 +89,18 @@ public static class SceneContents
 		ScrollableList list = Get<ScrollableList>(holder, field);
 		list.rowSize = rowSize;
 		list.camera.orthographicSize = height;
+	}
+
+	// The script's list of objects grown to the count with plain objects under it.
+	static void Parts(Component script, string field, int count)
+	{
+		List<GameObject> list = Get<List<GameObject>>(script, field);
+		while (list.Count < count)
+		{
+			GameObject part = new GameObject(field);
+			part.transform.parent = script.transform;
+			list.Add(part);
+		}
 	}
 
 	static void Set(object target, string field, object value)
