@@ -20,8 +20,6 @@ public static class SceneContents
 		// A puzzle piece: the piece and its movement, which moves it on its own (its graphic, sprite animator and
 		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
-		// The tutorial's puzzle: a hint for each of its steps (TutorialStep1..16 show _tutorialHints[step - 1]).
-		{ "TutorialPart1Component", go => Parts(go.GetComponent<PuzzleTutorialComponent>(), "_tutorialHints", 16) },
 		// The basic menu: the buttons whose messageName it sets per scene (ShopButtonFunction, InventoryButton...) send
 		// it to the menu itself; its friend list as below.
 		{ "BasicMenuController", go => { foreach (string b in new[] { "_topLeftButton", "_topRighttButton", "_leftButton", "_rightButton", "_floatingButton" }) Get<UIButton>(go.GetComponent<BasicMenuController>(), b).targetObject = go; List(go.GetComponent<BasicMenuController>(), "_friendPageableList", 100, Screen.height / 2f); } },
@@ -36,6 +34,8 @@ public static class SceneContents
 		// visible rows from (the list starts scrolled to INVENTORY_LIST_INITIAL_POSITION).
 		{ "InventoryController", go => { Root(go); List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480); } },
 		{ "CollectionController", go => { Root(go); List(go.GetComponent<CollectionController>(), "_collectionScrollableList", 200, 480); } },
+		// The tutorial's puzzle: a hint for each of its steps (TutorialStep1..16 show _tutorialHints[step - 1]).
+		{ "TutorialPart1Component", go => Parts(go.GetComponent<PuzzleTutorialComponent>(), "_tutorialHints", 16) },
 	};
 
 	// What the host makes under that name holds, or null: a table entry, a map prefab of the asset bundles
