@@ -108,8 +108,9 @@ namespace Game.Tests
 			ScrollableList list = Field<ScrollableList>(Find<CollectionController>(), "_collectionScrollableList");
 			var shown = list.GetRowInstances().Select(r => r.GetComponent<CollectionItemBehaviour>()).SelectMany(r => Enumerable.Range(0, Field<int>(r, "monstersCount"))
 				.Select(i => Field<CharacterDataModel[]>(r, "_characterDm")[i].id + (Field<tk2dSprite>(Field<RaritySlotBehaviour[]>(r, "_raritySlotBehaviour")[i], "_box").gameObject.activeSelf ? " boxed" : " open")));
-			// The normal creatures (5 is special): 1, 2 and 3 had, 4 never.
-			Assert.Equal(new[] { "1 open", "2 open", "3 open", "4 boxed" }, shown.OrderBy(t => t));
+			// The normal creatures (5 is special): 1, 2 and 3 had, 4 and the rest never.
+			Assert.Equal(new[] { "1 open", "2 open", "3 open" }, shown.Where(t => t.EndsWith(" open")).OrderBy(t => t));
+			Assert.Contains("4 boxed", shown);
 		}
 	}
 
