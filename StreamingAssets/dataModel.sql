@@ -75,14 +75,13 @@ INSERT INTO character VALUES (2, 'character_2_name', 'character_2_description', 
 INSERT INTO character VALUES (3, 'character_3_name', 'character_3_description', 2, 1, 100, 200, 5, 1, 2, 'normal', 50, 2, 0, 0, 1, 1, 1, 1);
 INSERT INTO character VALUES (4, 'character_4_name', 'character_4_description', 2, 2, 200, 400, 5, 2, 2, 'normal', 100, 2, 0, 0, 1, 1, 1, 1);
 INSERT INTO character VALUES (5, 'character_5_name', 'character_5_description', 3, 3, 150, 300, 5, 0, 0, 'normal', 80, 1, 0, 0, 1, 1, 1, 1);
--- The tutorial's two scripted opponents field these (MatchManager.GenerateFirst/SecondPvpTutorialOpponent); not
--- collectable (is_enabled 0: the collection leaves them out).
-INSERT INTO character VALUES (1000305, 'character_1000305_name', 'character_1000305_description', 1, 1, 100, 200, 5, 1, 2, 'normal', 50, 1, 0, 0, 1, 1, 1, 0);
-INSERT INTO character VALUES (1000605, 'character_1000605_name', 'character_1000605_description', 2, 1, 100, 200, 5, 1, 2, 'normal', 50, 2, 0, 0, 1, 1, 1, 0);
-INSERT INTO character VALUES (1001302, 'character_1001302_name', 'character_1001302_description', 3, 1, 100, 200, 5, 1, 2, 'normal', 50, 1, 0, 0, 1, 1, 1, 0);
-INSERT INTO character VALUES (1006101, 'character_1006101_name', 'character_1006101_description', 1, 1, 100, 200, 5, 1, 2, 'normal', 50, 1, 0, 0, 1, 1, 1, 0);
-INSERT INTO character VALUES (1007003, 'character_1007003_name', 'character_1007003_description', 2, 1, 100, 200, 5, 1, 2, 'normal', 50, 2, 0, 0, 1, 1, 1, 0);
-INSERT INTO character VALUES (1010103, 'character_1010103_name', 'character_1010103_description', 3, 1, 100, 200, 5, 1, 2, 'normal', 50, 1, 0, 0, 1, 1, 1, 0);
+-- The tutorial's two scripted opponents field these (MatchManager.GenerateFirst/SecondPvpTutorialOpponent).
+INSERT INTO character VALUES (1000305, 'character_1000305_name', 'character_1000305_description', 1, 1, 100, 200, 5, 1, 2, 'normal', 50, 1, 0, 0, 1, 1, 1, 1);
+INSERT INTO character VALUES (1000605, 'character_1000605_name', 'character_1000605_description', 2, 1, 100, 200, 5, 1, 2, 'normal', 50, 2, 0, 0, 1, 1, 1, 1);
+INSERT INTO character VALUES (1001302, 'character_1001302_name', 'character_1001302_description', 3, 1, 100, 200, 5, 1, 2, 'normal', 50, 1, 0, 0, 1, 1, 1, 1);
+INSERT INTO character VALUES (1006101, 'character_1006101_name', 'character_1006101_description', 1, 1, 100, 200, 5, 1, 2, 'normal', 50, 1, 0, 0, 1, 1, 1, 1);
+INSERT INTO character VALUES (1007003, 'character_1007003_name', 'character_1007003_description', 2, 1, 100, 200, 5, 1, 2, 'normal', 50, 2, 0, 0, 1, 1, 1, 1);
+INSERT INTO character VALUES (1010103, 'character_1010103_name', 'character_1010103_description', 3, 1, 100, 200, 5, 1, 2, 'normal', 50, 1, 0, 0, 1, 1, 1, 1);
 
 -- exp: the food a level costs; value: the growth reached at a level (max_level's is the top).
 CREATE TABLE character_level (id INTEGER PRIMARY KEY, curve TEXT, level INTEGER, exp INTEGER);
