@@ -102,15 +102,6 @@ namespace Game.Tests
 			Assert.Equal("900", Shows("_uiScoreFood"));
 		}
 
-		static T Call<T>(System.Action<System.Action<T>> send) where T : BaseResponse
-		{
-			T reply = null;
-			send((r) => reply = r);
-			Assert.True(Frames(() => reply != null));
-			Assert.Null(reply.error);
-			return reply;
-		}
-
 		string Login(string device)
 		{
 			server.Boot(device);

@@ -154,5 +154,15 @@ namespace Game.Tests
 			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, level);
 			map.CheckLevelSelected();
 		}
+
+		// The server's answer to one of the session's calls, with no error.
+		protected static T Call<T>(Action<Action<T>> send) where T : ServerUtilities.BaseResponse
+		{
+			T reply = null;
+			send((r) => reply = r);
+			Assert.True(Frames(() => reply != null));
+			Assert.Null(reply.error);
+			return reply;
+		}
 	}
 }

@@ -16,16 +16,6 @@ namespace Game.Tests
 		{
 		}
 
-		// The server's answer to one of the session's calls, with no error.
-		static T Call<T>(Action<Action<T>> send) where T : BaseResponse
-		{
-			T reply = null;
-			send((r) => reply = r);
-			Assert.True(Frames(() => reply != null));
-			Assert.Null(reply.error);
-			return reply;
-		}
-
 		// Another player, signed in on another device: its id.
 		string Other(string device)
 		{
