@@ -670,7 +670,9 @@ partial class World
 				}
 				else if (itemId != "crystal")
 				{
-					me.items[call["shopId"]] = (me.items.TryGetValue(call["shopId"] ?? "", out int n) ? n : 0) + 1;
+					// Held by the shop entry's item id, as the match start's item counts name them.
+					string id = Data("SELECT item_id FROM shop WHERE id = $0", call.Int("shopId", 0)).ToString();
+					me.items[id] = (me.items.TryGetValue(id, out int n) ? n : 0) + 1;
 				}
 				result["Type"] = "update";
 				result["Model"] = "User";

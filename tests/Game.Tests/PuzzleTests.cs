@@ -21,46 +21,6 @@ namespace Game.Tests
 		{
 		}
 
-		// The player's swap of the first two neighbours that make a line, tapped one after the other as the board's
-		// touch handler does; false when none is found.
-		static bool SwapForAMatch(PuzzleManager board)
-		{
-			PieceBaseBehaviour[,] m = board.PiecesMatrix;
-			for (int c = 0; c < board.TotalCol; c++)
-				for (int r = 0; r < board.TotalRow; r++)
-					foreach (int[] d in new[] { new[] { 1, 0 }, new[] { 0, 1 } })
-					{
-						int c2 = c + d[0], r2 = r + d[1];
-						if (c2 >= board.TotalCol || r2 >= board.TotalRow || !Makes(m, board, c, r, m[c2, r2].Type, c2, r2) && !Makes(m, board, c2, r2, m[c, r].Type, c, r))
-							continue;
-						board.SelectPiece(m[c, r]);
-						board.SelectPiece(m[c2, r2]);
-						return true;
-					}
-			return false;
-		}
-
-		// A swap once the board has settled, scored as its match is removed.
-		static void Swap(PuzzleManager board)
-		{
-			Assert.True(Frames(() => board.NothingHappens()));
-			int before = board.Score;
-			Assert.True(SwapForAMatch(board));
-			Assert.True(Frames(() => board.Score > before));
-		}
-
-		// Whether the type put at (c, r), coming from (fc, fr), lines up three.
-		static bool Makes(PieceBaseBehaviour[,] m, PuzzleManager board, int c, int r, PieceBaseBehaviour.PieceType type, int fc, int fr)
-		{
-			System.Func<int, int, bool> same = (i, j) => i >= 0 && j >= 0 && i < board.TotalCol && j < board.TotalRow && !(i == fc && j == fr) && m[i, j].Type == type;
-			int h = 1, v = 1;
-			for (int i = c - 1; same(i, r); i--) h++;
-			for (int i = c + 1; same(i, r); i++) h++;
-			for (int j = r - 1; same(c, j); j--) v++;
-			for (int j = r + 1; same(c, j); j++) v++;
-			return h >= 3 || v >= 3;
-		}
-
 		// The map taking taps again, what it shows on coming home closed as the player closes it.
 		static void Home()
 		{

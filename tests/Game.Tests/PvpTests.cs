@@ -7,101 +7,17 @@ namespace Game.Tests
 	using UnityEngine;
 	using Xunit;
 
-	// PVP below the map, through MatchManager, SessionManager and the realtime channel against the server stand-in: what
-	// the map's plays (PvpPlayTests) don't reach, an item sent to the other and a match of three rounds; and the second
-	// player, in a process of its own.
-	public class PvpTests : IClassFixture<GameServerProcess>, IDisposable
-	{
-		readonly GameServerProcess server;
-
-		public PvpTests(GameServerProcess server)
-		{
-			this.server = server;
-		}
-
-		public void Dispose()
-		{
-			Host.Reset();
-			MobageTools.MobageHelper.Instance.Logout();
-		}
-
-		static bool Frames(Func<bool> cond)
-		{
-			return GameServerProcess.Frames(cond);
-		}
-
-		// The player's realtime channel started as the boot starts it once connected, a PVP level chosen.
-		internal static MatchManager Online(GameServerProcess server, string device)
-		{
-			UserProfile profile = SdkTests.GuestLogin(server, device);
-			MatchManager match = MatchManager.instance;
-			match.StartCoroutine(match.Init(profile.channelId));
-			match.SelectedMapID = "1";
-			match.SelectedLevelID = "10101";
-			match.StartNewMatch();
-			return match;
-		}
-
-		// As the boost popup and the search popup do.
-		internal static void Search(MatchManager match)
-		{
-			SessionManager.instance.StartPvp(match.SelectedMapID, match.SelectedLevelID, null);
-			match.state = MatchManager.State.startMatch;
-			Assert.True(Frames(() => match.matchEnemy != null));
-		}
-
-		// The round's score goes to the server from the battle, which waits for the round's result.
-		internal static MatchRoundResult PlayRound(MatchManager match, int score)
-		{
-			match.StartNewRound();
-			match.LastPuzzleScore = score;
-			match.LastFoodScore = 10;
-			match.StartCoroutine(match.SendMatchScore());
-			Assert.True(Frames(() => match.state == MatchManager.State.inBattle));
-			match.CurrentMatchRound = match.matchRoundResult.nextRound;
-			return match.matchRoundResult;
-		}
-
-		[Fact]
-		public void TwoSearchingPlayersArePairedTradeItemsAndPlayThreeRounds()
-		{
-			using (SecondPlayer other = new SecondPlayer(server.url, "searcher-b"))
-			{
-				MatchManager match = Online(server, "searcher-a");
-				other.Send("search");
-				Search(match);
-				Assert.Equal(other.nickname, match.matchEnemy.name);
-				Assert.Equal("enemy " + UserProfileManager.instance.UserProfile.nickname, other.Read());
-
-				match.SendItem("101");
-				Assert.Equal("item ColourBlindness", other.Ask("await-item"));
-
-				int[] scores = { 2000, 500, 2000 };
-				string[] theirs = { "round 1 0 1", "round 2 1 1", "round -1 1 2 EnemyWin" };
-				for (int round = 0; round < 3; round++)
-				{
-					other.Send("round 1000");
-					MatchRoundResult result = PlayRound(match, scores[round]);
-					Assert.Equal(theirs[round], other.Read());
-					Assert.Equal(1000, result.enemyScore);
-				}
-				Assert.Equal(MatchManager.BattleResult.PlayerWin, match.matchRoundResult.battleResult);
-				Assert.Equal(2, match.matchRoundResult.playerMatchPoints);
-				Assert.Equal(2, match.playerRoundWin);
-			}
-		}
-	}
-
-	// A second player's device in a process of its own (dotnet Game.Tests.dll <server> <device>): it signs in as a guest,
-	// starts its realtime channel, and then plays the commands given on its input, answering each on its output.
+	// A second player's device in a process of its own (dotnet Game.Tests.dll <server>): a returning player launched from
+	// the start as the test's own player is, who then plays what its input asks, as a player taps it, and answers each on
+	// its output.
 	public sealed class SecondPlayer : IDisposable
 	{
 		readonly Process process;
 		public readonly string id, nickname;
 
-		public SecondPlayer(string url, string device)
+		public SecondPlayer(string url)
 		{
-			ProcessStartInfo start = new ProcessStartInfo("dotnet", "Game.Tests.dll " + url + " " + device);
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "Game.Tests.dll " + url);
 			start.WorkingDirectory = AppContext.BaseDirectory;
 			start.RedirectStandardInput = true;
 			start.RedirectStandardOutput = true;
@@ -122,8 +38,7 @@ namespace Game.Tests
 		{
 			string line;
 			while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("> "))
-			{
-			}
+				;
 			Assert.NotNull(line);
 			return line.Substring(2);
 		}
@@ -145,60 +60,97 @@ namespace Game.Tests
 
 		public static int Main(string[] args)
 		{
-			Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("second-player").FullName;
-			GameServerProcess server = new GameServerProcess(args[0]);
-			MatchManager match = PvpTests.Online(server, args[1]);
-			UserProfile me = UserProfileManager.instance.UserProfile;
-			Console.WriteLine("> ready " + me.id + " " + me.nickname);
-			string line;
-			while ((line = Console.ReadLine()) != null)
+			new Device(new GameServerProcess(args[0])).Play();
+			return 0;
+		}
+
+		sealed class Device : Played
+		{
+			public Device(GameServerProcess server) : base(server)
 			{
-				string[] c = line.Split(' ');
-				string answer = "ok";
-				switch (c[0])
+			}
+
+			public void Play()
+			{
+				Returning();
+				UserProfile me = UserProfileManager.instance.UserProfile;
+				Console.WriteLine("> ready " + me.id + " " + me.nickname);
+				string line;
+				while ((line = Console.ReadLine()) != null)
 				{
-				case "search":
-					PvpTests.Search(match);
-					answer = "enemy " + match.matchEnemy.name;
-					break;
-				case "item":
-					match.SendItem(c[1]);
-					break;
-				case "await-item":
-					PVPItemBase.ItemType item = PVPItemBase.ItemType.None;
-					GameServerProcess.Frames(() => item != PVPItemBase.ItemType.None || (item = match.CurrentItem) != PVPItemBase.ItemType.None);
-					answer = "item " + item;
-					break;
-				case "round":
-					MatchRoundResult r = PvpTests.PlayRound(match, int.Parse(c[1]));
-					answer = "round " + r.nextRound + " " + r.playerRoundWin + " " + r.enemyRoundWin + (r.nextRound == -1 ? " " + r.battleResult : "");
-					break;
+					string[] c = line.Split(' ');
+					Console.WriteLine("> " + Do(c[0], c.Length > 1 ? c[1] : null));
+				}
+				Dispose();
+			}
+
+			string Do(string command, string argument)
+			{
+				switch (command)
+				{
 				case "befriend":
-					bool sent = false;
-					SessionManager.instance.AddFriendRequest(c[1], (resp) => sent = true);
-					GameServerProcess.Frames(() => sent);
+					Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(argument, cb));
 					break;
+				case "buy":
+					// The shop's first item (ColourBlindness, 101), tapped twice: the match's start takes one.
+					Tap(Field<UIButton>(BasicMenuController.instance, "_leftButton"));
+					ShopPopUpController shop = Popup<ShopPopUpController>();
+					shop.gameObject.SendMessage("ItemButton");
+					Host.RunUntil(() => false, 1);
+					ShopPvpItemBehaviour item = Field<ScrollableList>(shop, "_itemScrollableList").GetRowInstances()[0].GetComponent<ShopPvpItemBehaviour>();
+					Tap(item);
+					Tap(item);
+					Close();
+					return "food " + UserProfileManager.instance.UserProfile.foodCount;
+				case "search":
+					// The item's choice for the match (the boost popup has no row that makes it: MatchManager's call).
+					Choose(argument);
+					MatchManager.instance.AddPvpItemToCurrentList("101");
+					Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
+					return Opponent();
+				case "item":
+					// The item's button on the board, once the round plays.
+					PVPComponent pvp = null;
+					Assert.True(Frames(() => (pvp = Find<PVPComponent>()) != null && pvp.MgState == PuzzleGameComponent.MiniGameState.Playing));
+					UIPVPItemButton button = Field<UIPVPItemButtonCollection>(pvp, "_buttonCollection").GetButton(0);
+					Assert.True(button.collider.enabled);
+					button.gameObject.SendMessage("OnClick");
+					return "used " + button.Type;
+				case "round":
+					PlayRound(int.Parse(argument));
+					ResultsPopupController results = AfterBattle();
+					string wins = "round " + MatchManager.instance.playerRoundWin + " " + MatchManager.instance.enemyRoundWin;
+					if (results == null)
+						return wins;
+					// The match's results, read and closed.
+					wins += " " + Outcome();
+					Close();
+					return wins;
 				case "await-challenge":
-					GameServerProcess.Frames(() => match.h2hState == MatchManager.H2HState.GotRequest);
-					answer = "challenged " + match.GetChallengerRequestData().playerFromNickName;
-					break;
+					return "challenged by " + Field<tk2dTextMesh>(Popup<HeadToHeadChallengeController>(), "_enemyName").text;
 				case "accept":
-					// As the challenged player's popup does, then the boost popup's start.
-					SessionManager.instance.SentH2HAccept(match.CurrentChallengerID, null);
-					GameServerProcess.Frames(() => match.h2hState == MatchManager.H2HState.ReadyToMatch);
-					match.StartNewMatch();
-					SessionManager.instance.StartH2H(match.MatchRequestList[0].matchReferenceId, null);
-					GameServerProcess.Frames(() => match.matchEnemy != null);
-					answer = "enemy " + match.matchEnemy.name;
-					break;
+					// The challenge popup's accept, then the boost popup's go that it opens.
+					Find<HeadToHeadChallengeController>().gameObject.SendMessage("OnAcceptChallengeRequestButton");
+					Popup<SelectBoostPopupController>().gameObject.SendMessage("OnLetsH2HButton");
+					return Opponent();
 				case "reject":
-					match.RejectChallenge();
-					match.DeleteH2HChallenger();
+					// The dismiss sends the refusal; the device runs on for a second while the server has it.
+					Find<HeadToHeadChallengeController>().gameObject.SendMessage("OnDismissButton");
+					Frames(() => false, 1);
 					break;
 				}
-				Console.WriteLine("> " + answer);
+				return "ok";
 			}
-			return 0;
+
+			// The opponent's name as the search popup shows it, then the match's board.
+			static string Opponent()
+			{
+				SearchingOpponentPopupController search = Popup<SearchingOpponentPopupController>();
+				Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_opponentName").text.Length > 0));
+				string name = Field<tk2dTextMesh>(search, "_opponentName").text;
+				Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
+				return "enemy " + name;
+			}
 		}
 	}
 
@@ -251,7 +203,7 @@ namespace Game.Tests
 				Assert.Equal(new[] { 0, rounds }, marks);
 			}
 			Assert.Equal(2, rounds);
-			Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
+			Assert.Equal("_loseHeader", Outcome());
 		}
 
 		[Fact]
@@ -282,33 +234,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TwoSearchingPlayersArePairedSeeEachOtherAndPlayToTheResults()
+		public void TwoSearchingPlayersArePairedSeeEachOtherTradeAnItemAndPlayThreeRoundsToTheResults()
 		{
-			using (SecondPlayer other = new SecondPlayer(server.url, "map-b"))
+			using (SecondPlayer other = new SecondPlayer(server.url))
 			{
 				Returning();
+				Assert.Equal("food 800", other.Ask("buy"));
 				Choose("10101");
 				Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
 				SearchingOpponentPopupController search = Popup<SearchingOpponentPopupController>();
-				other.Send("search");
+				Assert.Equal("enemy " + UserProfileManager.instance.UserProfile.nickname, other.Ask("search 10101"));
 				Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_opponentName").text == other.nickname));
-				Assert.Equal("enemy " + UserProfileManager.instance.UserProfile.nickname, other.Read());
 				Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
 
-				// The other's item lands on this board; each round this player scores nothing, the other 1000.
-				other.Ask("item 101");
+				// The other's item, tapped on its board, lands on this one.
+				Assert.Equal("used ColourBlindness", other.Ask("item"));
 				PrankItemsHandler pranks = Find<PrankItemsHandler>();
 				Assert.True(Frames(() => pranks.GetCurrentEffect() == PVPItemBase.ItemType.ColourBlindness));
-				string[] theirs = { "round 1 1 0", "round -1 2 0 PlayerWin" };
+
+				// Rounds won by the swaps: this player's first, the other's second, this player's third; a battle after each.
+				int[] mine = { 3, 0, 3 };
+				string[] theirs = { "round 0 1", "round 1 1", "round 1 2 _loseHeader" };
 				ResultsPopupController results = null;
-				for (int round = 0; results == null; round++)
+				for (int round = 0; round < 3; round++)
 				{
-					Assert.True(Host.RunUntil(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.BattleScene, 120));
-					other.Send("round 1000");
-					Assert.True(Frames(() => (results = Find<ResultsPopupController>()) != null || In(SceneTransitionManager.Scene.PuzzleGameScene)));
+					Assert.Null(results);
+					PlayRound(mine[round]);
+					other.Send("round " + (3 - mine[round]));
+					results = AfterBattle();
 					Assert.Equal(theirs[round], other.Read());
 				}
-				Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
+				Assert.Equal("_winHeader", Outcome());
 			}
 		}
 
@@ -322,42 +278,39 @@ namespace Game.Tests
 		[Fact]
 		public void AFriendChallengedFromTheMapAcceptsAndBothPlayThenRejectsTheNextChallenge()
 		{
-			using (SecondPlayer friend = new SecondPlayer(server.url, "h2h-b"))
+			using (SecondPlayer friend = new SecondPlayer(server.url))
 			{
 				Returning();
 				UserProfile me = UserProfileManager.instance.UserProfile;
 				friend.Ask("befriend " + me.id);
-				bool accepted = false;
-				SessionManager.instance.AcceptFriendRequest(friend.id, (r) => accepted = r.error == null);
-				Assert.True(Frames(() => accepted));
+				Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(friend.id, cb));
 
 				Challenge(friend);
-				Assert.Equal("challenged " + me.nickname, friend.Ask("await-challenge"));
+				Assert.Equal("challenged by " + me.nickname, friend.Ask("await-challenge"));
 				Assert.True(Frames(() => MatchManager.instance.MatchRequestList.Count > 0));
 				friend.Send("accept");
-				SelectBoostPopupController boost = Popup<SelectBoostPopupController>();
-				boost.gameObject.SendMessage("OnLetsH2HButton");
+				Popup<SelectBoostPopupController>().gameObject.SendMessage("OnLetsH2HButton");
 				SearchingOpponentPopupController search = Popup<SearchingOpponentPopupController>();
 				Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_opponentName").text == friend.nickname));
 				Assert.Equal("enemy " + me.nickname, friend.Read());
-				Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
+
+				// The friend's swaps win both rounds.
+				string[] theirs = { "round 1 0", "round 2 0 _winHeader" };
 				ResultsPopupController results = null;
-				while (results == null)
+				for (int round = 0; results == null; round++)
 				{
-					Assert.True(Host.RunUntil(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.BattleScene, 120));
-					friend.Send("round 1000");
-					Assert.True(Frames(() => (results = Find<ResultsPopupController>()) != null || In(SceneTransitionManager.Scene.PuzzleGameScene)));
-					friend.Read();
+					PlayRound(0);
+					friend.Send("round 3");
+					results = AfterBattle();
+					Assert.Equal(theirs[round], friend.Read());
 				}
-				Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
+				Assert.Equal("_loseHeader", Outcome());
 
 				Close();
 				HeadToHeadChallengeController again = Challenge(friend);
 				friend.Ask("await-challenge");
-				Assert.True(Frames(() => MatchManager.instance.MatchRequestList.Count > 0));
-				friend.Send("reject");
+				friend.Ask("reject");
 				Assert.True(Frames(() => Field<tk2dTextMesh>(again, "_descriptionText").text == LocalizationManager.instance.Get("ui_h2hbattle_rejected")));
-				friend.Read();
 			}
 		}
 	}

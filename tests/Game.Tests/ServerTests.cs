@@ -63,10 +63,10 @@ namespace Game.Tests
 		}
 
 		// Replies come over the network: frames run until the answer is back (or 10 s pass).
-		public static bool Frames(Func<bool> cond)
+		public static bool Frames(Func<bool> cond, int seconds = 10)
 		{
 			Stopwatch clock = Stopwatch.StartNew();
-			while (!cond() && clock.ElapsedMilliseconds < 10000)
+			while (!cond() && clock.ElapsedMilliseconds < seconds * 1000)
 			{
 				Host.Step();
 				System.Threading.Thread.Sleep(1);
