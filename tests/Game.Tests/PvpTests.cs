@@ -134,9 +134,7 @@ namespace Game.Tests
 					Popup<SelectBoostPopupController>().gameObject.SendMessage("OnLetsH2HButton");
 					return Opponent();
 				case "reject":
-					// The dismiss sends the refusal; the device runs on for a second while the server has it.
 					Find<HeadToHeadChallengeController>().gameObject.SendMessage("OnDismissButton");
-					Frames(() => false, 1);
 					break;
 				}
 				return "ok";
@@ -268,11 +266,14 @@ namespace Game.Tests
 			}
 		}
 
-		// What the friend list's challenge button calls (BasicMenuController, with the friend's id and name).
+		// What the friend list's challenge button calls (BasicMenuController, with the friend's id and name), until the
+		// server has answered the request (the friend is then held as the challenger).
 		static HeadToHeadChallengeController Challenge(SecondPlayer friend)
 		{
 			H2HManager.instance.ShowH2HToChallengeOpponent(friend.id, friend.nickname);
-			return Popup<HeadToHeadChallengeController>();
+			HeadToHeadChallengeController popup = Popup<HeadToHeadChallengeController>();
+			Assert.True(Frames(() => MatchManager.instance.MatchRequestList.Count > 0));
+			return popup;
 		}
 
 		[Fact]
@@ -287,7 +288,6 @@ namespace Game.Tests
 
 				Challenge(friend);
 				Assert.Equal("challenged by " + me.nickname, friend.Ask("await-challenge"));
-				Assert.True(Frames(() => MatchManager.instance.MatchRequestList.Count > 0));
 				friend.Send("accept");
 				Popup<SelectBoostPopupController>().gameObject.SendMessage("OnLetsH2HButton");
 				SearchingOpponentPopupController search = Popup<SearchingOpponentPopupController>();
