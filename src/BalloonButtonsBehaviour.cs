@@ -25,12 +25,11 @@ public class BalloonButtonsBehaviour : MonoBehaviour
     }
 
     /// <summary>
-    /// Indexes of Tkd2Button, in the order of TeamCreatureBehaviour's BallonButtonStats, BallonButtonFeed
-    /// and BallonButtonLevelUp messages.
+    /// Indexes of Tkd2Button: the feed is the fourth, the one InventoryController.TutorialEnableFeedCreature waits on.
     /// </summary>
     public static class ButtonPosition
     {
-        public const int Feed = 1;
+        public const int Feed = 3;
     }
 
     [SerializeField] private Camera _viewCamera;

@@ -33,6 +33,9 @@ public static class SceneContents
 		// The inventory scene: its list's row size and the height its camera sees, which ScrollableList makes its
 		// visible rows from (the list starts scrolled to INVENTORY_LIST_INITIAL_POSITION).
 		{ "InventoryController", go => { Root(go); List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480); } },
+		// A team creature of the inventory: its balloon's buttons send their messages to the creature, the fourth its feed
+		// (BalloonButtonsBehaviour.ButtonPosition.Feed, the button the tutorial's feed step waits on).
+		{ "InventoryController._teamCreaturePrefab", go => Balloon(go.AddComponent<TeamCreatureBehaviour>()) },
 		{ "CollectionController", go => { Root(go); List(go.GetComponent<CollectionController>(), "_collectionScrollableList", 200, 480); } },
 		// The tutorial's puzzle: a hint for each of its steps (TutorialStep1..16 show _tutorialHints[step - 1]).
 		{ "TutorialPart1Component", go => Parts(go.GetComponent<PuzzleTutorialComponent>(), "_tutorialHints", 16) },
@@ -76,6 +79,19 @@ public static class SceneContents
 		VisualMapBehaviour visualMap = map.AddComponent<VisualMapBehaviour>();
 		Set(visualMap, "_visualLevels", nodes.ToArray());
 		Set(visualMap, "FirstLevel", nodes.Count > 0 ? nodes[0].transform : null);
+	}
+
+	// The creature's balloon, made here so that it holds its targets and messages before the rest is filled.
+	static void Balloon(TeamCreatureBehaviour creature)
+	{
+		GameObject balloon = new GameObject("_balloonButton");
+		balloon.transform.parent = creature.transform;
+		BalloonButtonsBehaviour buttons = balloon.AddComponent<BalloonButtonsBehaviour>();
+		Set(creature, "_balloonButton", buttons);
+		Set(buttons, "_targets", Enumerable.Repeat(creature.gameObject, BalloonButtonsBehaviour.ButtonPosition.Feed + 1).ToArray());
+		string[] messages = Enumerable.Repeat("", BalloonButtonsBehaviour.ButtonPosition.Feed + 1).ToArray();
+		messages[BalloonButtonsBehaviour.ButtonPosition.Feed] = "BallonButtonFeed";
+		Set(buttons, "_messages", messages);
 	}
 
 	static T Get<T>(object target, string field)

@@ -1,7 +1,10 @@
 namespace Game.Tests
 {
 	using System;
+	using System.Collections;
+	using System.Collections.Generic;
 	using System.Linq;
+	using System.Reflection;
 	using MobageTools;
 	using UnityEngine;
 	using Xunit;
@@ -9,9 +12,9 @@ namespace Game.Tests
 
 	// Job 2: a new player plays the tutorial from the start, tapping what the player taps: the secretary's lines once
 	// typed, the guest sign-in, the pieces the puzzle's hints leave free, the map's level node, the boost popup's
-	// find button, the results' dismiss, the menu's factory button, the shop's gacha, the machine's stop and the
-	// keep button. Frames run as fast as they can; a tap comes a third of a second after it can. The island's
-	// steps (swap, recycle, feed) and the tutorial's end do not play yet.
+	// find button, the results' dismiss, the menu's factory button, the shop's gacha, the machine's stop, the
+	// keep button, the menu's island button, the team thingie, its balloon's feed button and the feed popup's.
+	// Frames run as fast as they can; a tap comes a third of a second after it can.
 	public class TutorialTests : Played
 	{
 		public TutorialTests(GameServerProcess server) : base(server)
@@ -31,7 +34,7 @@ namespace Game.Tests
 			int frame = 0;
 			Assert.True(Host.RunUntil(() =>
 			{
-				bool reached = TutorialState.CurrentStep == step && (TutorialState.FinishShowDialogue || TutorialState.CurrentStepType != TutorialState.StepType.Dialogue);
+				bool reached = TutorialState.CurrentStep == step && (TutorialState.FinishShowDialogue || TutorialState.IsDone || TutorialState.CurrentStepType != TutorialState.StepType.Dialogue);
 				if (!reached && ++frame % 10 == 0)
 					TapNext();
 				return reached;
@@ -67,6 +70,9 @@ namespace Game.Tests
 			else if (step == Step.ThirdMapShowShopBtn && BasicMenuController.Instantiated)
 				// The basic menu's factory button.
 				Tap(Field<UIButton>(BasicMenuController.instance, "_leftButton"));
+			else if (step == Step.ThirdMapShowInventoryBtn && BasicMenuController.Instantiated)
+				// The basic menu's island button.
+				Tap(Field<UIButton>(BasicMenuController.instance, "_rightButton"));
 			else if (step == Step.ThirdMapShopBlackLayer && Find<ShopPopUpController>() != null)
 				// The shop's gacha button.
 				Find<ShopPopUpController>().gameObject.SendMessage("BuyGashaButton");
@@ -76,6 +82,15 @@ namespace Game.Tests
 			else if (step == Step.ThirdMapEndGachaAnimation && Find<GachaResultPopUpController>() != null)
 				// The result's keep button.
 				Find<GachaResultPopUpController>().gameObject.SendMessage("OnKeepButton");
+			else if (step == Step.InventoryTapOnThingie && Find<InventoryController>() != null)
+				// The first team place's thingie.
+				Tap(Team()[0].CreatureButton);
+			else if (step == Step.InventoryFeedThingie && Find<InventoryController>() != null)
+				// Its balloon's feed button, the one the step waits on.
+				Tap(Team()[0].BalloonButton.Tkd2Button(BalloonButtonsBehaviour.ButtonPosition.Feed));
+			else if (step == Step.InventoryConfirmFeed && Find<FeedPopupController>() != null)
+				// The feed popup's feed button.
+				Find<FeedPopupController>().gameObject.SendMessage("FeedButton");
 			else if (step == Step.LoseMatchEndBattle && Find<ResultsPopupController>() != null)
 				// The results popup's dismiss button.
 				Find<ResultsPopupController>().gameObject.SendMessage("OnDismissButton");
@@ -85,6 +100,23 @@ namespace Game.Tests
 				SelectBoostPopupController boost = Find<SelectBoostPopupController>();
 				boost.gameObject.SendMessage(Field<UIButton>(boost, "_findOpponentButton").messageName);
 			}
+		}
+
+		static List<TeamCreatureBehaviour> Team()
+		{
+			return Field<List<TeamCreatureBehaviour>>(Find<InventoryController>(), "_teamCreatures");
+		}
+
+		// The list's first thingie let go over a team place (null: over the blender), taken as InventoryController's drag
+		// check (CheckTeamInventorySwap) takes the drop in the tutorial: the drag itself has no art to aim at.
+		static void Drop(TeamCreatureBehaviour place)
+		{
+			InventoryController inventory = Find<InventoryController>();
+			InventoryItemBehaviour row = Field<ScrollableList>(inventory, "_inventoryScrollableList").GetSpecificRowInstance(0).GetComponent<InventoryItemBehaviour>();
+			if (place == null)
+				TutorialState.FinishStep = true;
+			MethodInfo drop = typeof(InventoryController).GetMethod(place != null ? "ChangeCharacterFromInventoryToTeam" : "recycleAnimation", BindingFlags.Instance | BindingFlags.NonPublic);
+			inventory.StartCoroutine((IEnumerator)drop.Invoke(inventory, place != null ? new object[] { place, row } : new object[] { row.CharacterInstance.cost.ToString() }));
 		}
 
 		[Fact]
@@ -135,6 +167,25 @@ namespace Game.Tests
 			PlayTo(Step.ThirdMapShowInventoryBtn);
 			Assert.True(Host.RunUntil(() => TutorialState.FinishShowDialogue, 5));
 			Assert.Equal("Tap here to go to your ISLAND.", Dialogue());
+
+			// The island: the thingie dropped on the team's last place, then in the blender.
+			PlayTo(Step.InventoryShowSwapArrow);
+			Assert.Equal(SceneTransitionManager.Scene.InventoryScene, SceneTransitionManager.CurrentScene);
+			Drop(Team()[5]);
+			PlayTo(Step.InventoryShowRecycleArrow);
+			Drop(null);
+			// The first team thingie tapped, fed from its balloon and the popup.
+			PlayTo(Step.InventoryTapOnThingie);
+			PlayTo(Step.InventoryDialogue5);
+			Assert.Equal(Team()[0].CharacterInstance.GetNextPower().ToString(), Team()[0].PowerText.text);
+
+			// The tutorial's end: stored on the device, told to the server; the server's notice closed, the player is home
+			// on the map.
+			PlayTo(Step._END);
+			Assert.Contains(Home(), (popup) => popup is NoticePopupController.Model);
+			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
+			Assert.Equal("_END", saved.GetValue<string>("CURRENT_STEP"));
+			Assert.Equal("1", (string)Call<ServerUtilities.StatsResponse>((cb) => SessionManager.instance.GetUserStat(ServerUtilities.StatType.COMPLETED_TUTORIAL, cb)).value);
 		}
 	}
 }
