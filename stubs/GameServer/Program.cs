@@ -138,7 +138,6 @@ partial class Match
 {
 	public string id, mapId, levelId;
 	public List<string> players = new List<string>();
-	public Dictionary<string, int> scores = new Dictionary<string, int>();
 }
 
 partial class World
@@ -778,7 +777,6 @@ partial class World
 				JsonNode p = info["p"];
 				if (matches.TryGetValue((string)p["match_id"] ?? "", out Match m))
 				{
-					m.scores[me.id] = (m.scores.TryGetValue(me.id, out int s) ? s : 0) + (int)p["score"];
 					if (m.levelId != null)
 					{
 						RecordLevel(me, m.mapId, m.levelId, 0);
