@@ -24,7 +24,7 @@ namespace Game.Tests
 
 		static void In(SceneTransitionManager.Scene scene)
 		{
-			Assert.True(Frames(() => SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive));
+			Assert.True(Frames(() => Played.In(scene)));
 			Host.Step();
 		}
 
@@ -84,9 +84,7 @@ namespace Game.Tests
 			Func<string> hud = () => Field<tk2dTextMesh>(Field<UIScore>(BasicMenuController.instance, "_textStamina"), "_text").text;
 			Assert.Equal("5", hud());
 
-			MapLevelInteraction levels = Find<MapLevelInteraction>();
-			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, "10101");
-			Find<MapController>().CheckLevelSelected();
+			Choose("10101");
 			Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
 			Assert.True(Frames(() => hud() == "4"));
 
@@ -128,23 +126,15 @@ namespace Game.Tests
 		{
 		}
 
-		static T Call<T>(Action<Action<T>> send) where T : ServerUtilities.BaseResponse
-		{
-			T reply = null;
-			send((r) => reply = r);
-			Assert.True(GameServerProcess.Frames(() => reply != null));
-			return reply;
-		}
-
 		// The player leads a friend when the week closes: the map shows the period's reward, the friends ranked and the gift's food.
 		[Fact]
 		public void TheWeeksLeaderSeesItsRankingRewardOnTheMap()
 		{
 			string leader = SdkTests.GuestLogin(server, persistent).id;
 			UserProfile friend = SdkTests.GuestLogin(server, persistent + "-friend");
-			Assert.Null(Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(leader, cb)).error);
+			Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(leader, cb));
 			SdkTests.GuestLogin(server, persistent);
-			Assert.Null(Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(friend.id, cb)).error);
+			Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(friend.id, cb));
 			MobageTools.MobageHelper.Instance.Logout();
 			System.Threading.Thread.Sleep(2500);
 
@@ -164,16 +154,14 @@ namespace Game.Tests
 			Assert.True(Frames(() => !shown() && RewardsManager.instance.ToShowCount == 1 && PopupManager.PopupCount == 0 && NotificationsPopUpManager.instance.IsShowEnable));
 			foreach (SceneTransitionManager.Scene scene in new[] { SceneTransitionManager.Scene.InventoryScene, SceneTransitionManager.Scene.MapScene })
 			{
-				BasicMenuController.instance.gameObject.SendMessage(((tk2dButton)typeof(BasicMenuController).GetField("_rightButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(BasicMenuController.instance)).messageName);
-				Assert.True(Frames(() => SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive));
+				BasicMenuController.instance.gameObject.SendMessage(Field<tk2dButton>(BasicMenuController.instance, "_rightButton").messageName);
+				Assert.True(Frames(() => In(scene)));
 				Host.Step();
 			}
 			Assert.True(Frames(shown));
 			RankingRewardPopUpController reward = Popup<RankingRewardPopUpController>();
-			Func<string, string> text = (name) => ((tk2dTextMesh)typeof(RankingRewardPopUpController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(reward)).text;
-			Func<string, int, string> texts = (name, i) => ((tk2dTextMesh[])typeof(RankingRewardPopUpController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(reward))[i].text;
-			Assert.Equal("100", text("_foodScore"));
-			Assert.Equal(new[] { UserProfileManager.instance.UserProfile.nickname, friend.nickname }, new[] { texts("_names", 0), texts("_names", 1) });
+			Assert.Equal("100", Field<tk2dTextMesh>(reward, "_foodScore").text);
+			Assert.Equal(new[] { UserProfileManager.instance.UserProfile.nickname, friend.nickname }, Field<tk2dTextMesh[]>(reward, "_names").Take(2).Select(t => t.text));
 		}
 	}
 }

@@ -89,9 +89,7 @@ namespace Game.Tests
 		protected void Saved()
 		{
 			SdkTests.GuestLogin(server, persistent);
-			bool told = false;
-			SessionManager.instance.TutorialDone((r) => told = r.error == null);
-			Assert.True(Frames(() => told));
+			Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.TutorialDone(cb));
 			Directory.CreateDirectory(persistent);
 			File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "keyValue.db"), Path.Combine(persistent, "keyValue.db"));
 			Application.persistentDataPath = persistent;
@@ -150,7 +148,7 @@ namespace Game.Tests
 		protected static void Choose(string level)
 		{
 			MapController map = Find<MapController>();
-			MapLevelInteraction levels = (MapLevelInteraction)typeof(MapController).GetField("_levelInteraction", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
+			MapLevelInteraction levels = Field<MapLevelInteraction>(map, "_levelInteraction");
 			typeof(MapLevelInteraction).GetField("_selectedLevel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels, level);
 			map.CheckLevelSelected();
 		}
@@ -165,13 +163,20 @@ namespace Game.Tests
 			return reply;
 		}
 
-		// A PVP round on the board: the swaps once it plays, then its time runs out and the battle comes.
-		protected static void PlayRound(int swaps)
+		// The level's board, once its round plays.
+		protected static PuzzleManager Board()
 		{
 			PuzzleGameComponent game = null;
 			Assert.True(Frames(() => (game = Find<PuzzleGameComponent>()) != null && game.MgState == PuzzleGameComponent.MiniGameState.Playing));
+			return Find<PuzzleManager>();
+		}
+
+		// A PVP round on the board: the swaps once it plays, then its time runs out and the battle comes.
+		protected static void PlayRound(int swaps)
+		{
+			PuzzleManager board = Board();
 			for (; swaps > 0; swaps--)
-				Swap(Find<PuzzleManager>());
+				Swap(board);
 			Assert.True(Host.RunUntil(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.BattleScene, 120));
 		}
 

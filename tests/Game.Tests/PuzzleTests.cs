@@ -21,25 +21,12 @@ namespace Game.Tests
 		{
 		}
 
-		// The map taking taps again, what it shows on coming home closed as the player closes it.
-		static void Home()
-		{
-			Assert.True(Host.RunUntil(() =>
-			{
-				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting)
-					Close();
-				return SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.MapScene && PopupManager.PopupCount == 0 && !NotificationsPopUpManager.instance.HasNotification && Find<MapLevelInteraction>() != null && Find<MapLevelInteraction>().IsTouchEnabled;
-			}, 60), string.Join(" ", NoticeManager.instance.Count, NarrativeManager.instance.Count, AchievementManager.instance.Count, MatchManager.instance.MatchRequestList.Count, PopupManager.PopupCount, NotificationsPopUpManager.instance.IsShowEnable));
-		}
-
 		// The boss's go: the popup's play button sends LetsButton; the boss's board then plays.
 		static PuzzleManager Boss(string level)
 		{
 			Choose(level);
 			Popup<SelectBossBoostPopUpController>().gameObject.SendMessage("LetsButton");
-			PuzzleGameComponent game = null;
-			Assert.True(Frames(() => (game = Find<PuzzleGameComponent>()) != null && game.MgState == PuzzleGameComponent.MiniGameState.Playing));
-			return Find<PuzzleManager>();
+			return Board();
 		}
 
 		[Fact]
@@ -116,10 +103,8 @@ namespace Game.Tests
 			SelectBoostPopupController boost = Popup<SelectBoostPopupController>();
 			boost.gameObject.SendMessage("LetsButton");
 
-			PuzzleGameComponent game = null;
-			Assert.True(Frames(() => (game = Find<PuzzleGameComponent>()) != null && game.MgState == PuzzleGameComponent.MiniGameState.Playing));
+			PuzzleManager board = Board();
 			Assert.IsType<OfflineBot>(MatchManager.instance.matchEnemy);
-			PuzzleManager board = Find<PuzzleManager>();
 			for (int swaps = 0; swaps < 3; swaps++)
 				Swap(board);
 			Assert.True(Frames(() => board.PiecesMatrix.Cast<PieceBaseBehaviour>().All(p => p != null)));

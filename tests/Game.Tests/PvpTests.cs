@@ -110,9 +110,8 @@ namespace Game.Tests
 					return Opponent();
 				case "item":
 					// The item's button on the board, once the round plays.
-					PVPComponent pvp = null;
-					Assert.True(Frames(() => (pvp = Find<PVPComponent>()) != null && pvp.MgState == PuzzleGameComponent.MiniGameState.Playing));
-					UIPVPItemButton button = Field<UIPVPItemButtonCollection>(pvp, "_buttonCollection").GetButton(0);
+					Board();
+					UIPVPItemButton button = Field<UIPVPItemButtonCollection>(Find<PVPComponent>(), "_buttonCollection").GetButton(0);
 					Assert.True(button.collider.enabled);
 					button.gameObject.SendMessage("OnClick");
 					return "used " + button.Type;

@@ -73,7 +73,7 @@ namespace Game.Tests
 			// The slider's button opens the friend list.
 			BasicMenuController.instance.gameObject.SendMessage("ShowHidePopUp");
 			FriendItemBehaviour row = null;
-			Assert.True(Frames(() => (row = UnityEngine.Object.FindObjectsOfType(typeof(FriendItemBehaviour)).Cast<FriendItemBehaviour>().FirstOrDefault(r => Field<tk2dTextMesh>(r, "_playerNameText").text == name)) != null));
+			Assert.True(Frames(() => (row = Row<FriendItemBehaviour>(name)) != null));
 			Host.Step();
 			Assert.True(Field<GameObject>(row, "_coffeeSend").activeSelf);
 
@@ -87,10 +87,10 @@ namespace Game.Tests
 			Assert.Equal(me, Assert.Single(Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).gifts.Values).fromUserId);
 		}
 
-		// The inbox's rows showing a player's name.
-		static InboxItemBehaviour Request(string name)
+		// A list's row (a friend, a request, a search result) showing a player's name, on screen.
+		static T Row<T>(string name) where T : Component
 		{
-			return UnityEngine.Object.FindObjectsOfType(typeof(InboxItemBehaviour)).Cast<InboxItemBehaviour>().FirstOrDefault(r => r.gameObject.activeInHierarchy && Field<tk2dTextMesh>(r, "_playerNameText").text == name);
+			return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(r => r.gameObject.activeInHierarchy && Field<tk2dTextMesh>(r, "_playerNameText").text == name);
 		}
 
 		[Fact]
@@ -109,10 +109,10 @@ namespace Game.Tests
 			// The slider's inbox button.
 			menu.gameObject.SendMessage("OnInboxButtonPressed");
 			Popup<InboxPopUpController>();
-			Assert.True(Frames(() => Request(acceptedName) != null && Request(declinedName) != null));
-			Tap(Request(acceptedName).AcceptButton);
-			Assert.True(Frames(() => Request(acceptedName) == null && UserProfileManager.instance.UserFriendRequest.Count == 1));
-			Tap(Request(declinedName).DeclineButton);
+			Assert.True(Frames(() => Row<InboxItemBehaviour>(acceptedName) != null && Row<InboxItemBehaviour>(declinedName) != null));
+			Tap(Row<InboxItemBehaviour>(acceptedName).AcceptButton);
+			Assert.True(Frames(() => Row<InboxItemBehaviour>(acceptedName) == null && UserProfileManager.instance.UserFriendRequest.Count == 1));
+			Tap(Row<InboxItemBehaviour>(declinedName).DeclineButton);
 			Assert.True(Frames(() => UserProfileManager.instance.UserFriendRequest.Count == 0));
 			Host.Step();
 			Assert.False(Field<GameObject>(menu, "_mailTopGameObject").activeSelf);
@@ -151,7 +151,7 @@ namespace Game.Tests
 
 			Type(search, name);
 			ItemSearchBehaviour row = null;
-			Assert.True(Frames(() => (row = UnityEngine.Object.FindObjectsOfType(typeof(ItemSearchBehaviour)).Cast<ItemSearchBehaviour>().FirstOrDefault(r => Field<tk2dTextMesh>(r, "_playerNameText").text == name)) != null));
+			Assert.True(Frames(() => (row = Row<ItemSearchBehaviour>(name)) != null));
 			Assert.False(Field<tk2dTextMesh>(search, "_emptyResultText").gameObject.activeSelf);
 			Tap(row.AddButton);
 			string me = UserProfileManager.instance.UserProfile.id;
