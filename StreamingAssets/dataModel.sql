@@ -108,7 +108,7 @@ INSERT INTO map VALUES (2, 'map_2_name', 'map_2_description', 2, 0);
 
 CREATE TABLE zone (id INTEGER PRIMARY KEY, key_name TEXT, key_description TEXT, map_id TEXT, game_level_num INTEGER, start_game_level_id INTEGER, release_zone_id TEXT, release_map_id INTEGER);
 INSERT INTO zone VALUES (101, 'zone_101_name', 'zone_101_description', '1', 5, 10101, '', 0);
-INSERT INTO zone VALUES (201, 'zone_201_name', 'zone_201_description', '2', 1, 20101, '', 0);
+INSERT INTO zone VALUES (201, 'zone_201_name', 'zone_201_description', '2', 2, 20101, '', 0);
 
 -- Level ids are map, zone and level (10101 is map 1, zone 01, level 01). battle_type: 1 PvP,
 -- else the boss kind (2 normal, 21 flood, 41 word).
@@ -118,11 +118,12 @@ INSERT INTO game_level VALUES (10102, 101, 2, 1, 1, '10103', 3, 2, 20, 1, 'metad
 INSERT INTO game_level VALUES (10103, 101, 3, 2, 2, '10104', 3, 3, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
 INSERT INTO game_level VALUES (10104, 101, 4, 21, 2, '10105', 3, 1, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
 INSERT INTO game_level VALUES (10105, 101, 5, 41, 2, '20101', 3, 2, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
-INSERT INTO game_level VALUES (20101, 201, 1, 1, 1, '', 3, 1, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
+INSERT INTO game_level VALUES (20101, 201, 1, 1, 1, '20102', 3, 1, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
+INSERT INTO game_level VALUES (20102, 201, 2, 21, 2, '', 3, 1, 20, 1, 'metadata_game_level_player_rank1', 'metadata_game_level_player_title1');
 
 CREATE TABLE puzzle_level (id INTEGER PRIMARY KEY, existing_probability INTEGER, nonexisting_probability INTEGER, drop_pattern_id INTEGER, score_threshold1 INTEGER, score_threshold2 INTEGER, score_threshold3 INTEGER, time_limit INTEGER);
 INSERT INTO puzzle_level VALUES (1, 50, 50, 1, 1000, 2000, 3000, 60);
-INSERT INTO puzzle_level VALUES (2, 50, 50, 1, 1000, 2000, 3000, 60);
+INSERT INTO puzzle_level VALUES (2, 50, 50, 1, 5000, 25000, 100000, 60);
 
 -- Keyed by the chain or combo number, from 1 up.
 CREATE TABLE puzzle_combo (id INTEGER PRIMARY KEY, combo INTEGER, multiplier REAL);
@@ -133,6 +134,9 @@ CREATE TABLE puzzle_chain_special (id INTEGER PRIMARY KEY, chain INTEGER, multip
 INSERT INTO puzzle_chain_special VALUES (1, 1, 1.0);
 INSERT INTO puzzle_chain_special VALUES (2, 2, 1.5);
 INSERT INTO puzzle_chain_special VALUES (3, 3, 2.0);
+-- Each special set off by a blast is one chain further; a 7x7 board's specials reach at most 50.
+WITH RECURSIVE n(chain) AS (SELECT 4 UNION ALL SELECT chain + 1 FROM n WHERE chain < 50)
+INSERT INTO puzzle_chain_special SELECT chain, chain, (chain + 1) / 2.0 FROM n;
 
 CREATE TABLE puzzle_drop_pattern (id INTEGER PRIMARY KEY, drop_pattern_id TEXT, puzzle_piece_id TEXT, probability REAL);
 INSERT INTO puzzle_drop_pattern VALUES (1, '1', '1', 0.2);
@@ -149,6 +153,7 @@ INSERT INTO boss_shadow VALUES (1, 'boss_1_name', 10103, 'ui_boss_time', 20, 5, 
 
 CREATE TABLE boss_flood (id INTEGER PRIMARY KEY, key_name TEXT, game_level_id INTEGER, rise_rate REAL, rise_rate_update REAL, rise_rate_increase REAL, pause_min_time REAL, pause_max_time REAL, drain_per_piece REAL);
 INSERT INTO boss_flood VALUES (1, 'boss_1_name', 10104, 1.0, 5.0, 0.1, 1.0, 2.0, 0.5);
+INSERT INTO boss_flood VALUES (2, 'boss_1_name', 20102, 1.0, 5.0, 0.1, 1.0, 2.0, 0.5);
 
 CREATE TABLE boss_word (id INTEGER PRIMARY KEY, key_name TEXT, game_level_id INTEGER, word TEXT, min_movements_between_pieces INTEGER, max_movements_between_pieces INTEGER, min_time_to_recycle_pieces REAL, max_time_to_recycle_pieces REAL);
 INSERT INTO boss_word VALUES (1, 'boss_1_name', 10105, 'FOOD', 2, 4, 2.0, 4.0);
@@ -160,7 +165,8 @@ INSERT INTO boss_shop VALUES (21, 'ui_boss_time', 'ui_boss_flood_description', 5
 INSERT INTO boss_shop VALUES (41, 'ui_boss_time', 'ui_boss_word_description', 5, 10, 5, 15, 0, '');
 
 CREATE TABLE enemy_party (id INTEGER PRIMARY KEY, game_level INTEGER, character_id1 INTEGER, character_id2 INTEGER, character_id3 INTEGER, character_id4 INTEGER, character_id5 INTEGER, character_id6 INTEGER, item_id1 INTEGER, item_id1_probability INTEGER, item_id2 INTEGER, item_id2_probability INTEGER, item_id3 INTEGER, item_id3_probability INTEGER, item_interval INTEGER, score_min INTEGER, score_max INTEGER);
-INSERT INTO enemy_party VALUES (1, 1, 1, 3, 2, 4, 5, 1, 101, 30, 102, 30, 103, 30, 10, 500, 1500);
+INSERT INTO enemy_party VALUES (1, 1, 1, 3, 2, 4, 5, 1, 101, 30, 102, 30, 103, 30, 10, 5, 15);
+INSERT INTO enemy_party VALUES (2, 2, 1, 3, 2, 4, 5, 1, 101, 30, 102, 30, 103, 30, 10, 5, 15);
 
 CREATE TABLE gacha (id INTEGER PRIMARY KEY, key_name TEXT, key_description TEXT, key_info TEXT, item_id INTEGER, payment_type INTEGER, price1 INTEGER, price2 INTEGER, num1 INTEGER, num2 INTEGER, opened_at TEXT, close_at TEXT, display_order INTEGER, max_draw_num INTEGER, show_card_rule TEXT, banner_id INTEGER, sr_bonus_banner_id INTEGER, sr_bonus_character_ids INTEGER, sr_bonus_opened_at TEXT, sr_bonus_closed_at TEXT, event_id INTEGER, is_count_down INTEGER, step_up_id INTEGER, step_up_num INTEGER, is_retry INTEGER, is_loop INTEGER);
 INSERT INTO gacha VALUES (1, 'gacha_1_name', 'gacha_1_description', 'gacha_1_info', 0, 4, 300, 0, 1, 0, '', '', 1, 0, '', 0, 0, 0, '', '', 0, 0, 0, 0, 0, 0);

@@ -4,7 +4,7 @@
 // DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns, the first six its team),
 // StartLevels (the levels a new user has reached besides the first; a level id's map is its digits before the last four),
 // GachaCharacters (the ids a gacha draws from, else StartCharacters),
-// BoosterPrice, RankingPeriodSeconds, RankingGiftId; the defaults are the game's development settings.
+// RankingPeriodSeconds, RankingGiftId; the defaults are the game's development settings.
 // The game's own data (StreamingAssets/dataModel.sql, copied beside the server) gives the constants, curves,
 // levels, shop and gifts the answers are computed from, as the client computes them from the same data.
 using System.Security.Cryptography;
@@ -23,6 +23,7 @@ IConfiguration config = app.Configuration;
 config["OAuthKey"] ??= "development-app-key";
 config["OAuthSecret"] ??= "development-app-secret";
 config["EncryptionKey"] ??= "development-app-encryption";
+config["RankingGiftId"] ??= "2";
 World world = new World(config);
 
 app.MapGet("/user/{id}/thumb", (string id) => Results.File(World.BlankPng, "image/png"));
@@ -348,7 +349,7 @@ partial class World
 
 	/// <summary>
 	/// When the ranking week is over, each player's friends ranking is settled: its leader is last
-	/// week's winner, and a leader with friends gets the top three as a reward.
+	/// week's winner, and a leader with friends gets the top three as a reward and the RankingGiftId gift.
 	/// </summary>
 	void CloseRankingWeek()
 	{
@@ -368,6 +369,8 @@ partial class World
 				{
 					u.rankingReward[ranked[i].id] = new JsonObject { ["friendId"] = ranked[i].id, ["nickname"] = ranked[i].nickname, ["score"] = ranked[i].Score(), ["rank"] = i + 1, ["status"] = ranked[i].online ? "ONLINE" : "OFFLINE" };
 				}
+				// The reward the popup shows reaches the leader's gifts, as an achievement's reward does.
+				u.gifts.Add(new Gift { id = NewId(), giftId = config["RankingGiftId"], count = 1 });
 			}
 		}
 	}
@@ -563,8 +566,7 @@ partial class World
 			case "/stats/get":
 			{
 				string type = call["type"];
-				string value = type == "TOTAL_FRIENDS" ? me.friends.Count.ToString() : (me.stats.TryGetValue(type ?? "", out string v) ? v : "0");
-				return Ok(new JsonObject { ["type"] = type, ["value"] = value });
+				return Ok(new JsonObject { ["type"] = type, ["value"] = Stat(me, type).ToString() });
 			}
 			case "/stats/set":
 				me.stats[call["type"]] = call["value"];
@@ -572,16 +574,25 @@ partial class World
 			case "/achievements":
 			{
 				JsonArray list = new JsonArray();
-				foreach (IConfigurationSection a in config.GetSection("Achievements").GetChildren())
+				// The game's achievements: its stat compared with the row's value (GREATERTHAN it, or EQUALS it).
+				using (SqliteCommand query = data.CreateCommand())
 				{
-					int progress = int.TryParse(me.stats.TryGetValue(a["stat"] ?? "", out string v) ? v : "0", out int p) ? p : 0;
-					int outOf = int.Parse(a["outOf"] ?? "1");
-					// Reached for the first time: its reward gift (the gift setting, the game's achievement gift_id) is granted.
-					if (progress >= outOf && a["gift"] != null && me.achievements.Add(a.Key))
+					query.CommandText = "SELECT key, game_stat_key, operation, comparison, gift_id FROM achievement";
+					using (SqliteDataReader a = query.ExecuteReader())
 					{
-						me.gifts.Add(new Gift { id = NewId(), giftId = a["gift"], achievementKey = a.Key, count = 1 });
+						while (a.Read())
+						{
+							string key = a.GetString(0), stat = a.GetString(1);
+							int progress = Stat(me, stat);
+							int outOf = int.Parse(a.GetString(3)) + (a.GetString(2) == "GREATERTHAN" ? 1 : 0);
+							// Reached for the first time: its reward gift (the achievement's gift_id) is granted.
+							if (progress >= outOf && me.achievements.Add(key))
+							{
+								me.gifts.Add(new Gift { id = NewId(), giftId = a.GetInt32(4).ToString(), achievementKey = key, count = 1 });
+							}
+							list.Add(new JsonObject { ["key"] = key, ["gameStatKey"] = stat, ["complete"] = progress >= outOf, ["progress"] = Math.Min(progress, outOf), ["outOf"] = outOf });
+						}
 					}
-					list.Add(new JsonObject { ["key"] = a.Key, ["gameStatKey"] = a["stat"], ["complete"] = progress >= outOf, ["progress"] = Math.Min(progress, outOf), ["outOf"] = outOf });
 				}
 				return Ok(new JsonObject { ["achievementsStats"] = list });
 			}
@@ -703,7 +714,8 @@ partial class World
 			case "/boosters/buy":
 			{
 				string[] ids = call.List("ids");
-				int price = int.Parse(config["BoosterPrice"] ?? "0") * ids.Length;
+				// The shop's price of each boost item, as the boost popup shows and checks it (BOOST_SELECT_SQL).
+				int price = ids.Sum(id => Data("SELECT shop.price FROM item, shop WHERE item.id = shop.item_id AND shop.num = 1 AND item.type = 2 AND item.id = $0", id));
 				if (me.food < price)
 				{
 					return Fail("API", "Not enough food");
@@ -795,14 +807,16 @@ partial class World
 				int score = call.Int("score", 0) * me.team.Take(2).Sum(id => users.Values.SelectMany(u => u.inventory).Where(c => c.id == id).Sum(c => c.power)) + call.Int("bossBonus", 0);
 				int stars = Data("SELECT (score_threshold1 <= $1) + (score_threshold2 <= $1) + (score_threshold3 <= $1) FROM puzzle_level WHERE id = (SELECT puzzle_level_id FROM game_level WHERE id = $0)", levelId, score);
 				bool firstTime = RecordLevel(me, mapId, levelId, stars);
+				// A boss passed (its first star reached) opens the next level.
+				string[] next = stars > 0 ? Open(me, levelId) : null;
 				me.levelScores[levelId] = Math.Max(score, me.levelScores.TryGetValue(levelId, out int best) ? best : 0);
 				me.food += call.Int("food", 0);
 				me.xp += score;
 				JsonObject result = new JsonObject
 				{
 					["isFirstTime"] = firstTime, ["characterId"] = null, ["userCharacterId"] = null,
-					["currentLevelMapId"] = mapId, ["currentLevelId"] = levelId, ["nextLevelMapId"] = mapId,
-					["nextLevelId"] = int.TryParse(levelId, out int l) ? (l + 1).ToString() : levelId, ["LevelUpRewards"] = new JsonArray()
+					["currentLevelMapId"] = mapId, ["currentLevelId"] = levelId, ["nextLevelMapId"] = next?[0],
+					["nextLevelId"] = next?[1], ["LevelUpRewards"] = new JsonArray()
 				};
 				return Ok(result, me);
 			}
@@ -868,7 +882,7 @@ partial class World
 		return null;
 	}
 
-	// Records a played level in the map history, keeping its best score, and makes it the player's current level.
+	// Records a played level in the map history, keeping its best score.
 	static bool RecordLevel(User me, string mapId, string levelId, int score)
 	{
 		if (!me.mapHistory.ContainsKey(mapId))
@@ -877,10 +891,33 @@ partial class World
 		}
 		bool firstTime = !me.mapHistory[mapId].ContainsKey(levelId);
 		me.mapHistory[mapId][levelId] = Math.Max(score, firstTime ? 0 : me.mapHistory[mapId][levelId]);
-		me.mapId = mapId;
-		me.levelId = levelId;
 		me.startedGame = true;
 		return firstTime;
+	}
+
+	// Opens the level's next_game_level_id (on its zone's map) in the history; a level opened for the first time is the
+	// player's reached level. Its map and id, or null at the last level.
+	string[] Open(User me, string levelId)
+	{
+		string next = Data("SELECT CAST(next_game_level_id AS INTEGER) FROM game_level WHERE id = $0", levelId).ToString();
+		if (next == "0")
+		{
+			return null;
+		}
+		string mapId = Data("SELECT map_id FROM zone WHERE id = (SELECT zone_id FROM game_level WHERE id = $0)", next).ToString();
+		if (RecordLevel(me, mapId, next, 0))
+		{
+			me.mapId = mapId;
+			me.levelId = next;
+		}
+		return new[] { mapId, next };
+	}
+
+	// A stat as /stats/get and the achievements read it: the friends counted, the rest as the client set them (or
+	// the server counted them).
+	static int Stat(User me, string type)
+	{
+		return type == "TOTAL_FRIENDS" ? me.friends.Count : int.TryParse(me.stats.TryGetValue(type ?? "", out string v) ? v : "0", out int n) ? n : 0;
 	}
 
 	JsonObject UseItems(User me)

@@ -1,7 +1,9 @@
 // Stands in for the game server's PVP matchmaking and referee, which speak to the players on the realtime service (Relay):
 // two players searching on one level are paired (a player alone, after BotWaitSeconds, with a bot scoring within the
 // level's enemy_party row), each is named to the other on their channel, and when both scores of a round are in each
-// hears the round's result; two round wins end the match, worth the point_* constants. A head-to-head request goes to the friend's channel with the
+// hears the round's result, won as the battle shows it (the score times the power of the side's two creatures of the
+// round); two round wins end the match, worth the point_* constants, counted in the winner's WINS and opening a
+// level's next level to its winner. A head-to-head request goes to the friend's channel with the
 // reference of its match, the accept or reject to the challenger's, and the match starts once both have started it.
 // Messages are {"t": type, "p": payload}: t 1 match, t 2 round result, t 3 request, t 6 accepted, t 7 rejected.
 using System.Text.Json.Nodes;
@@ -17,6 +19,8 @@ partial class Match
 partial class World
 {
 	const string BotId = "bot";
+	// The power of each of the bot's creatures (OfflineBot.InitBotData).
+	const int BotPower = 100;
 	Dictionary<string, int> h2hWins = new Dictionary<string, int>();
 
 	static void Tell(User to, int type, JsonObject payload)
@@ -91,8 +95,11 @@ partial class World
 		{
 			return;
 		}
-		// A tie goes to the player who searched first.
-		string winner = scores[m.players[0]][0] >= scores[m.players[1]][0] ? m.players[0] : m.players[1];
+		// The battle's strength of each side (BattleController.ConfigureMatchData): the score times the power of the
+		// side's two team members of the round (UserProfileManager.GetCharacterOfRound). A tie goes to the player who
+		// searched first.
+		Dictionary<string, int> damage = m.players.ToDictionary(p => p, p => scores[p][0] * (p == BotId ? 2 * BotPower : users[p].team.Skip(2 * (round % 3)).Take(2).Sum(id => users.Values.SelectMany(u => u.inventory).Where(c => c.id == id).Sum(c => c.power))));
+		string winner = damage[m.players[0]] >= damage[m.players[1]] ? m.players[0] : m.players[1];
 		foreach (string p in m.players)
 		{
 			m.wins[p] = (m.wins.TryGetValue(p, out int w) ? w : 0) + (p == winner ? 1 : 0);
@@ -105,6 +112,15 @@ partial class World
 		{
 			h2hWins[winner + "/" + loser] = (h2hWins.TryGetValue(winner + "/" + loser, out int n) ? n : 0) + 1;
 		}
+		if (over && Other(winner) != null)
+		{
+			User u = Other(winner);
+			u.stats["WINS"] = (Stat(u, "WINS") + 1).ToString();
+			if (m.levelId != null)
+			{
+				Open(u, m.levelId);
+			}
+		}
 		foreach (User u in m.players.Select(Other).Where(u => u != null))
 		{
 			string o = m.players.First(p => p != u.id);
@@ -113,7 +129,7 @@ partial class World
 			Tell(u, 2, new JsonObject
 			{
 				["match_id"] = m.id, ["enemyId"] = o, ["isFriend"] = u.friends.Contains(o),
-				["playerScore"] = scores[u.id][0], ["enemyScore"] = scores[o][0], ["playerDamage"] = scores[u.id][0], ["enemyDamage"] = scores[o][0],
+				["playerScore"] = scores[u.id][0], ["enemyScore"] = scores[o][0], ["playerDamage"] = damage[u.id], ["enemyDamage"] = damage[o],
 				["playerLastFood"] = scores[u.id][1], ["enemyLastFood"] = scores[o][1], ["playerTotalFood"] = m.food[u.id],
 				["playerBestScore"] = m.best[u.id], ["enemyBestScore"] = m.best[o],
 				["playerRoundWin"] = m.wins[u.id], ["enemyRoundWin"] = m.wins[o], ["nextRound"] = over ? -1 : round + 1,
