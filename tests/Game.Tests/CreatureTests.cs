@@ -112,10 +112,10 @@ namespace Game.Tests
 		}
 	}
 
-	// A ranking week of two seconds, whose leader with friends gets gift 2.
+	// A ranking week of two seconds.
 	public class RankingServer : GameServerProcess
 	{
-		public RankingServer() : base(new[] { "--RankingPeriodSeconds=2", "--RankingGiftId=2" })
+		public RankingServer() : base(new[] { "--RankingPeriodSeconds=2" })
 		{
 		}
 	}
@@ -126,9 +126,10 @@ namespace Game.Tests
 		{
 		}
 
-		// The player leads a friend when the week closes: the map shows the period's reward, the friends ranked and the gift's food.
+		// The player leads a friend when the week closes: the map shows the period's reward, the friends ranked and the gift's food,
+		// and the gift waits among the player's gifts until claimed.
 		[Fact]
-		public void TheWeeksLeaderSeesItsRankingRewardOnTheMap()
+		public void TheWeeksLeaderSeesItsRankingRewardOnTheMapAndClaimsItsGift()
 		{
 			string leader = SdkTests.GuestLogin(server, persistent).id;
 			UserProfile friend = SdkTests.GuestLogin(server, persistent + "-friend");
@@ -162,6 +163,16 @@ namespace Game.Tests
 			RankingRewardPopUpController reward = Popup<RankingRewardPopUpController>();
 			Assert.Equal("100", Field<tk2dTextMesh>(reward, "_foodScore").text);
 			Assert.Equal(new[] { UserProfileManager.instance.UserProfile.nickname, friend.nickname }, Field<tk2dTextMesh[]>(reward, "_names").Take(2).Select(t => t.text));
+
+			Close();
+			int food = UserProfileManager.instance.UserProfile.foodCount;
+			BasicMenuController.instance.gameObject.SendMessage("OnGiftButtonPressed");
+			GiftPopUpController gifts = Popup<GiftPopUpController>();
+			Assert.NotEmpty(Field<ScrollableList>(gifts, "_giftScrollableList").GetRowInstances());
+			gifts.gameObject.SendMessage("OnAcceptAll");
+			// Claimed: the gift's food for each week the player led (a week of two seconds here).
+			Assert.True(Frames(() => UserProfileManager.instance.UserGift.Count == 0 && UserProfileManager.instance.UserProfile.foodCount > food));
+			Assert.Equal(0, (UserProfileManager.instance.UserProfile.foodCount - food) % 100);
 		}
 	}
 }

@@ -153,6 +153,23 @@ namespace Game.Tests
 			map.CheckLevelSelected();
 		}
 
+		// What the game logs while the player acts, as the start prints it.
+		protected static string Log(Action act)
+		{
+			TextWriter was = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				act();
+			}
+			finally
+			{
+				Console.SetOut(was);
+			}
+			return log.ToString();
+		}
+
 		// The server's answer to one of the session's calls, with no error.
 		protected static T Call<T>(Action<Action<T>> send) where T : ServerUtilities.BaseResponse
 		{

@@ -6,10 +6,11 @@ namespace Game.Tests
 	using Xunit;
 
 	// A team of six, two for each round of a match (UserProfileManager.GetCharacterOfRound), as the puzzle's skills read;
-	// the first map's levels reached, its bosses among them, and the second map's.
+	// the first map's levels reached, its bosses among them (as two won matches reach them: PvpPlayTests wins one), so
+	// that the bosses are played at once; the second map is reached by passing them.
 	public class TeamServer : GameServerProcess
 	{
-		public TeamServer() : base("--StartCharacters=1,2,3,4,5,1", "--StartLevels=10102,10103,10104,10105,20101")
+		public TeamServer() : base("--StartCharacters=1,2,3,4,5,1", "--StartLevels=10102,10103,10104,10105")
 		{
 		}
 	}
@@ -30,35 +31,41 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MapShowsTheReachedLevelsAndTheWorldMapOpensTheSecondMap()
+		public void MapShowsTheReachedLevelsAndTheWorldMapLocksTheSecondMap()
 		{
-			Returning();
+			Assert.DoesNotContain("Exception:", Log(() => Returning()));
 			LevelData[] nodes = Object.FindObjectsOfType(typeof(LevelData)).Cast<LevelData>().ToArray();
 			Assert.Equal(new[] { "10101", "10102", "10103", "10104", "10105" }, nodes.Select(n => n.GetLevelID()).OrderBy(id => id));
 			Assert.Equal("10101:CurrentPosition:PVP 10102:Unlock:PVP 10103:Unlock:Boss 10104:Unlock:Boss 10105:Unlock:Boss", string.Join(" ", nodes.OrderBy(n => n.GetLevelID()).Select(n => n.GetLevelID() + ":" + n.GetLevelState() + ":" + n.GetLevelType())));
+			Choose("10102");
+			Popup<SelectBoostPopupController>();
+			Close();
 
+			Assert.Equal(new[] { CacheManager.worldDm["1"].name, "", "" }, WorldMap().Select(t => t.text));
+		}
+
+		// The world map from the basic menu's button: its first three maps' names (the maps reached are open).
+		static tk2dTextMesh[] WorldMap()
+		{
 			Find<BasicMenuController>().gameObject.SendMessage("OnWorldMapButton");
 			WorldMapController world = null;
 			Assert.True(Frames(() => (world = Find<WorldMapController>()) != null && !SceneTransitionManager.transitionActive));
 			Host.Step();
-			Assert.Equal(new[] { CacheManager.worldDm["1"].name, CacheManager.worldDm["2"].name, "" }, Field<tk2dTextMesh[]>(world, "_textArray").Take(3).Select(t => t.text));
-			Assert.Equal(new[] { false, false, true }, Field<GameObject[]>(world, "_lockArray").Take(3).Select(l => l.activeSelf));
-
-			world.gameObject.SendMessage("OnClickMap2");
-			Home();
-			Assert.Equal(new[] { "20101" }, Object.FindObjectsOfType(typeof(VisualLevelBehaviour)).Select(o => ((VisualLevelBehaviour)o).GameLevelID));
-			Choose("20101");
-			Popup<SelectBoostPopupController>();
+			Assert.Equal(Field<tk2dTextMesh[]>(world, "_textArray").Take(3).Select(t => t.text == ""), Field<GameObject[]>(world, "_lockArray").Take(3).Select(l => l.activeSelf));
+			return Field<tk2dTextMesh[]>(world, "_textArray").Take(3).ToArray();
 		}
 
 		[Fact]
-		public void TimedAndFloodBossesArePlayedToTheirResults()
+		public void BossesArePlayedToTheirResultsAndPassingThemOpensTheSecondMap()
 		{
 			Returning();
-			foreach (string level in new[] { "10103", "10104" })
+			foreach (string level in new[] { "10103", "10104", "10105" })
 			{
+				// Swaps until the battle score reaches the first star, which passes the boss.
 				PuzzleManager board = Boss(level);
-				Swap(board);
+				PuzzleGameComponent game = Find<PuzzleGameComponent>();
+				while (game.BattleScore < CacheManager.puzzleLevelDM[CacheManager.gameLevelDM[level].puzzleLevelId.ToString()].scoreThreshold_1)
+					Swap(board);
 
 				// The time runs out (or the flood rises): the score goes to the server, the results show it with its stars.
 				Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
@@ -67,6 +74,8 @@ namespace Game.Tests
 				Assert.True(shown.score > 0);
 				Assert.Equal(shown.score.ToString(), Field<tk2dTextMesh>(Field<UIScore>(results, "_score"), "_text").text);
 				int stars = shown.thresholds.Count(t => shown.score >= t);
+				// The first star is passed, the thresholds of the boss score's scale leave the others to a better round.
+				Assert.InRange(stars, 1, 2);
 				Assert.Equal(stars, Field<System.Collections.Generic.List<GameObject>>(results, "_stars").Count(s => s.activeSelf));
 				Assert.Equal(shown.result == BossResultsPopupController.Result.Lose, Field<GameObject>(results, "_buyMoreTimeButton").activeSelf);
 				Assert.Equal(stars, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory[level].score);
@@ -74,6 +83,20 @@ namespace Game.Tests
 				results.gameObject.SendMessage("OnMapButton");
 				Home();
 			}
+
+			// The last boss passed, the second map is the player's: it opens on the world map at its first level, the
+			// flood boss after it locked.
+			Assert.Equal(new[] { "2", "20101" }, new[] { UserProfileManager.instance.UserProfile.mapLevelState.mapId, UserProfileManager.instance.UserProfile.mapLevelState.levelId });
+			Assert.Equal(CacheManager.worldDm["2"].name, WorldMap()[1].text);
+			Assert.DoesNotContain("Exception:", Log(() =>
+			{
+				Find<WorldMapController>().gameObject.SendMessage("OnClickMap2");
+				Home();
+			}));
+			LevelData[] nodes = Object.FindObjectsOfType(typeof(LevelData)).Cast<LevelData>().ToArray();
+			Assert.Equal("20101:CurrentPosition:PVP 20102:Lock:Boss", string.Join(" ", nodes.OrderBy(n => n.GetLevelID()).Select(n => n.GetLevelID() + ":" + n.GetLevelState() + ":" + n.GetLevelType())));
+			Choose("20101");
+			Popup<SelectBoostPopupController>();
 		}
 
 		[Fact]

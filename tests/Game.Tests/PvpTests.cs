@@ -173,7 +173,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void APlayerAloneIsPairedWithABotAndPlaysTheMatchToItsResult()
+		public void APlayerAloneIsPairedWithABotWinsTheMatchByItsRoundsAndReachesTheNextLevel()
 		{
 			Returning();
 			Choose("10101");
@@ -182,13 +182,16 @@ namespace Game.Tests
 			Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
 			Assert.IsType<OfflineBot>(MatchManager.instance.matchEnemy);
 
-			// Each round: the puzzle's time runs out (the player scores nothing), then the creatures fight it out.
+			// Each round: the player's swaps until the puzzle's time runs out (six outscore the bot's enemy_party range,
+			// none lose to it), then the creatures fight it out as the round was decided.
+			int[] swaps = { 6, 0, 6 };
+			int[] won = { 0, 0 };
 			int rounds = 0;
 			ResultsPopupController results = null;
 			while (results == null)
 			{
-				Assert.True(Host.RunUntil(() => In(SceneTransitionManager.Scene.BattleScene), 120));
-				rounds++;
+				PlayRound(swaps[rounds]);
+				won[swaps[rounds++] > 0 ? 0 : 1]++;
 				int[] marks = null;
 				Assert.True(Frames(() =>
 				{
@@ -197,10 +200,18 @@ namespace Game.Tests
 						marks = new[] { Marks(battle, "_playerManager"), Marks(battle, "_enemyManager") };
 					return (results = Find<ResultsPopupController>()) != null || In(SceneTransitionManager.Scene.PuzzleGameScene);
 				}));
-				Assert.Equal(new[] { 0, rounds }, marks);
+				Assert.Equal(won, marks);
 			}
-			Assert.Equal(2, rounds);
-			Assert.Equal("_loseHeader", Outcome());
+			Assert.Equal(3, rounds);
+			Assert.Equal("_winHeader", Outcome());
+
+			// Home, the won level's next one is the player's; a lone player there meets the bot too.
+			Close();
+			Home();
+			Assert.Equal("10102", UserProfileManager.instance.UserProfile.mapLevelState.levelId);
+			Choose("10102");
+			Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
+			Assert.True(Frames(() => MatchManager.instance.matchEnemy is OfflineBot && In(SceneTransitionManager.Scene.PuzzleGameScene)));
 		}
 
 		[Fact]

@@ -30,7 +30,7 @@ namespace Game.Tests
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
 			url = "http://127.0.0.1:" + port;
-			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1,3,1,3,1,3,2 --BoosterPrice=50 --Notices:0:title=Welcome --Achievements:first_win:stat=WINS --Achievements:first_win:gift=2 " + string.Join(" ", settings));
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1,3,1,3,1,3,2 --Notices:0:title=Welcome " + string.Join(" ", settings));
 			start.WorkingDirectory = AppContext.BaseDirectory;
 			start.RedirectStandardOutput = true;
 			process = Process.Start(start);
@@ -200,15 +200,17 @@ namespace Game.Tests
 		public void BossScoreIsRecordedAndPvpSpendsBoughtBoosters()
 		{
 			Login("scores");
-			BossResponse first = Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 10, 10, 0, 60, 0f, true, cb));
+			BossResponse first = Call<BossResponse>((cb) => SessionManager.instance.SendBossScore("1", "10103", 150, 10, 0, 60, 0f, true, cb));
 			Assert.True(first.isFirstTime);
-			Assert.Equal("10104", first.nextLevelId);
+			// Passed: the data's next level opens.
+			Assert.Equal(new[] { "1", "10104" }, new[] { first.nextLevelMapId, first.nextLevelId });
 			// The history keeps the stars, the thresholds the battle score (score times the power of the team's first two, 100 each) reached.
 			Assert.Equal(2, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory["10103"].score);
 
 			int food = UserProfileManager.instance.UserProfile.foodCount;
 			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.BuySingleBooster(new List<string> { "157" }, cb)).error);
-			Assert.Equal(food - 50, UserProfileManager.instance.UserProfile.foodCount);
+			// At the shop's price, which the boost popup shows.
+			Assert.Equal(food - CacheManager.boostItemDM["157"].price, UserProfileManager.instance.UserProfile.foodCount);
 			PvpResponse pvp = Call<PvpResponse>((cb) => SessionManager.instance.StartPvp("1", "10101", cb));
 			Assert.Equal(0, pvp.itemQuantity["157"]);
 		}

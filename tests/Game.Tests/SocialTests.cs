@@ -161,7 +161,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AchievementsShowTheirProgressAndAReachedOneIsAnnounced()
+		public void AchievementsShowTheirProgressAndOneReachedByAWonMatchIsAnnounced()
 		{
 			Returning(home: false);
 			Home();
@@ -172,8 +172,15 @@ namespace Game.Tests
 			Assert.Equal("0/1", Field<tk2dTextMesh>(row, "_completedText").text);
 			list.OnBackButton();
 
-			// A win told to the server, as a round's end does; the gifts' next poll brings the achievement's gift.
-			SessionManager.instance.SetUserStat("WINS", "1");
+			// A match won against the bot (six swaps a round outscore it), home again; the gifts' next poll brings the
+			// achievement's gift.
+			Choose("10101");
+			Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
+			do
+				PlayRound(6);
+			while (AfterBattle() == null);
+			Assert.Equal("_winHeader", Outcome());
+			Close();
 			Func<AchievementNotificationPopUpController> shown = () => (AchievementNotificationPopUpController)UnityEngine.Object.FindObjectOfType(typeof(AchievementNotificationPopUpController));
 			Time.timeScale = 20;
 			Host.RunUntil(() => shown() != null, 125);
