@@ -193,14 +193,22 @@ namespace Game.Tests
 				PlayRound(swaps[rounds]);
 				won[swaps[rounds++] > 0 ? 0 : 1]++;
 				int[] marks = null;
+				bool? fightWon = null;
 				Assert.True(Frames(() =>
 				{
 					BattleController battle = Find<BattleController>();
 					if (battle != null)
+					{
 						marks = new[] { Marks(battle, "_playerManager"), Marks(battle, "_enemyManager") };
+						BattleManager fight = Field<BattleManager>(battle, "_battleManager");
+						if (fight.State == BattleManager.BattleState.Finish)
+							fightWon = fight.PlayerEnergy.Sum() > fight.EnemyEnergy.Sum();
+					}
 					return (results = Find<ResultsPopupController>()) != null || In(SceneTransitionManager.Scene.PuzzleGameScene);
 				}));
 				Assert.Equal(won, marks);
+				// The creatures left standing are the round winner's.
+				Assert.Equal(swaps[rounds - 1] > 0, fightWon);
 			}
 			Assert.Equal(3, rounds);
 			Assert.Equal("_winHeader", Outcome());
