@@ -340,6 +340,10 @@ public class SelectBoostPopupController : PopupController
 				{
 					Singleton<MatchManager>.instance.RemovePvpItemToCurrentList(kvp.Key);
 				}
+				else if(Singleton<MatchManager>.instance.CanAddPvpItem(kvp.Key))
+				{
+					Singleton<MatchManager>.instance.AddPvpItemToCurrentList(kvp.Key);
+				}
 			}
 
 			StartCoroutine(LetsButtonCallbackCoroutine());
@@ -426,6 +430,10 @@ public class SelectBoostPopupController : PopupController
 				if(kvp.Value == 0)
 				{
 					Singleton<MatchManager>.instance.RemovePvpItemToCurrentList(kvp.Key);
+				}
+				else if(Singleton<MatchManager>.instance.CanAddPvpItem(kvp.Key))
+				{
+					Singleton<MatchManager>.instance.AddPvpItemToCurrentList(kvp.Key);
 				}
 			}
 			

@@ -775,6 +775,10 @@ partial class World
 			{
 				JsonNode info = JsonNode.Parse(call.body);
 				JsonNode p = info["p"];
+				foreach (string id in p["used_items"].AsArray().Select(i => (string)i).Where(me.items.ContainsKey))
+				{
+					me.items[id] = Math.Max(me.items[id] - 1, 0);
+				}
 				if (matches.TryGetValue((string)p["match_id"] ?? "", out Match m))
 				{
 					if (m.levelId != null)
@@ -883,12 +887,17 @@ partial class World
 		return firstTime;
 	}
 
+	// The match start's item counts, after it takes the boosters bought for it (item type 2, BuySingleBooster's); a PVP
+	// item is spent as a round's score says it was used (/pvp/result's used_items).
 	JsonObject UseItems(User me)
 	{
 		JsonObject quantities = new JsonObject();
 		foreach (string id in me.items.Keys.ToList())
 		{
-			me.items[id] = Math.Max(me.items[id] - 1, 0);
+			if (Data("SELECT type FROM item WHERE id = $0", id) == 2)
+			{
+				me.items[id] = Math.Max(me.items[id] - 1, 0);
+			}
 			quantities[id] = me.items[id];
 		}
 		return new JsonObject { ["itemQuantity"] = quantities };
