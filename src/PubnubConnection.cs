@@ -108,6 +108,8 @@ public class PubnubConnection : Singleton<PubnubConnection>
 			match.state = MatchManager.State.inBattle;
 			break;
 		case H2H_REQUEST:
+			// A new request from the player already held (their rematch, after the match) replaces the old entry.
+			match.DeleteH2HChallenger((string)payload["playerFromId"]);
 			match.AddH2HChallenger(JsonMapper.ToObject<MatchRequestPayload>(payload.ToJson()));
 			break;
 		case H2H_ACCEPT:
