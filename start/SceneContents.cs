@@ -20,6 +20,9 @@ public static class SceneContents
 		// A puzzle piece: the piece and its movement, which moves it on its own (its graphic, sprite animator and
 		// animations come from the piece's references; PuzzleFeedback's effect prefabs from the lookups on them).
 		{ "PuzzleManager._piecePrefab", go => { go.AddComponent<PieceBaseBehaviour>(); go.AddComponent<PieceMovementBehaviour>(); } },
+		// The single score effect: its script, whose Start (the chain colours that Play reads) runs while the feedback's
+		// pool starts each copy.
+		{ "PuzzleFeedback._singleScoreFxPrefab", go => go.AddComponent<SingleScoreFx>() },
 		// The basic menu: the buttons whose messageName it sets per scene (ShopButtonFunction, InventoryButton...) send
 		// it to the menu itself; its friend list as below.
 		{ "BasicMenuController", go => { foreach (string b in new[] { "_topLeftButton", "_topRighttButton", "_leftButton", "_rightButton", "_floatingButton" }) Get<UIButton>(go.GetComponent<BasicMenuController>(), b).targetObject = go; List(go.GetComponent<BasicMenuController>(), "_friendPageableList", 100, Screen.height / 2f); } },
