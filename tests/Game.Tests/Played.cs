@@ -144,6 +144,12 @@ namespace Game.Tests
 			return SceneTransitionManager.CurrentScene == scene && !SceneTransitionManager.transitionActive;
 		}
 
+		// A list's row (a friend, a request, a search result) showing a player's name, on screen.
+		protected static T Row<T>(string name) where T : Component
+		{
+			return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(r => r.gameObject.activeInHierarchy && Field<tk2dTextMesh>(r, "_playerNameText").text == name);
+		}
+
 		// What a level node's tap calls: MapLevelInteraction notes the node's level and asks the map.
 		protected static void Choose(string level)
 		{

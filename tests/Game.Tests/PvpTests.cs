@@ -49,6 +49,15 @@ namespace Game.Tests
 			return Read();
 		}
 
+		// The answer, while this process's own player plays on (what it sends may still be on its way).
+		public string AskWhilePlaying(string command)
+		{
+			Send(command);
+			System.Threading.Tasks.Task<string> answer = System.Threading.Tasks.Task.Run(() => Read());
+			Assert.True(GameServerProcess.Frames(() => answer.IsCompleted, 20));
+			return answer.Result;
+		}
+
 		public void Dispose()
 		{
 			process.StandardInput.Close();
@@ -92,39 +101,45 @@ namespace Game.Tests
 					Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(argument, cb));
 					break;
 				case "buy":
-					// The shop's first item (ColourBlindness, 101), tapped twice: the match's start takes one.
+					// The shop's first two items (ColourBlindness, 101, and 102), one each.
 					Tap(Field<UIButton>(BasicMenuController.instance, "_leftButton"));
 					ShopPopUpController shop = Popup<ShopPopUpController>();
 					shop.gameObject.SendMessage("ItemButton");
 					Host.RunUntil(() => false, 1);
-					ShopPvpItemBehaviour item = Field<ScrollableList>(shop, "_itemScrollableList").GetRowInstances()[0].GetComponent<ShopPvpItemBehaviour>();
-					Tap(item);
-					Tap(item);
+					foreach (Transform row in Field<ScrollableList>(shop, "_itemScrollableList").GetRowInstances().Take(2))
+						Tap(row.GetComponent<ShopPvpItemBehaviour>());
 					Close();
 					return "food " + UserProfileManager.instance.UserProfile.foodCount;
 				case "search":
-					// The item's choice for the match (the boost popup has no row that makes it: MatchManager's call).
 					Choose(argument);
-					MatchManager.instance.AddPvpItemToCurrentList("101");
 					Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
 					return Opponent();
 				case "item":
-					// The item's button on the board, once the round plays.
+					// The first of the items the board shows, once the round plays.
 					Board();
-					UIPVPItemButton button = Field<UIPVPItemButtonCollection>(Find<PVPComponent>(), "_buttonCollection").GetButton(0);
+					UIPVPItemButtonCollection items = Field<UIPVPItemButtonCollection>(Find<PVPComponent>(), "_buttonCollection");
+					UIPVPItemButton button = items.GetButton(0);
 					Assert.True(button.collider.enabled);
 					button.gameObject.SendMessage("OnClick");
-					return "used " + button.Type;
+					return "used " + button.Type + " of " + string.Join(" ", Enumerable.Range(0, items.Count).Select(i => items.GetButton(i).Type).Where(t => t != PVPItemBase.ItemType.None));
 				case "round":
 					PlayRound(int.Parse(argument));
 					ResultsPopupController results = AfterBattle();
 					string wins = "round " + MatchManager.instance.playerRoundWin + " " + MatchManager.instance.enemyRoundWin;
-					if (results == null)
-						return wins;
-					// The match's results, read and closed.
-					wins += " " + Outcome();
+					// The match's results as read.
+					return results == null ? wins : wins + " " + Outcome();
+				case "close":
+					// The results closed, home on the map.
 					Close();
-					return wins;
+					Home();
+					break;
+				case "rematch":
+					// The results' rematch, once the other's own is heard ("rematch heard"), then the boost popup's go.
+					if (argument != null)
+						Assert.True(Frames(() => MatchManager.instance.h2hState == MatchManager.H2HState.GotRequest));
+					Find<ResultsPopupController>().gameObject.SendMessage("OnRematchButton");
+					Popup<SelectBoostPopupController>().gameObject.SendMessage("OnLetsH2HButton");
+					return Opponent();
 				case "await-challenge":
 					return "challenged by " + Field<tk2dTextMesh>(Popup<HeadToHeadChallengeController>(), "_enemyName").text;
 				case "accept":
@@ -133,7 +148,9 @@ namespace Game.Tests
 					Popup<SelectBoostPopupController>().gameObject.SendMessage("OnLetsH2HButton");
 					return Opponent();
 				case "reject":
+					// The challenge popup's dismiss, until it has closed.
 					Find<HeadToHeadChallengeController>().gameObject.SendMessage("OnDismissButton");
+					Assert.True(Frames(() => Find<HeadToHeadChallengeController>() == null));
 					break;
 				}
 				return "ok";
@@ -244,8 +261,8 @@ namespace Game.Tests
 				Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_opponentName").text == other.nickname));
 				Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
 
-				// The other's item, tapped on its board, lands on this one.
-				Assert.Equal("used ColourBlindness", other.Ask("item"));
+				// The other's items show on its board; the first, tapped there, lands on this one.
+				Assert.Equal("used ColourBlindness of ColourBlindness 102", other.Ask("item"));
 				PrankItemsHandler pranks = Find<PrankItemsHandler>();
 				Assert.True(Frames(() => pranks.GetCurrentEffect() == PVPItemBase.ItemType.ColourBlindness));
 
@@ -262,21 +279,53 @@ namespace Game.Tests
 					Assert.Equal(theirs[round], other.Read());
 				}
 				Assert.Equal("_winHeader", Outcome());
+
+				// Only the item used is spent: the other's next match (with a bot) shows the other alone.
+				other.Ask("close");
+				Assert.Equal("enemy Bot", other.Ask("search 10101"));
+				Assert.Equal("used 102 of 102", other.Ask("item"));
 			}
 		}
 
-		// What the friend list's challenge button calls (BasicMenuController, with the friend's id and name), until the
+		// The friend row's challenge button on the friend list (BasicMenuController.ChallengeFriendCallBack), until the
 		// server has answered the request (the friend is then held as the challenger).
 		static HeadToHeadChallengeController Challenge(SecondPlayer friend)
 		{
-			H2HManager.instance.ShowH2HToChallengeOpponent(friend.id, friend.nickname);
+			BasicMenuController.instance.gameObject.SendMessage("ShowHidePopUp");
+			FriendItemBehaviour row = null;
+			Assert.True(Frames(() => (row = Row<FriendItemBehaviour>(friend.nickname)) != null));
+			Tap(row.ChallengeFriendButton);
 			HeadToHeadChallengeController popup = Popup<HeadToHeadChallengeController>();
 			Assert.True(Frames(() => MatchManager.instance.MatchRequestList.Count > 0));
 			return popup;
 		}
 
+		// The boost popup's go: the match found on both sides, each named to the other.
+		static void Go(SecondPlayer friend, string me)
+		{
+			Popup<SelectBoostPopupController>().gameObject.SendMessage("OnLetsH2HButton");
+			SearchingOpponentPopupController search = Popup<SearchingOpponentPopupController>();
+			Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_opponentName").text == friend.nickname));
+			Assert.Equal("enemy " + me, friend.Read());
+		}
+
+		// The friend's swaps win both rounds; the results stay up on both sides.
+		static void FriendWins(SecondPlayer friend)
+		{
+			string[] theirs = { "round 1 0", "round 2 0 _winHeader" };
+			ResultsPopupController results = null;
+			for (int round = 0; results == null; round++)
+			{
+				PlayRound(0);
+				friend.Send("round 3");
+				results = AfterBattle();
+				Assert.Equal(theirs[round], friend.Read());
+			}
+			Assert.Equal("_loseHeader", Outcome());
+		}
+
 		[Fact]
-		public void AFriendChallengedFromTheMapAcceptsAndBothPlayThenRejectsTheNextChallenge()
+		public void AFriendChallengedFromTheListRejectsThenAcceptsTheTryAgainAndEitherPlayersRematchPlays()
 		{
 			using (SecondPlayer friend = new SecondPlayer(server.url))
 			{
@@ -285,31 +334,28 @@ namespace Game.Tests
 				friend.Ask("befriend " + me.id);
 				Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(friend.id, cb));
 
-				Challenge(friend);
+				// Rejected, as the challenge popup says; the rejection's try again challenges once more.
+				HeadToHeadChallengeController challenge = Challenge(friend);
 				Assert.Equal("challenged by " + me.nickname, friend.Ask("await-challenge"));
-				friend.Send("accept");
-				Popup<SelectBoostPopupController>().gameObject.SendMessage("OnLetsH2HButton");
-				SearchingOpponentPopupController search = Popup<SearchingOpponentPopupController>();
-				Assert.True(Frames(() => Field<tk2dTextMesh>(search, "_opponentName").text == friend.nickname));
-				Assert.Equal("enemy " + me.nickname, friend.Read());
-
-				// The friend's swaps win both rounds.
-				string[] theirs = { "round 1 0", "round 2 0 _winHeader" };
-				ResultsPopupController results = null;
-				for (int round = 0; results == null; round++)
-				{
-					PlayRound(0);
-					friend.Send("round 3");
-					results = AfterBattle();
-					Assert.Equal(theirs[round], friend.Read());
-				}
-				Assert.Equal("_loseHeader", Outcome());
-
-				Close();
-				HeadToHeadChallengeController again = Challenge(friend);
-				friend.Ask("await-challenge");
 				friend.Ask("reject");
-				Assert.True(Frames(() => Field<tk2dTextMesh>(again, "_descriptionText").text == LocalizationManager.instance.Get("ui_h2hbattle_rejected")));
+				Assert.True(Frames(() => Field<tk2dTextMesh>(challenge, "_descriptionText").text == LocalizationManager.instance.Get("ui_h2hbattle_rejected")));
+				Popup<PopupController>().OnRightButton();
+				Assert.Equal("challenged by " + me.nickname, friend.AskWhilePlaying("await-challenge"));
+				friend.Send("accept");
+				Go(friend, me.nickname);
+				FriendWins(friend);
+
+				// The friend's rematch from its results, heard here; this player's rematch then plays it.
+				friend.Send("rematch");
+				Assert.True(Frames(() => MatchManager.instance.h2hState == MatchManager.H2HState.GotRequest));
+				Find<ResultsPopupController>().gameObject.SendMessage("OnRematchButton");
+				Go(friend, me.nickname);
+				FriendWins(friend);
+
+				// This player's rematch first, which the friend's rematch then plays.
+				friend.Send("rematch heard");
+				Find<ResultsPopupController>().gameObject.SendMessage("OnRematchButton");
+				Go(friend, me.nickname);
 			}
 		}
 	}

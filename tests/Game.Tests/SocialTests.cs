@@ -87,12 +87,6 @@ namespace Game.Tests
 			Assert.Equal(me, Assert.Single(Call<GiftResponse>((cb) => SessionManager.instance.GetMyGifts(cb)).gifts.Values).fromUserId);
 		}
 
-		// A list's row (a friend, a request, a search result) showing a player's name, on screen.
-		static T Row<T>(string name) where T : Component
-		{
-			return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(r => r.gameObject.activeInHierarchy && Field<tk2dTextMesh>(r, "_playerNameText").text == name);
-		}
-
 		[Fact]
 		public void InboxListsRequestsWithABadgeAndAcceptsOneAndDeclinesTheOther()
 		{
