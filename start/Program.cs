@@ -54,13 +54,27 @@ public static class Start
 		Host.Contents = SceneContents.Of;
 	}
 
-	// The paths pointed at this machine (the persistent folder made when missing), then the first level loaded.
+	// The paths pointed at this machine (the persistent folder made when missing) and the folder's device id, then the
+	// first level loaded.
 	public static void Load(string persistent, string level)
 	{
 		Directory.CreateDirectory(persistent);
 		Application.persistentDataPath = persistent;
+		SystemInfo.deviceUniqueIdentifier = Device(persistent);
 		Application.streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		Application.LoadLevel(level);
+	}
+
+	// The folder is the device: its id is made on the first run and kept in the folder, as a device keeps its own.
+	public static string Device(string persistent)
+	{
+		string file = Path.Combine(persistent, "device-id");
+		if (!File.Exists(file))
+		{
+			Directory.CreateDirectory(persistent);
+			File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+		}
+		return File.ReadAllText(file);
 	}
 
 	// The scene's controller, by the level's name: ShopPopUpScene is held by ShopPopUpController, and so on.

@@ -130,10 +130,10 @@ namespace Game.Tests
 		[Fact]
 		public void TheWeeksLeaderSeesItsRankingRewardOnTheMap()
 		{
-			string leader = SdkTests.GuestLogin(server, persistent).id;
+			string leader = SdkTests.GuestLogin(server, ThisDevice).id;
 			UserProfile friend = SdkTests.GuestLogin(server, persistent + "-friend");
 			Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(leader, cb));
-			SdkTests.GuestLogin(server, persistent);
+			SdkTests.GuestLogin(server, ThisDevice);
 			Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(friend.id, cb));
 			MobageTools.MobageHelper.Instance.Logout();
 			System.Threading.Thread.Sleep(2500);

@@ -115,11 +115,11 @@ namespace Game.Tests
 		[Fact]
 		public void AFriendsCoffeeGiftIsListedAndClaimedIntoTheStamina()
 		{
-			string me = Login(persistent);
+			string me = Login(ThisDevice);
 			string other = Login(persistent + "-friend");
 			string nickname = UserProfileManager.instance.UserProfile.nickname;
 			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
-			Login(persistent);
+			Login(ThisDevice);
 			Call<BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(other, cb));
 			Login(persistent + "-friend");
 			Call<BaseResponse>((cb) => SessionManager.instance.SendGift(me, "9999", cb));

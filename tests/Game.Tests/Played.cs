@@ -22,7 +22,6 @@ namespace Game.Tests
 		{
 			this.server = server;
 			Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, server.url);
-			SystemInfo.deviceUniqueIdentifier = persistent;
 		}
 
 		public void Dispose()
@@ -46,13 +45,21 @@ namespace Game.Tests
 			return exit;
 		}
 
-		// The returning player's launch: the router takes the player home to the map. With home, the player closes what
+		// The id the start keeps for this folder's device, which the server knows the player by.
+		protected string ThisDevice
+		{
+			get { return global::Start.Device(persistent); }
+		}
+
+		// The returning player's launch: the router takes the player home to the map, signed in as the same server
+		// user as the device's saved one. With home, the player closes what
 		// the map shows first (notices, narrative, rewards) and the map's sequence runs to its end, the map taking taps.
 		protected void Returning(bool home = true)
 		{
-			Saved();
+			string user = Saved();
 			Assert.Equal(0, Start());
 			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
+			Assert.Equal(user, UserProfileManager.instance.UserProfile.id);
 			if (home)
 				Home();
 		}
@@ -85,16 +92,18 @@ namespace Game.Tests
 			return seen;
 		}
 
-		// What a returning player's device and the server hold: the tutorial done on both, the device's SDK signed in.
-		protected void Saved()
+		// What a returning player's device and the server hold: the tutorial done on both, the device's SDK signed in; the
+		// server user's id.
+		protected string Saved()
 		{
-			SdkTests.GuestLogin(server, persistent);
+			string user = SdkTests.GuestLogin(server, ThisDevice).id;
 			Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.TutorialDone(cb));
 			Directory.CreateDirectory(persistent);
 			File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "keyValue.db"), Path.Combine(persistent, "keyValue.db"));
 			Application.persistentDataPath = persistent;
 			KeyValueStorage.Init();
 			KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL).SetValue<string>("CURRENT_STEP", "_END");
+			return user;
 		}
 
 		// The top popup closed as its close button does: the button sends OnDismissButton to a popup that has it (a

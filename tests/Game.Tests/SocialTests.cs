@@ -63,7 +63,7 @@ namespace Game.Tests
 		public void FriendsAreListedOnTheMenuAndGetOneCoffeeADay()
 		{
 			string friend = Other("-b");
-			string me = SdkTests.GuestLogin(server, persistent).id;
+			string me = SdkTests.GuestLogin(server, ThisDevice).id;
 			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(friend, cb));
 			Other("-b");
 			Call<BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(me, cb));
@@ -96,7 +96,7 @@ namespace Game.Tests
 		[Fact]
 		public void InboxListsRequestsWithABadgeAndAcceptsOneAndDeclinesTheOther()
 		{
-			string me = SdkTests.GuestLogin(server, persistent).id;
+			string me = SdkTests.GuestLogin(server, ThisDevice).id;
 			string accepted = Other("-b"), acceptedName = UserProfileManager.instance.UserProfile.nickname;
 			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
 			Other("-c");
