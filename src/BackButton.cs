@@ -34,10 +34,12 @@ public class BackButton : MonoBehaviour
         }
         else
         {
-            // With nothing to go back to (the first scene), Back asks to quit.
+            // With nothing to go back to (the first scene) and no popup open (the popup reads the key
+            // itself), Back asks to quit.
             if (!SceneTransitionManager.PopScene())
             {
-                ConfirmQuitApplication();
+                if (PopupManager.CurrentPopupDM == null)
+                    ConfirmQuitApplication();
             }
         }
     }

@@ -43,10 +43,11 @@ public class SceneController : MonoBehaviour
 	{
 	}
 
-	// As BackButton: with nothing to go back to (the first scene), Back asks to quit.
+	// As BackButton: with nothing to go back to (the first scene) and no popup open (the popup reads the key itself),
+	// Back asks to quit.
 	public virtual void OnBackButton()
 	{
-		if (!SceneTransitionManager.PopScene())
+		if (!SceneTransitionManager.PopScene() && PopupManager.CurrentPopupDM == null)
 		{
 			BackButton.ConfirmQuitApplication();
 		}

@@ -47,15 +47,28 @@ namespace Game.Tests
 			Assert.True(KeyValueStorage.Instance(KeyValueStorage.Storage.USER_PROFILE).GetValue<bool>("push_notification"));
 		}
 
-		[Fact]
-		public void BackAtTheFirstSceneAsksToQuitAndQuits()
+		// The Escape key, then the frames of the back key's pause between two presses.
+		static void Escape()
 		{
-			Returning();
-			Assert.Equal(AppConfig.defaultScene, SceneTransitionManager.CurrentScene);
-			// The Escape key on the map.
 			Host.SetKey(KeyCode.Escape, true);
 			Host.Step();
 			Host.SetKey(KeyCode.Escape, false);
+			Host.RunUntil(() => false, 1);
+		}
+
+		[Fact]
+		public void BackAtTheFirstSceneClosesAPopupThenAsksToQuitAndQuits()
+		{
+			Returning();
+			Assert.Equal(AppConfig.defaultScene, SceneTransitionManager.CurrentScene);
+			// The settings popup (the menu's button) over the map, once it takes input: Escape closes it, and asks nothing.
+			BasicMenuController.instance.gameObject.SendMessage(Field<UIButton>(BasicMenuController.instance, "_topLeftButton").messageName);
+			Popup<SettingsPopUpController>();
+			Assert.True(Frames(() => !UIBlocker.IsBlockingInput()));
+			Escape();
+			Assert.Null(PopupManager.CurrentPopupDM);
+			// The Escape key on the map with nothing open.
+			Escape();
 			PopupController confirm = Popup<PopupController>();
 			Assert.False(Application.quitRequested);
 			confirm.OnRightButton();
