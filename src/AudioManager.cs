@@ -1,10 +1,13 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
 /// Keeps the music, the looping effects and the volumes. Sound output is a device this build does
 /// not have, so nothing is heard: a one-shot effect leaves nothing behind, music and loops are kept
-/// as playing until stopped.
+/// as playing until stopped. The volumes are kept on the device as the other settings are
+/// (USER_PROFILE, as UserProfileManager keeps push_notification) and read back when it starts.
 /// </summary>
 public class AudioManager : Singleton<AudioManager>
 {
@@ -31,13 +34,36 @@ public class AudioManager : Singleton<AudioManager>
 	public float MusicVolume
 	{
 		get { return _musicVolume; }
-		set { _musicVolume = value; }
+		set { _musicVolume = value; Settings.SetValue<float>("music_volume", value); }
 	}
 
 	public float SfxVolume
 	{
 		get { return _sfxVolume; }
-		set { _sfxVolume = value; }
+		set { _sfxVolume = value; Settings.SetValue<float>("sfx_volume", value); }
+	}
+
+	private static KeyValueStorage Settings
+	{
+		get { return KeyValueStorage.Instance(KeyValueStorage.Storage.USER_PROFILE); }
+	}
+
+	/// <summary>
+	/// The manager can start before the boot opens the device's storage (a scene's music asks for
+	/// it first), so the kept volumes are read once it is open; a volume never set stays at 1.
+	/// </summary>
+	private IEnumerator Start()
+	{
+		while (Settings.Db == null)
+			yield return null;
+		_musicVolume = Stored("music_volume", _musicVolume);
+		_sfxVolume = Stored("sfx_volume", _sfxVolume);
+	}
+
+	private static float Stored(string key, float volume)
+	{
+		string text = Settings.GetValue<string>(key);
+		return text == null ? volume : float.Parse(text, CultureInfo.InvariantCulture);
 	}
 
 	public float MusicPitch

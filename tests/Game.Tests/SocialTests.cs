@@ -200,7 +200,14 @@ namespace Game.Tests
 			Assert.Equal(0f, AudioManager.instance.SfxVolume);
 			Assert.True(UserProfileManager.instance.GetCacheUserPushNotification());
 
+			// Started again on the same folder: music and sound stay off.
+			Assert.Equal(0, Start());
+			Home();
+			Assert.Equal(new[] { 0f, 0f }, new[] { AudioManager.instance.MusicVolume, AudioManager.instance.SfxVolume });
+
 			// The logout button sends its message to the popup.
+			Menu("_topLeftButton");
+			settings = Popup<SettingsPopUpController>();
 			settings.gameObject.SendMessage("MobageLogoutButton");
 			PopupController confirm = Popup<PopupController>();
 			Shown<PopupDataModel>();
