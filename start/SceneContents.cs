@@ -31,12 +31,16 @@ public static class SceneContents
 		// the first page once seen).
 		{ "SearchFriendPopUpController", go => List(go.GetComponent<SearchFriendPopUpController>(), "_searchScrollableList", 100, Screen.height / 2f) },
 		// The inventory scene: its list's row size and the height its camera sees, which ScrollableList makes its
-		// visible rows from (the list starts scrolled to INVENTORY_LIST_INITIAL_POSITION).
-		{ "InventoryController", go => { Root(go); List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480); } },
+		// visible rows from (the list starts scrolled to INVENTORY_LIST_INITIAL_POSITION); in its row each button sits
+		// under the part it belongs to, and stops with it (InventoryItemBehaviour.Reset hides both parts).
+		{ "InventoryController", go => { Root(go); List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480); InventoryRow(Get<ScrollableList>(go.GetComponent<InventoryController>(), "_inventoryScrollableList").rowPrefab.GetComponent<InventoryItemBehaviour>()); } },
 		// A team creature of the inventory: its balloon's buttons send their messages to the creature, the fourth its feed
 		// (BalloonButtonsBehaviour.ButtonPosition.Feed, the button the tutorial's feed step waits on).
 		{ "InventoryController._teamCreaturePrefab", go => Balloon(go.AddComponent<TeamCreatureBehaviour>()) },
 		{ "CollectionController", go => { Root(go); List(go.GetComponent<CollectionController>(), "_collectionScrollableList", 200, 480); } },
+		// The puzzle scene: its BackButton, and the round's two skill gauges (PuzzleGameComponent initialises one for each
+		// of the round's two characters).
+		{ "PuzzleGameController", go => { Root(go); Keep(Get<PuzzleMainContent>(go.GetComponent<PuzzleGameController>(), "_mainContent").SkillCharacter, 2); } },
 		// The tutorial's puzzle: a hint for each of its steps (TutorialStep1..16 show _tutorialHints[step - 1]).
 		{ "TutorialPart1Component", go => Parts(go.GetComponent<PuzzleTutorialComponent>(), "_tutorialHints", 16) },
 	};
@@ -92,6 +96,20 @@ public static class SceneContents
 		string[] messages = Enumerable.Repeat("", BalloonButtonsBehaviour.ButtonPosition.Feed + 1).ToArray();
 		messages[BalloonButtonsBehaviour.ButtonPosition.Feed] = "BallonButtonFeed";
 		Set(buttons, "_messages", messages);
+	}
+
+	static void InventoryRow(InventoryItemBehaviour row)
+	{
+		Get<UIButton>(row, "_selectButton").transform.parent = Get<GameObject>(row, "_itemGameObject").transform;
+		Get<UIButton>(row, "_broomClosetButton").transform.parent = Get<GameObject>(row, "_broomClosetGameObject").transform;
+	}
+
+	// The list cut to the count, the blanks past it gone.
+	static void Keep<T>(List<T> list, int count) where T : Component
+	{
+		foreach (T extra in list.Skip(count))
+			UnityEngine.Object.Destroy(extra.gameObject);
+		list.RemoveRange(count, list.Count - count);
 	}
 
 	static T Get<T>(object target, string field)
