@@ -38,6 +38,8 @@ public static class SceneContents
 		// (BalloonButtonsBehaviour.ButtonPosition.Feed, the button the tutorial's feed step waits on).
 		{ "InventoryController._teamCreaturePrefab", go => Balloon(go.AddComponent<TeamCreatureBehaviour>()) },
 		{ "CollectionController", go => { Root(go); List(go.GetComponent<CollectionController>(), "_collectionScrollableList", 200, 480); } },
+		// The creatures debug scene: its list as the others; the camera its rows see touches through (_listCamera) is the list's.
+		{ "CreaturesDebugController", go => { Root(go); List(go.GetComponent<CreaturesDebugController>(), "_creaturesScrollableList", 100, Screen.height / 2f); Set(go.GetComponent<CreaturesDebugController>(), "_listCamera", Get<ScrollableList>(go.GetComponent<CreaturesDebugController>(), "_creaturesScrollableList").camera); } },
 		// The puzzle scene: its BackButton, and the round's two skill gauges (PuzzleGameComponent initialises one for each
 		// of the round's two characters).
 		{ "PuzzleGameController", go => { Root(go); Keep(Get<PuzzleMainContent>(go.GetComponent<PuzzleGameController>(), "_mainContent").SkillCharacter, 2); } },

@@ -1,6 +1,7 @@
 namespace Game.Tests
 {
 	using System;
+	using System.Collections.Generic;
 	using System.Linq;
 	using UnityEngine;
 	using Xunit;
@@ -38,16 +39,31 @@ namespace Game.Tests
 			Assert.True(Frames(() => In(SceneTransitionManager.Scene.MapScene)));
 		}
 
+		// The list's rows, each a creature of the data model in turn; a touch on the second row shows that creature.
 		[Fact]
-		public void CreaturesDebugSceneListsTheCreatures()
+		public void CreaturesDebugSceneListsTheCreaturesAndARowShowsItsOwn()
 		{
 			Assert.Equal(0, Start(30, "CreaturesDebugScene"));
 
-			System.Collections.Generic.Dictionary<string, CharacterDataModel> all = null;
+			CreaturesDebugController debug = Find<CreaturesDebugController>();
+			List<CharacterDataModel> creatures = Field<List<CharacterDataModel>>(debug, "_creaturesList");
+			Dictionary<string, CharacterDataModel> all = null;
 			DataModelQueue.GetAll<CharacterDataModel>((d) => all = d);
 			Assert.True(Frames(() => all != null));
-			Assert.NotEmpty(all);
-			Assert.Equal(all.Count, UnityEngine.Object.FindObjectsOfType(typeof(CreatureItemBehaviour)).Length);
+			Assert.Equal(all.Keys.OrderBy(id => id), creatures.Select(c => c.id).OrderBy(id => id));
+			List<Transform> rows = Field<ScrollableList>(debug, "_creaturesScrollableList").GetRowInstances();
+			Assert.Equal(Enumerable.Range(0, rows.Count).Select(i => i.ToString()), rows.Select(r => r.GetComponent<CreatureItemBehaviour>().Id));
+
+			CreatureItemBehaviour second = rows[1].GetComponent<CreatureItemBehaviour>();
+			Vector3 at = second.viewCamera.WorldToScreenPoint(second.transform.position);
+			foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+			{
+				Host.SetTouches(new Touch { phase = phase, position = at });
+				Host.Step();
+			}
+			Host.SetTouches();
+			Host.RunUntil(() => false, 0.5f);
+			Assert.Equal(creatures[1].id, Field<tk2dTextMesh>(debug, "_creatureIdText").text);
 		}
 	}
 }
