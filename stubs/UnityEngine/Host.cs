@@ -13,12 +13,14 @@ namespace UnityEngine
 		// (InventoryController's _creaturePositions[5], TeamCreatureBehaviour's _teamCreatures[5]).
 		const int FewElements = 6;
 
-		// Destroys every object; Time back to 0; level registrations cleared; the scripts' static fields start again.
+		// Destroys every object; Time back to 0; level registrations cleared; the scripts' static fields start again; the
+		// device id is a new run's (the host sets the device's own).
 		public static void Reset()
 		{
 			Engine.Reset();
 			Contents = null;
 			Domain.Reload();
+			SystemInfo.deviceUniqueIdentifier = null;
 		}
 
 		// What a few prefabs and scenes hold that no lookup tells (the start's table). Asked with the name of what the

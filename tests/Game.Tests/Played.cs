@@ -17,6 +17,7 @@ namespace Game.Tests
 	{
 		protected readonly GameServerProcess server;
 		protected readonly string persistent = Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
+		readonly TextWriter console = Console.Out;
 
 		protected Played(GameServerProcess server)
 		{
@@ -26,9 +27,18 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
+			Console.SetOut(console);
 			Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, null);
 			MobageHelper.Instance.Logout();
 			Host.Reset();
+		}
+
+		// The game's log (the console) from here to the test's end, for a test that reads it.
+		protected static StringWriter Logged()
+		{
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			return log;
 		}
 
 		protected static bool Frames(Func<bool> cond, int seconds = 10)

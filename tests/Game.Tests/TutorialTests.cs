@@ -3,6 +3,7 @@ namespace Game.Tests
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
+	using System.IO;
 	using System.Linq;
 	using System.Reflection;
 	using MobageTools;
@@ -122,6 +123,7 @@ namespace Game.Tests
 		[Fact]
 		public void NewPlayerIsTaughtThePuzzleBattlesAndGetsAThingie()
 		{
+			StringWriter log = Logged();
 			Assert.Equal(0, Start());
 			Assert.Equal(SceneTransitionManager.Scene.IntroTutorialScene, SceneTransitionManager.CurrentScene);
 			KeyValueStorage saved = KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL);
@@ -157,6 +159,13 @@ namespace Game.Tests
 			PlayTo(Step.SecondMapDialog);
 			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
 			Assert.Equal("FirstPvpComplete", saved.GetValue<string>("CHECK_POINT"));
+			// Quit there and started again on the same folder: the tutorial resumes at its checkpoint, the same server user.
+			string user = UserProfileManager.instance.UserProfile.id;
+			Assert.Equal(0, Start());
+			saved = KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL);
+			PlayTo(Step.SecondMapDialog);
+			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
+			Assert.Equal(user, UserProfileManager.instance.UserProfile.id);
 			PlayTo(Step.ThirdMap);
 			Assert.Equal(2, MatchManager.instance.CurrentMatchRound + 1);
 			Assert.Equal("GashaTutorial", saved.GetValue<string>("CHECK_POINT"));
@@ -186,6 +195,13 @@ namespace Game.Tests
 			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
 			Assert.Equal("_END", saved.GetValue<string>("CURRENT_STEP"));
 			Assert.Equal("1", (string)Call<ServerUtilities.StatsResponse>((cb) => SessionManager.instance.GetUserStat(ServerUtilities.StatType.COMPLETED_TUTORIAL, cb)).value);
+
+			// Quit and started again on the same folder: home on the map as the same server user. Nothing on the way logged
+			// an exception or an error (the first puzzle's skill gauges, the island's rows).
+			Assert.Equal(0, Start());
+			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
+			Assert.Equal(user, UserProfileManager.instance.UserProfile.id);
+			Assert.Empty(log.ToString().Split('\n').Where(line => line.Contains("Exception") || line.Contains("[Error]")));
 		}
 	}
 }
