@@ -1,7 +1,8 @@
 // Stands in for the game server: the OAuth login, user thumbnails and the requests SessionManager makes,
 // answered from state held in memory. Settings (command line --Name=value or environment): OAuthKey,
 // OAuthSecret, EncryptionKey (every reply travels as "enc_body"; an empty value sends plain JSON),
-// DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns, the first six its team),
+// DataModelVersion, DataModelHash, DataModelUrl, StartCharacters (character ids a new user owns, the first six its team;
+// by default the tutorial's team and lab character),
 // StartLevels (the levels a new user has reached besides the first; a level id's map is its digits before the last four),
 // GachaCharacters (the ids a gacha draws from, else StartCharacters),
 // BoosterPrice, RankingPeriodSeconds, RankingGiftId; the defaults are the game's development settings.
@@ -10,6 +11,7 @@
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Data.Sqlite;
 
@@ -298,7 +300,7 @@ partial class World
 		}
 		u.mapId = "1";
 		u.levelId = "10101";
-		foreach (string characterId in (config["StartCharacters"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+		foreach (string characterId in (config["StartCharacters"] ?? TutorialCharacters()).Split(',', StringSplitOptions.RemoveEmptyEntries))
 		{
 			UserCharacter c = new UserCharacter { id = NewId(), characterId = characterId, power = Data("SELECT power FROM character WHERE id = $0", characterId), userId = u.id, createdAt = Now(), updatedAt = Now() };
 			u.inventory.Add(c);
@@ -312,6 +314,17 @@ partial class World
 		users[u.id] = u;
 		usersByLogin[login] = u.id;
 		return u;
+	}
+
+	// With no setting, a new user owns what the tutorial gave the player: its team of six (INITIAL_CHARACTER) and the
+	// lab's character (INITIAL_CHARACTER_IN_LAB), as "id,id,...".
+	string TutorialCharacters()
+	{
+		using (SqliteCommand query = data.CreateCommand())
+		{
+			query.CommandText = "SELECT group_concat(value) FROM (SELECT value FROM TUTORIAL_KEY_VALUE WHERE key IN ('INITIAL_CHARACTER', 'INITIAL_CHARACTER_IN_LAB') ORDER BY key)";
+			return Regex.Replace((string)query.ExecuteScalar(), @"[{}]|\d+:", "");
+		}
 	}
 
 	bool CheckOAuth(Call call)

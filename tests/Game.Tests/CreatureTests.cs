@@ -2,6 +2,7 @@ namespace Game.Tests
 {
 	using System;
 	using System.Collections.Generic;
+	using System.IO;
 	using System.Linq;
 	using System.Reflection;
 	using UnityEngine;
@@ -42,6 +43,7 @@ namespace Game.Tests
 		[Fact]
 		public void InventoryChangesTheTeamFeedsACreatureAndRecyclesOne()
 		{
+			StringWriter log = Logged();
 			Returning();
 			Press(BasicMenuController.instance, "_rightButton");
 			In(SceneTransitionManager.Scene.InventoryScene);
@@ -74,6 +76,8 @@ namespace Game.Tests
 			Assert.Equal("110", Field<tk2dTextMesh>(recycle, "_foodValueText").text);
 			recycle.gameObject.SendMessage("RecicleButton");
 			Assert.True(Frames(() => Profile.foodCount == food + 110 && !Profile.characterInventory.ContainsKey(last.id)));
+			// The island of the server's new user (its six-place team) logs no exception and no error.
+			Assert.Empty(Faults(log));
 		}
 
 		// The stamina the map's HUD shows: one spent on a level's start, one back after the energy time.
@@ -106,9 +110,12 @@ namespace Game.Tests
 			ScrollableList list = Field<ScrollableList>(Find<CollectionController>(), "_collectionScrollableList");
 			var shown = list.GetRowInstances().Select(r => r.GetComponent<CollectionItemBehaviour>()).SelectMany(r => Enumerable.Range(0, Field<int>(r, "monstersCount"))
 				.Select(i => Field<CharacterDataModel[]>(r, "_characterDm")[i].id + (Field<tk2dSprite>(Field<RaritySlotBehaviour[]>(r, "_raritySlotBehaviour")[i], "_box").gameObject.activeSelf ? " boxed" : " open")));
-			// The normal creatures (5 is special): 1, 2 and 3 had, 4 and the rest never.
-			Assert.Equal(new[] { "1 open", "2 open", "3 open" }, shown.Where(t => t.EndsWith(" open")).OrderBy(t => t));
-			Assert.Contains("4 boxed", shown);
+			// The normal creatures (5 is special): the new user's (the tutorial's) had, open at the top; at the list's end,
+			// those never had boxed.
+			Assert.Equal(new[] { "1 open", "1000305 open", "2 open", "3 open", "4 open" }, shown.Where(t => t.EndsWith(" open")).OrderBy(t => t));
+			list.GotoRow(list.listLength - 1);
+			Host.RunUntil(() => false, 1);
+			Assert.Contains("1010103 boxed", shown);
 		}
 	}
 

@@ -41,6 +41,12 @@ namespace Game.Tests
 			return log;
 		}
 
+		// The log's lines that tell of an exception or an error.
+		protected static IEnumerable<string> Faults(StringWriter log)
+		{
+			return log.ToString().Split('\n').Where(line => line.Contains("Exception") || line.Contains("[Error]"));
+		}
+
 		protected static bool Frames(Func<bool> cond, int seconds = 10)
 		{
 			return GameServerProcess.Frames(cond, seconds);

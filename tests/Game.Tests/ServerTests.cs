@@ -30,7 +30,7 @@ namespace Game.Tests
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
 			url = "http://127.0.0.1:" + port;
-			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --StartCharacters=1,3,1,3,1,3,2 --BoosterPrice=50 --Notices:0:title=Welcome --Achievements:first_win:stat=WINS --Achievements:first_win:gift=2 " + string.Join(" ", settings));
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll --urls " + url + " --BoosterPrice=50 --Notices:0:title=Welcome --Achievements:first_win:stat=WINS --Achievements:first_win:gift=2 " + string.Join(" ", settings));
 			start.WorkingDirectory = AppContext.BaseDirectory;
 			start.RedirectStandardOutput = true;
 			process = Process.Start(start);

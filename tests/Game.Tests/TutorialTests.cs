@@ -201,7 +201,7 @@ namespace Game.Tests
 			Assert.Equal(0, Start());
 			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
 			Assert.Equal(user, UserProfileManager.instance.UserProfile.id);
-			Assert.Empty(log.ToString().Split('\n').Where(line => line.Contains("Exception") || line.Contains("[Error]")));
+			Assert.Empty(Faults(log));
 		}
 	}
 }
