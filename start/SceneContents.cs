@@ -100,6 +100,7 @@ public static class SceneContents
 		Set(buttons, "_messages", messages);
 	}
 
+	// The inventory row's select button under its creature's part, its broom closet button under the broom closet's.
 	static void InventoryRow(InventoryItemBehaviour row)
 	{
 		Get<UIButton>(row, "_selectButton").transform.parent = Get<GameObject>(row, "_itemGameObject").transform;

@@ -67,9 +67,9 @@ namespace Game.Tests
 			get { return global::Start.Device(persistent); }
 		}
 
-		// The returning player's launch: the router takes the player home to the map, signed in as the same server
-		// user as the device's saved one. With home, the player closes what
-		// the map shows first (notices, narrative, rewards) and the map's sequence runs to its end, the map taking taps.
+		// The returning player's launch: the router takes the player home to the map, as the server user the device saved.
+		// With home, the player closes what the map shows first (notices, narrative, rewards) and the map's sequence runs
+		// to its end, the map taking taps.
 		protected void Returning(bool home = true)
 		{
 			string user = Saved();
