@@ -17,19 +17,34 @@ namespace Game.Tests
 	{
 		protected readonly GameServerProcess server;
 		protected readonly string persistent = Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
+		readonly TextWriter console = Console.Out;
 
 		protected Played(GameServerProcess server)
 		{
 			this.server = server;
 			Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, server.url);
-			SystemInfo.deviceUniqueIdentifier = persistent;
 		}
 
 		public void Dispose()
 		{
+			Console.SetOut(console);
 			Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, null);
 			MobageHelper.Instance.Logout();
 			Host.Reset();
+		}
+
+		// The game's log (the console) from here to the test's end, for a test that reads it.
+		protected static StringWriter Logged()
+		{
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			return log;
+		}
+
+		// The log's lines that tell of an exception or an error.
+		protected static IEnumerable<string> Faults(StringWriter log)
+		{
+			return log.ToString().Split('\n').Where(line => line.Contains("Exception") || line.Contains("[Error]"));
 		}
 
 		protected static bool Frames(Func<bool> cond, int seconds = 10)
@@ -46,13 +61,21 @@ namespace Game.Tests
 			return exit;
 		}
 
-		// The returning player's launch: the router takes the player home to the map. With home, the player closes what
-		// the map shows first (notices, narrative, rewards) and the map's sequence runs to its end, the map taking taps.
+		// The id the start keeps for this folder's device, which the server knows the player by.
+		protected string ThisDevice
+		{
+			get { return global::Start.Device(persistent); }
+		}
+
+		// The returning player's launch: the router takes the player home to the map, as the server user the device saved.
+		// With home, the player closes what the map shows first (notices, narrative, rewards) and the map's sequence runs
+		// to its end, the map taking taps.
 		protected void Returning(bool home = true)
 		{
-			Saved();
+			string user = Saved();
 			Assert.Equal(0, Start());
 			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
+			Assert.Equal(user, UserProfileManager.instance.UserProfile.id);
 			if (home)
 				Home();
 		}
@@ -85,16 +108,18 @@ namespace Game.Tests
 			return seen;
 		}
 
-		// What a returning player's device and the server hold: the tutorial done on both, the device's SDK signed in.
-		protected void Saved()
+		// What a returning player's device and the server hold: the tutorial done on both, the device's SDK signed in; the
+		// server user's id.
+		protected string Saved()
 		{
-			SdkTests.GuestLogin(server, persistent);
+			string user = SdkTests.GuestLogin(server, ThisDevice).id;
 			Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.TutorialDone(cb));
 			Directory.CreateDirectory(persistent);
 			File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "keyValue.db"), Path.Combine(persistent, "keyValue.db"));
 			Application.persistentDataPath = persistent;
 			KeyValueStorage.Init();
 			KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL).SetValue<string>("CURRENT_STEP", "_END");
+			return user;
 		}
 
 		// The top popup closed as its close button does: the button sends OnDismissButton to a popup that has it (a

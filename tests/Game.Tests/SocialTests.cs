@@ -63,7 +63,7 @@ namespace Game.Tests
 		public void FriendsAreListedOnTheMenuAndGetOneCoffeeADay()
 		{
 			string friend = Other("-b");
-			string me = SdkTests.GuestLogin(server, persistent).id;
+			string me = SdkTests.GuestLogin(server, ThisDevice).id;
 			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(friend, cb));
 			Other("-b");
 			Call<BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(me, cb));
@@ -90,7 +90,7 @@ namespace Game.Tests
 		[Fact]
 		public void InboxListsRequestsWithABadgeAndAcceptsOneAndDeclinesTheOther()
 		{
-			string me = SdkTests.GuestLogin(server, persistent).id;
+			string me = SdkTests.GuestLogin(server, ThisDevice).id;
 			string accepted = Other("-b"), acceptedName = UserProfileManager.instance.UserProfile.nickname;
 			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
 			Other("-c");
@@ -201,7 +201,14 @@ namespace Game.Tests
 			Assert.Equal(0f, AudioManager.instance.SfxVolume);
 			Assert.True(UserProfileManager.instance.GetCacheUserPushNotification());
 
+			// Started again on the same folder: music and sound stay off.
+			Assert.Equal(0, Start());
+			Home();
+			Assert.Equal(new[] { 0f, 0f }, new[] { AudioManager.instance.MusicVolume, AudioManager.instance.SfxVolume });
+
 			// The logout button sends its message to the popup.
+			Menu("_topLeftButton");
+			settings = Popup<SettingsPopUpController>();
 			settings.gameObject.SendMessage("MobageLogoutButton");
 			PopupController confirm = Popup<PopupController>();
 			Shown<PopupDataModel>();
