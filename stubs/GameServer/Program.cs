@@ -671,7 +671,7 @@ partial class World
 				JsonObject result = new JsonObject { ["_id"] = NewId(), ["Create"] = new JsonObject(), ["Update"] = new JsonObject(), ["Remove"] = new JsonObject() };
 				if (itemId == "gacha" || itemId == "character")
 				{
-					string[] pool = (config["GachaCharacters"] ?? config["StartCharacters"] ?? "1").Split(',', StringSplitOptions.RemoveEmptyEntries);
+					string[] pool = (config["GachaCharacters"] ?? config["StartCharacters"] ?? TutorialCharacters()).Split(',', StringSplitOptions.RemoveEmptyEntries);
 					UserCharacter c = new UserCharacter { id = NewId(), characterId = pool[Random.Shared.Next(pool.Length)], userId = me.id, createdAt = Now(), updatedAt = Now() };
 					c.power = Data("SELECT power FROM character WHERE id = $0", c.characterId);
 					me.inventory.Add(c);
