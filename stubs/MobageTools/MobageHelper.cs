@@ -1,4 +1,8 @@
-// Stand-in for the social SDK's sign-in helper (namespace MobageTools): sign-in gives a local user on this machine; Facebook sign-in never connects.
+// Stand-in for the social SDK's sign-in helper (namespace MobageTools): sign-in gives a local user on this machine, kept
+// on the device (the persistent folder) across launches until logout, as the SDK keeps its own; Facebook sign-in never connects.
+using System.IO;
+using UnityEngine;
+
 namespace MobageTools
 {
 	public class MobageHelper
@@ -17,25 +21,30 @@ namespace MobageTools
 			}
 		}
 
-		private bool _registered;
+		// The kept sign-in: "registered" or "guest".
+		private static string Kept
+		{
+			get { return Path.Combine(Application.persistentDataPath, "sdk-sign-in"); }
+		}
 
-		public bool LoggedIn { get; private set; }
+		public bool LoggedIn
+		{
+			get { return File.Exists(Kept); }
+		}
 
 		public bool IsRegisteredUser()
 		{
-			return LoggedIn && _registered;
+			return LoggedIn && File.ReadAllText(Kept) == "registered";
 		}
 
 		public void LoginWithMobage()
 		{
-			LoggedIn = true;
-			_registered = true;
+			File.WriteAllText(Kept, "registered");
 		}
 
 		public void LoginAsGuest()
 		{
-			LoggedIn = true;
-			_registered = false;
+			File.WriteAllText(Kept, "guest");
 		}
 
 		public void LogIntoMobageWithFacebook()
@@ -52,8 +61,10 @@ namespace MobageTools
 
 		public void Logout()
 		{
-			LoggedIn = false;
-			_registered = false;
+			if (LoggedIn)
+			{
+				File.Delete(Kept);
+			}
 		}
 	}
 }

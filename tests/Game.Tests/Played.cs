@@ -23,6 +23,9 @@ namespace Game.Tests
 		{
 			this.server = server;
 			Environment.SetEnvironmentVariable(AppConfig.SERVER_SETTING_VARIABLE, server.url);
+			// The folder is the device: what it signs in to before a start is kept there, as the start's runs keep it.
+			Directory.CreateDirectory(persistent);
+			Application.persistentDataPath = persistent;
 		}
 
 		public void Dispose()
@@ -114,9 +117,7 @@ namespace Game.Tests
 		{
 			string user = SdkTests.GuestLogin(server, ThisDevice).id;
 			Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.TutorialDone(cb));
-			Directory.CreateDirectory(persistent);
 			File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "keyValue.db"), Path.Combine(persistent, "keyValue.db"));
-			Application.persistentDataPath = persistent;
 			KeyValueStorage.Init();
 			KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL).SetValue<string>("CURRENT_STEP", "_END");
 			return user;

@@ -6,14 +6,12 @@ namespace Game.Tests
 	using Xunit;
 
 	// The start, run as a user runs it, against the server stand-in: the boot goes online and the router takes a new
-	// player into the tutorial, on a first run and again on a second run with the same persistent folder.
-	public class StartTests : IClassFixture<GameServerProcess>
+	// player into the tutorial, on a first run and again on a second run with the same persistent folder; a returning
+	// player's folder (its device) is taken home to the map by a start of its own.
+	public class StartTests : Played
 	{
-		readonly GameServerProcess server;
-
-		public StartTests(GameServerProcess server)
+		public StartTests(GameServerProcess server) : base(server)
 		{
-			this.server = server;
 		}
 
 		string Run(string persistent)
@@ -34,13 +32,19 @@ namespace Game.Tests
 		[Fact]
 		public void BootGoesOnlineAndRoutesANewPlayerToTheTutorial()
 		{
-			string persistent = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
 			foreach (string log in new[] { Run(persistent), Run(persistent) })
 			{
 				Assert.Contains("State changed to: OnlineReady", log);
 				Assert.Contains("the router went to IntroTutorialScene", log);
 			}
 			Assert.True(File.Exists(Path.Combine(persistent, "keyValue.db")));
+		}
+
+		[Fact]
+		public void ReturningPlayerStartedAgainIsTakenToTheMap()
+		{
+			Saved();
+			Assert.Contains("the router went to MapScene", Run(persistent));
 		}
 	}
 }
