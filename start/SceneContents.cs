@@ -36,13 +36,13 @@ public static class SceneContents
 		// The inventory scene: its list's row size and the height its camera sees, which ScrollableList makes its
 		// visible rows from (the list starts scrolled to INVENTORY_LIST_INITIAL_POSITION); in its row each button sits
 		// under the part it belongs to, and stops with it (InventoryItemBehaviour.Reset hides both parts).
-		{ "InventoryController", go => { Root(go); List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480); InventoryRow(Get<ScrollableList>(go.GetComponent<InventoryController>(), "_inventoryScrollableList").rowPrefab.GetComponent<InventoryItemBehaviour>()); } },
+		{ "InventoryController", go => { Root(go); InventoryRow(List(go.GetComponent<InventoryController>(), "_inventoryScrollableList", 120, 480).rowPrefab.GetComponent<InventoryItemBehaviour>()); } },
 		// A team creature of the inventory: its balloon's buttons send their messages to the creature, the fourth its feed
 		// (BalloonButtonsBehaviour.ButtonPosition.Feed, the button the tutorial's feed step waits on).
 		{ "InventoryController._teamCreaturePrefab", go => Balloon(go.AddComponent<TeamCreatureBehaviour>()) },
 		{ "CollectionController", go => { Root(go); List(go.GetComponent<CollectionController>(), "_collectionScrollableList", 200, 480); } },
 		// The creatures debug scene: its list as the others; the camera its rows see touches through (_listCamera) is the list's.
-		{ "CreaturesDebugController", go => { Root(go); List(go.GetComponent<CreaturesDebugController>(), "_creaturesScrollableList", 100, Screen.height / 2f); Set(go.GetComponent<CreaturesDebugController>(), "_listCamera", Get<ScrollableList>(go.GetComponent<CreaturesDebugController>(), "_creaturesScrollableList").camera); } },
+		{ "CreaturesDebugController", go => { Root(go); Set(go.GetComponent<CreaturesDebugController>(), "_listCamera", List(go.GetComponent<CreaturesDebugController>(), "_creaturesScrollableList", 100, Screen.height / 2f).camera); } },
 		// The puzzle scene: its BackButton, and the round's two skill gauges (PuzzleGameComponent initialises one for each
 		// of the round's two characters).
 		{ "PuzzleGameController", go => { Root(go); Keep(Get<PuzzleMainContent>(go.GetComponent<PuzzleGameController>(), "_mainContent").SkillCharacter, 2); } },
@@ -123,12 +123,13 @@ public static class SceneContents
 		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 	}
 
-	// A list's row size and the height its camera sees, which ScrollableList makes its visible rows from.
-	static void List(object holder, string field, float rowSize, float height)
+	// A list's row size and the height its camera sees, which ScrollableList makes its visible rows from; the list.
+	static ScrollableList List(object holder, string field, float rowSize, float height)
 	{
 		ScrollableList list = Get<ScrollableList>(holder, field);
 		list.rowSize = rowSize;
 		list.camera.orthographicSize = height;
+		return list;
 	}
 
 	// The script's list of objects grown to the count with plain objects under it.

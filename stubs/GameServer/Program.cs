@@ -823,7 +823,7 @@ partial class World
 				// The battle score the client shows (PuzzleGameComponent.BattleScore): the puzzle score times the power of
 				// the round's two team members, plus the boss bonus; the history keeps the stars it reached, as the client
 				// reads them (SelectBossBoostPopUpController, BossResultsPopupController).
-				int score = call.Int("score", 0) * me.team.Take(2).Sum(id => users.Values.SelectMany(u => u.inventory).Where(c => c.id == id).Sum(c => c.power)) + call.Int("bossBonus", 0);
+				int score = call.Int("score", 0) * Power(me.team.Take(2)) + call.Int("bossBonus", 0);
 				int stars = Data("SELECT (score_threshold1 <= $1) + (score_threshold2 <= $1) + (score_threshold3 <= $1) FROM puzzle_level WHERE id = (SELECT puzzle_level_id FROM game_level WHERE id = $0)", levelId, score);
 				bool firstTime = RecordLevel(me, mapId, levelId, stars);
 				// A boss passed (its first star reached) opens the next level.
@@ -930,6 +930,12 @@ partial class World
 			me.levelId = next;
 		}
 		return new[] { mapId, next };
+	}
+
+	// The power of these team members; a team may hold a friend's creature, so each is looked up in every inventory.
+	int Power(IEnumerable<string> team)
+	{
+		return team.Sum(id => users.Values.SelectMany(u => u.inventory).Where(c => c.id == id).Sum(c => c.power));
 	}
 
 	// A stat as /stats/get and the achievements read it: the friends counted, the rest as the client set them (or

@@ -98,7 +98,7 @@ partial class World
 		// The battle's strength of each side (BattleController.ConfigureMatchData): the score times the power of the
 		// side's two team members of the round (UserProfileManager.GetCharacterOfRound). A tie goes to the player who
 		// searched first.
-		Dictionary<string, int> damage = m.players.ToDictionary(p => p, p => scores[p][0] * (p == BotId ? 2 * BotPower : users[p].team.Skip(2 * (round % 3)).Take(2).Sum(id => users.Values.SelectMany(u => u.inventory).Where(c => c.id == id).Sum(c => c.power))));
+		Dictionary<string, int> damage = m.players.ToDictionary(p => p, p => scores[p][0] * (p == BotId ? 2 * BotPower : Power(users[p].team.Skip(2 * (round % 3)).Take(2))));
 		string winner = damage[m.players[0]] >= damage[m.players[1]] ? m.players[0] : m.players[1];
 		foreach (string p in m.players)
 		{
