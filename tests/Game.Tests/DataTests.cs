@@ -25,6 +25,8 @@ public class DataTests : IDisposable
 		Host.Reset();
 		SqliteConnection.ClearAllPools();
 		Directory.Delete(persistent, true);
+		// The folder is gone: no later test's device (its SDK sign-in) is kept in it.
+		Application.persistentDataPath = "";
 	}
 
 	// The queue works on its own thread: frames run until its answer is back (or 5 s pass).
