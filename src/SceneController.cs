@@ -43,11 +43,11 @@ public class SceneController : MonoBehaviour
 	{
 	}
 
-	// As BackButton: with nothing to go back to (the first scene) and no popup open (the popup reads the key itself),
-	// Back asks to quit.
+	// With a popup open, the popup reads the key itself; else Back goes back a scene, and with nothing to go back to
+	// (the first scene) asks to quit.
 	public virtual void OnBackButton()
 	{
-		if (!SceneTransitionManager.PopScene() && PopupManager.CurrentPopupDM == null)
+		if (PopupManager.CurrentPopupDM == null && !SceneTransitionManager.PopScene())
 		{
 			BackButton.ConfirmQuitApplication();
 		}

@@ -215,7 +215,6 @@ public class TutorialDialoguePopUpController : PopupController
 	{
         Log.Warning(".........Skip Tutorial.........");
 		TutorialState.SkipTutorial();
-		base.OnCloseButton();
 	}
 
     protected override void OnDestroy()

@@ -1559,6 +1559,7 @@ public class TutorialState
 			Singleton<SessionManager>.instance.TutorialDone(delegate(ServerUtilities.BaseResponse response) 
 			{
 				Singleton<UserProfileManager>.instance.UserProfile.tutorialDone = true;
+				PopupManager.DestroyPopup(PopupManager.CurrentPopupDM);
 				FinishTutorial();
 			});
 		}

@@ -71,15 +71,12 @@ public class UIFriendAvatar : MonoBehaviour
 
     public IEnumerator SetPlayerImage()
     {
-        int count = 0;
-        // _avatars and _frames are indexed by position, so each needs at least as many entries as
-        // _avatarUrls.
-        foreach(string name in _avatarUrls)
+        // The first _maxAvatars of _avatarUrls, as Init counts them, each in its place of _avatars and _frames.
+        for(int count = 0; count < _avatarUrls.Count && count < _maxAvatars; count++)
         {
-            string imgEndpoint = AppConfig.Server + "/user/" + name + "/thumb";
+            string imgEndpoint = AppConfig.Server + "/user/" + _avatarUrls[count] + "/thumb";
             yield return StartCoroutine(_avatars[count].ChangeImageCoroutine(imgEndpoint));
             _frames[count].gameObject.renderer.enabled = true;
-            count++;
         }
         yield return 1;
     }

@@ -47,15 +47,6 @@ namespace Game.Tests
 			Assert.True(KeyValueStorage.Instance(KeyValueStorage.Storage.USER_PROFILE).GetValue<bool>("push_notification"));
 		}
 
-		// The Escape key, then the frames of the back key's pause between two presses.
-		static void Escape()
-		{
-			Host.SetKey(KeyCode.Escape, true);
-			Host.Step();
-			Host.SetKey(KeyCode.Escape, false);
-			Host.RunUntil(() => false, 1);
-		}
-
 		[Fact]
 		public void BackAtTheFirstSceneClosesAPopupThenAsksToQuitAndQuits()
 		{

@@ -111,6 +111,15 @@ namespace Game.Tests
 			return seen;
 		}
 
+		// The Escape key, then the frames of the back key's pause between two presses.
+		protected static void Escape()
+		{
+			Host.SetKey(KeyCode.Escape, true);
+			Host.Step();
+			Host.SetKey(KeyCode.Escape, false);
+			Host.RunUntil(() => false, 1);
+		}
+
 		// What a returning player's device and the server hold: the tutorial done on both, the device's SDK signed in; the
 		// server user's id.
 		protected string Saved()

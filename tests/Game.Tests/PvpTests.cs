@@ -2,6 +2,7 @@ namespace Game.Tests
 {
 	using System;
 	using System.Diagnostics;
+	using System.IO;
 	using System.Linq;
 	using System.Reflection;
 	using UnityEngine;
@@ -189,9 +190,21 @@ namespace Game.Tests
 			return Field<System.Collections.Generic.List<GameObject>>(Field<UIPlayerBattleStats>(battle, side), "_winMarks").Count(m => m.activeSelf);
 		}
 
+		// Its thirteen friends stay on the first level: back home, that level's avatar shows the first four of them.
 		[Fact]
 		public void APlayerAloneIsPairedWithABotWinsTheMatchByItsRoundsAndReachesTheNextLevel()
 		{
+			string me = SdkTests.GuestLogin(server, ThisDevice).id;
+			string[] friends = Enumerable.Range(0, 13).Select(i =>
+			{
+				string friend = SdkTests.GuestLogin(server, persistent + "-" + i).id;
+				Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
+				return friend;
+			}).ToArray();
+			SdkTests.GuestLogin(server, ThisDevice);
+			foreach (string friend in friends)
+				Call<ServerUtilities.BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(friend, cb));
+			StringWriter log = Logged();
 			Returning();
 			Choose("10101");
 			Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
@@ -234,6 +247,9 @@ namespace Game.Tests
 			Close();
 			Home();
 			Assert.Equal("10102", UserProfileManager.instance.UserProfile.mapLevelState.levelId);
+			UIFriendAvatar avatar = UnityEngine.Object.FindObjectsOfType(typeof(UIFriendAvatar)).Cast<UIFriendAvatar>().Single(a => a.LevelId == "10101");
+			Assert.True(Frames(() => Field<System.Collections.Generic.List<UIFriendImage>>(avatar, "_avatars").Count(a => a.ImageSprite.gameObject.activeSelf) == 4));
+			Assert.Empty(Faults(log));
 			Choose("10102");
 			Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
 			Assert.True(Frames(() => MatchManager.instance.matchEnemy is OfflineBot && In(SceneTransitionManager.Scene.PuzzleGameScene)));

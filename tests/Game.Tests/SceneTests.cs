@@ -25,17 +25,22 @@ namespace Game.Tests
 			Assert.True(Frames(() => Find<SelectBoostPopupController>() != null));
 		}
 
+		// Escape over the island's shop popup closes the popup alone; the next goes back to the map.
 		[Fact]
-		public void EscapeOnTheInventoryGoesBackToTheMap()
+		public void EscapeOnTheInventoryClosesItsPopupThenGoesBackToTheMap()
 		{
 			Returning();
 			SceneTransitionManager.PushToScene(SceneTransitionManager.Scene.InventoryScene);
 			Assert.True(Frames(() => In(SceneTransitionManager.Scene.InventoryScene)));
 			Host.Step();
+			BasicMenuController.instance.gameObject.SendMessage(Field<UIButton>(BasicMenuController.instance, "_leftButton").messageName);
+			Popup<ShopPopUpController>();
+			Assert.True(Frames(() => !UIBlocker.IsBlockingInput() && !LoadingPopupManager.Displayed));
 
-			Host.SetKey(KeyCode.Escape, true);
-			Host.Step();
-			Host.SetKey(KeyCode.Escape, false);
+			Escape();
+			Assert.True(Frames(() => PopupManager.CurrentPopupDM == null));
+			Assert.Equal(SceneTransitionManager.Scene.InventoryScene, SceneTransitionManager.CurrentScene);
+			Escape();
 			Assert.True(Frames(() => In(SceneTransitionManager.Scene.MapScene)));
 		}
 

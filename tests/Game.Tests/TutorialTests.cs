@@ -203,5 +203,24 @@ namespace Game.Tests
 			Assert.Equal(user, UserProfileManager.instance.UserProfile.id);
 			Assert.Empty(Faults(log));
 		}
+
+		// The dialogue's skip button at an early step: the tutorial done on the device and on the server, the player home
+		// on the map; started again on the same folder, the map.
+		[Fact]
+		public void NewPlayerSkipsTheTutorialToTheMap()
+		{
+			StringWriter log = Logged();
+			Assert.Equal(0, Start());
+			PlayTo(Step.IntroAssistantTalk4);
+			Find<TutorialDialoguePopUpController>().gameObject.SendMessage("SkipTutorialButton");
+
+			Assert.True(Frames(() => TutorialState.IsDone && In(SceneTransitionManager.Scene.MapScene)));
+			Home();
+			Assert.Equal("_END", KeyValueStorage.Instance(KeyValueStorage.Storage.TUTORIAL).GetValue<string>("CURRENT_STEP"));
+			Assert.Equal("1", (string)Call<ServerUtilities.StatsResponse>((cb) => SessionManager.instance.GetUserStat(ServerUtilities.StatType.COMPLETED_TUTORIAL, cb)).value);
+			Assert.Equal(0, Start());
+			Assert.Equal(SceneTransitionManager.Scene.MapScene, SceneTransitionManager.CurrentScene);
+			Assert.Empty(Faults(log));
+		}
 	}
 }
