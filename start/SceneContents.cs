@@ -46,6 +46,12 @@ public static class SceneContents
 		// The puzzle scene: its BackButton, and the round's two skill gauges (PuzzleGameComponent initialises one for each
 		// of the round's two characters).
 		{ "PuzzleGameController", go => { Root(go); Keep(Get<PuzzleMainContent>(go.GetComponent<PuzzleGameController>(), "_mainContent").SkillCharacter, 2); } },
+		// The PVP puzzle: its item buttons' collection hands a button's use to the component (_PVPComponent) and each button
+		// is the collection's (_buttonCollection), the cycle the host's fill leaves empty; each button's tk2dButton sends
+		// it OnClick.
+		{ "PVPComponent", go => { UIPVPItemButtonCollection items = Get<UIPVPItemButtonCollection>(go.GetComponent<PVPComponent>(), "_buttonCollection"); Set(items, "_PVPComponent", go.GetComponent<PVPComponent>()); foreach (UIPVPItemButton button in Get<List<UIPVPItemButton>>(items, "_buttons")) { Set(button, "_buttonCollection", items); Get<tk2dButton>(button, "_button").targetObject = button.gameObject; Get<tk2dButton>(button, "_button").messageName = "OnClick"; } } },
+		// A PVP item's projectile: no listeners but those that register (PrankItemsHandler, whose item lands on the board).
+		{ "PVPComponent.goPVPFeedback", go => Set(go.AddComponent<PVPFeedback>(), "_listeners", new List<GameObject>()) },
 		// The tutorial's puzzle: a hint for each of its steps (TutorialStep1..16 show _tutorialHints[step - 1]).
 		{ "TutorialPart1Component", go => Parts(go.GetComponent<PuzzleTutorialComponent>(), "_tutorialHints", 16) },
 	};

@@ -44,10 +44,10 @@ namespace Game.Tests
 			return log;
 		}
 
-		// The log's lines that tell of an exception or an error.
+		// The log's lines that tell of an exception, an error or a message that no script receives.
 		protected static IEnumerable<string> Faults(StringWriter log)
 		{
-			return log.ToString().Split('\n').Where(line => line.Contains("Exception") || line.Contains("[Error]"));
+			return log.ToString().Split('\n').Where(line => line.Contains("Exception") || line.Contains("[Error]") || line.Contains("has no receiver"));
 		}
 
 		protected static bool Frames(Func<bool> cond, int seconds = 10)

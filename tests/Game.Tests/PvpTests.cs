@@ -14,6 +14,8 @@ namespace Game.Tests
 	{
 		readonly Process process;
 		public readonly string id, nickname;
+		// The game's log that its answers came after.
+		public readonly System.IO.StringWriter log = new System.IO.StringWriter();
 
 		public SecondPlayer(string url)
 		{
@@ -38,7 +40,7 @@ namespace Game.Tests
 		{
 			string line;
 			while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("> "))
-				;
+				log.WriteLine(line);
 			Assert.NotNull(line);
 			return line.Substring(2);
 		}
@@ -120,7 +122,7 @@ namespace Game.Tests
 					UIPVPItemButtonCollection items = Field<UIPVPItemButtonCollection>(Find<PVPComponent>(), "_buttonCollection");
 					UIPVPItemButton button = items.GetButton(0);
 					Assert.True(button.collider.enabled);
-					button.gameObject.SendMessage("OnClick");
+					Tap(Field<tk2dButton>(button, "_button"));
 					return "used " + button.Type + " of " + string.Join(" ", Enumerable.Range(0, items.Count).Select(i => items.GetButton(i).Type).Where(t => t != PVPItemBase.ItemType.None));
 				case "round":
 					PlayRound(int.Parse(argument));
@@ -271,6 +273,7 @@ namespace Game.Tests
 		{
 			using (SecondPlayer other = new SecondPlayer(server.url))
 			{
+				System.IO.StringWriter log = Logged();
 				Returning();
 				Assert.Equal("food 800", other.Ask("buy"));
 				Choose("10101");
@@ -303,6 +306,8 @@ namespace Game.Tests
 				other.Ask("close");
 				Assert.Equal("enemy Bot", other.Ask("search 10101"));
 				Assert.Equal("used 102 of 102", other.Ask("item"));
+				Assert.Empty(Faults(log));
+				Assert.Empty(Faults(other.log));
 			}
 		}
 
