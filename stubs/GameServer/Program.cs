@@ -303,14 +303,12 @@ partial class World
 		u.levelId = "10101";
 		foreach (string characterId in (config["StartCharacters"] ?? TutorialCharacters()).Split(',', StringSplitOptions.RemoveEmptyEntries))
 		{
-			UserCharacter c = new UserCharacter { id = NewId(), characterId = characterId, power = Data("SELECT power FROM character WHERE id = $0", characterId), userId = u.id, createdAt = Now(), updatedAt = Now() };
-			u.inventory.Add(c);
+			UserCharacter c = AddCharacter(u, characterId);
 			// The team's six places (the inventory's team positions, an enemy party's six); the rest wait in the inventory.
 			if (u.team.Count < 6)
 			{
 				u.team.Add(c.id);
 			}
-			u.characterHistory.Add(characterId);
 		}
 		users[u.id] = u;
 		usersByLogin[login] = u.id;
@@ -568,6 +566,14 @@ partial class World
 					{
 						me.food += amount;
 					}
+					else if (type == 7)
+					{
+						// A character gift (GiftDataModel.GiftType.Character): its character (object_id), as the gacha adds one.
+						for (int i = 0; i < amount; i++)
+						{
+							AddCharacter(me, Data("SELECT object_id FROM gift WHERE id = $0", g.giftId).ToString());
+						}
+					}
 					else
 					{
 						// Held by the item the gift holds (its object_id), as the match start's item counts name them.
@@ -672,13 +678,7 @@ partial class World
 				if (itemId == "gacha" || itemId == "character")
 				{
 					string[] pool = (config["GachaCharacters"] ?? config["StartCharacters"] ?? TutorialCharacters()).Split(',', StringSplitOptions.RemoveEmptyEntries);
-					UserCharacter c = new UserCharacter { id = NewId(), characterId = pool[Random.Shared.Next(pool.Length)], userId = me.id, createdAt = Now(), updatedAt = Now() };
-					c.power = Data("SELECT power FROM character WHERE id = $0", c.characterId);
-					me.inventory.Add(c);
-					if (!me.characterHistory.Contains(c.characterId))
-					{
-						me.characterHistory.Add(c.characterId);
-					}
+					UserCharacter c = AddCharacter(me, pool[Random.Shared.Next(pool.Length)]);
 					result["Type"] = "create";
 					result["Model"] = "UserCharacter";
 					result["Create"][c.id] = new JsonObject { ["docID"] = c.id, ["userId"] = me.id, ["instanceId"] = c.id, ["characterId"] = c.characterId, ["level"] = c.level, ["power"] = c.power, ["price"] = SaleValue(c), ["createdAt"] = c.createdAt, ["updatedAt"] = c.updatedAt };
@@ -822,9 +822,10 @@ partial class World
 				string mapId = call["mapId"], levelId = call["levelId"];
 				// The battle score the client shows (PuzzleGameComponent.BattleScore): the puzzle score times the power of
 				// the round's two team members, plus the boss bonus; the history keeps the stars it reached, as the client
-				// reads them (SelectBossBoostPopUpController, BossResultsPopupController).
+				// reads them (SelectBossBoostPopUpController, BossResultsPopupController); a boss whose tasks are not done (the
+				// client's Lose, WordBossComponent's word not spelled) keeps no stars.
 				int score = call.Int("score", 0) * Power(me.team.Take(2)) + call.Int("bossBonus", 0);
-				int stars = Data("SELECT (score_threshold1 <= $1) + (score_threshold2 <= $1) + (score_threshold3 <= $1) FROM puzzle_level WHERE id = (SELECT puzzle_level_id FROM game_level WHERE id = $0)", levelId, score);
+				int stars = call["bossTasksDone"] != bool.TrueString ? 0 : Data("SELECT (score_threshold1 <= $1) + (score_threshold2 <= $1) + (score_threshold3 <= $1) FROM puzzle_level WHERE id = (SELECT puzzle_level_id FROM game_level WHERE id = $0)", levelId, score);
 				bool firstTime = RecordLevel(me, mapId, levelId, stars);
 				// A boss passed (its first star reached) opens the next level.
 				string[] next = stars > 0 ? Open(me, levelId) : null;
@@ -932,6 +933,19 @@ partial class World
 		return new[] { mapId, next };
 	}
 
+	// A new character of the user's, in the inventory and the collection's history (the gacha's draw, a character gift).
+	UserCharacter AddCharacter(User me, string characterId)
+	{
+		UserCharacter c = new UserCharacter { id = NewId(), characterId = characterId, userId = me.id, createdAt = Now(), updatedAt = Now() };
+		c.power = Data("SELECT power FROM character WHERE id = $0", c.characterId);
+		me.inventory.Add(c);
+		if (!me.characterHistory.Contains(c.characterId))
+		{
+			me.characterHistory.Add(c.characterId);
+		}
+		return c;
+	}
+
 	// The power of these team members; a team may hold a friend's creature, so each is looked up in every inventory.
 	int Power(IEnumerable<string> team)
 	{
@@ -946,7 +960,8 @@ partial class World
 	}
 
 	// The match start's item counts, after it takes the boosters bought for it (item type 2, BuySingleBooster's); a PVP
-	// item is spent as a round's score says it was used (/pvp/result's used_items).
+	// item is spent as a round's score says it was used (/pvp/result's used_items). The counts are the PVP items', the
+	// ones the profile holds (UserProfile()); the boosters are not among them.
 	JsonObject UseItems(User me)
 	{
 		JsonObject quantities = new JsonObject();
@@ -956,7 +971,10 @@ partial class World
 			{
 				me.items[id] = Math.Max(me.items[id] - 1, 0);
 			}
-			quantities[id] = me.items[id];
+			else
+			{
+				quantities[id] = me.items[id];
+			}
 		}
 		return new JsonObject { ["itemQuantity"] = quantities };
 	}

@@ -1,5 +1,7 @@
 namespace Game.Tests
 {
+	using System.IO;
+	using System.Linq;
 	using System.Reflection;
 	using UnityEngine;
 	using Xunit;
@@ -111,30 +113,43 @@ namespace Game.Tests
 			return UserProfileManager.instance.UserProfile.id;
 		}
 
-		// A friend (made on the server as the friends' screens do) sends the coffee gift the basic menu sends (9999).
+		// Friends (made on the server as the friends' screens do) send the coffee gift the basic menu sends (9999) and the
+		// data's character gift (1).
 		[Fact]
-		public void AFriendsCoffeeGiftIsListedAndClaimedIntoTheStamina()
+		public void FriendsCoffeeAndCharacterGiftsAreListedAndClaimedIntoTheStaminaAndTheLab()
 		{
 			string me = Login(ThisDevice);
-			string other = Login(persistent + "-friend");
-			string nickname = UserProfileManager.instance.UserProfile.nickname;
-			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
-			Login(ThisDevice);
-			Call<BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(other, cb));
-			Login(persistent + "-friend");
-			Call<BaseResponse>((cb) => SessionManager.instance.SendGift(me, "9999", cb));
+			string[] nicknames = new string[2];
+			for (int i = 0; i < 2; i++)
+			{
+				string other = Login(persistent + "-friend" + i);
+				nicknames[i] = UserProfileManager.instance.UserProfile.nickname;
+				Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
+				Login(ThisDevice);
+				Call<BaseResponse>((cb) => SessionManager.instance.AcceptFriendRequest(other, cb));
+				Login(persistent + "-friend" + i);
+				Call<BaseResponse>((cb) => SessionManager.instance.SendGift(me, i == 0 ? "9999" : "1", cb));
+			}
 
+			StringWriter log = Logged();
 			Returning();
-			Assert.Equal("1", Field<tk2dTextMesh>(BasicMenuController.instance, "_giftCount").text);
+			Assert.Equal("2", Field<tk2dTextMesh>(BasicMenuController.instance, "_giftCount").text);
 			Send("OnGiftButtonPressed");
 			GiftPopUpController gifts = Popup<GiftPopUpController>();
-			GiftItemBehaviour row = Assert.Single(Field<ScrollableList>(gifts, "_giftScrollableList").GetRowInstances()).GetComponent<GiftItemBehaviour>();
-			Assert.Equal(new[] { nickname, "1" }, new[] { Field<tk2dTextMesh>(row, "_playerNameText").text, Field<tk2dTextMesh>(row, "_countGiftText").text });
+			Assert.Equal(nicknames, Field<ScrollableList>(gifts, "_giftScrollableList").GetRowInstances().Select(r => Field<tk2dTextMesh>(r.GetComponent<GiftItemBehaviour>(), "_playerNameText").text).OrderBy(n => n));
 
 			gifts.gameObject.SendMessage("OnAcceptAll");
 			Assert.True(Frames(() => UserProfileManager.instance.UserGift.Count == 0 && Shows("_textStamina") == "6"));
 			Assert.Equal(6, UserProfileManager.instance.UserProfile.localStaminaCount);
 			Assert.True(Field<tk2dTextMesh>(gifts, "_noGiftText").gameObject.activeSelf);
+
+			// The character gift's creature (2) is in the lab, beside the new user's own (5), out of the team.
+			Close();
+			Tap(Field<UIButton>(BasicMenuController.instance, "_rightButton"));
+			Assert.True(Frames(() => In(SceneTransitionManager.Scene.InventoryScene) && Field<bool>(Find<InventoryController>(), "_initGame")));
+			Host.Step();
+			Assert.Equal(new[] { "2", "5" }, Field<ScrollableList>(Find<InventoryController>(), "_inventoryScrollableList").GetRowInstances().Select(r => r.GetComponent<InventoryItemBehaviour>().CharacterInstance.characterDM.id).OrderBy(id => id));
+			Assert.Empty(Faults(log));
 		}
 	}
 }

@@ -244,31 +244,39 @@ namespace Game.Tests
 			return new[] { "_winHeader", "_loseHeader", "_drawHeader" }.Single(h => Field<GameObject>(results, h).activeSelf);
 		}
 
-		// The player's swap of the first two neighbours that make a line, tapped one after the other as the board's
-		// touch handler does; false when none is found.
-		static bool SwapForAMatch(PuzzleManager board)
+		// The player's swap of two neighbours that make a line (one that moves a wanted piece into its line, else
+		// the first), tapped one after the other as the board's touch handler does; false when none is found.
+		static bool SwapForAMatch(PuzzleManager board, Func<PieceBaseBehaviour, bool> wanted)
 		{
 			PieceBaseBehaviour[,] m = board.PiecesMatrix;
+			PieceBaseBehaviour[] swap = null;
 			for (int c = 0; c < board.TotalCol; c++)
 				for (int r = 0; r < board.TotalRow; r++)
 					foreach (int[] d in new[] { new[] { 1, 0 }, new[] { 0, 1 } })
 					{
 						int c2 = c + d[0], r2 = r + d[1];
-						if (c2 >= board.TotalCol || r2 >= board.TotalRow || !Makes(m, board, c, r, m[c2, r2].Type, c2, r2) && !Makes(m, board, c2, r2, m[c, r].Type, c, r))
+						if (c2 >= board.TotalCol || r2 >= board.TotalRow)
 							continue;
-						board.SelectPiece(m[c, r]);
-						board.SelectPiece(m[c2, r2]);
-						return true;
+						bool here = Makes(m, board, c, r, m[c2, r2].Type, c2, r2), there = Makes(m, board, c2, r2, m[c, r].Type, c, r);
+						if ((here || there) && (swap == null || here && wanted(m[c2, r2]) || there && wanted(m[c, r])))
+							swap = new[] { m[c, r], m[c2, r2] };
 					}
-			return false;
+			if (swap == null)
+				return false;
+			// A special piece (a skill, a bomb) is tapped alone: it acts by itself, and a swap with it makes no line.
+			PieceBaseBehaviour special = swap.FirstOrDefault(p => p.IsSpecial);
+			board.SelectPiece(special ?? swap[0]);
+			if (special == null)
+				board.SelectPiece(swap[1]);
+			return true;
 		}
 
 		// A swap once the board has settled, scored as its match is removed.
-		protected static void Swap(PuzzleManager board)
+		protected static void Swap(PuzzleManager board, Func<PieceBaseBehaviour, bool> wanted = null)
 		{
 			Assert.True(Frames(() => board.NothingHappens()));
 			int before = board.Score;
-			Assert.True(SwapForAMatch(board));
+			Assert.True(SwapForAMatch(board, wanted ?? (p => false)));
 			Assert.True(Frames(() => board.Score > before));
 		}
 

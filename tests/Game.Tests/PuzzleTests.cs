@@ -61,11 +61,13 @@ namespace Game.Tests
 			Returning();
 			foreach (string level in new[] { "10103", "10104", "10105" })
 			{
-				// Swaps until the battle score reaches the first star, which passes the boss.
+				// Swaps until the battle score reaches the first star, which passes the boss; the word boss's word is spelled
+				// too, its lettered pieces swapped into lines.
 				PuzzleManager board = Boss(level);
 				PuzzleGameComponent game = Find<PuzzleGameComponent>();
-				while (game.BattleScore < CacheManager.puzzleLevelDM[CacheManager.gameLevelDM[level].puzzleLevelId.ToString()].scoreThreshold_1)
-					Swap(board);
+				while (game.BattleScore < CacheManager.puzzleLevelDM[CacheManager.gameLevelDM[level].puzzleLevelId.ToString()].scoreThreshold_1
+					|| game is WordBossComponent && !Field<WordBossPaperSheet>(game, "_paperSheetWord").IsComplete)
+					Swap(board, p => Object.FindObjectsOfType(typeof(LetterPieceAttachment)).Cast<LetterPieceAttachment>().Any(l => l.Piece == p));
 
 				// The time runs out (or the flood rises): the score goes to the server, the results show it with its stars.
 				Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
@@ -74,8 +76,8 @@ namespace Game.Tests
 				Assert.True(shown.score > 0);
 				Assert.Equal(shown.score.ToString(), Field<tk2dTextMesh>(Field<UIScore>(results, "_score"), "_text").text);
 				int stars = shown.thresholds.Count(t => shown.score >= t);
-				// The first star is passed, the thresholds of the boss score's scale leave the others to a better round.
-				Assert.InRange(stars, 1, 2);
+				// The first star is passed (the word boss's spelling may take the score past the others).
+				Assert.InRange(stars, 1, 3);
 				Assert.Equal(stars, Field<System.Collections.Generic.List<GameObject>>(results, "_stars").Count(s => s.activeSelf));
 				Assert.Equal(shown.result == BossResultsPopupController.Result.Lose, Field<GameObject>(results, "_buyMoreTimeButton").activeSelf);
 				Assert.Equal(stars, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory[level].score);
@@ -116,6 +118,10 @@ namespace Game.Tests
 			BossResultsPopupController.Model shown = Shown<BossResultsPopupController.Model>();
 			Assert.Equal(MatchManager.MatchPuzzleType.WordBoss, shown.typeOfBoss);
 			Assert.True(shown.score > 0);
+			// Its word not spelled, the boss is lost: the server keeps no star for it and opens nothing after it.
+			Assert.Equal(BossResultsPopupController.Result.Lose, shown.result);
+			Assert.Equal(0, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory["10105"].score);
+			Assert.False(UserProfileManager.instance.UserProfile.mapHistory.ContainsKey("2"));
 		}
 
 		[Fact]

@@ -2,6 +2,7 @@ namespace Game.Tests
 {
 	using System;
 	using System.Diagnostics;
+	using System.IO;
 	using System.Linq;
 	using System.Reflection;
 	using UnityEngine;
@@ -169,17 +170,9 @@ namespace Game.Tests
 	}
 
 	// PVP played from the returning player's map.
-	public class PvpPlayTests : Played, IClassFixture<PvpPlayTests.Server>
+	public class PvpPlayTests : Played
 	{
-		// A server whose new players field a team of six, two creatures a round.
-		public class Server : GameServerProcess
-		{
-			public Server() : base(new[] { "--StartCharacters=1,2,3,4,5,1" })
-			{
-			}
-		}
-
-		public PvpPlayTests(Server server) : base(server)
+		public PvpPlayTests(GameServerProcess server) : base(server)
 		{
 		}
 
@@ -242,6 +235,7 @@ namespace Game.Tests
 		[Fact]
 		public void BoostersChosenBeforeTheMatchAreBoughtAndSpentOnTheBoard()
 		{
+			StringWriter log = Logged();
 			Returning();
 			int food = UserProfileManager.instance.UserProfile.foodCount;
 			Choose("10101");
@@ -264,6 +258,8 @@ namespace Game.Tests
 			PrankItemsHandler pranks = Find<PrankItemsHandler>();
 			Assert.True(Host.RunUntil(() => pranks.GetCurrentEffect() != PVPItemBase.ItemType.None, 45));
 			Assert.InRange((int)pranks.GetCurrentEffect(), 101, 103);
+			// The match start's item counts are those the profile holds (no booster among them).
+			Assert.Empty(Faults(log));
 		}
 
 		[Fact]

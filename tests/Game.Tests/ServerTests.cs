@@ -211,8 +211,9 @@ namespace Game.Tests
 			Assert.Null(Call<BaseResponse>((cb) => SessionManager.instance.BuySingleBooster(new List<string> { "157" }, cb)).error);
 			// At the shop's price, which the boost popup shows.
 			Assert.Equal(food - CacheManager.boostItemDM["157"].price, UserProfileManager.instance.UserProfile.foodCount);
+			// The match start's item counts are the PVP items' alone (the ones the profile holds), not the booster bought.
 			PvpResponse pvp = Call<PvpResponse>((cb) => SessionManager.instance.StartPvp("1", "10101", cb));
-			Assert.Equal(0, pvp.itemQuantity["157"]);
+			Assert.DoesNotContain("157", pvp.itemQuantity.Keys);
 		}
 
 		[Fact]
