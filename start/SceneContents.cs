@@ -49,7 +49,7 @@ public static class SceneContents
 		// The PVP puzzle: its item buttons' collection hands a button's use to the component (_PVPComponent) and each button
 		// is the collection's (_buttonCollection), the cycle the host's fill leaves empty; each button's tk2dButton sends
 		// it OnClick.
-		{ "PVPComponent", go => { UIPVPItemButtonCollection items = Get<UIPVPItemButtonCollection>(go.GetComponent<PVPComponent>(), "_buttonCollection"); Set(items, "_PVPComponent", go.GetComponent<PVPComponent>()); foreach (UIPVPItemButton button in Get<List<UIPVPItemButton>>(items, "_buttons")) { Set(button, "_buttonCollection", items); Get<tk2dButton>(button, "_button").targetObject = button.gameObject; Get<tk2dButton>(button, "_button").messageName = "OnClick"; } } },
+		{ "PVPComponent", go => { PVPComponent pvp = go.GetComponent<PVPComponent>(); UIPVPItemButtonCollection items = Get<UIPVPItemButtonCollection>(pvp, "_buttonCollection"); Set(items, "_PVPComponent", pvp); foreach (UIPVPItemButton button in Get<List<UIPVPItemButton>>(items, "_buttons")) { Set(button, "_buttonCollection", items); tk2dButton press = Get<tk2dButton>(button, "_button"); press.targetObject = button.gameObject; press.messageName = "OnClick"; } } },
 		// A PVP item's projectile: no listeners but those that register (PrankItemsHandler, whose item lands on the board).
 		{ "PVPComponent.goPVPFeedback", go => Set(go.AddComponent<PVPFeedback>(), "_listeners", new List<GameObject>()) },
 		// The tutorial's puzzle: a hint for each of its steps (TutorialStep1..16 show _tutorialHints[step - 1]).

@@ -569,9 +569,10 @@ partial class World
 					else if (type == 7)
 					{
 						// A character gift (GiftDataModel.GiftType.Character): its character (object_id), as the gacha adds one.
+						string characterId = Data("SELECT object_id FROM gift WHERE id = $0", g.giftId).ToString();
 						for (int i = 0; i < amount; i++)
 						{
-							AddCharacter(me, Data("SELECT object_id FROM gift WHERE id = $0", g.giftId).ToString());
+							AddCharacter(me, characterId);
 						}
 					}
 					else

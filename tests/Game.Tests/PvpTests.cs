@@ -16,7 +16,7 @@ namespace Game.Tests
 		readonly Process process;
 		public readonly string id, nickname;
 		// The game's log that its answers came after.
-		public readonly System.IO.StringWriter log = new System.IO.StringWriter();
+		public readonly StringWriter log = new StringWriter();
 
 		public SecondPlayer(string url)
 		{
@@ -284,7 +284,7 @@ namespace Game.Tests
 		{
 			using (SecondPlayer other = new SecondPlayer(server.url))
 			{
-				System.IO.StringWriter log = Logged();
+				StringWriter log = Logged();
 				Returning();
 				Assert.Equal("food 800", other.Ask("buy"));
 				Choose("10101");
