@@ -4,43 +4,57 @@ using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the music, the looping effects and the volumes. Sound output is a device this build does
-/// not have, so nothing is heard: a one-shot effect leaves nothing behind, music and loops are kept
-/// as playing until stopped. The volumes are kept on the device as the other settings are
-/// (USER_PROFILE, as UserProfileManager keeps push_notification) and read back when it starts.
+/// Plays the game's sound through AudioSources of its own: the music on one, each looping effect on
+/// one, the one-shot effects on one. The music's volume and pitch are its source's, the effects'
+/// volume is that of the one-shot source and of every loop's. The volumes are kept on the device as
+/// the other settings are (USER_PROFILE, as UserProfileManager keeps push_notification) and read
+/// back when it starts.
 /// </summary>
 public class AudioManager : Singleton<AudioManager>
 {
 	/// <summary>
-	/// A looping effect, playing until Stop.
+	/// A looping effect on a source of its own, playing until Stop.
 	/// </summary>
 	public class RepeatingSfx
 	{
 		public AudioClip clip;
+		public AudioSource source;
 
 		public void Stop(float fadeTime = 0f)
 		{
+			source.Stop();
+			Destroy(source);
 			instance._repeatingSfx.Remove(this);
 		}
 	}
 
 	private List<RepeatingSfx> _repeatingSfx = new List<RepeatingSfx>();
-	private AudioClip _music;
-	private bool _musicPlaying;
-	private float _musicVolume = 1f;
-	private float _sfxVolume = 1f;
-	private float _musicPitch = 1f;
+	private AudioSource _music;
+	private AudioSource _sfx;
+
+	private void Awake()
+	{
+		_music = gameObject.AddComponent<AudioSource>();
+		_sfx = gameObject.AddComponent<AudioSource>();
+	}
 
 	public float MusicVolume
 	{
-		get { return _musicVolume; }
-		set { _musicVolume = value; Settings.SetValue<float>("music_volume", value); }
+		get { return _music.volume; }
+		set { _music.volume = value; Settings.SetValue<float>("music_volume", value); }
 	}
 
 	public float SfxVolume
 	{
-		get { return _sfxVolume; }
-		set { _sfxVolume = value; Settings.SetValue<float>("sfx_volume", value); }
+		get { return _sfx.volume; }
+		set { SetSfxVolume(value); Settings.SetValue<float>("sfx_volume", value); }
+	}
+
+	private void SetSfxVolume(float volume)
+	{
+		_sfx.volume = volume;
+		foreach (RepeatingSfx sfx in _repeatingSfx)
+			sfx.source.volume = volume;
 	}
 
 	private static KeyValueStorage Settings
@@ -56,8 +70,8 @@ public class AudioManager : Singleton<AudioManager>
 	{
 		while (Settings.Db == null)
 			yield return null;
-		_musicVolume = Stored("music_volume", _musicVolume);
-		_sfxVolume = Stored("sfx_volume", _sfxVolume);
+		_music.volume = Stored("music_volume", _music.volume);
+		SetSfxVolume(Stored("sfx_volume", _sfx.volume));
 	}
 
 	private static float Stored(string key, float volume)
@@ -68,8 +82,8 @@ public class AudioManager : Singleton<AudioManager>
 
 	public float MusicPitch
 	{
-		get { return _musicPitch; }
-		set { _musicPitch = value; }
+		get { return _music.pitch; }
+		set { _music.pitch = value; }
 	}
 
 	/// <summary>
@@ -77,33 +91,42 @@ public class AudioManager : Singleton<AudioManager>
 	/// </summary>
 	public void PlayMusic(AudioClip clip, bool loop)
 	{
-		if (_musicPlaying && clip == _music)
+		if (_music.isPlaying && clip == _music.clip)
 			return;
-		_music = clip;
-		_musicPlaying = clip != null;
+		_music.clip = clip;
+		_music.loop = loop;
+		_music.Play();
 	}
 
 	public void StopMusic()
 	{
-		_musicPlaying = false;
+		_music.Stop();
 	}
 
 	public void PlaySfx(AudioClip clip)
 	{
+		_sfx.PlayOneShot(clip);
 	}
 
 	public RepeatingSfx PlayRepeatingSfx(AudioClip clip, float fadeTime = 0f)
 	{
-		RepeatingSfx sfx = new RepeatingSfx{ clip = clip };
+		RepeatingSfx sfx = new RepeatingSfx{ clip = clip, source = gameObject.AddComponent<AudioSource>() };
+		sfx.source.clip = clip;
+		sfx.source.loop = true;
+		sfx.source.volume = _sfx.volume;
+		sfx.source.Play();
 		_repeatingSfx.Add(sfx);
 		return sfx;
 	}
 
 	/// <summary>
-	/// Stops the loops of clip; one-shots have already gone out.
+	/// Stops the loops of clip, and the one-shots' source (the intro's soundtrack, a one-shot, is
+	/// stopped when its video ends).
 	/// </summary>
 	public void StopSfx(AudioClip clip)
 	{
-		_repeatingSfx.RemoveAll(sfx => sfx.clip == clip);
+		foreach (RepeatingSfx sfx in _repeatingSfx.FindAll(s => s.clip == clip))
+			sfx.Stop();
+		_sfx.Stop();
 	}
 }

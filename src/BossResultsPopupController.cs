@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Result popup of a boss level: won or lost, the battle score and food, and one star per score
-/// threshold reached. After a win the player may play again or go back to the map. After a loss
+/// Result popup of a boss level: won or lost, the battle score and food, and after a win one star
+/// per score threshold reached. After a win the player may play again or go back to the map. After a loss
 /// the boss's instructions show, and the player may also buy more time from the boss shop and
 /// play on (buyMoreTimeCB).
 /// </summary>
@@ -65,7 +65,7 @@ public class BossResultsPopupController : PopupController
 		_starsCount = 0;
 		foreach (int threshold in _localModel.thresholds)
 		{
-			if (_localModel.score >= threshold)
+			if (win && _localModel.score >= threshold)
 			{
 				_starsCount++;
 			}

@@ -148,13 +148,21 @@ namespace Game.Tests
 
 			// The map shows its notices and narratives first (the player dismisses a notice, taps a narrative on); the reward comes after
 			// the map's first sequence, so it shows when the player is next home (from the inventory).
+			StringWriter log = Logged();
 			Returning(false);
+			PopupController last = null;
 			Func<bool> shown = () =>
 			{
 				if (PopupManager.CurrentPopupDM != null && !PopupManager.Acting && !(PopupManager.CurrentPopupDM is RankingRewardPopUpController.Model))
 				{
 					string tap = PopupManager.CurrentPopupDM is NarrativePopUpController.Model ? "HurryUpFinish" : PopupManager.CurrentPopupDM is NoticePopupController.Model ? "OnDismissButton" : "OnCloseButton";
-					PopupManager.GetCurrentPopUpController<PopupController>((popup) => popup.gameObject.SendMessage(tap));
+					// Once it has started (a frame after it is found), as the player's press comes.
+					PopupManager.GetCurrentPopUpController<PopupController>((popup) =>
+					{
+						if (popup != null && popup == last)
+							popup.gameObject.SendMessage(tap);
+						last = popup;
+					});
 					Host.RunUntil(() => false, 0.5f);
 				}
 				return PopupManager.CurrentPopupDM is RankingRewardPopUpController.Model;
@@ -180,6 +188,7 @@ namespace Game.Tests
 			// Claimed: the gift's food for each week the player led (a week of two seconds here).
 			Assert.True(Frames(() => UserProfileManager.instance.UserGift.Count == 0 && UserProfileManager.instance.UserProfile.foodCount > food));
 			Assert.Equal(0, (UserProfileManager.instance.UserProfile.foodCount - food) % 100);
+			Assert.DoesNotContain("Exception", log.ToString());
 		}
 	}
 }

@@ -112,14 +112,21 @@ namespace Game.Tests
 			Assert.NotEmpty(letters);
 			Assert.All(letters, l => Assert.Contains(l.Letter, "FOOD"));
 			Assert.All(letters, l => Assert.True(l.Piece.HasAttachments));
+			// Swaps until the battle score passes the first star, the word not spelled.
+			PuzzleGameComponent game = Find<PuzzleGameComponent>();
+			while (game.BattleScore < CacheManager.puzzleLevelDM[CacheManager.gameLevelDM["10105"].puzzleLevelId.ToString()].scoreThreshold_1)
+				Swap(board);
+			Assert.False(Field<WordBossPaperSheet>(game, "_paperSheetWord").IsComplete);
 
 			Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
-			Popup<BossResultsPopupController>();
+			BossResultsPopupController results = Popup<BossResultsPopupController>();
 			BossResultsPopupController.Model shown = Shown<BossResultsPopupController.Model>();
 			Assert.Equal(MatchManager.MatchPuzzleType.WordBoss, shown.typeOfBoss);
-			Assert.True(shown.score > 0);
-			// Its word not spelled, the boss is lost: the server keeps no star for it and opens nothing after it.
+			Assert.True(shown.score >= shown.thresholds[0]);
+			// Its word not spelled, the boss is lost: the results light no star, the server keeps none and opens nothing after it.
 			Assert.Equal(BossResultsPopupController.Result.Lose, shown.result);
+			Assert.True(Field<GameObject>(results, "_loseHeader").activeSelf);
+			Assert.DoesNotContain(Field<System.Collections.Generic.List<GameObject>>(results, "_stars"), s => s.activeSelf);
 			Assert.Equal(0, UserProfileManager.instance.UserProfile.mapHistory["1"].gameLevelHistory["10105"].score);
 			Assert.False(UserProfileManager.instance.UserProfile.mapHistory.ContainsKey("2"));
 		}

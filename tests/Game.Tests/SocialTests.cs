@@ -192,23 +192,33 @@ namespace Game.Tests
 			Menu("_topLeftButton");
 			SettingsPopUpController settings = Popup<SettingsPopUpController>();
 			Assert.StartsWith(UserProfileManager.instance.UserProfile.nickname + "\n", Field<tk2dTextMesh>(settings, "_userAndBuildData").text);
+			// The volumes of the sound manager's music and effects sources, the map's music playing on the first.
+			Func<float[]> volumes = () =>
+			{
+				AudioSource music = Field<AudioSource>(AudioManager.instance, "_music");
+				Assert.True(music.isPlaying);
+				Assert.Same(typeof(SceneController).GetField("_backgroundMusic", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Find<MapController>()), music.clip);
+				return new[] { music.volume, Field<AudioSource>(AudioManager.instance, "_sfx").volume };
+			};
 
 			Tap(Field<UIOnOffButton>(settings, "_musicOnOffButton").OffButton);
 			Tap(Field<UIOnOffButton>(settings, "_soundFxOnOffButton").OffButton);
 			UIOnOffButton push = Field<UIOnOffButton>(settings, "_notificationOnOffButton");
 			Tap(UserProfileManager.instance.GetCacheUserPushNotification() ? push.OffButton : push.OnButton);
-			Assert.Equal(0f, AudioManager.instance.MusicVolume);
-			Assert.Equal(0f, AudioManager.instance.SfxVolume);
+			Assert.Equal(new[] { 0f, 0f }, volumes());
 			Assert.True(UserProfileManager.instance.GetCacheUserPushNotification());
 
-			// Started again on the same folder: music and sound stay off.
+			// Started again on the same folder: music and sound stay off, until turned on again.
 			Assert.Equal(0, Start());
 			Home();
-			Assert.Equal(new[] { 0f, 0f }, new[] { AudioManager.instance.MusicVolume, AudioManager.instance.SfxVolume });
-
-			// The logout button sends its message to the popup.
+			Assert.Equal(new[] { 0f, 0f }, volumes());
 			Menu("_topLeftButton");
 			settings = Popup<SettingsPopUpController>();
+			Tap(Field<UIOnOffButton>(settings, "_musicOnOffButton").OnButton);
+			Tap(Field<UIOnOffButton>(settings, "_soundFxOnOffButton").OnButton);
+			Assert.Equal(new[] { 1f, 1f }, volumes());
+
+			// The logout button sends its message to the popup.
 			settings.gameObject.SendMessage("MobageLogoutButton");
 			PopupController confirm = Popup<PopupController>();
 			Shown<PopupDataModel>();
