@@ -253,8 +253,8 @@ namespace Game.Tests
 			return new[] { "_winHeader", "_loseHeader", "_drawHeader" }.Single(h => Field<GameObject>(results, h).activeSelf);
 		}
 
-		// The player's swap of two neighbours that make a line (one that moves a wanted piece into its line, else
-		// the first), tapped one after the other as the board's touch handler does; false when none is found.
+		// The player's swap of two neighbours that make a line (one whose line holds a wanted piece, else the first),
+		// tapped one after the other as the board's touch handler does; false when none is found.
 		static bool SwapForAMatch(PuzzleManager board, Func<PieceBaseBehaviour, bool> wanted)
 		{
 			PieceBaseBehaviour[,] m = board.PiecesMatrix;
@@ -266,8 +266,8 @@ namespace Game.Tests
 						int c2 = c + d[0], r2 = r + d[1];
 						if (c2 >= board.TotalCol || r2 >= board.TotalRow)
 							continue;
-						bool here = Makes(m, board, c, r, m[c2, r2].Type, c2, r2), there = Makes(m, board, c2, r2, m[c, r].Type, c, r);
-						if ((here || there) && (swap == null || here && wanted(m[c2, r2]) || there && wanted(m[c, r])))
+						List<PieceBaseBehaviour> lines = Line(m, board, c, r, c2, r2).Concat(Line(m, board, c2, r2, c, r)).ToList();
+						if (lines.Count > 0 && (swap == null || lines.Any(wanted)))
 							swap = new[] { m[c, r], m[c2, r2] };
 					}
 			if (swap == null)
@@ -280,25 +280,32 @@ namespace Game.Tests
 			return true;
 		}
 
-		// A swap once the board has settled, scored as its match is removed.
-		protected static void Swap(PuzzleManager board, Func<PieceBaseBehaviour, bool> wanted = null)
+		// A swap once the board has settled, scored as its match is removed; false, with no tap, once the round is over
+		// (its time up: the board takes taps only while its round plays).
+		protected static bool Swap(PuzzleManager board, Func<PieceBaseBehaviour, bool> wanted = null)
 		{
-			Assert.True(Frames(() => board.NothingHappens()));
+			PuzzleGameComponent game = Find<PuzzleGameComponent>();
+			Assert.True(Frames(() => board.NothingHappens() && game.MgState == PuzzleGameComponent.MiniGameState.Playing || game.MgState >= PuzzleGameComponent.MiniGameState.WaitingForEnd));
+			if (game.MgState != PuzzleGameComponent.MiniGameState.Playing)
+				return false;
 			int before = board.Score;
 			Assert.True(SwapForAMatch(board, wanted ?? (p => false)));
 			Assert.True(Frames(() => board.Score > before));
+			return true;
 		}
 
-		// Whether the type put at (c, r), coming from (fc, fr), lines up three.
-		static bool Makes(PieceBaseBehaviour[,] m, PuzzleManager board, int c, int r, PieceBaseBehaviour.PieceType type, int fc, int fr)
+		// The pieces that the piece put at (c, r), coming from (fc, fr), lines up three or more with, itself among them;
+		// none when it lines up no three.
+		static IEnumerable<PieceBaseBehaviour> Line(PieceBaseBehaviour[,] m, PuzzleManager board, int c, int r, int fc, int fr)
 		{
-			System.Func<int, int, bool> same = (i, j) => i >= 0 && j >= 0 && i < board.TotalCol && j < board.TotalRow && !(i == fc && j == fr) && m[i, j].Type == type;
-			int h = 1, v = 1;
-			for (int i = c - 1; same(i, r); i--) h++;
-			for (int i = c + 1; same(i, r); i++) h++;
-			for (int j = r - 1; same(c, j); j--) v++;
-			for (int j = r + 1; same(c, j); j++) v++;
-			return h >= 3 || v >= 3;
+			System.Func<int, int, bool> same = (i, j) => i >= 0 && j >= 0 && i < board.TotalCol && j < board.TotalRow && !(i == fc && j == fr) && m[i, j].Type == m[fc, fr].Type;
+			List<PieceBaseBehaviour> h = new List<PieceBaseBehaviour>(), v = new List<PieceBaseBehaviour>();
+			for (int i = c - 1; same(i, r); i--) h.Add(m[i, r]);
+			for (int i = c + 1; same(i, r); i++) h.Add(m[i, r]);
+			for (int j = r - 1; same(c, j); j--) v.Add(m[c, j]);
+			for (int j = r + 1; same(c, j); j++) v.Add(m[c, j]);
+			List<PieceBaseBehaviour> line = (h.Count >= 2 ? h : new List<PieceBaseBehaviour>()).Concat(v.Count >= 2 ? v : new List<PieceBaseBehaviour>()).ToList();
+			return line.Count > 0 ? line.Append(m[fc, fr]) : line;
 		}
 	}
 }

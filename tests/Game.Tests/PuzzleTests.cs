@@ -55,23 +55,36 @@ namespace Game.Tests
 			return Field<tk2dTextMesh[]>(world, "_textArray").Take(3).ToArray();
 		}
 
+		// Swaps until the battle score reaches the first star, which passes the boss; the word boss's word is spelled too,
+		// its lettered pieces swapped into lines. The time runs out (or the flood rises): the score goes to the server, the
+		// results show it with its stars.
+		static BossResultsPopupController Passing(string level)
+		{
+			PuzzleManager board = Boss(level);
+			PuzzleGameComponent game = Find<PuzzleGameComponent>();
+			while ((game.BattleScore < CacheManager.puzzleLevelDM[CacheManager.gameLevelDM[level].puzzleLevelId.ToString()].scoreThreshold_1
+				|| game is WordBossComponent && !Field<WordBossPaperSheet>(game, "_paperSheetWord").IsComplete)
+				&& Swap(board, p => Object.FindObjectsOfType(typeof(LetterPieceAttachment)).Cast<LetterPieceAttachment>().Any(l => l.Piece == p)))
+				;
+			Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
+			return Popup<BossResultsPopupController>();
+		}
+
 		[Fact]
 		public void BossesArePlayedToTheirResultsAndPassingThemOpensTheSecondMap()
 		{
 			Returning();
 			foreach (string level in new[] { "10103", "10104", "10105" })
 			{
-				// Swaps until the battle score reaches the first star, which passes the boss; the word boss's word is spelled
-				// too, its lettered pieces swapped into lines.
-				PuzzleManager board = Boss(level);
-				PuzzleGameComponent game = Find<PuzzleGameComponent>();
-				while (game.BattleScore < CacheManager.puzzleLevelDM[CacheManager.gameLevelDM[level].puzzleLevelId.ToString()].scoreThreshold_1
-					|| game is WordBossComponent && !Field<WordBossPaperSheet>(game, "_paperSheetWord").IsComplete)
-					Swap(board, p => Object.FindObjectsOfType(typeof(LetterPieceAttachment)).Cast<LetterPieceAttachment>().Any(l => l.Piece == p));
-
-				// The time runs out (or the flood rises): the score goes to the server, the results show it with its stars.
-				Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
-				BossResultsPopupController results = Popup<BossResultsPopupController>();
+				BossResultsPopupController results = Passing(level);
+				// A boss lost as its time ran out first (the word's letters come at random) is played again from the map, while
+				// the five units of energy last.
+				for (int tries = 1; Shown<BossResultsPopupController.Model>().result == BossResultsPopupController.Result.Lose && tries < 3; tries++)
+				{
+					results.gameObject.SendMessage("OnMapButton");
+					Home();
+					results = Passing(level);
+				}
 				BossResultsPopupController.Model shown = Shown<BossResultsPopupController.Model>();
 				Assert.True(shown.score > 0);
 				Assert.Equal(shown.score.ToString(), Field<tk2dTextMesh>(Field<UIScore>(results, "_score"), "_text").text);
@@ -114,8 +127,8 @@ namespace Game.Tests
 			Assert.All(letters, l => Assert.True(l.Piece.HasAttachments));
 			// Swaps until the battle score passes the first star, the word not spelled.
 			PuzzleGameComponent game = Find<PuzzleGameComponent>();
-			while (game.BattleScore < CacheManager.puzzleLevelDM[CacheManager.gameLevelDM["10105"].puzzleLevelId.ToString()].scoreThreshold_1)
-				Swap(board);
+			while (game.BattleScore < CacheManager.puzzleLevelDM[CacheManager.gameLevelDM["10105"].puzzleLevelId.ToString()].scoreThreshold_1 && Swap(board))
+				;
 			Assert.False(Field<WordBossPaperSheet>(game, "_paperSheetWord").IsComplete);
 
 			Assert.True(Host.RunUntil(() => Find<BossResultsPopupController>() != null, 300));
