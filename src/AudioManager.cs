@@ -17,7 +17,6 @@ public class AudioManager : Singleton<AudioManager>
 	/// </summary>
 	public class RepeatingSfx
 	{
-		public AudioClip clip;
 		public AudioSource source;
 
 		public void Stop(float fadeTime = 0f)
@@ -110,7 +109,7 @@ public class AudioManager : Singleton<AudioManager>
 
 	public RepeatingSfx PlayRepeatingSfx(AudioClip clip, float fadeTime = 0f)
 	{
-		RepeatingSfx sfx = new RepeatingSfx{ clip = clip, source = gameObject.AddComponent<AudioSource>() };
+		RepeatingSfx sfx = new RepeatingSfx{ source = gameObject.AddComponent<AudioSource>() };
 		sfx.source.clip = clip;
 		sfx.source.loop = true;
 		sfx.source.volume = _sfx.volume;
@@ -125,7 +124,7 @@ public class AudioManager : Singleton<AudioManager>
 	/// </summary>
 	public void StopSfx(AudioClip clip)
 	{
-		foreach (RepeatingSfx sfx in _repeatingSfx.FindAll(s => s.clip == clip))
+		foreach (RepeatingSfx sfx in _repeatingSfx.FindAll(s => s.source.clip == clip))
 			sfx.Stop();
 		_sfx.Stop();
 	}

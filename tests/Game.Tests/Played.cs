@@ -304,8 +304,14 @@ namespace Game.Tests
 			for (int i = c + 1; same(i, r); i++) h.Add(m[i, r]);
 			for (int j = r - 1; same(c, j); j--) v.Add(m[c, j]);
 			for (int j = r + 1; same(c, j); j++) v.Add(m[c, j]);
-			List<PieceBaseBehaviour> line = (h.Count >= 2 ? h : new List<PieceBaseBehaviour>()).Concat(v.Count >= 2 ? v : new List<PieceBaseBehaviour>()).ToList();
-			return line.Count > 0 ? line.Append(m[fc, fr]) : line;
+			List<PieceBaseBehaviour> line = new List<PieceBaseBehaviour>();
+			if (h.Count >= 2)
+				line.AddRange(h);
+			if (v.Count >= 2)
+				line.AddRange(v);
+			if (line.Count > 0)
+				line.Add(m[fc, fr]);
+			return line;
 		}
 	}
 }

@@ -55,6 +55,12 @@ namespace Game.Tests
 			return Field<tk2dTextMesh[]>(world, "_textArray").Take(3).ToArray();
 		}
 
+		// The score of the level's first star.
+		static int FirstStar(string level)
+		{
+			return CacheManager.puzzleLevelDM[CacheManager.gameLevelDM[level].puzzleLevelId.ToString()].scoreThreshold_1;
+		}
+
 		// Swaps until the battle score reaches the first star, which passes the boss; the word boss's word is spelled too,
 		// its lettered pieces swapped into lines. The time runs out (or the flood rises): the score goes to the server, the
 		// results show it with its stars.
@@ -62,7 +68,7 @@ namespace Game.Tests
 		{
 			PuzzleManager board = Boss(level);
 			PuzzleGameComponent game = Find<PuzzleGameComponent>();
-			while ((game.BattleScore < CacheManager.puzzleLevelDM[CacheManager.gameLevelDM[level].puzzleLevelId.ToString()].scoreThreshold_1
+			while ((game.BattleScore < FirstStar(level)
 				|| game is WordBossComponent && !Field<WordBossPaperSheet>(game, "_paperSheetWord").IsComplete)
 				&& Swap(board, p => Object.FindObjectsOfType(typeof(LetterPieceAttachment)).Cast<LetterPieceAttachment>().Any(l => l.Piece == p)))
 				;
@@ -127,7 +133,7 @@ namespace Game.Tests
 			Assert.All(letters, l => Assert.True(l.Piece.HasAttachments));
 			// Swaps until the battle score passes the first star, the word not spelled.
 			PuzzleGameComponent game = Find<PuzzleGameComponent>();
-			while (game.BattleScore < CacheManager.puzzleLevelDM[CacheManager.gameLevelDM["10105"].puzzleLevelId.ToString()].scoreThreshold_1 && Swap(board))
+			while (game.BattleScore < FirstStar("10105") && Swap(board))
 				;
 			Assert.False(Field<WordBossPaperSheet>(game, "_paperSheetWord").IsComplete);
 
