@@ -435,10 +435,11 @@ public class BasicMenuController : MonoBehaviour
 	void UpdateStaminaCounter()
 	{
 		int staminaTime = UserProfileManager.instance.UserProfile.localFreeStaminiaCount;
-		// Five is the free stamina cap used here; at or above it the timer is hidden, and nothing
-		// in this method shows it again.
+		// Five is the free stamina cap used here; at or above it the timer is hidden, and below
+		// it the timer is shown.
 		if(staminaTime < 5) //We don't update the time only when we are in full stamina
 		{
+			_staminaTimerGameObject.SetActive(true);
 			long timeSpan = UserProfileManager.instance.UserProfile.staminaRecoveryAt;
 			// The remainder against the energy interval turns the time to the final recovery into
 			// the time to the next single point. Example: 25 minutes left with a 10 minute
