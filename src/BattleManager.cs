@@ -78,6 +78,7 @@ public class BattleManager : MonoBehaviour
     private AudioClip _audioRoundLose;
     private AudioClip _audioRoundWin;
     private bool _isFinalBlowSfx;
+    private bool _isUpdatingCreatures;
 #endregion
 
 #region public attributes
@@ -299,9 +300,11 @@ public class BattleManager : MonoBehaviour
     {
         if(_startBattle)
         {
-            // This coroutine starts every frame while the battle runs. The state checks inside
-            // keep it from repeating work once creatures leave Fighting.
-            StartCoroutine(UpdateFightingCreaturesStatus());
+            // This coroutine starts each frame while the battle runs, unless a previous run is
+            // still waiting. The state checks inside keep it from repeating work once creatures
+            // leave Fighting.
+            if(!_isUpdatingCreatures)
+                StartCoroutine(UpdateFightingCreaturesStatus());
             UpdateDrawEncounter();
             UpdateEnemyWinOneEncounter();
             UpdatePlayerWinOneEncounter();
@@ -310,6 +313,7 @@ public class BattleManager : MonoBehaviour
 
     private IEnumerator UpdateFightingCreaturesStatus()
     {
+        _isUpdatingCreatures = true;
         for(int i = 0; i < NUM_CREATURES; i++)
         {
             if(_playerCreatures[i]._power <= 0 && _playerCreatures[i].State == BattleCreatureBehaviour.CreatureState.Fighting && CheckEnemyCreatureState(BattleCreatureBehaviour.CreatureState.Fighting))
@@ -319,8 +323,8 @@ public class BattleManager : MonoBehaviour
                 if(CheckIsPlayerCreaturesDefeated() && !CheckIsEnemyCreaturesDefeated())
                 {
                     StartCoroutine(WhiteFlashSequence());
-                    // The wait lets the white flash play before the blow. Starting this coroutine
-                    // each frame can overlap during that second.
+                    // The wait lets the white flash play before the blow. No new run of this
+                    // coroutine starts during that second.
                     yield return new WaitForSeconds(START_DELAY);
 
                     // If the other side's first creature still has power, it gives the blow and
@@ -393,6 +397,7 @@ public class BattleManager : MonoBehaviour
                 _playerCreatures[i].State = BattleCreatureBehaviour.CreatureState.Draw;
             }   
         }
+        _isUpdatingCreatures = false;
         
     }
 
@@ -589,6 +594,12 @@ public class BattleManager : MonoBehaviour
             _fightFxLoop.Stop(0f);
             Singleton<AudioManager>.instance.PlaySfx( _finalBlowSoundFx );
         }
+    }
+
+    void OnDisable()
+    {
+        // Coroutines stop when the object is disabled, so the running flag is cleared here.
+        _isUpdatingCreatures = false;
     }
 
     void OnDestroy()
