@@ -114,6 +114,7 @@ public class Boost
             {
                 // The indexes are swapped, types[j][i], so the written rows become board rows.
                 _pzManager.PiecesMatrix[i, j].Type = _pzManager.PieceTypes[types[j][i]];
+                _pzManager.PiecesMatrix[i, j].IsColored = _pzManager.IsPieceTypeColoured[(int)_pzManager.PiecesMatrix[i, j].Type];
             }
         }
     }
