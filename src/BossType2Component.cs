@@ -171,9 +171,8 @@ public class BossType2Component : PuzzleBossComponent
 			_boss.ChangeMood();
             
 
-            // Both operands are int, so this is integer division and gives 0 until the win
-            // threshold is reached.
-            _water.ScoreRatio = BattleScore / _minScoreToWin;
+            // Fraction of the win threshold reached so far.
+            _water.ScoreRatio = (float) BattleScore / _minScoreToWin;
         }
     }
     
