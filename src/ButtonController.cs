@@ -33,6 +33,7 @@ public class ButtonController : UIButtonMessage
     void Awake()
     {
         SetupConvenienceVariables();
+        if (!buttonEnable) SetColor(disableColor);
     }
 
     bool buttonEnable = true;
@@ -94,6 +95,7 @@ public class ButtonController : UIButtonMessage
     {
         // Original colours are captured on the first tint only. Later changes to widget colours
         // are overwritten by SetOriginalColor unless ForgetOrigonalColors is called.
+        if (!convenienceSetup) return;
         if (!hasOriginalColors)
         {
             hasOriginalColors = true;
