@@ -98,8 +98,9 @@ public class CreaturesDebugController : SceneController
         // The row index is stored as the button Id so ButtonCallback can parse it back into a list
         // index.
         item.Id = i.ToString();
-        // This adds a handler each time a row is configured, so a reused row can end up with more
-        // than one subscription.
+        // The handler is removed before being added, so a reused row keeps a single
+        // subscription.
+        item.ButtonPressedEvent -= ButtonCallback;
         item.ButtonPressedEvent += ButtonCallback;
         item.Init(_creaturesList[i]);
     }
