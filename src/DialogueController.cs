@@ -101,6 +101,7 @@ public class DialogueController : MonoBehaviour
 		_animRunning = true;
 		_characterNumber = 0;
 		_updateMessageTimer = NORMAL_SECONDS_BETWEEN_LETTERS;
+		_tapIconAnimation.gameObject.SetActive(false);
 	}
 
 	public void ConfigureSecretaryDialogue(string message)
