@@ -31,9 +31,8 @@ public class GameCenterManager : Singleton<GameCenterManager>
             {
                 Log.Info("GameCenterManager. Authentication successful. Username: {0}. UserId: {1}. ", Social.localUser.userName, Social.localUser.id);
 
-                // Every successful sign-in resets all achievements on the service. The handler
-                // then reloads this cache from the reset state.
-                ResetAchievements();
+                // Every successful sign-in loads this cache from the service.
+                LoadAchievements();
             }
             else
                 Log.Error("GameCenterManager. Authentication failed.");
