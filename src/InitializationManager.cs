@@ -294,11 +294,14 @@ public class InitializationManager : Singleton<InitializationManager> {
 	public IEnumerator DataModelConnect () {
 
 		bool done = false;
+		string error = null;
 		Singleton<DataModelQueue>.instance.Enqueue(DataModelQueue.Request.Connect(Singleton<DataModelFile>.instance.GetPath(), response => {
 			if (response.error != null) {
 				// The dynamic copy is discarded before throwing.
 				Singleton<DataModelFile>.instance.DiscardDynamic();
-				throw new Exception("Error connecting to DataModel: " + response.error.description);
+				error = "Error connecting to DataModel: " + response.error.description;
+				done = true;
+				return;
 			}
 			
 			var data = response.dataModel as ConnectDataModel;
@@ -308,6 +311,8 @@ public class InitializationManager : Singleton<InitializationManager> {
 			done = true;
 		}));
 		while (!done) yield return 0;
+		if (error != null)
+			throw new Exception(error);
 
 		// Raised only after the version, hash and URL fields have been filled in.
 		if (DataModelUpdated != null)
