@@ -54,14 +54,14 @@ namespace Ixdalor{
 			}
 
 			List<string> emptyList = new List<string>(length);
-			// Each slot is read as a 4-byte value and used as an address, so slot 3 starts at byte
-			// 12.
-			uint ptrOffset = sizeof(int);
+			// Each slot is read as a pointer-sized value and used as an address, so slot 3 starts at byte
+			// 3 * IntPtr.Size.
+			uint ptrOffset = (uint)IntPtr.Size;
 
 			for(int i = 0;i < length;i++){
 				uint elementOffset = (uint)i * ptrOffset;
 
-        IntPtr obj = new System.IntPtr( Marshal.ReadInt32(elements, (int)elementOffset) );
+        IntPtr obj = Marshal.ReadIntPtr(elements, (int)elementOffset);
 
 				string str = StringFactory(obj);
 
