@@ -286,7 +286,9 @@ public class LevelManager : MonoBehaviour {
 		if(_currentLevelData != null) {
 			if(_currentLevelData.GetLevelType() == GameLevelDataModel.BattleType.PVP && !_isFirstTimeMap) {
 				if(_isFirstTimeLevel) {
-					yield return StartCoroutine(_lastBossPlayed.CallLevelAnimation(LevelData.LevelEvent.OnComplete));
+					if(_lastBossPlayed != null) {
+						yield return StartCoroutine(_lastBossPlayed.CallLevelAnimation(LevelData.LevelEvent.OnComplete));
+					}
 					yield return StartCoroutine(_lastPvpPlayed.CallLevelAnimation(LevelData.LevelEvent.OnLock));
 					yield return StartCoroutine(_currentLevelData.CallLevelAnimation(LevelData.LevelEvent.OnUnlock));
 				} else {
