@@ -91,6 +91,8 @@ public class LevelPvpBehaviour : MonoBehaviour
 
 		SetLevelActive(true);
 		// The loop below polls isPlaying once per frame so callers wait until the pop clip ends.
+		animation["AnimUI_StagePop"].speed = 1.0f;
+		animation["AnimUI_StagePop"].time = 0.0f;
 		animation.Play("AnimUI_StagePop");
 		while(animation.isPlaying)
 		{
