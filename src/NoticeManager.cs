@@ -158,7 +158,7 @@ public class NoticeManager : Singleton<NoticeManager>
             // error.
             yield return 0; 
         }
-        foreach (NoticeDataModel notice in _currentNotices)
+        foreach (NoticeDataModel notice in new List<NoticeDataModel>(_currentNotices))
         {
             // Images are cached one after another before the caller goes on, so the popups can
             // show them at once.
