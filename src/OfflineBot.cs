@@ -20,26 +20,36 @@ public class OfflineBot : MatchEnemy
 
     public void InitBotData(BotDataModel dm)
     {
-        // One instance is reused, so all six list entries point to the same object and end with
-        // characterId6's data.
+        // A new instance is made for each character, so each list entry holds its own
+        // character's data.
         EnemyCharacter enemy = new EnemyCharacter();
         enemy.power = 100;
 
         enemy.SetCharactersDm(dm.characterId1);
         enemyCharacters.Add(enemy);
 
+        enemy = new EnemyCharacter();
+        enemy.power = 100;
         enemy.SetCharactersDm(dm.characterId2);
         enemyCharacters.Add(enemy);
 
+        enemy = new EnemyCharacter();
+        enemy.power = 100;
         enemy.SetCharactersDm(dm.characterId3);
         enemyCharacters.Add(enemy);
 
+        enemy = new EnemyCharacter();
+        enemy.power = 100;
         enemy.SetCharactersDm(dm.characterId4);
         enemyCharacters.Add(enemy);
 
+        enemy = new EnemyCharacter();
+        enemy.power = 100;
         enemy.SetCharactersDm(dm.characterId5);
         enemyCharacters.Add(enemy);
 
+        enemy = new EnemyCharacter();
+        enemy.power = 100;
         enemy.SetCharactersDm(dm.characterId6);
         enemyCharacters.Add(enemy);
 

@@ -204,7 +204,8 @@ namespace Game.Tests
 			Popup<SelectBoostPopupController>().gameObject.SendMessage("LetsButton");
 			Popup<SearchingOpponentPopupController>();
 			Assert.True(Frames(() => In(SceneTransitionManager.Scene.PuzzleGameScene)));
-			Assert.IsType<OfflineBot>(MatchManager.instance.matchEnemy);
+			// The bot's team is its level's enemy_party row, a creature for each place.
+			Assert.Equal(new[] { "1", "3", "2", "4", "5", "1" }, Assert.IsType<OfflineBot>(MatchManager.instance.matchEnemy).enemyCharacters.Select(c => c.characterDm.id));
 
 			// Each round: the player's swaps until the puzzle's time runs out (six outscore the bot's enemy_party range,
 			// none lose to it), then the creatures fight it out as the round was decided.
