@@ -398,7 +398,7 @@ public class PVPComponent : PuzzleGameComponent
 
             if (Input.GetTouch(0).phase == TouchPhase.Moved && _pvpObjectTouched != null)
             {
-                float distance = Vector2.Distance(_TouchFirstPosition, Camera2D.camera.ScreenToWorldPoint(Input.GetTouch(0).position));
+                float distance = Vector2.Distance(_TouchFirstPosition, Input.GetTouch(0).position);
 
                 if (distance > DELTA_DISTANCE)
                 {
