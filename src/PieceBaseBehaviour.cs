@@ -376,7 +376,7 @@ public class PieceBaseBehaviour : MonoBehaviour {
 				_pAction = new SpecialSkillHig();
 				break;
 			case PieceType.SpecialSkillTox:
-				_pAction = new SpecialSkillFla();
+				_pAction = new SpecialSkillTox();
 				break;
 			case PieceType.SpecialSkillWat:
 				_pAction = new SpecialSkillWat();
