@@ -48,7 +48,7 @@ public class PieceGraphicBehaviour : MonoBehaviour {
 			animName = _pieceAnimationLand;
 			break;
 		case PieceAnimation.Highlighted:
-			animName = _pieceAnimationBounce;
+			animName = _pieceAnimationHighlighted;
 			break;
 		}
 			
