@@ -7,7 +7,7 @@ public class SceneTransitionActivate : SceneTransition {
     public override void PrepareTransition() {
         // Record the current state first, because EndTransition sets it back once the transition
         // is over.
-        original = gameObject.activeInHierarchy;
+        original = gameObject.activeSelf;
         gameObject.SetActive(true);
         base.PrepareTransition();
     }
