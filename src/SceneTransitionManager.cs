@@ -358,10 +358,10 @@ public class SceneTransitionManager : MonoBehaviour
 	public static void TutorialPushToScene (Scene scene, System.Action callback)
 	{
 		PushToScene (scene);
-		Singleton<ToolManager>.instance.StartCoroutine(instance.TutorialPushToSceneCoroutine(scene,callback));
+		Singleton<ToolManager>.instance.StartCoroutine(TutorialPushToSceneCoroutine(scene,callback));
 	}
 	
-	IEnumerator TutorialPushToSceneCoroutine(Scene scene, System.Action callback)
+	static IEnumerator TutorialPushToSceneCoroutine(Scene scene, System.Action callback)
 	{
 		while(!readyToTransitionIn )
 		{
