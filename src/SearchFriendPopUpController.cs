@@ -380,6 +380,7 @@ public class SearchFriendPopUpController : PopupController
 		// 10 shows 10/10.
 		if(currentValue >= totalBarValue)
 		{
+			totalBarValue = lowerLimit;
 			currentValue = totalBarValue;
 		}
 
@@ -427,7 +428,9 @@ public class SearchFriendPopUpController : PopupController
 			rowBhv.AddButton.viewCamera = _searchScrollableList.camera;
 			rowBhv.AddButton.Id = _searchList[i].id;
 			
-			// Rows may be reused, in which case the handler is added again on each configure.
+			// The handler is removed before being added, so a reused row keeps a single
+			// subscription.
+			rowBhv.AddButton.ButtonPressedEvent -= buttonAddCallback;
 			rowBhv.AddButton.ButtonPressedEvent += buttonAddCallback;
 
 			rowBhv.Init(_searchList[i].pendingFriend, AppConfig.Server + "/user/" + _searchList[i].id + "/thumb");
