@@ -155,7 +155,7 @@ public class SecretaryDialogueController : MonoBehaviour
 		{
 			case TutorialState.DialoguePosition.Top:
 				_secretary.transform.localPosition = new Vector3(_secretary.transform.localPosition.x, 0f, _secretary.transform.localPosition.z);
-                _secretary.transform.rotation = new Quaternion(180, _secretary.transform.rotation.y, _secretary.transform.rotation.z, _secretary.transform.rotation.w);
+                _secretary.transform.rotation = Quaternion.Euler(180f, _secretary.transform.rotation.eulerAngles.y, _secretary.transform.rotation.eulerAngles.z);
 				break;
 			case TutorialState.DialoguePosition.Middle:
 				break;
