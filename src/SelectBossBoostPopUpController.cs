@@ -279,7 +279,10 @@ public class SelectBossBoostPopUpController : PopupController
 			                                               delegate() { 
 				OnUICloseReady = delegate() { PopupDataModel.ShowCurrencyPopup(ShopDataModel.ShopItemType.Food, delegate() { ReOpenInNormalPvpFlow(); }, delegate() { ReOpenInNormalPvpFlow(); }); };
 				OnCloseButton();
-			}, null));
+			}, delegate() {
+				_boostList.EnableColliders(true);
+				_itemScrollableList.EnableColliders(true);
+			}));
 		}
 		else if(ids.Count > 0)
 		{
