@@ -510,9 +510,8 @@ public class ServerUtilities
                 bool success = (bool)json["success"];
                 if (!success)
                 {
-                    JsonData reason = json["reason"];
-                    // If "reason" is missing, the indexer throws before this null check is
-                    // reached.
+                    JsonData reason = json.ContainsAndNotNull("reason") ? json["reason"] : null;
+                    // A missing or null "reason" leaves this null and becomes a Parse error.
                     if (reason != null)
                     {
                         string reasonCode = reason["code"].ToString();
@@ -551,7 +550,7 @@ public class ServerUtilities
                         }
                         else if (reasonCode == "Maintenance")
                         {
-                            string maintenanceMessage = (string)reason["message"];
+                            string maintenanceMessage = reason.Contains("message") ? (string)reason["message"] : null;
 							if(maintenanceMessage == null) {
 								maintenanceMessage = string.Empty;
 							}
