@@ -28,7 +28,7 @@ public class Shake : MonoBehaviour {
 			    // shakes for 10 frames.
 			    if( _intensity > 0)
 				{
-					transform.position = _gameObjectOrigin + new Vector3(Random.Range(-_intensity, _intensity), Random.Range(-_intensity, _intensity), _gameObjectOrigin.z);
+					transform.position = _gameObjectOrigin + new Vector3(Random.Range(-_intensity, _intensity), Random.Range(-_intensity, _intensity), 0f);
 
 					_intensity -= _decay;
 				}
