@@ -286,7 +286,7 @@ public class ShopPopUpController : PopupController
         _gachaButtonText.Commit();
         // While the tutorial is unfinished, the screen is darkened and an arrow points at the
         // gacha button.
-        if(!TutorialState.IsDone)
+        if(!TutorialState.IsDone && _blayerInstance == null)
         {
             EnableBlackLayer();
         }
