@@ -458,7 +458,7 @@ public abstract class SocialManagerBase : MonoBehaviour
     public void GetOwnFacebookInfo(string[] aditionalFields, Action<SocialDataModel> action)
     {
         Log.Debug("SocialManager.GetOwnFacebookId");
-        facebookLoginProcessingFinished = false;
+        FacebookLogin();
 
         string url = string.Empty;
         url = "?fields=id";
@@ -502,7 +502,7 @@ public abstract class SocialManagerBase : MonoBehaviour
     {
         Log.Debug("SocialManager.GetFacebookFriends");
         actionSucess = action;
-        facebookLoginProcessingFinished = false;
+        FacebookLogin();
 		StartCoroutine(FacebookOpenGraph("me?fields=id,name,friends.fields(id,name,installed,picture)", HTTPVerb.GET, delegate(string error, object answer)
 		        {
             FacebookFriendsDataModel model = new FacebookFriendsDataModel();
@@ -550,7 +550,7 @@ public abstract class SocialManagerBase : MonoBehaviour
     {
         Log.Debug("SocialManager.LiketToFacebook");
         actionSucess = action;
-        facebookLoginProcessingFinished = false;
+        FacebookLogin();
         HandleLikeToFacebook(MakeLikeFacebook);
     }
 
@@ -587,7 +587,7 @@ public abstract class SocialManagerBase : MonoBehaviour
     {
         GetLikeToFacebook(delegate(string id)
         {
-            if (id != null)
+            if (id == null)
             {
                 callback();
             }
@@ -656,18 +656,26 @@ public abstract class SocialManagerBase : MonoBehaviour
 	protected void RemoveFacebookConnectionOpenGraph(Action callback)
 	{
         Log.Debug("SocialManager.RemoveFacebookConnectionOpenGraph");
-		StartCoroutine(FacebookOpenGraph("me/og.likes?", HTTPVerb.GET, delegate (string error, object facebook_answer)
+		GetLikeToFacebook(delegate(string likeId)
+		{
+		if (likeId == null)
+		{
+			InviteFacebookDataModel noLikeModel = new InviteFacebookDataModel();
+			noLikeModel.type = ResponseServerType.Fail;
+			actionSucess(noLikeModel);
+			return;
+		}
+		StartCoroutine(FacebookOpenGraph(likeId + "?", HTTPVerb.DELETE, delegate (string error, object facebook_answer)
 		{
 			InviteFacebookDataModel model = new InviteFacebookDataModel();
-			Hashtable answerFacebook = facebook_answer as Hashtable;
-			// callback runs only when the response has a top-level "id". Every other case reports
+			// callback runs only when the existing like is deleted. Every other case reports
 			// Fail through actionSucess.
 			if (error == null)
 			{
-				bool result = (facebook_answer != null && answerFacebook.ContainsKey("id")) ? true : false;
+				bool result = (facebook_answer != null) ? true : false;
 				if (result)
 				{
-                    model.id = answerFacebook["id"] as string;
+                    model.id = likeId;
                     callback();
 				}
 				else
@@ -682,6 +690,7 @@ public abstract class SocialManagerBase : MonoBehaviour
                     actionSucess(model);
             }
 		}));            
+		});
 	}
 
 

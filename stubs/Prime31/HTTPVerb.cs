@@ -2,5 +2,6 @@
 public enum HTTPVerb
 {
 	GET,
-	POST
+	POST,
+	DELETE
 }
