@@ -113,12 +113,13 @@ public class UIBar : MonoBehaviour
     public void SetContainerSize(float newSize)
     {
         _barContainer.dimensions = new Vector2(_barContainer.dimensions.x * newSize, _barContainer.dimensions.y);
-        this._bar.transform.localPosition = new Vector3((-_barContainer.dimensions.x * newSize) / 2, 0, -10);
+        this._bar.transform.localPosition = new Vector3(0, 0, -10);
 		
 		if (_glow != null) {
 			this._glow.dimensions = this._barContainer.dimensions;
 		}
 		
 		SetupBar();
+		_lastbarValue = -1;
     }
 }
