@@ -37,15 +37,14 @@ public class UICharacterBar : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides all four rarity bars, and InitBars then shows one. A bar that InitBars showed before
-    /// Start runs would be hidden again here.
+    /// Hides the rarity bars, except the one that InitBars already showed if Init ran before Start.
     /// </summary>
     private void Start()
     {
-        _barC.gameObject.SetActive(false);
-        _barUC.gameObject.SetActive(false);
-        _barR.gameObject.SetActive(false);
-        _barSR.gameObject.SetActive(false);
+        _barC.gameObject.SetActive(_started && _barC == _bar);
+        _barUC.gameObject.SetActive(_started && _barUC == _bar);
+        _barR.gameObject.SetActive(_started && _barR == _bar);
+        _barSR.gameObject.SetActive(_started && _barSR == _bar);
     }
 
     public void Init(int totalPower, UserCharacter character)
