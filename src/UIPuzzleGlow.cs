@@ -40,7 +40,11 @@ public class UIPuzzleGlow : MonoBehaviour {
         if(!_isPlaying) {
             _isPlaying = true;
 
+            if(seq != null) {
+                seq.Kill();
+            }
             for(int i = 0; i < _glowSegments.Count; i++) {
+                _glowSegments[i].Alpha = 0.2f;
                 _glowSegments[i].gameObject.SetActive(true);
             }
             GlowAnimation();
@@ -63,7 +67,8 @@ public class UIPuzzleGlow : MonoBehaviour {
 
     void GlowAnimation() {
         if(_isPlaying) {
-            AnimationSequence().Play();
+            seq = AnimationSequence();
+            seq.Play();
         } else {
             for(int i = 0; i < _glowSegments.Count; i++) {
                 _glowSegments[i].gameObject.SetActive(false);
