@@ -78,7 +78,7 @@ public class UIScoreManager : MonoBehaviour {
         name = "UIScoreManager: BS:" + battleScore + " , FS:" + foodScore + " Combo:" + combo;
 
         if(_isUsingPartialScore) {
-            if(combo > 0 && !_comboChainStarted) {
+            if(combo > 0 && (!_comboChainStarted || _currentPartialScore == null)) {
                 _comboChainStarted = true;
                 // Each open or fading chain holds one instance until its fade ends. More than
                 // three at once empties the queue, and Dequeue throws.
