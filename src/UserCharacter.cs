@@ -32,13 +32,13 @@ public class UserCharacter
 	
 	/// <summary>
 	/// Interpolates linearly from base power to maxPower by levelGrowth/maxGrowthValue, then
-	/// floors. Example: power 100, maxPower 200, growth 3 of 10 gives 130. Results above 32767 make
-	/// Convert.ToInt16 throw.
+	/// floors. Example: power 100, maxPower 200, growth 3 of 10 gives 130. Results are returned as
+	/// a full int.
 	/// </summary>
 	public int GetNextPower(){
 		double result=characterDM.power+(Convert.ToDouble(levelGrowth) /Convert.ToDouble(characterDM.maxGrowthValue))*(characterDM.maxPower - characterDM.power);
 
-		return Convert.ToInt16(Mathf.Floor((float)result));
+		return Mathf.FloorToInt((float)result);
 
 	}
 	
