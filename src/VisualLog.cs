@@ -124,6 +124,7 @@ public class VisualLog : MonoBehaviour
 	private void Awake()
 	{
 		this.enabled = ENABLED;
+		gameObject.SetActive(ENABLED);
 	}
 	
 	public void SetFont(string fontName)
