@@ -68,8 +68,7 @@ public class BossType2Component : PuzzleBossComponent
 
         _water.WaterRiseRate = dm.riseRate * pieceHeight;
         _water.WaterRiseRateIncrease = dm.riseRateIncrease * pieceHeight;
-        // riseRateUpdate is stored but the Rising state times its increases with
-        // WaterRiseRateIncrease, not this value.
+        // The Rising state times its increases with this value.
         _water.WaterRiseRateUpdate = dm.riseRateUpdate;
         _water.PauseMinimum = dm.pauseMinTime;
         _water.PauseMaximum = dm.pauseMaxTime;

@@ -17,7 +17,7 @@ class Rising : StateBehaviour
 
         this._owner = owner;
 
-        this._timeToNextIncrease = this._owner.WaterRiseRateIncrease;
+        this._timeToNextIncrease = this._owner.WaterRiseRateUpdate;
     }
 
     public override void StartState()
@@ -28,12 +28,11 @@ class Rising : StateBehaviour
     {
         // update rise rate
         _timeToNextIncrease -= Time.fixedDeltaTime;
-        // The timer restarts from the increase amount itself, so a 0.2 increment also waits 0.2 s
-        // between increases.
+        // The timer restarts from the configured update interval between increases.
         if (_timeToNextIncrease <= 0)
         {
             _owner.WaterRiseRate += _owner.WaterRiseRateIncrease;
-            _timeToNextIncrease = _owner.WaterRiseRateIncrease;
+            _timeToNextIncrease = _owner.WaterRiseRateUpdate;
         }
 
         // The rate is per second, scaled by the fixed step; at a rate of 100 and a 0.02 step the
