@@ -289,10 +289,10 @@ public class WordBossComponent : PuzzleBossComponent
 		int i = 0;
 		while(true)
 		{
-			int row = MainContent.PuzzleManager.PiecesMatrix.GetLength(0) - 1;
+			int row = MainContent.PuzzleManager.PiecesMatrix.GetLength(1) - 1;
 			// The int Range excludes its max, so the last column is never picked.
-			int col = UnityEngine.Random.Range(0, MainContent.PuzzleManager.PiecesMatrix.GetLength(1) - 1);
-			// The matrix is indexed [col, row] here, while the row comes from GetLength(0).
+			int col = UnityEngine.Random.Range(0, MainContent.PuzzleManager.PiecesMatrix.GetLength(0) - 1);
+			// The matrix is indexed [col, row] here, so the row comes from GetLength(1).
 			PieceBaseBehaviour piece = MainContent.PuzzleManager.PiecesMatrix[col, row]; 
 
 			if(!piece.IsSpecial && !piece.HasAttachments)
@@ -354,10 +354,10 @@ public class WordBossComponent : PuzzleBossComponent
 			SetTimeToRecyclePieces();
 			yield return new WaitForSeconds( _timeToRecyclePieces );
 
-			// The letter is dropped if the match ended during the wait.
-			if (MgState == PuzzleGameComponent.MiniGameState.Ending)
+			// The letter waits while the match is not playing, so a continue picks it up again.
+			while (MgState != PuzzleGameComponent.MiniGameState.Playing)
 			{
-				yield break;
+				yield return null;
 			}
 
 			StartCoroutine( FindNextPieceToAttach(delegate(PieceBaseBehaviour piece) {				
