@@ -68,8 +68,7 @@ public class BossType2Component : PuzzleBossComponent
 
         _water.WaterRiseRate = dm.riseRate * pieceHeight;
         _water.WaterRiseRateIncrease = dm.riseRateIncrease * pieceHeight;
-        // riseRateUpdate is stored but the Rising state times its increases with
-        // WaterRiseRateIncrease, not this value.
+        // The Rising state times its increases with this value.
         _water.WaterRiseRateUpdate = dm.riseRateUpdate;
         _water.PauseMinimum = dm.pauseMinTime;
         _water.PauseMaximum = dm.pauseMaxTime;
@@ -171,9 +170,8 @@ public class BossType2Component : PuzzleBossComponent
 			_boss.ChangeMood();
             
 
-            // Both operands are int, so this is integer division and gives 0 until the win
-            // threshold is reached.
-            _water.ScoreRatio = BattleScore / _minScoreToWin;
+            // Fraction of the win threshold reached so far.
+            _water.ScoreRatio = (float) BattleScore / _minScoreToWin;
         }
     }
     
