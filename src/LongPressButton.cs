@@ -188,7 +188,7 @@ public class LongPressButton : MonoBehaviour
 	{
 		// Fires once per press. Timing stops here, so StartDrag stays true until the next up or
 		// down action.
-		if (_startTiming && _touchedTime >= 0.1f && GetInstanceIdPress() == _touchObject.GetInstanceID())
+		if (_startTiming && _touchedTime >= LONG_PRESS_TIME && GetInstanceIdPress() == _touchObject.GetInstanceID())
 		{
 			_startDrag = true;
 			_startTiming = false;

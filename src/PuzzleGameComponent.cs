@@ -212,8 +212,7 @@ public class PuzzleGameComponent : MonoBehaviour, IPuzzleGameComponent
 	{
 		get
 		{
-			// Returns the literal 5, so changing _hurryTime alone has no effect.
-			return 5;
+			return _hurryTime;
 		}
 	}
 
@@ -353,7 +352,7 @@ public class PuzzleGameComponent : MonoBehaviour, IPuzzleGameComponent
 	{
 		_mainContent.PuzzleContainer.SetActive(false);
 		// Hidden and parked at the top so that PuzzleIn can slide it down into view.
-		_mainContent.PuzzleContainer.transform.position = new Vector3(_mainContent.PuzzleContainer.transform.position.x, 1400f, _mainContent.PuzzleContainer.transform.position.z);
+		_mainContent.PuzzleContainer.transform.position = new Vector3(_mainContent.PuzzleContainer.transform.position.x, _inPosition, _mainContent.PuzzleContainer.transform.position.z);
 		_mainContent.SkillCharacter[0].Init(_characters[0]);
 		_mainContent.SkillCharacter[1].Init(_characters[1]);
 		_skillLastValues = new int[_characters.Length];
@@ -419,7 +418,7 @@ public class PuzzleGameComponent : MonoBehaviour, IPuzzleGameComponent
 		_mainContent.PuzzleBoard.FuryLevel(0);
 		_mainContent.FuryBG.Show(false);
 		_mainContent.PuzzleManager.IsFuryEnabled = false;
-		Singleton<AudioManager>.instance.MusicPitch = 1f;
+		Singleton<AudioManager>.instance.MusicPitch = _defaultPitch;
 		MainContent.PuzzleManager.IsHintEnabled = false;
 		_mainContent.ScoreManager.IsUsingPartialScore = false;
 		if (!_skipTimeUpTitle)
@@ -478,11 +477,11 @@ public class PuzzleGameComponent : MonoBehaviour, IPuzzleGameComponent
 		_mainContent.FuryBG.Show(MainContent.PuzzleManager.IsFuryMode);
 		if (MainContent.PuzzleManager.IsFuryMode)
 		{
-			Singleton<AudioManager>.instance.MusicPitch = 1.2f;
+			Singleton<AudioManager>.instance.MusicPitch = _furyPitch;
 		}
 		else
 		{
-			Singleton<AudioManager>.instance.MusicPitch = 1f;
+			Singleton<AudioManager>.instance.MusicPitch = _defaultPitch;
 		}
 	}
 
@@ -598,13 +597,13 @@ public class PuzzleGameComponent : MonoBehaviour, IPuzzleGameComponent
 
 	public IEnumerator PuzzleIn()
 	{
-		_mainContent.PuzzleContainer.transform.position = new Vector3(_mainContent.PuzzleContainer.transform.position.x, 1400f, _mainContent.PuzzleContainer.transform.position.z);
+		_mainContent.PuzzleContainer.transform.position = new Vector3(_mainContent.PuzzleContainer.transform.position.x, _inPosition, _mainContent.PuzzleContainer.transform.position.z);
 		_mainContent.PuzzleContainer.SetActive(true);
 		Sequence seq = new Sequence();
 		Vector3 newPos = new Vector3(_mainContent.PuzzleContainer.transform.position.x, _mainContent.PuzzleBoard.gameObject.transform.position.y, _mainContent.PuzzleContainer.transform.position.z);
-		seq.Append(HOTween.To(_mainContent.PuzzleContainer.transform, 1f, new TweenParms().Prop("position", newPos).Ease(EaseType.EaseInOutSine)));
+		seq.Append(HOTween.To(_mainContent.PuzzleContainer.transform, _puzzleAnimationTime, new TweenParms().Prop("position", newPos).Ease(EaseType.EaseInOutSine)));
 		seq.Play();
-		yield return new WaitForSeconds(1f);
+		yield return new WaitForSeconds(_puzzleAnimationTime);
 	}
 
 	public IEnumerator PuzzleOut()
@@ -612,10 +611,10 @@ public class PuzzleGameComponent : MonoBehaviour, IPuzzleGameComponent
 		_mainContent.PuzzleManager.End();
 		yield return new WaitForSeconds(1.5f);
 		Sequence seq = new Sequence();
-		Vector3 newPos = new Vector3(_mainContent.PuzzleContainer.transform.position.x, -1400f, _mainContent.PuzzleContainer.transform.position.z);
-		seq.Append(HOTween.To(_mainContent.PuzzleContainer.transform, 1f, new TweenParms().Prop("position", newPos).Ease(EaseType.EaseInOutSine)));
+		Vector3 newPos = new Vector3(_mainContent.PuzzleContainer.transform.position.x, _outPosition, _mainContent.PuzzleContainer.transform.position.z);
+		seq.Append(HOTween.To(_mainContent.PuzzleContainer.transform, _puzzleAnimationTime, new TweenParms().Prop("position", newPos).Ease(EaseType.EaseInOutSine)));
 		seq.Play();
-		yield return new WaitForSeconds(1f);
+		yield return new WaitForSeconds(_puzzleAnimationTime);
 	}
 
 	protected IEnumerator PuzzleOutOfMoves()
@@ -716,7 +715,7 @@ public class PuzzleGameComponent : MonoBehaviour, IPuzzleGameComponent
 		else
 		{
 			// A swipe on the selected piece counts only past 10 units of distance.
-			if (!(_distance > 10f))
+			if (!(_distance > _deltaDistance))
 			{
 				return;
 			}
@@ -777,7 +776,7 @@ public class PuzzleGameComponent : MonoBehaviour, IPuzzleGameComponent
 		// A pause of more than 2 seconds discards any in-flight skill effect and, unless a popup
 		// is already showing, ends the match with the disconnected popup. Shorter pauses resume
 		// the timer.
-		if (timeSpan.TotalSeconds > 2.0)
+		if (timeSpan.TotalSeconds > _pausedMaxTime)
 		{
 			if (_skillf != null)
 			{
