@@ -164,7 +164,7 @@ namespace Game.Tests
 				Swap(board);
 			Assert.True(Frames(() => board.PiecesMatrix.Cast<PieceBaseBehaviour>().All(p => p != null)));
 
-			// The round's time runs out; its score goes to the match for the round's battle (the battle is job 9's).
+			// The round's time runs out; its score goes to the match for the round's battle.
 			Assert.True(Host.RunUntil(() => SceneTransitionManager.CurrentScene == SceneTransitionManager.Scene.BattleScene, 90));
 			Assert.Equal(board.Score, MatchManager.instance.LastPuzzleScore);
 			Assert.True(MatchManager.instance.NumberOfMatches >= 3);

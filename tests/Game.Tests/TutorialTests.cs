@@ -11,7 +11,7 @@ namespace Game.Tests
 	using Xunit;
 	using Step = TutorialState.Step;
 
-	// Job 2: a new player plays the tutorial from the start, tapping what the player taps: the secretary's lines once
+	// A new player plays the tutorial from the start, tapping what the player taps: the secretary's lines once
 	// typed, the guest sign-in, the pieces the puzzle's hints leave free, the map's level node, the boost popup's
 	// find button, the results' dismiss, the menu's factory button, the shop's gacha, the machine's stop, the
 	// keep button, the menu's island button, the team thingie, its balloon's feed button and the feed popup's.

@@ -17,7 +17,7 @@ namespace Holoville.HOTween.Plugins
 
 		internal override void SetValue(float t)
 		{
-			SetMember((object)(from + (to - from) * t));
+			SetMember(from + (to - from) * t);
 		}
 	}
 }
