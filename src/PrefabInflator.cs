@@ -21,65 +21,65 @@ public class PrefabInflator : MonoBehaviour
 	public void Inflate(GameObject instance)
 	{
 		// Passing true includes inactive children.
-		UILabel[] componentsInChildren = instance.GetComponentsInChildren<UILabel>(true);
-		foreach (UILabel uILabel in componentsInChildren)
+		UILabel[] labels = instance.GetComponentsInChildren<UILabel>(true);
+		foreach (UILabel uILabel in labels)
 		{
-			PrefabFont component = uILabel.GetComponent<PrefabFont>();
-			if (component != null)
+			PrefabFont prefabFont = uILabel.GetComponent<PrefabFont>();
+			if (prefabFont != null)
 			{
-				string savedName = component.savedName;
+				string fontName = prefabFont.savedName;
 				// Destroy takes effect at the end of the frame, so the saved name is read first.
-				UnityEngine.Object.Destroy(component);
+				UnityEngine.Object.Destroy(prefabFont);
 				// If the load fails, this throws on the null result.
-				uILabel.font = GetObjectFromResources<GameObject>(savedName).GetComponent<UIFont>();
+				uILabel.font = GetObjectFromResources<GameObject>(fontName).GetComponent<UIFont>();
 			}
 		}
-		UISprite[] componentsInChildren2 = instance.GetComponentsInChildren<UISprite>(true);
-		foreach (UISprite uISprite in componentsInChildren2)
+		UISprite[] sprites = instance.GetComponentsInChildren<UISprite>(true);
+		foreach (UISprite uISprite in sprites)
 		{
-			PrefabAtlas component2 = uISprite.GetComponent<PrefabAtlas>();
-			if (component2 != null)
+			PrefabAtlas prefabAtlas = uISprite.GetComponent<PrefabAtlas>();
+			if (prefabAtlas != null)
 			{
-				string savedName2 = component2.savedName;
-				string spriteName = component2.spriteName;
-				UnityEngine.Object.Destroy(component2);
-				uISprite.atlas = GetObjectFromResources<GameObject>(savedName2).GetComponent<UIAtlas>();
+				string atlasName = prefabAtlas.savedName;
+				string spriteName = prefabAtlas.spriteName;
+				UnityEngine.Object.Destroy(prefabAtlas);
+				uISprite.atlas = GetObjectFromResources<GameObject>(atlasName).GetComponent<UIAtlas>();
 				uISprite.spriteName = spriteName;
 			}
 		}
-		MeshRenderer[] componentsInChildren3 = instance.GetComponentsInChildren<MeshRenderer>(true);
-		foreach (MeshRenderer meshRenderer in componentsInChildren3)
+		MeshRenderer[] renderers = instance.GetComponentsInChildren<MeshRenderer>(true);
+		foreach (MeshRenderer meshRenderer in renderers)
 		{
-			PrefabMaterial component3 = meshRenderer.GetComponent<PrefabMaterial>();
-			if (component3 != null)
+			PrefabMaterial prefabMaterial = meshRenderer.GetComponent<PrefabMaterial>();
+			if (prefabMaterial != null)
 			{
-				string savedName3 = component3.savedName;
-				UnityEngine.Object.Destroy(component3);
+				string materialName = prefabMaterial.savedName;
+				UnityEngine.Object.Destroy(prefabMaterial);
 				// The resource is loaded as Object and then cast. If the type does not match, the
 				// field is left null.
-				meshRenderer.sharedMaterial = GetObjectFromResources<UnityEngine.Object>(savedName3) as Material;
+				meshRenderer.sharedMaterial = GetObjectFromResources<UnityEngine.Object>(materialName) as Material;
 			}
 		}
-		ButtonController[] componentsInChildren4 = instance.GetComponentsInChildren<ButtonController>(true);
-		foreach (ButtonController buttonController in componentsInChildren4)
+		ButtonController[] buttons = instance.GetComponentsInChildren<ButtonController>(true);
+		foreach (ButtonController buttonController in buttons)
 		{
-			PrefabSound component4 = buttonController.GetComponent<PrefabSound>();
-			if (component4 != null)
+			PrefabSound buttonSound = buttonController.GetComponent<PrefabSound>();
+			if (buttonSound != null)
 			{
-				string savedName4 = component4.savedName;
-				UnityEngine.Object.Destroy(component4);
-				buttonController.pressSound = GetObjectFromResources<UnityEngine.Object>(savedName4) as AudioClip;
+				string buttonSoundName = buttonSound.savedName;
+				UnityEngine.Object.Destroy(buttonSound);
+				buttonController.pressSound = GetObjectFromResources<UnityEngine.Object>(buttonSoundName) as AudioClip;
 			}
 		}
-		PlayButtonSound[] componentsInChildren5 = instance.GetComponentsInChildren<PlayButtonSound>(true);
-		foreach (PlayButtonSound playButtonSound in componentsInChildren5)
+		PlayButtonSound[] soundButtons = instance.GetComponentsInChildren<PlayButtonSound>(true);
+		foreach (PlayButtonSound playButtonSound in soundButtons)
 		{
-			PrefabSound component5 = playButtonSound.GetComponent<PrefabSound>();
-			if (component5 != null)
+			PrefabSound playSound = playButtonSound.GetComponent<PrefabSound>();
+			if (playSound != null)
 			{
-				string savedName5 = component5.savedName;
-				UnityEngine.Object.Destroy(component5);
-				playButtonSound.PressSound = GetObjectFromResources<UnityEngine.Object>(savedName5) as AudioClip;
+				string playSoundName = playSound.savedName;
+				UnityEngine.Object.Destroy(playSound);
+				playButtonSound.PressSound = GetObjectFromResources<UnityEngine.Object>(playSoundName) as AudioClip;
 			}
 		}
 	}
