@@ -363,31 +363,31 @@ public class GachaResultPopUpController : PopupController
 		CharacterDataModel.RarityType rarity = this._characterDm.rarity;
 		// Neither name is completed for a rarity outside the four cases, so the lookup uses the
 		// bare prefix.
-		string str = "RarityIcon_";
-		string str2 = "RarityIcon_Power";
+		string raritySpriteName = "RarityIcon_";
+		string powerSpriteName = "RarityIcon_Power";
 		switch (rarity)
 		{
 		case CharacterDataModel.RarityType.Common:
-			str += "Common";
-			str2 += "Common";
+			raritySpriteName += "Common";
+			powerSpriteName += "Common";
 			break;
 		case CharacterDataModel.RarityType.Uncommon:
-			str += "Uncommon";
-			str2 += "Uncommon";
+			raritySpriteName += "Uncommon";
+			powerSpriteName += "Uncommon";
 			break;
 		case CharacterDataModel.RarityType.Rare:
-			str += "Rare";
-			str2 += "Rare";
+			raritySpriteName += "Rare";
+			powerSpriteName += "Rare";
 			break;
 		case CharacterDataModel.RarityType.SuperRare:
-			str += "SuperRare";
-			str2 += "SuperRare";
+			raritySpriteName += "SuperRare";
+			powerSpriteName += "SuperRare";
 			break;
 		}
-		this._rarity.spriteId = this._rarity.GetSpriteIdByName(str);
+		this._rarity.spriteId = this._rarity.GetSpriteIdByName(raritySpriteName);
 		// Both ids are looked up in _rarity's collection, so the Power variant has to live in the
 		// same sprite collection.
-		this._rarityTop.spriteId = this._rarity.GetSpriteIdByName(str2);
+		this._rarityTop.spriteId = this._rarity.GetSpriteIdByName(powerSpriteName);
 	}
 
 	private void SetCharacterName()

@@ -77,15 +77,15 @@ public class PageableScrollableList : ScrollableList
 		_realListLength = length;
 		// For example, 20 real rows with more pages to come give 21 base rows, and index 20 is the
 		// loading row.
-		int length2 = length + ((!_isLastPage) ? 1 : 0);
-		base.ReloadData(length2);
+		int lengthWithLoadingRow = length + ((!_isLastPage) ? 1 : 0);
+		base.ReloadData(lengthWithLoadingRow);
 	}
 
 	public override void SetListLength(int length)
 	{
 		_realListLength = length;
-		int length2 = length + ((!_isLastPage) ? 1 : 0);
-		base.SetListLength(length2);
+		int lengthWithLoadingRow = length + ((!_isLastPage) ? 1 : 0);
+		base.SetListLength(lengthWithLoadingRow);
 	}
 
 	protected override Transform AddInstance(int i)
