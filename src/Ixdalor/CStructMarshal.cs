@@ -53,7 +53,7 @@ namespace Ixdalor{
 				return new List<string>();
 			}
 
-			List<string> emptyList = new List<string>(length);
+			List<string> list = new List<string>(length);
 			// Each slot is read as a pointer-sized value and used as an address, so slot 3 starts at byte
 			// 3 * IntPtr.Size.
 			uint ptrOffset = (uint)IntPtr.Size;
@@ -66,12 +66,12 @@ namespace Ixdalor{
 				string str = StringFactory(obj);
 
 				if(str != null){
-					emptyList.Add(str);
+					list.Add(str);
 				}else{
 					continue;
 				}
 			}
-			return emptyList;
+			return list;
 		}
 
 	} // END struct String_Array
@@ -95,7 +95,7 @@ namespace Ixdalor{
 				return new List<int>();
 			}
 
-			List<int> emptyList = new List<int>(length);
+			List<int> list = new List<int>(length);
 			// Elements are packed 4-byte ints, so element 2 starts at byte 8.
 			uint ptrOffset = sizeof(int);
 
@@ -103,9 +103,9 @@ namespace Ixdalor{
 				uint elementOffset = (uint)i * ptrOffset;
 
 				int obj = System.BitConverter.ToInt32(System.BitConverter.GetBytes(Marshal.ReadInt32(elements, (int)elementOffset)), 0);
-				emptyList.Add(Convert.toCS_Integer(obj));
+				list.Add(Convert.toCS_Integer(obj));
 			}
-			return emptyList;
+			return list;
 		}
 
 	} // END struct Integer_Array
@@ -129,7 +129,7 @@ namespace Ixdalor{
 				return new List<double>();
 			}
 
-			List<double> emptyList = new List<double>(length);
+			List<double> list = new List<double>(length);
 			// Elements are 8 bytes each, so element 2 starts at byte 16.
 			uint ptrOffset = sizeof(double);
 
@@ -140,9 +140,9 @@ namespace Ixdalor{
         byte[] doubleBytes =  System.BitConverter.GetBytes (Marshal.ReadInt64(elements, (int)elementOffset));
         double obj = System.BitConverter.ToDouble(doubleBytes, 0);
 
-				emptyList.Add(Convert.toCS_Double(obj));
+				list.Add(Convert.toCS_Double(obj));
 			}
-			return emptyList;
+			return list;
 		}
 	} // END struct Double_Array
 
@@ -166,7 +166,7 @@ namespace Ixdalor{
 				return new List<bool>();
 			}
 
-			List<bool> emptyList = new List<bool>(length);
+			List<bool> list = new List<bool>(length);
 			// sizeof(bool) is 1 in C#, so each flag is one byte and element 5 sits at byte 5.
 			uint ptrOffset = sizeof(bool);
 
@@ -178,9 +178,9 @@ namespace Ixdalor{
         byte[] byteRep = System.BitConverter.GetBytes ((short)Marshal.ReadByte (elements, (int)elementOffset));
         bool obj = System.BitConverter.ToBoolean(byteRep, 0);
 
-				emptyList.Add(Convert.toCS_Bool(obj));
+				list.Add(Convert.toCS_Bool(obj));
 			}
-			return emptyList;
+			return list;
 		}
 
 	} // END struct Bool_Array
