@@ -707,14 +707,14 @@ public class InventoryController : SceneController
 
     private IEnumerator ChangeCharacterFromInventoryToTeam(TeamCreatureBehaviour teamCreature, InventoryItemBehaviour swappingItem)
     {
-        // The slot and the list item exchange characters; the item's init is awaited so
-        // CharacterInstance is swapped before the ids are read below.
+        // The slot and the list item show each other's character; the item's init is awaited
+        // before the ids are read below.
         StartCoroutine(teamCreature.Init(swappingItem.CharacterInstance, false));
         yield return StartCoroutine(swappingItem.Init(teamCreature.CharacterInstance, false, 0));
         yield return StartCoroutine(swappingItem.GoBackToOriginalPosition());
 
-        // After the swap teamCharacterId is the character that came from the inventory, and
-        // inventoryCharacterId is the one that was in the team.
+        // Init shows a character but keeps CharacterInstance, so teamCharacterId is still the
+        // slot's character and inventoryCharacterId the one that came from the inventory.
         string teamCharacterId = teamCreature.CharacterInstance.id;
         string inventoryCharacterId = swappingItem.CharacterInstance.id;
 
