@@ -7,7 +7,7 @@ INSERT INTO CONFIG VALUES ('ASSET_URL', '');
 
 -- Values are text; the code converts each known key.
 CREATE TABLE CONSTANT (KEY TEXT PRIMARY KEY, VALUE TEXT);
-INSERT INTO CONSTANT VALUES ('energy-recharge-rate', '10103');
+INSERT INTO CONSTANT VALUES ('last_game_level', '20102');
 INSERT INTO CONSTANT VALUES ('point_perfect_win', '3');
 INSERT INTO CONSTANT VALUES ('point_win', '2');
 INSERT INTO CONSTANT VALUES ('point_lose', '1');

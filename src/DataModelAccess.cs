@@ -476,7 +476,7 @@ public class DataModelAccess : AccessBase
 			String key = reader.GetString(0);
 			switch(key)
 			{
-				case "energy-recharge-rate" :
+				case "last_game_level"		:
 					m.lastGameLevelId = Convert.ToInt32(reader.GetString(1));
 					break;
 				case "point_perfect_win"	:

@@ -51,6 +51,7 @@ public class DataTests : IDisposable
 
 		Xunit.Assert.Null(access.CacheDataModel());
 		Xunit.Assert.Equal(2, CacheManager.constantsDM.lastMapId);
+		Xunit.Assert.Equal(20102, CacheManager.constantsDM.lastGameLevelId);
 		Xunit.Assert.Equal("{1:5}", CacheManager.tutorialKeyValueDM["INITIAL_CHARACTER_IN_LAB"]);
 		Xunit.Assert.Equal(30001, CacheManager.mapDM["1"].bundleId);
 		Xunit.Assert.Equal("1", CacheManager.zoneDM["101"].mapId);
