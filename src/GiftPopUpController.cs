@@ -96,14 +96,14 @@ public class GiftPopUpController : PopupController
 
     private void OnAcceptAll()
     {
-        // Input stays blocked only through the resource animation, inside the BasicMenuController
-        // branch.
+        // Input stays blocked until the server answers and the resource animations have started.
         UIBlocker.StartBlockingInput();
         SessionManager.instance.ClaimGift(delegate(ServerUtilities.GiftResponse resp)
             {
                 if (resp.error != null)
                 {
-                    // On error, nothing is released here and the gift list is left unchanged.
+                    // On error, input is released and the gift list is left unchanged.
+                    UIBlocker.StopBlockingInput();
                     return;
                 }
 
@@ -159,8 +159,8 @@ public class GiftPopUpController : PopupController
             {
                 StartCoroutine(BasicMenuController.instance.AddResource(_camera.WorldToScreenPoint (_claimAllButton.gameObject.transform.position), kvp.Key, kvp.Value));
             }
-            UIBlocker.StopBlockingInput();
         }
+        UIBlocker.StopBlockingInput();
 
         if (resp.gifts.Values.Count > 0)
         {
