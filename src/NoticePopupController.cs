@@ -90,12 +90,15 @@ public class NoticePopupController : PopupController
 	}
 
 	/// <summary>
-	/// Go skips closeCallback and runs goCallback with the notice's action.
+	/// Go runs goCallback with the notice's action, then closeCallback.
 	/// </summary>
 	private void GoButton()
 	{
 		if (_localModel.goCallback != null)
 			_localModel.goCallback(_localModel.notice.action);
+
+		if (_localModel.closeCallback != null)
+			_localModel.closeCallback();
 
 		OnCloseButton();
 	}
