@@ -366,6 +366,9 @@ public class PieceBaseBehaviour : MonoBehaviour {
 				_pAction = new SpecialDeadBlock();
 				break;				
 				
+			case PieceType.SpecialSkillBat:
+				_pAction = new SpecialSkillBat();
+				break;
 			case PieceType.SpecialSkillBio:
 				_pAction = new SpecialSkillBio();
 				break;

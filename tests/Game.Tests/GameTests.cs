@@ -64,6 +64,10 @@ public class GameTests
 		for (int i = 0; i < pm.TotalCol; i++)
 			for (int j = 0; j < pm.TotalRow; j++)
 				Xunit.Assert.NotNull(pm.PiecesMatrix[i, j]);
+
+		// Every skill type, the battery's too, makes the piece a special one.
+		pm.PiecesMatrix[3, 3].Type = PieceBaseBehaviour.PieceType.SpecialSkillBat;
+		Xunit.Assert.Contains(pm.PiecesMatrix[3, 3], pm.SpecialPiecesOnGame);
 	}
 
 	[Fact]
