@@ -101,14 +101,14 @@ public class InboxPopUpController : PopupController
     
     private void AcceptButtonCallback(tk2dButton source)
     {
-        // Colliders stay off until the server answers, which blocks repeat presses; on error they
-        // are not re-enabled.
+        // Colliders stay off until the server answers, which blocks repeat presses.
         _inboxScrollableList.EnableColliders(false);
 
         SessionManager.instance.AcceptFriendRequest(source.Id, delegate(ServerUtilities.BaseResponse resp)
    		{
    			if(resp.error != null)
    			{
+                _inboxScrollableList.EnableColliders(true);
                 return;
             }
             // The request is removed locally only after the server confirms it.
@@ -132,6 +132,7 @@ public class InboxPopUpController : PopupController
    		{
             if(resp.error != null)
    			{
+                _inboxScrollableList.EnableColliders(true);
                 return;
             }
             

@@ -113,6 +113,27 @@ namespace Game.Tests
 			Assert.Equal(new[] { accepted }, Call<FriendResponse>((cb) => SessionManager.instance.GetMyFriends(10, 1, string.Empty, cb)).friends.Keys);
 		}
 
+		[Fact]
+		public void AnInboxRequestAnsweredOnAnotherDeviceLeavesTheRowsPressable()
+		{
+			string me = SdkTests.GuestLogin(server, ThisDevice).id;
+			string other = Other("-b"), name = UserProfileManager.instance.UserProfile.nickname;
+			Call<BaseResponse>((cb) => SessionManager.instance.AddFriendRequest(me, cb));
+			Returning();
+			BasicMenuController.instance.gameObject.SendMessage("OnInboxButtonPressed");
+			Popup<InboxPopUpController>();
+			InboxItemBehaviour row = null;
+			Assert.True(Frames(() => (row = Row<InboxItemBehaviour>(name)) != null));
+
+			// The server no longer holds the request, so both answers fail; each failure turns the rows back on.
+			Call<BaseResponse>((cb) => SessionManager.instance.DeclineFriendRequest(other, cb));
+			Tap(row.AcceptButton);
+			Assert.True(Frames(() => row.collider.enabled));
+			Tap(row.DeclineButton);
+			Assert.True(Frames(() => row.collider.enabled));
+			Assert.Single(UserProfileManager.instance.UserFriendRequest);
+		}
+
 		// The search's text typed on the device's keyboard, then the keyboard's done.
 		static void Type(SearchFriendPopUpController search, string text)
 		{
