@@ -90,17 +90,14 @@ public class NoticePopupController : PopupController
 	}
 
 	/// <summary>
-	/// Go runs goCallback with the notice's action, then closeCallback.
+	/// Go runs goCallback with the notice's action, then dismisses as the dismiss button does.
 	/// </summary>
 	private void GoButton()
 	{
 		if (_localModel.goCallback != null)
 			_localModel.goCallback(_localModel.notice.action);
 
-		if (_localModel.closeCallback != null)
-			_localModel.closeCallback();
-
-		OnCloseButton();
+		OnDismissButton();
 	}
 
 	public override void OnCloseButton()
